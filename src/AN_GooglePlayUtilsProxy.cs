@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Empty placeholder with no members.
+/// </summary>
+public class AN_GooglePlayUtilsProxy  {
+
+}

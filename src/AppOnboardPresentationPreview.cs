@@ -1,0 +1,9 @@
+/// <summary>
+/// Plain data for one presentation entry: its id, title and icon address.
+/// </summary>
+public class AppOnboardPresentationPreview
+{
+    public uint presentationId;
+    public string title;
+    public string iconURL;
+}

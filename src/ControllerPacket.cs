@@ -1,0 +1,31 @@
+using UnityEngine;
+
+public class ControllerPacket {
+	public float leftStickX;	
+	public float leftStickY;	
+	public float rightStickX;	
+	public float rightStickY;	
+    public bool leftAsDown;    
+    public bool rightAsDown;
+    public bool butX;	
+	public bool butY;			
+	public bool butA;				
+	public bool butB;		
+	public bool up;			
+	public bool down;		
+	public bool left;		
+	public bool right;
+	public bool leftTop;
+	public float leftTrigger;
+	public bool rightTop;
+	public float rightTrigger;
+	public bool pause;
+
+	/// <summary>
+	/// MemberwiseClone makes a shallow copy. Every field here is a value type, so the copy shares
+	/// no state with this packet.
+	/// </summary>
+	public ControllerPacket Copy() {
+		return (ControllerPacket)this.MemberwiseClone();
+	}
+}

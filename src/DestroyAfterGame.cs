@@ -1,0 +1,26 @@
+using ParkingGame.Gameplay;
+using UnityEngine;
+
+public class DestroyAfterGame : MonoBehaviour 
+{
+	void Start ()
+	{
+	}
+	
+	
+	/// <summary>
+	/// Detaches HandleGameRestart from GameRestart, but only while GameManager still exists.
+	/// </summary>
+	void OnDestroy()
+	{
+		if (GameManager.Instance != null)
+		{
+			GameManager.Instance.GameRestart -= HandleGameRestart;
+		}
+	}
+
+	private void HandleGameRestart()
+	{
+		Destroy(gameObject);
+	}
+}

@@ -1,0 +1,42 @@
+using UnityEngine;
+
+public class FloatPrefSwitchButtonCommand : SwitchButtonCommand
+{
+	public PrefNames pref;
+
+	protected override void Awake()
+	{
+		base.Awake();
+		
+		// The stored value falls back to the button's default, given as 1 or 0; any nonzero stored
+		// float counts as on.
+		float isOn=PluginAgents.RemotePrefsAgent.GetFloat(pref.ToString(), ParkingGame.Util.BoolToInt(button.defaultState));
+		button.defaultState=isOn!=0f;
+	}
+
+	void Start()
+	{
+		if(ParkingGame.Gameplay.GameManager.Instance!=null)
+		{
+			ParkingGame.Gameplay.GameManager.Instance.LevelLoaded+=HandleLevelLoaded;
+		}
+	}
+
+	void HandleLevelLoaded ()
+	{
+		// Applies the current state again on each level load, since settings must take effect in
+		// the new level.
+		SetValue(button.State);
+	}
+
+	protected virtual void SetValue(bool val)
+	{
+	}
+
+	protected override void HandleButtonStateChange (bool obj, SwitchButton button)
+	{
+		base.HandleButtonStateChange(obj, button);
+		PluginAgents.RemotePrefsAgent.SetFloat(pref.ToString(), ParkingGame.Util.BoolToInt(obj));
+		SetValue(obj);
+	}
+}

@@ -1,0 +1,25 @@
+using ParkingGame.Traffic_v2;
+using UnityEngine;
+
+public class GPSMiniMap : MonoBehaviour
+{
+
+    public GameObject trafficCarIconPrefab;
+
+    void Awake()
+    {
+        // Registers itself with TrafficGPS as the minimap on Awake.
+        TrafficGPS.Instance.Minimap = this;
+    }
+
+    public GameObject RegisterTrafficCar(Transform target)
+    {
+        // The icon starts hidden under this map, and the caller decides when to show it.
+        var go = Instantiate(trafficCarIconPrefab).GetComponent<GPSMarker>();
+        go.transform.parent = transform;
+        go.gameObject.SetActive(false);
+        go.SetTarget(target);
+        return go.gameObject;
+    }
+
+}

@@ -1,0 +1,62 @@
+using System.Collections.Generic;
+using ParkingGame.Gameplay;
+using Settings;
+using UnityEngine;
+
+/// <summary>
+/// Loads the first game level belonging to the vehicle type picked in CurrencyMenus.
+/// </summary>
+public class LoadNewCarLevelCommand : LoadLevelCommand
+{
+	/// <summary>
+	/// Maps the vehicle type value to its position in the level order; each position owns a block
+	/// of five levels.
+	/// </summary>
+	public static readonly Dictionary<int, int> enumToActualOrder = new Dictionary<int, int>
+	{
+		{ 0, 3 },
+		{ 1, 7 },
+		{ 2, 5 },
+		{ 3, 4 },
+		{ 4, 6 },
+		{ 5, 2 },
+		{ 6, 1 },
+		{ 7, 0 },
+		{ 8, 8 },
+		{ 9, 9 }
+	};
+
+	private string levelToLoad;
+
+	private GameMode nextGameMode;
+
+	protected override void Awake()
+	{
+		base.Awake();
+		GameManager.Instance.GameFinished += HandleLevelFinished;
+		GameManager.Instance.LevelDataReloaded += HandleLevelFinished;
+		levelName = UnitySceneManager.GameSceneName;
+	}
+
+	private void HandleLevelFinished()
+	{
+		nextGameMode = GameSettings.Instance.levelSettings.GameMode;
+		base.gameObject.SetActive(GameManager.Instance.NextUnlocked);
+		levelToLoad = GameManager.Instance.GetNextLevelName(ref nextGameMode, GameManager.Instance.LevelIndex);
+	}
+
+	protected override void HandlePressed(Button button)
+	{
+		Debug.LogError("CurrencyMenus.vehicleType " + CurrencyMenus.vehicleType);
+		int value = 0;
+		// Example: vehicle type 2 maps to 5, giving level 26; an unmapped type falls back to level
+		// 1.
+		value = ((!enumToActualOrder.TryGetValue((int)CurrencyMenus.vehicleType, out value)) ? 1 : ((value * 5) + 1));
+		string text = "level";
+		// Pads single digits, so 1 becomes "level01" and 26 becomes "level26".
+		text = ((value >= 10) ? (text + value) : (text + "0" + value.ToString()));
+		Debug.LogError("trying to load " + text);
+		GameSettings.Instance.levelSettings.LevelName = text;
+		base.HandlePressed(button);
+	}
+}

@@ -1,0 +1,45 @@
+using System.Collections.Generic;
+using UnityEngine;
+using ParkingGame.TrafficCommon;
+using PerformanceData = Performance.DevicePerformanceClass;
+using VehiclePools = Performance.TrafficVehiclePools;
+
+namespace ParkingGame.Traffic_v2.Pool
+{
+  /// <summary>
+  /// Pool size used for one device performance class.
+  /// </summary>
+  [System.Serializable]
+  public class VehiclePool
+  {
+    public PerformanceData devicePerformance;
+    public int vehiclePoolSize = 10;
+  }
+
+  [System.Serializable]
+  public class PedestrianPool
+  {
+    public PerformanceData devicePerformance;
+    public int pedestrianPoolSize = 10;
+  }
+
+  [System.Serializable]
+  public class TrafficVehiclePoolData
+  {
+    public TrafficVehicleType vehicleType;
+    public GameObject vehiclePrefab;
+    /// <summary>
+    /// Size used when no entry in vehiclePool matches the device class.
+    /// </summary>
+    public int defaultVehiclePool;
+    public List<VehiclePool> vehiclePool = new List<VehiclePool>();
+  }
+
+  [System.Serializable]
+  public class PedestrianPoolData
+  {
+    public GameObject pedestrianPrefab;
+    public int defaultPedestrianPool;
+    public List<PedestrianPool> pedestrianPool = new List<PedestrianPool>();
+  }
+}

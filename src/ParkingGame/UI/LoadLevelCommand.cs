@@ -1,0 +1,21 @@
+using UnityEngine;
+using BravaTraUnity.UI;
+using UnityEngine.UI;
+
+namespace ParkingGame.UI
+{
+	public class LoadLevelCommand : ButtonCommand
+	{
+		public string levelName;
+
+		protected override void HandlePressed(Button button)
+		{
+			base.HandlePressed(button);
+			// The level name must match one known to the level loader.
+			Levels.LevelLoader.LoadLevel1(levelName);
+
+			// Hide slower
+			SlideList.levelMenu = false;
+		}
+	}
+}

@@ -1,0 +1,15 @@
+using System;
+using TempCore;
+using UnityEngine;
+using UnityEngine.Rendering;
+
+/// <summary>
+/// Pairs one device performance class with the lighting type used for it.
+/// </summary>
+[Serializable]
+public class PerClassLighting
+{
+	public Performance.DevicePerformanceClass devicePerformanceClass;
+
+	public LightingType lightingType;
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class SetRenderQueue : MonoBehaviour {
+	[SerializeField] protected int[] m_queues = new int[]{3000};
+	
+	protected void Awake(){
+		// .materials returns per-renderer instances, so shared materials are unchanged. Surplus
+		// materials or queue entries are ignored.
+		Material[] mats = GetComponent<Renderer>().materials;
+		for(int i=0; i<mats.Length && i<m_queues.Length; i++){
+			mats[i].renderQueue = m_queues[i];
+		}
+	}
+}

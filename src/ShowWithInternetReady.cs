@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class ShowWithInternetReady : MonoBehaviour 
+{
+	public bool showWithInternetReady;
+	
+	void Start () 
+	{
+	}
+}

@@ -1,0 +1,37 @@
+using UnityEngine;
+using System.Collections.Generic;
+
+/// <summary>
+/// Holds base64 public keys, one per string key, for checking purchase signatures locally. Each
+/// value embeds "\n" every 64 characters, so it must be handed to a parser that accepts those
+/// breaks or have them stripped first. Entries "14" and "16" hold identical text, so a lookup by
+/// either key yields the same key material; changing one does not change the other. Lookups for a
+/// key not listed, such as "1", "3" or "9", throw KeyNotFoundException with the indexer, so callers
+/// should use TryGetValue or ContainsKey. The dictionary is static and mutable: any code can add or
+/// replace entries at runtime, and those changes persist for the whole app domain. The class
+/// derives from MonoBehaviour yet only its static member is used here, so no instance or scene
+/// object is needed to read it.
+/// </summary>
+public class StoreKitSecrets : MonoBehaviour
+{
+
+    // PublicKey needed to verify locally of purchase signature is authentic.
+    public static Dictionary<string, string> PubKeys = new Dictionary<string, string>()
+    {
+        { "2",  "MIIBIjANBgkqhkiG9w0BAQEFAAOCAQ8AMIIBCgKCAQEA3CToBLG3Lv3MCQtFFmjM\n+JWutWIIi0g0PP/RNaiYdOw19FV20CXMSrElOHz91sBHvl23hzOOftmYPKlq7Fai\nt/PdcOz9I5r+4YPcGCWPy+DkfM0gbmH90fWvwHcEixZz46RJ90wxzJ7tL5Iqvaon\nidFhTiQ7z1BpBWNqtamyIXyz35P2WpNxLBtDPX7UzuPfILTZGM31rFuxZIjnq1yQ\nOO41mOBTAKIseOtwq4b/q+QxMHIucIYlxAe8krGQIZ/ZFb4IfIwaxNeA+fq6PJY7\n4UXrJ6G5TRALHMFI83TgXc7vvk6pBuUF88YRAUif2HT7Bt7KPF973tIlgoBrpl1T\neQIDAQAB" },
+        { "4",  "MIIBIjANBgkqhkiG9w0BAQEFAAOCAQ8AMIIBCgKCAQEAs6Aq5J9TnZr0r+IEArIT\n5auq2Qf79hqvB0kp4OrwAoFFFbBcpb+3y1d6nZBVWgT2PGEobATohEaSZTZNtjO0\npDMjUwcM4HJY7ih8Xe+qM0bPUbjspRUNy/aRZTUlhBD5fidBmgrNooZIYJBiOuhg\nAtsxY8zYYd8jsn6Cc2Aa6NI+ZTDwJWwVBtv0/poSrB1CJwZn6q5RUEG83LKmCHdq\noDAF4tEyDjlH+LoYPBAqCGTz2UY3yviu2oCEzxqHlOMFNN5lFfI8v0LelFqQyyC7\nYvv6SQ4Rjqx/FGW3F9NqrkhoI6c3OrRGFmo5QqdWHLNfr+ZabIqVbtciqcJ7e3wm\nhQIDAQAB" },
+        { "5",  "MIIBIjANBgkqhkiG9w0BAQEFAAOCAQ8AMIIBCgKCAQEAqIydTVFxRmEIfgbCSG/S\n86nSCh5VRP4GPDIGo5755ZhoO8fB32rr3EAbs+s/Z5ZqFcwXjYPRj3Osk3S8bOjw\nmF1l7BzwcQvH8mqzAnasJv8XLiWenf2tbNytRE0V4YkCyhFUnlwYKI6WXVDyKXxx\nc4uTmM3S80J0JLwO27VXEU04Fo4Yox6yquKizBD5G3Sp9MLof4Fek59/KEh+UX8C\n5DVgf2OksJKtgfYrqwOzrISPcd/N7tIriaftHQLcIL4cVQwD5UeuBCY0gH9ZJYJH\n+CInStr2ecrOuLmEDDOJ7MGUDaIDBwdn8f6vEcYzqiK1WALunR7vhpXabyziu8+H\n5wIDAQAB" },
+        { "6",  "MIIBIjANBgkqhkiG9w0BAQEFAAOCAQ8AMIIBCgKCAQEAyVXbWrJRSA59tSuI77Zy\nHZi3YpUaWQRz6LVHygEBzALAjAe5NxaFV1aPOvhhcx0MqWaIbfbZgY4AWnmckZea\nawLv+eQVeP2cuzoaZxEcxtAtto3e9vPhgrZ/JVS8imnwbuzLJpWVTvSaI9VSGzt3\nVkcPx9U6ilW6Z38dpYBGhWqD0hxlZVESkEKNX3oqXmgDSEK1W2VJhDklbV6ZyR3b\nVdfx2rx7SrMwGItEo4L4am6APSLaNMzxqjVf3/FxizFpCWE7S7IE2N+blSoG/hGx\nYSJlkzqXLC7M1qITMH2dH3KRmudjNHWtmJVlEzg0v8sxsL2IwVTtWyb7DhGT2qMR\nsQIDAQAB" },
+        { "7",  "MIIBIjANBgkqhkiG9w0BAQEFAAOCAQ8AMIIBCgKCAQEAxAS8dIvHVk/kA07hULor\nZbMH1tg56PPpR4573Dziftg1DiwGx+1EtYPwmFF4AQNI4T01Y2WitSh246D/dFL5\nHw79wVmtbZy+pmF1UDCjpcF8S7meLgIeClHftLgtWYQRtkHujh8faeWsHVpc1vBP\nS3qeEAJqxCJi566SeA/C5485Vc+GtGqpYqDQ211vVMk8gNhrD8QlhkY2CJm2fGny\nZovAi5LlsIr4Ao2Q7AFacaLmNzrarftFQOey1qJ7oHKpr+03omHJZYjBG4hDZ82B\nCu7AHElTsn7DVKVn9ruEZ/DXaJTfpOuQM+z//+RIRHKnGMnUHNHka9qTS+W1rP3M\nQwIDAQAB" },
+        { "8",  "MIIBIjANBgkqhkiG9w0BAQEFAAOCAQ8AMIIBCgKCAQEAxYqvElY91MdrgNiYmL3Z\nBtVSNydpCpRWeRf6C7NiiN7Cm+upcsqHGJ9HinLYryo6aywlao2h1LaeYGqEHwFg\n8cp2IIgZHPcgQGRvMUb8FdeMHFba+NY8FJky6R6iBqlSUKtNfE8T0ufXNypiKuEa\ntU5EEwv6yQ3BZtIEOJv+nZxsCeLoBPj44MoV3aqEyl6p5/FlnKMPH7mkvSjkIQHu\nN6AUzsmxHBNu+4MpdBrcsKjF5nUi6sMjGv75JuQ7qUCJfObhRWyiEUytO/HL2sih\npAP7hdYGwzj9Ioi1fhWG2QnOEG5xatvlV5SZH8iSR/Utu4tiFrcVIlFszPw2tdjB\nbQIDAQAB" },
+        { "10", "MIIBIjANBgkqhkiG9w0BAQEFAAOCAQ8AMIIBCgKCAQEA3yCYWEFaFYSFSk8RxaPu\nlNBHOgMjfnlCa+sOt4DYmgWX2IYHNhqDxji6ypfxE64R5Eba9gEJnJ1qMEw5gjH5\nFneu+qWMrY114Xwcz/2frvsv0wR6FqaNQRchS+/hnKJE40zlC1USCk3s8n1JSyrk\nay1VW4qxRt+n9bXBVAbAH9shj9YAeE/JpHPNMhDOv1u0+aSGmo79JTpzLvD77j7r\nn9z951tVV4jVQZ0a3sxTfZ37pdByB+HoRK7YmVMa4uZt1kfQDrjaNglKfTHoAjlI\njSSp8XDWpx54BQ6Wgo51U8qI94IbVReMGe/MdYR3eDRWoQRGrhCq/d0a+T71LJ08\npQIDAQAB" },
+        { "11", "MIIBIjANBgkqhkiG9w0BAQEFAAOCAQ8AMIIBCgKCAQEAvYg+Q5Uy4ZB2b3qlEwnP\nlKqsrv48S6MIwcDt4pk1DuekymXPA2L2UF9dWh/sfc6JmNSKbAst11BtPMK3iBjK\nBFU3CTGhum2QTNwDaEGDXEKTGbYJsmkAv4COlbEU8q0omePvbmpLhy0WivnLx2V3\nuRhR1meD0oIxU/VKOOtN94uRKNC/GctpO/gPGPK+OVaXwnjcc/EkCOo73JSmlXyr\nnGU1daY17kE7uFLpc0PwcM06oYUkw2bbsSrhCw9DTAGOW9h1TK582zGWv9hglZL5\niENvM44VQKSlC+1fsZGU0dEP7KTRsEB2GoaIqN5GoMKB58fMDsnAwXI66xcaerj7\njQIDAQAB" },
+        { "12", "MIIBIjANBgkqhkiG9w0BAQEFAAOCAQ8AMIIBCgKCAQEAuGt/BFthzZfrp7UVOnCS\nL2dskIgmFlVi7HRdMpNXM5bT7WuluDGkIEqacClekzlajhLH6LtHvx7JYXlRsA1q\nYUg9lHIZdjreuks08YeDDa8ubErs8iwFZZpKvLprU9ZuMz2d0jfslKKFySK9bqJf\nUhm0WmgI7mK47uOnvnvclI9cHQMPW55tex0HjDvJgrmOhdqbt8PypEu0nXduFdDF\nQgyL1gbHhDahnS60QQvPSNlUP1XrG6fKMGtP0oKCWW7zce93eT/YuW1EVHgt6qDu\n4fK8VzSYP8UrlUo4g20NiY774aWqke9OsXe8BCZJJiA2bZC1sEubRBLizb2EQtzq\nYQIDAQAB" },
+        { "13", "MIIBIjANBgkqhkiG9w0BAQEFAAOCAQ8AMIIBCgKCAQEAxa/eB/5s/0W2WeZn+wVT\nP22ed49K8zI8qBwxV53U56ZVPFSMunf3m4irZBuH6GdCnUNnuFhGIZU+oouzfjOx\nFTiRjhH+E8sZisoXZA31P+t5XiMTWobmCe0/1jIQtoC4jnaFCuuAPEAS2IBl6+Rm\nC3tIQcaSVqpJE4H0Sx+UrHC7w056OYSVKmQt/BMx4wnJLOoUTB1MkD8OauBaePa/\n6Or+jrC5fIpixxHhguPf4NiUQWg2+ogW97/k89QyN7wY5BfcqCAAClZxukXrPAtC\n07uvtayDVhljA9TG/AIYa5rpzRrWjA5FawffdXjh2FsQW/gw5lEZfjTbrcwt0vc1\nqwIDAQAB" },
+        { "14", "MIIBIjANBgkqhkiG9w0BAQEFAAOCAQ8AMIIBCgKCAQEAu6VmqJSb1sdPa/Y+S9hh\nClDUa/RD35uNwXPA2IyPWpZQxYwdzQN1P55TYoKG8gO3hY0a8nSYY8UHDEyDJwSb\noTtF2FyA/4YP0/5+xSlqToXKp1WCCMVD1Ro27puLyXMJRw6a5ZmC93mAq5p7igbw\nrQALPbQ0YQ6B2vn0LgFQdaggLtueTRUiMMQCffA4mVH9vlhSI+I13y+R1JCYaqH5\nqEkOOdk9PkqNgBXvbujfIR0bLNO8ZE7PQB/50EwcuMCUnWOeUQxkoOxCkBywS4FN\nd8B2Zkw/hpZjE3lwPSlJyfMqe0OME3fm0nHMKkhN0K5oPASepwbn0mvyBd5CPQMC\ntwIDAQAB" },
+        { "15", "MIIBIjANBgkqhkiG9w0BAQEFAAOCAQ8AMIIBCgKCAQEAxS9727oUwxnLn0BalzB6\nD9I6KDVVBV4wGO935nhuNx2fvsQ7uIhcBQW+plUnygZqbqtnYUW2HiNnANLB18Bb\nNs9+ocxh9rIvWngXWZj1I1tDi2hHW2qzGeYbxlVAU9A7Hxbd+16tfrb/YCJxmOJh\nJ0hGi4u0uXwURqOLI2Z8qmGT4XtZjP3iNBIU9XNayyhR8BlsJsa2c5enmSPR5NpJ\nf1E8gXJcYV2xQFJsGzegKqUFmlXdwQSs9Ccc+lHhtdPhJedxrtxGx/O/gFOwFaxH\nSS447rraQ7hM8d2RZpgl1opXC6kIQvWEawq27atU7Bya7Mq1yKGqWkMoj8gEcdie\nbwIDAQAB" },
+        { "16", "MIIBIjANBgkqhkiG9w0BAQEFAAOCAQ8AMIIBCgKCAQEAu6VmqJSb1sdPa/Y+S9hh\nClDUa/RD35uNwXPA2IyPWpZQxYwdzQN1P55TYoKG8gO3hY0a8nSYY8UHDEyDJwSb\noTtF2FyA/4YP0/5+xSlqToXKp1WCCMVD1Ro27puLyXMJRw6a5ZmC93mAq5p7igbw\nrQALPbQ0YQ6B2vn0LgFQdaggLtueTRUiMMQCffA4mVH9vlhSI+I13y+R1JCYaqH5\nqEkOOdk9PkqNgBXvbujfIR0bLNO8ZE7PQB/50EwcuMCUnWOeUQxkoOxCkBywS4FN\nd8B2Zkw/hpZjE3lwPSlJyfMqe0OME3fm0nHMKkhN0K5oPASepwbn0mvyBd5CPQMC\ntwIDAQAB" },
+        { "17", "MIIBIjANBgkqhkiG9w0BAQEFAAOCAQ8AMIIBCgKCAQEAzE0bcP6S6lvWnPYBXAxz\no1Ukz/KUe7+DQNF6RsVl5bwOiqJTKBC4OKMHcKsjW/1KyeJjyZorWgxayDdF+hH6\nPkJORjsYxy2VY0215eRM0Ct/2zNkT47bzLbRCzOUC6CrXz8KwcHj2PLM5/uE3uH7\nPGjgL3Qn0bvzLUHv5KzfPCjLF8gd469g5FAX5huam7ouH7JeTV9p3wd2gM2xW0rh\nKjBp9cZUYX6WaZd8YOYHpmq0qehQH0lCk/QxwSjo0nM9YrNOkeBVI0OZQ2AdD67A\n/hlK6kht5fKLEE9Pe9gLoL5v5xeZ+gBp4XxBst8+BjswutXrYxOBZ3J/acREhhCx\nywIDAQAB" },
+        { "18", "MIIBIjANBgkqhkiG9w0BAQEFAAOCAQ8AMIIBCgKCAQEA3M+Y5XMjwU4WuhCTkEFh\npgJU5FYnZuUmQeP2w1Qk/C6ARF3eCXFQ9x6R5Lb5Z3+V9If4ngjCAo5OxX9Z22kC\nlpo0861wkucVmmxOIijXLnj+yoF7rlMRk4nrOMvpzElx5DMpY8PkEEMDlfEVENlc\nEpa1EwalTbDbetkPw+77eSAxs9aF5rwa8Am1J4NPJV4HBIROuT5tpuwVRGKxhebh\nEf6QrK6O9jAwZ5WCXarhTrR/j5y7rjboMpNTTlS/Msq+bapnryExQhTxTM0fUoMp\nPpenxGDa8zl5kZVHEiR//G51E8CYiuPmIB8PXccwL7cb8m8DrgDVuvefBR3oAOhl\nJwIDAQAB" }
+    };
+}

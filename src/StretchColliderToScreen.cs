@@ -1,0 +1,56 @@
+using UnityEngine;
+
+public class StretchColliderToScreen : MonoBehaviour 
+{
+	public Vector2 margin;
+	public bool axisX = true;
+	public bool axisY = true;
+	void Start() 
+	{
+		if (PlacementManager.Instance.Cam != null) 
+		{
+				SetScaleSizeToScreen();
+		} 
+		else 
+		{
+				PlacementManager.Instance.CameraLoaded += HandleCameraLoaded;
+		}
+	}
+
+	void OnDestroy() 
+	{
+		PlacementManager.Instance.CameraLoaded -= HandleCameraLoaded;
+	}
+
+	void HandleCameraLoaded() 
+	{
+		PlacementManager.Instance.CameraLoaded -= HandleCameraLoaded;
+		SetScaleSizeToScreen();
+	}
+
+    /// <summary>
+    /// Requires a loaded camera and a BoxCollider on this object.
+    /// </summary>
+    public void SetScaleSizeToScreen()
+    {
+        Camera cam = PlacementManager.Instance.Cam;
+        float screenWorldWidth = ParkingGame.Util.ScreenWorldWidth(cam);
+        float screenWorldHeigth = cam.orthographicSize;
+        BoxCollider col = GetComponent<BoxCollider>();
+        Vector3 v = col.size;
+
+        if (axisX)
+        {
+            // Sets width to the full screen width in world units.
+            v.x = screenWorldWidth;
+        }
+
+        if (axisY)
+        {
+            // orthographicSize is half the screen height, so the y size covers half the screen.
+            v.y = screenWorldHeigth;
+        }
+
+        col.size = v;
+    }
+}

@@ -1,0 +1,11 @@
+namespace TriangleChecker
+{
+	using UnityEngine;
+
+	/// <summary>
+	/// Component with no members; attaching it adds no behaviour.
+	/// </summary>
+	public class TriangleChecker : MonoBehaviour
+	{
+	}
+}
