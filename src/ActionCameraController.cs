@@ -1,4 +1,5 @@
 using System;
+using ParkingGame;
 using ParkingGame.Cameras;
 using ParkingGame.Gameplay;
 using UnityEngine;

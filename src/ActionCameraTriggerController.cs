@@ -71,7 +71,7 @@ public class ActionCameraTriggerController : LevelElement
 		
 		if (gameObject.name == "Trials_ActionCamOutTrigger")
 		{
-			ActionCameraController.Instance.DisactivateActionCam();
+			ActionCameraController.Instance.DisactivateActionCam(false);
 		}
     }
 

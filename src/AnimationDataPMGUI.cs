@@ -1,4 +1,5 @@
 using UnityEngine;
+using EasePMGUI = Ease;
 
 /// <summary>
 /// Serializable settings for one animated step. The From/To type enums set how each paired value is
@@ -41,11 +42,11 @@ public class AnimationDataPMGUI
 	#region Move
 	public PositionType positionFromType; 
 	public Vector3 positionFrom;
-	public PlacementManagerPMGUI.ScreenEdgePosition positionFromEdge;
+	public ScreenEdgePosition positionFromEdge;
 	public Vector2 edgeMarginFrom;
 	public PositionType positionToType; 
 	public Vector3 positionTo;
-	public PlacementManagerPMGUI.ScreenEdgePosition positionToEdge;
+	public ScreenEdgePosition positionToEdge;
 	public Vector2 edgeMarginTo;
 	public bool compensateLocalPosition;
 	#endregion

@@ -1,5 +1,4 @@
 using UnityEngine;
-using ParkingGame.Utils.Animation;
 using ParkingGame.Gameplay;
 
 

@@ -521,16 +521,17 @@ public class CarDamageBones : MonoBehaviour
 					result = true;
 					Vector3 offset = (collisionMagnitude * direction * invDeformRadius) + UnityEngine.Random.onUnitSphere * deformNoise;
 					bonePosition += offset;
-					// newOffset is measured against the initial local position, while bonePosition
-					// is in world space.
-					Vector3 newOffset = (initialTransform.position - bonePosition);
+					// newOffset is the bone's whole displacement from its initial position, which is
+					// kept local to the bone's parent.
+					Vector3 restPosition = bone.parent.TransformPoint(initialTransform.position);
+					Vector3 newOffset = (bonePosition - restPosition);
 
 					if (newOffset.sqrMagnitude > maxBoneDeformSq)
 					{
-						newOffset = Vector3.ClampMagnitude(offset, maxBoneDeform);
+						newOffset = Vector3.ClampMagnitude(newOffset, maxBoneDeform);
 					}
 
-					bone.position += newOffset;
+					bone.position = restPosition + newOffset;
 					// Each bone is marked as moved so it is not moved again during this collision.
 					dirtyBones[part.boneIds[i]] = true;
 				}

@@ -99,6 +99,8 @@ public class ChangeCameraDistanceRealtime : MonoBehaviour
             return;
         }
 
+        baseFPS = 1f / Time.unscaledDeltaTime;
+
         // With baseFPS 20 and a minimum of 30, the factor is 0.67 and detail drops. With 90 over a
         // maximum of 60, it is 1.5. Both thresholds must be non-zero. Between them nothing
         // changes.

@@ -8,7 +8,7 @@ public class ChangeGearCommand : ButtonCommand
 	{
         if(GameManager.Instance.Vehicle != null)
         {
-			Drivetrain drivetrain = GameManager.Instance.Vehicle.Drivetrain;
+			Drivetrain drivetrain = ((Car)GameManager.Instance.Vehicle).Drivetrain;
 			// Requests one gear up or down; range limits are left to Drivetrain.Shift.
 			drivetrain.Shift(increase ? drivetrain.gear + 1 : drivetrain.gear - 1);
         }

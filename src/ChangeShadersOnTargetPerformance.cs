@@ -116,8 +116,9 @@ public class ChangeShadersOnTargetPerformance : ChangeParametersOnTargetPerforma
     /// <summary>
     /// Keeps the manager from calling back into a destroyed component.
     /// </summary>
-    void OnDestroy()
+    protected override void OnDestroy()
     {
+        base.OnDestroy();
         if (ParkingGame.Gameplay.GameManager.Instance != null)
         {
             ParkingGame.Gameplay.GameManager.Instance.LevelLoaded -= HandleLevelLoaded;
@@ -152,6 +153,7 @@ public class ChangeShadersOnTargetPerformance : ChangeParametersOnTargetPerforma
                 {
                     if (shaderQualityChange[i].shaderQualityPair[j].devicePerformance.ToString() == value)
                     {
+                        shadersPair[ShaderAndModeName(shaderQualityChange[i].baseShader, shaderQualityChange[i].mode)] = shaderQualityChange[i].shaderQualityPair[j].changeToShader;
                     }
                 }
             }

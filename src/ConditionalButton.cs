@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using ParkingGame.Gameplay;
 
 /// <summary>
 /// Button that only fires its press once its ButtonCondition components pass, combined with AND or

@@ -3,7 +3,8 @@ using System.Collections;
 using System.Collections.Generic;
 using ParkingGame.GameConfiguration;
 using ParkingGame.Gameplay;
-using ParkingGame.Settings;
+using ParkingGame;
+using Settings;
 using UnityEngine;
 
 
@@ -696,7 +697,7 @@ public class CrashHandling : MonoBehaviour
 
     public bool UseAdPopupInterval()
     {
-        return PluginAgents.RemotePrefsAgent.GetInt(PrefNamesInt.UseAdPopupInterval.ToString()).IntToBool();
+        return ParkingGame.Util.IntToBool(PluginAgents.RemotePrefsAgent.GetInt(PrefNamesInt.UseAdPopupInterval.ToString()));
     }
 
     void OnShouldGameEnd(CrashHandlingResult crashResult)

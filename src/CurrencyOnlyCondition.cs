@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections;
 using IAP;
 using ParkingGame;
+using ParkingGame.Gameplay;
 
 /// <summary>
 /// Condition met once the item or its dependencies are owned; otherwise buys with currency, or

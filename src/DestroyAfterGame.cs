@@ -5,6 +5,7 @@ public class DestroyAfterGame : MonoBehaviour
 {
 	void Start ()
 	{
+		GameManager.Instance.GameRestart += HandleGameRestart;
 	}
 	
 	

@@ -32,7 +32,7 @@ public class DestroyAnimOnSpecifiedDevices : MonoBehaviour
     void CheckDestroy()
     {
         InitSpecifiedDevices();
-        if (specifiedFunctionality.functionalityType != Performance.PerformanceFunctionality.Undefined)
+        if (specifiedFunctionality.functionalityType != Performance.PerformanceFunctionality.UNDEFINED)
         {
             Performance.DisabledFunctionalityParams newParams =
                 Performance.DevicePerformance.Instance.GetRemoteSettings(specifiedFunctionality.functionalityType);

@@ -2,7 +2,6 @@ using UnityEngine;
 using ParkingGame;
 using ParkingGame.Cameras;
 using ParkingGame.Gameplay;
-using ParkingGame.Utilities;
 
 public class DisconnectCameraTargetCommand : MonoBehaviour
 {

@@ -23,6 +23,7 @@ public class EditorPluginManager : PlatformPluginManager
 		// Parameters are loaded before base initialization.
 		InitParams();
 		base.Initialize();
+		IsInitialized();
 	}
 
 	public override void UnlockAllAds()
@@ -66,13 +67,13 @@ public class EditorPluginManager : PlatformPluginManager
 	{
 		// Purchases are stored in PlayerPrefs under a hash of the key and persist between editor
 		// sessions.
-		PlayerPrefs.SetInt(key.GenerateFastUniqueHash(), 1);
+		PlayerPrefs.SetInt(FastHash.GenerateFastUniqueHash(key), 1);
 	}
 	
 	public override bool IsInappBought(string key)
 	{
 		// A key never bought reads as 0, which means not bought.
-		return PlayerPrefs.GetInt(key.GenerateFastUniqueHash(), 0) > 0;
+		return PlayerPrefs.GetInt(FastHash.GenerateFastUniqueHash(key), 0) > 0;
 	}
 
 	public override void DisplayAppInStore(string appId)

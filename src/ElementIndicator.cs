@@ -78,6 +78,8 @@ public class ElementIndicator : MonoBehaviour
             currentIndicator.SetStateWithoutEvent(false);
 
         currentIndicator = indicators[elementIndex];
+        if (currentIndicator != null)
+            currentIndicator.SetStateWithoutEvent(true);
 
         // Disabling the buttons on the begining and the end
         if (elementIndex == 0)

@@ -15,7 +15,7 @@ public class EndGameAnimation : MonoBehaviour
 	private float animationRequiredTimeScale = 0.2f;
 	private float animationTimeScaleReductionTimeMultiplier = 0.2f;
 
-	private ParkingGame.Cameras.CarCameras carCamera;
+	private CarCameras carCamera;
 	private float finishAnimationStartTime = 0;
 	private bool animate = false;
 	private float startingCameraValue = 0;

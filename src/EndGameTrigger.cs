@@ -1,5 +1,6 @@
 using UnityEngine;
 using ParkingGame.Gameplay;
+using ParkingGame;
 
 public class EndGameTrigger : VehicleActionTrigger
 {

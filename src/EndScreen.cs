@@ -350,7 +350,7 @@ public class EndScreen : MonoBehaviour
 		// starsPlayed reaches 3 only after all three stars were set through SetStarState.
 		if (starsPlayed == 3)
 		{
-			AudioManager.Instance.Play(Sound.star1 + starsPlayed);
+			AudioManager.Instance.Play(Sound.Star1 + starsPlayed);
 		}
 	}
 
@@ -590,7 +590,7 @@ public class EndScreen : MonoBehaviour
 		if (state) 
 		{
 			// Sound index rises with each star played, giving star1, star2 and star3 in order.
-			AudioManager.Instance.Play(Sound.star1 + starsPlayed);
+			AudioManager.Instance.Play(Sound.Star1 + starsPlayed);
 			starsPlayed++;
 		}
 

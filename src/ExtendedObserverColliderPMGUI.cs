@@ -1,4 +1,6 @@
 using UnityEngine;
+using ObserverColliderPMGUI = ObserverCollider;
+using ObserverTouchPMGUI = ObserverTouch;
 
 [AddComponentMenu("Animation2D/ExtendedObserverCollider")]
 public class ExtendedObserverColliderPMGUI : ObserverColliderPMGUI

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using ParkingGame;
 using ParkingGame.Gameplay;
 using ParkingGame.Waypoints;
-using SimpleInputNamespace;
 
 public delegate void InvertInputAction(bool invert);
 public delegate void BreakButtonPressed(bool touchDown);

@@ -49,7 +49,7 @@ public class FlyScript : MonoBehaviour {
     [SerializeField]public AudioClip AudioNormal;
     [SerializeField]public AudioClip AudioAB;
     public bool planeIsOnLand = false;
-    public AirPlaneState gameState;
+    public AirplaneState gameState;
     public GameObject explosion;
     public GameObject centerOfMass;
     public static float airPortHeight;
@@ -80,7 +80,7 @@ public class FlyScript : MonoBehaviour {
         airPortHeight = gameObject.transform.position.y;
         targetWaypoint = WaypointManager.Instance.ActiveWaypoint.transform;
         arrowPP = GameObject.Find("ArrowPP");
-        gameState = AirPlaneState.onLandSpeedUp;
+        gameState = AirplaneState.onLandSpeedUp;
         GameObject speedIndicatorGO = GameObject.Find("_PPSpeedIndicator");
         speedIndicator = speedIndicatorGO.GetComponent<exSpriteFont>();
 
@@ -192,22 +192,22 @@ public class FlyScript : MonoBehaviour {
             // they are equal, the state is kept.
             if (speedTo > relativeSpeed)
             {
-                gameState = AirPlaneState.onLandSpeedUp;
+                gameState = AirplaneState.onLandSpeedUp;
             }
             else if (speedTo < relativeSpeed)
             {
-                gameState = AirPlaneState.onLandSpeedDown;
+                gameState = AirplaneState.onLandSpeedDown;
             }
         }
         else
         {
             if(speedTo>relativeSpeed)
             {
-                gameState = AirPlaneState.inAirSpeedUp;
+                gameState = AirplaneState.inAirSpeedUp;
             }
             else if(speedTo<relativeSpeed)
             {
-                gameState =AirPlaneState.inAirSpeedDown;
+                gameState =AirplaneState.inAirSpeedDown;
             }
         }
        
@@ -223,7 +223,7 @@ public class FlyScript : MonoBehaviour {
             {
                 vRot = 0f;
             }
-            else if (speedAirPlane < 180f && (gameState == AirPlaneState.inAirSpeedUp || gameState == AirPlaneState.onLandSpeedUp))
+            else if (speedAirPlane < 180f && (gameState == AirplaneState.inAirSpeedUp || gameState == AirplaneState.onLandSpeedUp))
             {
                 vRot = Mathf.Lerp(vRot, (vAxisRotX * 25f + vChange), dt * steeringSensitivity/3);
                 hRot = Mathf.Lerp(hRot, (hAxisRotZ*39f), dt * steeringSensitivity/1.5f);
@@ -235,7 +235,7 @@ public class FlyScript : MonoBehaviour {
             }
             // Below 180 while slowing in the air, the pitch target is held at 3 degrees or more.
             // vChange adds 1 under height 3, 3 under height 15, and otherwise tracks the stick.
-            if (speedAirPlane < 180f && gameState == AirPlaneState.inAirSpeedDown)
+            if (speedAirPlane < 180f && gameState == AirplaneState.inAirSpeedDown)
             {
                 if (vRot < 3f)
                 {
@@ -365,7 +365,7 @@ public class FlyScript : MonoBehaviour {
         float changeSpeedTime = dt*0.1f;
         switch (gameState)
         {
-            case AirPlaneState.inAirSpeedDown:
+            case AirplaneState.inAirSpeedDown:
                 // While descending, throttle is floored at 0.25, which gives a target of 500000.
                 if (throttleVal < 0.25f)
                 {
@@ -377,11 +377,11 @@ public class FlyScript : MonoBehaviour {
                 }
                 changeSpeedTime = dt * 0.1f;
                 break;
-            case AirPlaneState.inAirSpeedUp:
+            case AirplaneState.inAirSpeedUp:
                     speedTo = throttleVal * speedMultiple;
   
                 break;
-            case AirPlaneState.onLandSpeedDown:
+            case AirplaneState.onLandSpeedDown:
                 // On the runway at idle, the plane coasts toward 20000. Braking drops that floor
                 // and converges 50 times faster.
                 if (throttleVal < 0.1f && !isBreaking)
@@ -394,13 +394,13 @@ public class FlyScript : MonoBehaviour {
                 }
                 changeSpeedTime = isBreaking ? dt * 5f : dt * 0.1f;
                 break;
-            case AirPlaneState.onLandSpeedUp:
+            case AirplaneState.onLandSpeedUp:
                 changeSpeedTime = dt * 0.05f;
                 speedTo = throttleVal * speedMultiple;
                 break;
         }
 
-        if (gameState == AirPlaneState.inAirSpeedDown)
+        if (gameState == AirplaneState.inAirSpeedDown)
         {
             // This moves the transform directly, outside the physics solver, by 0.1 each step.
             transform.position += Vector3.down*0.1f;

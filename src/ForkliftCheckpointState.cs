@@ -1,5 +1,4 @@
 using UnityEngine;
-using ForkliftBase;
 
 /// <summary>
 /// Holds the recorded checkpoint state. Each tracker keeps the changes of one flag over time.

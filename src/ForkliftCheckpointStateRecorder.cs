@@ -1,4 +1,5 @@
 using UnityEngine;
+using ParkingGame;
 using ParkingGame.Waypoints;
 
 /// <summary>

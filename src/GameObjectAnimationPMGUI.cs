@@ -2,6 +2,8 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using AnimationContainersPMGUI = AnimationContainers;
+using BoundsObjectPMGUI = BoundsObject;
 
 public class GameObjectAnimationPMGUI : MonoBehaviour
 {
@@ -51,7 +53,7 @@ public class GameObjectAnimationPMGUI : MonoBehaviour
 
     public AnimationContainersPMGUI.TimeMode timeMode = AnimationContainersPMGUI.TimeMode.RealTime;
 
-    List<AnimationContainersPMGUI.AnimationContainerPMGUI> animations = new List<AnimationContainersPMGUI.AnimationContainerPMGUI>();
+    List<AnimationContainersPMGUI.AnimationContainer> animations = new List<AnimationContainersPMGUI.AnimationContainer>();
 
     public AnimationDataPMGUI[] animationData;
 
@@ -320,26 +322,26 @@ public class GameObjectAnimationPMGUI : MonoBehaviour
             animations.Clear();
         }
 
-        AnimationContainersPMGUI.AnimationContainerPMGUI rotation = InitRotation();
+        AnimationContainersPMGUI.AnimationContainer rotation = InitRotation();
         if (rotation != null)
         {
             animations.Add(rotation);
         }
 
-        AnimationContainersPMGUI.AnimationContainerPMGUI scale = InitScaling();
+        AnimationContainersPMGUI.AnimationContainer scale = InitScaling();
         if (scale != null)
         {
             animations.Add(scale);
         }
 
-        AnimationContainersPMGUI.AnimationContainerPMGUI move = InitMovement();
+        AnimationContainersPMGUI.AnimationContainer move = InitMovement();
         if (move != null)
         {
             animations.Add(InitMovement());
         }
     }
 
-    AnimationContainersPMGUI.AnimationContainerPMGUI InitMovement()
+    AnimationContainersPMGUI.AnimationContainer InitMovement()
     {
         AnimationDataPMGUI animationData = GetDataOfType(AnimationDataPMGUI.AnimationType.Move);
         if (animationData != null)
@@ -391,7 +393,7 @@ public class GameObjectAnimationPMGUI : MonoBehaviour
         return DeterminePosition(movementData.positionToType, movementData.positionToEdge, boundsObject, positionToCurrSpace, movementData.positionTo, positionFrom, movementData.edgeMarginTo, transform, movementData.compensateLocalPosition);
     }
 
-    AnimationContainersPMGUI.AnimationContainerPMGUI InitScaling()
+    AnimationContainersPMGUI.AnimationContainer InitScaling()
     {
         AnimationDataPMGUI animationData = GetDataOfType(AnimationDataPMGUI.AnimationType.Scale);
         if (animationData != null)
@@ -425,7 +427,7 @@ public class GameObjectAnimationPMGUI : MonoBehaviour
         return null;
     }
 
-    AnimationContainersPMGUI.AnimationContainerPMGUI InitRotation()
+    AnimationContainersPMGUI.AnimationContainer InitRotation()
     {
         AnimationDataPMGUI animationData = GetDataOfType(AnimationDataPMGUI.AnimationType.Rotate);
         if (animationData != null)
@@ -494,7 +496,7 @@ public class GameObjectAnimationPMGUI : MonoBehaviour
     /// When compensation is on, positions are worked out in world space and then converted into the
     /// parent's local space, so the containers always receive local coordinates.
     /// </summary>
-    Vector3 DeterminePosition(AnimationDataPMGUI.PositionType positionType, PlacementManagerPMGUI.ScreenEdgePosition screenEdge, BoundsObjectPMGUI boundsObject, Vector3 startPosition, Vector3 positionValue, Vector3 relativeBase, Vector2 screenEdgeMargin, Transform transform, bool compensateLocalPosition)
+    Vector3 DeterminePosition(AnimationDataPMGUI.PositionType positionType, ScreenEdgePosition screenEdge, BoundsObjectPMGUI boundsObject, Vector3 startPosition, Vector3 positionValue, Vector3 relativeBase, Vector2 screenEdgeMargin, Transform transform, bool compensateLocalPosition)
     {
         Vector3 position = Vector3.zero;
 

@@ -1,3 +1,4 @@
+using ParkingGame;
 using ParkingGame.Cameras;
 using ParkingGame.Gameplay;
 using ParkingGame.IntroCameraAnimation;

@@ -1,5 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
+using BoundsObjectPMGUI = BoundsObject;
+using ListElementPMGUI = ListElement;
 
 public class GridListManagerPMGUI : ListManagerPMGUI
 {

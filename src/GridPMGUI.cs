@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+using BoundsObjectPMGUI = BoundsObject;
 
 [ExecuteInEditMode]
 public class GridPMGUI : MonoBehaviour

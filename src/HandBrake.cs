@@ -1,5 +1,4 @@
 using UnityEngine;
-using ParkingGame.Settings;
 using ParkingGame.Gameplay;
 
 public class HandBrake : InputControll {

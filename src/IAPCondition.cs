@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using IAP;
+using ParkingGame.Gameplay;
 
 // unlock element if user purchuase specific inapp package.
 // in case of success purchuased informs about only once

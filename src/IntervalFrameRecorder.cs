@@ -1,4 +1,5 @@
 using UnityEngine;
+using ParkingGame;
 
 /// <summary>
 /// Records object state into the circular Records buffer at fixed intervals and replays it with

@@ -1,4 +1,3 @@
-using P31RestKit;
 using ParkingGame.Gameplay;
 using Settings;
 using System.Collections.Generic;
@@ -43,7 +42,7 @@ public class LeaderboardManager
 
     public void RegisterScore(GameMode gameMode, GameDifficulty gameDifficulty, VehicleType carType, string levelName, int score)
     {
-        
+        PluginManager.ReportScore(score, CreateLeaderboardID(gameMode, gameDifficulty, carType, levelName));
     }
 
     public void ShowLeaderboard()
@@ -60,11 +59,11 @@ public class LeaderboardManager
     {
         if (leaderboardID == null)
         {
-            
+            PluginManager.ShowLeaderboard(string.Empty);
         }
         else
         {
-            
+            PluginManager.ShowLeaderboard(leaderboardID);
         }
     }
 

@@ -65,7 +65,7 @@ public class LevelSettingsModifierManager
 
         // The default limit is ceil(TargetTime × mode multiplier) made positive and ignores
         // purchased time. For example, 30 s on Baby gives 30 × -4 = -120, stored as 120.
-        ret.LevelParameters[LevelSettingsParameters.DefaultTimeLimit.ToString()] = Mathf.Abs(Mathf.Ceil(ret.TargetTime * modeTimeMultiplier));
+        ret.LevelParameters[LevelSettingsParameters.DefaultTimeLimit] = Mathf.Abs(Mathf.Ceil(ret.TargetTime * modeTimeMultiplier));
 
         float buyMoreTimeMultiplier = 1;
         if (StoreManager.Instance.ItemOrDependenciesPurchaseCheck(iapMoreTimeName))

@@ -28,6 +28,10 @@ public class ListElementClipping : MonoBehaviour
 				list.ListVisibleAreaChanged -= HandleListListVisibleAreaChanged;
 			}
 		}
+		if( list )
+		{
+			list.ElementAdded += HandleListElementAdded;
+		}
 
 	}
 

@@ -1,4 +1,6 @@
 using UnityEngine;
+using DragObserverPMGUI = DragObserver;
+using ListElementPMGUI = ListElement;
 
 public class ListManagerPMGUI : MonoBehaviour
 {

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using ParkingGame.Gameplay;
+using ParkingGame.UI;
 using Settings;
 using UnityEngine;
 

@@ -1,4 +1,5 @@
 using ParkingGame.Gameplay;
+using ParkingGame.UI;
 using Settings;
 using UnityEngine;
 using UnityEngine.SceneManagement;

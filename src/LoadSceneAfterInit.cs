@@ -1,4 +1,3 @@
-using MelveRia.GameManager;
 using System.Collections;
 using UnityEngine;
 

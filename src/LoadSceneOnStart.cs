@@ -1,6 +1,5 @@
 using System.Collections;
 using UnityEngine;
-using ParkingGame.Settings;
 
 public class LoadSceneOnStart : MonoBehaviour 
 {

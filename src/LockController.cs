@@ -15,7 +15,7 @@ public class LockController : MonoBehaviour {
 	public int id;
 
 	void OnEnable () {
-		totalCoins = PlayerPrefs.GetInt ("TotalCoins");
+		totalCoins = PlayerPrefs.GetInt (Gemm.totalCoins);
 		// A free item is written as unlocked before the lock state is read.
 		if (price <= 0)
 			PlayerPrefs.SetInt (prefix + id.ToString (), 1);
@@ -27,11 +27,11 @@ public class LockController : MonoBehaviour {
 	}
 
 	public void Purchase () {
-		totalCoins = PlayerPrefs.GetInt ("TotalCoins");
+		totalCoins = PlayerPrefs.GetInt (Gemm.totalCoins);
 		totalCoins -= price;
 		// The coin balance is clamped so it never goes below zero.
 		if (totalCoins <= 0) totalCoins = 0;
-		PlayerPrefs.SetInt ("TotalCoins", totalCoins);
+		PlayerPrefs.SetInt (Gemm.totalCoins, totalCoins);
 		Debug.Log ("prefix "+prefix+" id "+ id);
 		PlayerPrefs.SetInt (prefix + id.ToString (), 1);
 		Unlock (false);

@@ -1,4 +1,5 @@
 using UnityEngine;
+using ParkingGame;
 
 public class MakeSpriteTransparentWithGameRecorderState : MonoBehaviour
 {

@@ -1,4 +1,5 @@
 using UnityEngine;
+using BoundsObjectPMGUI = BoundsObject;
 
 public class MenuElementPMGUI : MonoBehaviour
 {

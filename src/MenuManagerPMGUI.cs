@@ -110,20 +110,20 @@ public class MenuManagerPMGUI {
     public void CloseMenu(string name, Boolean animate) {
         MenuWindowPMGUI menu;
         if (menus.TryGetValue(name, out menu) && menu != null) {
-            CloseMenu(menu, animate);
+            // Closing the current menu counts as a back step, so the previous entry reopens.
+            if(CurrentMenu == menu) {
+                GoBack(animate);
+            } else {
+                CloseMenu(menu, animate);
+            }
         }
     }
 
     public void CloseMenu(MenuWindowPMGUI menu, Boolean animate) {
-        // Closing the current menu counts as a back step, so the previous entry reopens.
-        if(CurrentMenu == menu) {
-            GoBack(animate);
+        if(animate) {
+            menu.Close();
         } else {
-            if(animate) {
-                menu.Close();
-            } else {
-                menu.CloseImmediate();
-            }
+            menu.CloseImmediate();
         }
     }
 

@@ -456,7 +456,7 @@ public class MenuWindow : MenuElement {
     public void ResetPlacementDisabled() {
         // Offscreen target comes from the configured screen edge and margin and the window's
         // collider bounds; a Collider is required.
-        Vector3 offscreenPos = PlacementManager.Instance.GetScreenEdgePosition(this.defaultPlacementData.defaultOffscreenPosition, this.transform, this.transform.localPosition, this.GetComponent<Collider>().bounds, this.defaultPlacementData.defaultOffscreenMargin, this.defaultPlacementData.useLocalPosition);
+        Vector3 offscreenPos = PlacementManager.Instance.GetScreenEdgePosition(this.defaultPlacementData.defaultOffscreenPosition, this.transform, this.transform.localPosition, this.GetComponent<Collider>().bounds, this.defaultPlacementData.defaultOffscreenMargin, this.defaultPlacementData.useLocalPosition, false);
         this.transform.localPosition = offscreenPos;
     }
 

@@ -1,8 +1,8 @@
 using UnityEngine;
-using BravaTraUnity.UI;
 using System;
 using System.Collections.Generic;
 using UnityEngine.SceneManagement;
+using DragObserverPMGUI = DragObserver;
 
 public class MenuWindowPMGUI : MenuElementPMGUI
 {
@@ -470,7 +470,7 @@ public class MenuWindowPMGUI : MenuElementPMGUI
 		{
 			// Only locking menus block touches, and only while an animation runs.
 			if(DragObserverPMGUI.Instance != null)
-				DragObserverPMGUI.Instance.BlockTouches = !state;
+				DragObserverPMGUI.BlockTouches = !state;
 		}
 	}
 	#endregion
@@ -479,7 +479,7 @@ public class MenuWindowPMGUI : MenuElementPMGUI
 	[Serializable]
 	public class WindowPlacementData
 	{
-		public PlacementManagerPMGUI.ScreenEdgePosition defaultOffscreenPosition = PlacementManagerPMGUI.ScreenEdgePosition.Bottom;
+		public ScreenEdgePosition defaultOffscreenPosition = ScreenEdgePosition.Bottom;
 		public Vector2 defaultOffscreenMargin;
 		public bool useLocalPosition = true;
 	}

@@ -43,7 +43,7 @@ public class MessageBubble : MonoBehaviour {
 		// The wait includes the slide-in time so the text stays up for the full duration.
 		yield return new WaitForSeconds(duration + offscreenAnimation.animationTime);
 		
-		offscreenAnimation.Play();
+		offscreenAnimation.PlayReverse();
 		idleAnimation.Stop();
 	}
 }

@@ -7,12 +7,6 @@ using ParkingGame.Gameplay;
 /// </summary>
 public class MessageDisplayManager : MonoBehaviour {
 
-    public enum TextDisplayMode {
-        Normal,
-        ForceUpper,
-        ForceLower,
-    }
-
     public TextDisplayMode textDisplayMode;
 
     public MessageLabel label;

@@ -2,7 +2,6 @@ using System.Collections;
 
 using UnityEngine;
 
-using ParkingGame.ApplicationService;
 using ParkingGame.Gameplay;
 using ParkingGame.Cameras;
 

@@ -42,6 +42,26 @@ public partial class NotificationWithQuotes : MonoBehaviour
     }
 
     /// <summary>
+    /// Reads a list of day names such as "mon;wed,fri"; names that are not recognised are skipped.
+    /// </summary>
+    static DayOfWeek[] SetDays(string days)
+    {
+        var result = new System.Collections.Generic.List<DayOfWeek>();
+        if (days != null)
+        {
+            foreach (string day in days.Split(new char[] { ';', ',', ' ' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                DayOfWeek dayOfWeek;
+                if (TryStringToDayOfWeek(day.Trim(), out dayOfWeek) && !result.Contains(dayOfWeek))
+                {
+                    result.Add(dayOfWeek);
+                }
+            }
+        }
+        return result.ToArray();
+    }
+
+    /// <summary>
     /// Accepts only the exact lowercase three-letter names. Anything else returns false.
     /// </summary>
     static bool TryStringToDayOfWeek(string day, out DayOfWeek dayOfWeek)

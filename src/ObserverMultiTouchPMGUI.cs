@@ -1,4 +1,6 @@
 using UnityEngine;
+using DragObserverPMGUI = DragObserver;
+using ObserverTouchPMGUI = ObserverTouch;
 
 public class ObserverMultiTouchPMGUI 
 {

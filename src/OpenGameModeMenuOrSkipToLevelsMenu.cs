@@ -1,6 +1,4 @@
 using UnityEngine;
-using ParkingGame.Managers.UI;
-using ParkingGame.Managers.Audio;
 using Settings;
 public class OpenGameModeMenuOrSkipToLevelsMenu : ButtonCommand
 {

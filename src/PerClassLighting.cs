@@ -1,5 +1,4 @@
 using System;
-using TempCore;
 using UnityEngine;
 using UnityEngine.Rendering;
 

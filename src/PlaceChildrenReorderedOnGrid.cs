@@ -44,7 +44,7 @@ public class PlaceChildrenReorderedOnGrid : MonoBehaviour
 		.OrderBy (x => x.name)
 		.ToArray();
 			
-		var remoteOrder = PluginManagerUtil.GetRemoteParamIntArray(RemoteParamName.GAME_MODE_BUTTONS_ORDER);
+		var remoteOrder = PluginManagerUtil.GetRemoteParamIntArray(remoteOrderKey);
 			
 		if (remoteOrder != null) {
 			// Remote entries are 1-based. Out-of-range and repeated ones are dropped, and the

@@ -1,4 +1,5 @@
 using UnityEngine;
+using DragObserverPMGUI = DragObserver;
 
 
 /// <summary>
@@ -7,21 +8,6 @@ using UnityEngine;
 /// </summary>
 public class PlacementManagerPMGUI
 {
-    public enum ScreenEdgePosition {
-        TopLeft,
-        TopRight,
-        BottomLeft,
-        BottomRight,
-        Top,
-        Bottom,
-        Left,
-        Right,
-        /// <summary>
-        /// None maps to a zero direction, so placement leaves every axis where it was.
-        /// </summary>
-        None = 999
-    };
-
     private Vector2 screenWorldSize = Vector2.zero;
     private static PlacementManagerPMGUI instance;
 

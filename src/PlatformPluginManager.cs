@@ -3,11 +3,8 @@ using System.Collections;
 using System.Collections.Generic;
 using MelveTia;
 using System;
-using Easel.Encrypters;
 using Polenter.Serialization;
 using MiniJSON;
-using P31.WebServices;
-using Base64;
 public abstract class PlatformPluginManager : MonoBehaviour, IPlatformPluginManager
 {
 	private static PlatformPluginManager instance;

@@ -1,4 +1,6 @@
 using UnityEngine;
+using ParkingGame;
+using ParkingGame.Levels;
 using System.Collections;
 
 /// <summary>

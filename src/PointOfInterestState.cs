@@ -1,4 +1,3 @@
-using ParkingGame.Saving;
 
 public class PointOfInterestState : IObjectState
 {

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using ParkingGame.Levels;
 using UnityEngine;
 
 public class PointsOfInterestManager : MonoBehaviour

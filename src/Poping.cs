@@ -23,6 +23,7 @@ public class Poping : MonoBehaviour {
         else
         {
             transform.localScale = new Vector3(15, 15, 15);
+            Scaler = transform.localScale.x;
             StartCoroutine("PopingEnumerator");
         }
 

@@ -1,4 +1,5 @@
 using UnityEngine;
+using ParkingGame;
 
 /// <summary>
 /// Opens the named menu when the recorder enters enabledState and closes it on any other state.

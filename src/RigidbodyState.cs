@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using Polenter.Serialization;
-using ParkingGame.Vehicles;
 
 [Serializable]
 public class RigidbodyState : IObjectState

@@ -2,8 +2,6 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
-using BravaTraUnity.UI;
-using ParkingChase.UI;
 
 public class RodoCommandButton : ButtonCommand
 {

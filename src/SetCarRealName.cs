@@ -1,4 +1,3 @@
-using PixelCarRace.Stub.Logic;
 using UnityEngine;
 
 public class SetCarRealName : MonoBehaviour

@@ -75,7 +75,7 @@ public class SettingsLoader : MonoBehaviour
 			processor.LoadSetting(carData, carDynamics);
 		}
 
-		if (GameManager.Instance.Trailer != null && settingsDataTrailer != null)
+		if (GameManager.Instance.Trailer != null && trailerData != null)
 		{
 			CarDynamics trailerDynamics = GameManager.Instance.Trailer.GetComponent<CarDynamics>();
 			processor.LoadSetting(trailerData, trailerDynamics);

@@ -43,6 +43,7 @@ public class ShowElementWithAdIconsAvailable : MonoBehaviour
 		 
 	private void SetState()
 	{
+		SetState(PluginManager.GetRemoteParameter("ENABLE_ICONS").ToUpper() == "TRUE");
 	}
 
 	private void SetState(bool elementState)

@@ -43,6 +43,7 @@ public class ShowElementWithGameCenterAvailable : MonoBehaviour
 
     private void SetState()
     {
+        SetState(PluginManager.IsSocialGamingSignedIn());
     }
 
     /// <summary>

@@ -1,4 +1,5 @@
 using UnityEngine;
+using ParkingGame;
 
 /// <summary>
 /// Activates this object only while the recorder is in stateEnabled; with recording off it is shown

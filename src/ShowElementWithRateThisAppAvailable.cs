@@ -34,6 +34,7 @@ public class ShowElementWithRateThisAppAvailable : MonoBehaviour {
     }
 
     void SetState() {
+        SetState(PluginManager.CanShowRateThisApp());
     }
 
     /// <summary>

@@ -34,5 +34,6 @@ public class ShowElementWithRemoteParameterValue : MonoBehaviour
 
 	void SetState()
 	{
+		gameObject.SetActive((PluginManager.GetRemoteParameter(paramName.ToString()) == targetValue) == stateWithValue);
 	}
 }

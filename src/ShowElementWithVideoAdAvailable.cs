@@ -44,6 +44,7 @@ public class ShowElementWithVideoAdAvailable : MonoBehaviour
 
     private void SetState()
     {
+        SetState(ASCSDKInterface.Instance.GetVideoFlag());
     }
 
     private void SetState(bool videoAdsAvailable)

@@ -1,9 +1,8 @@
 using ParkingGame;
 using ParkingGame.Gameplay;
-using ParkingGame.Settings;
+using Settings;
 using UnityEngine;
 using System;
-using SimpleInputNamespace;
 using System.Linq;
 
 

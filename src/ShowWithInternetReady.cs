@@ -6,5 +6,6 @@ public class ShowWithInternetReady : MonoBehaviour
 	
 	void Start () 
 	{
+		gameObject.SetActive((Application.internetReachability != NetworkReachability.NotReachable) == showWithInternetReady);
 	}
 }

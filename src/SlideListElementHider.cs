@@ -67,7 +67,7 @@ public class SlideListElementHider : MonoBehaviour
         Debug.Log(visibleLayer);
         foreach (var item in list.elements)
         {
-            item.transform.MoveToLayer(visibleLayer);
+            Util.MoveToLayer(item.transform, visibleLayer);
         }
     }
 
@@ -90,7 +90,7 @@ public class SlideListElementHider : MonoBehaviour
                 }
                 else
                 {
-                    list.elements[i].transform.MoveToLayer(visibleLayer);
+                    Util.MoveToLayer(list.elements[i].transform, visibleLayer);
                 }
             }
             else if (list.elements[i] != item)
@@ -103,6 +103,6 @@ public class SlideListElementHider : MonoBehaviour
 
     void HideListElement(ListElement element)
     {
-        element.transform.MoveToLayer(invisibleLayer);
+        Util.MoveToLayer(element.transform, invisibleLayer);
     }
 }

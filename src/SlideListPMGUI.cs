@@ -1,6 +1,12 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
+using AlignmentPMGUI = Alignment;
+using DirectionPMGUI = Direction;
+using DragObserverPMGUI = DragObserver;
+using ListElementPMGUI = ListElement;
+using ObserverColliderPMGUI = ObserverCollider;
+using ObserverTouchPMGUI = ObserverTouch;
 /// <summary>
 /// Works with ListElementPMGUI. Fits collider to the visible area of the list.
 /// </summary>
@@ -516,13 +522,13 @@ public class SlideListPMGUI : MonoBehaviour
         observerCollider = GetComponent<ObserverColliderPMGUI> ();
         // The list must get moves that started outside its area, such as drags that start on a
         // child element.
-        observerCollider.registerInAreaOnly = false;
+        observerCollider.cancelOnExitCollider = false;
         SetColliderEvents (observerCollider);
     }
 
     private void SetColliderEvents (ObserverColliderPMGUI collider)
     {
-        collider.registerInAreaOnly = false;
+        collider.cancelOnExitCollider = false;
         collider.BeginMove += new ObserverColliderPMGUI.ObserverColliderTouchEventHandler (HandleObserverColliderBeginMove);
         collider.Moving += new ObserverColliderPMGUI.ObserverColliderTouchEventHandler (HandleObserverColliderMoving);
         collider.EndMove += new ObserverColliderPMGUI.ObserverColliderTouchEventHandler (HandleObserverColliderEndMove);

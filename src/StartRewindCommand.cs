@@ -1,7 +1,7 @@
 using UnityEngine;
+using ParkingGame;
 
 
-using ParkingGame.UserData;
 
 using Polenter.Serialization;
 

@@ -44,6 +44,11 @@ public class SteeringOptionsManager : MonoBehaviour
         public int defaultType;
 
         public SteeringType[] steeringTypes;
+
+        public override string ToString()
+        {
+            return setupName.ToString();
+        }
     }
 
     public event Action SteeringSetupSet;

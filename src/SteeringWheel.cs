@@ -17,6 +17,10 @@ public class SteeringWheel : MonoBehaviour
 	void Start()
 	{
 		myTransform = transform;
+		if(carController == null)
+		{
+			carController = GetComponentInParent<CarController>();
+		}
 		if(rotateAroundY)
 		{
 			z = myTransform.localEulerAngles.y;

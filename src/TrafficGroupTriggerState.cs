@@ -1,4 +1,3 @@
-using ParkingGame.Saving;
 using System;
 using UnityEngine;
 

@@ -2,9 +2,6 @@ using UnityEngine;
 using ParkingGame.Levels;
 using ParkingGame.Cameras;
 using ParkingGame.Gameplay;
-using ParkingGame.Obstacles;
-using ParkingGame.TriggeredSensors;
-using ParkingGame.Vehicles;
 
 /// <summary>
 /// Declares grid and style settings; grid loading does nothing.

@@ -1,6 +1,5 @@
 using UnityEngine;
-using Knife.GameplayRecorder;
-using Knife.GameplayRecorder.States;
+using ParkingGame;
 
 /// <summary>
 /// Records car body, wheels, engine and gears at intervals and restores them during rewind; gears

@@ -1,4 +1,3 @@
-using ex2D;
 using UnityEngine;
 
 public class WWWLoadingWindow : OnGUIWindow

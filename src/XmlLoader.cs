@@ -1,12 +1,10 @@
 using System;
+using System.Collections;
 using System.Xml;
 using System.Collections.Generic;
-using ParkingGame.Saving;
 using ParkingGame.Gameplay;
 using MiniJSON;
-using P31;
 using UnityEngine;
-using ParkingGame.UI.GameScreens;
 using PortCustoms;
 
 /// <summary>
@@ -87,6 +85,43 @@ public class XmlLoader : MonoBehaviour
         // overloads keep a single load running.
         StopCoroutine("LoadXmlFromServer");
         StartCoroutine("LoadXmlFromServer", url);
+    }
+
+    /// <summary>
+    /// Downloads the config from the url and reads it; an empty url, a download error or no answer
+    /// within the timeout raises the fail event with the url.
+    /// </summary>
+    private IEnumerator LoadXmlFromServer(string url)
+    {
+        if (string.IsNullOrEmpty(url))
+        {
+            OnXmlLoadFailEvent(url);
+            yield break;
+        }
+
+        DateTime startTime = DateTime.Now;
+        using (WWW www = new WWW(url))
+        {
+            while (!www.isDone)
+            {
+                if ((DateTime.Now - startTime).TotalSeconds > GetTimeout())
+                {
+                    Debug.Log("Config download timed out: " + url);
+                    OnXmlLoadFailEvent(url);
+                    yield break;
+                }
+                yield return null;
+            }
+
+            if (!string.IsNullOrEmpty(www.error))
+            {
+                Debug.Log("Config download failed: " + url + " " + www.error);
+                OnXmlLoadFailEvent(url);
+                yield break;
+            }
+
+            ReadXmlFromFile(www.text, url);
+        }
     }
 
     public static string DeleteUrlParameters(string url)

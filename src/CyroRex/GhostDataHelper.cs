@@ -1,5 +1,4 @@
 using ParkingGame;
-using ParkingGame.Parking;
 using UnityEngine;
 
 namespace CyroRex

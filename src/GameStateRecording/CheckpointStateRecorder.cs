@@ -10,7 +10,7 @@ namespace GameStateRecording
     /// </summary>
     public class CheckpointStateRecorder : MonoBehaviour, IObjectStateRecorder
     {
-        private CheckpointState checkpointState;
+        private ForkliftCheckpointState checkpointState;
         private Checkpoint checkpoint;
         private bool checkpointVisitRecorded;
         private bool lastEnabledValue;
@@ -51,7 +51,7 @@ namespace GameStateRecording
         public void InitObject(float bufferLengthSeconds)
         {
             BufferLengthSeconds = bufferLengthSeconds;
-            checkpointState = new CheckpointState();
+            checkpointState = new ForkliftCheckpointState();
             checkpointState.scriptEnabledChanges = new ValueChangeTracker<bool>(false);
         }
 

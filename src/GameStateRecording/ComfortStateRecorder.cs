@@ -1,6 +1,7 @@
 using ParkingGame.Scoring;
 using System;
 using UnityEngine;
+using ParkingGame;
 
 namespace GameStateRecording
 {

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using ParkingGame.Traffic_v2;
 using UnityEngine;
+using ParkingGame;
 
 namespace GameStateRecording
 {
@@ -410,7 +411,7 @@ namespace GameStateRecording
                 {
                     // Forces a sample at the moment of activation so playback does not blend from
                     // the pose the car had before it was disabled.
-                    RecordFrameAtInterval(time, forceAdd: true);    // forceAdd to make sure interpolation between states is correct.
+                    RecordFrameAtInterval(time, force: true);    // forceAdd to make sure interpolation between states is correct.
                 }
             }    
             if (_initialized != _carBehaviour.Initialized)

@@ -1,5 +1,6 @@
 using ParkingGame.Traffic_v2;
 using UnityEngine;
+using ParkingGame;
 
 namespace GameStateRecording
 {

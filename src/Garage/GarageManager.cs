@@ -1,8 +1,6 @@
 using UnityEngine;
-using GameModes;
 using Performance;
 using Settings;
-using GameObjects;
 
 namespace Garage
 {

@@ -1,8 +1,5 @@
 using System;
 using UnityEngine;
-using ex2D;
-using ex2D.Effects;
-using GameObjects;
 using Performance;
 using Settings;
 

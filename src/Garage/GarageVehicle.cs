@@ -1,7 +1,6 @@
 using System.Collections;
 using Debug = UnityEngine.Debug;
 using UnityEngine;
-using GameModes;
 
 namespace Garage
 {

@@ -1,8 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using TempCore;
-using Unity.Linq;
 using UnityEngine;
 
 namespace ParkingGame

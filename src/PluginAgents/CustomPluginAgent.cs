@@ -47,6 +47,7 @@ namespace PluginAgents
         {
             UnitySceneManager.LoadSceneFinished += HandleLoadSceneFinished;
             MenuManager.Instance.MenuOpened += HandleMenuOpened;
+            CheckStartsCount();
         }
 
         public static void TryImmediateLaunch()

@@ -5,8 +5,8 @@ using ParkingGame.Waypoints;
 using Settings;
 using System;
 using System.Collections.Generic;
-using Tutorial;
 using UnityEngine;
+using ParkingGame;
 
 namespace PluginAgents
 {
@@ -468,6 +468,7 @@ namespace PluginAgents
 
         void LogEvent(string activityEventName)
         {
+            Debug.Log("Activity event: " + activityEventName);
         }
 
         void LogEvent(ActivityEvent activityEvent, Dictionary<string, string> parameters)
@@ -477,6 +478,7 @@ namespace PluginAgents
 
         void LogEvent(string activityEvent, Dictionary<string, string> parameters)
         {
+            Debug.Log("Activity event: " + activityEvent + (parameters == null ? string.Empty : " " + string.Join(", ", System.Linq.Enumerable.Select(parameters, p => p.Key + "=" + p.Value))));
         }
         #endregion Logging
 

@@ -142,6 +142,17 @@ namespace ParkingGame.Cameras
         {
             public TransformValue cabSensorOffset;
             public TransformValue mirrorPlacement;
+            public TransformValue mirrorPlacementMiddle;
+
+            public TransformValue CabSensorOffset { get { return cabSensorOffset; } set { cabSensorOffset = value; } }
+            public TransformValue MirrorPlacement { get { return mirrorPlacement; } set { mirrorPlacement = value; } }
+            public TransformValue MirrorPlacementMiddle { get { return mirrorPlacementMiddle; } set { mirrorPlacementMiddle = value; } }
+
+            public CamerasPlacement()
+                : this(new TransformValue(), new TransformValue())
+            {
+                mirrorPlacementMiddle = new TransformValue();
+            }
 
             public CamerasPlacement(TransformValue cabSensorOffset, TransformValue mirrorPlacement)
             {

@@ -1,4 +1,4 @@
-using ParkingGame.DataManagement;
+using DataManagement;
 using UnityEngine;
 
 namespace ParkingGame.GameConfiguration {

@@ -1,4 +1,3 @@
-using ex2D.Detail;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -6,10 +5,9 @@ using System.Linq;
 using UnityEngine;
 using ParkingGame.Cameras;
 using ParkingGame.GameConfiguration;
-using ParkingGame.Garage;
+using Garage;
 using ParkingGame.Levels;
-using ParkingGame.Performance;
-using ParkingGame.PluginAgents;
+using Performance;
 using ParkingGame.Scoring;
 using ParkingGame.Story;
 using ParkingGame.VehicleSettings;
@@ -222,7 +220,7 @@ namespace ParkingGame.Gameplay
             OnLevelPreload();
 
             // Load the scenery only first time or if the scenery is different. Lazy loading.
-            if (string.IsNullOrEmpty(UnitySceneManager.LastLoadedScene) && lastLoadedScenery != sceneryName)
+            if (string.IsNullOrEmpty(UnitySceneManager.LastLoadedScene) || lastLoadedScenery != sceneryName)
             {
                 yield return 0;
                 SceneryDataManager.Instance.LoadScenery(sceneryName);
@@ -277,7 +275,11 @@ namespace ParkingGame.Gameplay
             {
                 LevelData levelData = Serializer.Deserialize<LevelData>(dataRequest.bytes);
 
-                downloadCallback("Serialization error");
+                if (levelData == null)
+                {
+                    downloadCallback("Serialization error");
+                    yield break;
+                }
 
                 downloadCallback(dataRequest.text);
 
@@ -290,6 +292,10 @@ namespace ParkingGame.Gameplay
                 CurrentLevelSettings = SetLevelSettings(levelData);
 
                 StartCoroutine("WaitForAwakesAndSignalLevelLoaded");
+            }
+            else
+            {
+                downloadCallback(dataRequest.error);
             }
         }
 
@@ -708,9 +714,9 @@ namespace ParkingGame.Gameplay
 
         #region Pause
 
-        public void PauseLevel(bool pause)
+        public void PauseLevel(bool pauseValue)
         {
-            PauseLevel(pause, pause);
+            PauseLevel(pauseValue, pauseValue);
         }
 
         public void PauseLevel(bool pauseGameplay, bool pauseAudio)
@@ -1243,7 +1249,7 @@ namespace ParkingGame.Gameplay
         private float bulletTimeDuration = 3f;
 
         private GameState gameState;
-        private readonly string levelURL = "http://levels.example/AdManager/Levels/";
+        public string levelURL = "http://levels.example/AdManager/Levels/";
 
         private string lastLoadedScenery;
         #endregion

@@ -1,4 +1,3 @@
-using ParkingGame.Settings;
 using UnityEngine;
 
 namespace ParkingGame.Gameplay

@@ -371,7 +371,7 @@ namespace ParkingGame.IntroCameraAnimation
                     cam.targetOffset_2 = _tempOffsetVec;
                 }
 
-                if (animTime_Offset2 >= 1 && animTime_Distance >= 1 && animTime_Yaw >= 1 && animTime_Pitch >= 1)
+                if ((animTime_Offset2 >= 1 || cam.targetOffset_2 == Vector3.zero) && animTime_Distance >= 1 && animTime_Yaw >= 1 && animTime_Pitch >= 1)
                 {
                     FinishBackToDefaultAnimation();
                 }
@@ -494,8 +494,8 @@ namespace ParkingGame.IntroCameraAnimation
         {
             if (_backToDefaultAnimationRunning)
             {
-                ResetCamera();
                 _backToDefaultAnimationRunning = false;
+                ResetCamera();
                 StopCoroutine("BackToDefaultAnimation");
                 EnableObstaclesCheck = true;
             }

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
-using ParkingGame.Performance;
+using Performance;
 using Settings;
 
 namespace ParkingGame.Levels

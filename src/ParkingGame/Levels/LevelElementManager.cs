@@ -98,7 +98,7 @@ namespace ParkingGame.Levels
             LevelElement[] allElements = GetAllElements();
             foreach(LevelElement element in allElements)
             {
-                if(element != null)
+                if(element != null && !(element is NestedLevelElement))
                 {
                     // DestroyImmediate removes them at once, so a level loaded in the same frame
                     // does not overlap the old objects.

@@ -41,7 +41,12 @@ public class PersistentLevelStateManager
     private PersistentLevelStateManager()
     {
         PersistentObjects = new List<IPersistentLevelObject>();
+        bool gameManagerReady = GameManager.Instance != null;
         GameManager.InstanceInit += HandleInstanceInit;
+        if (gameManagerReady)
+        {
+            HandleInstanceInit();
+        }
         MenuManager.Instance.MenuOpened += HandleMenuOpened;
     }
 
@@ -58,6 +63,7 @@ public class PersistentLevelStateManager
 
     private void HandleInstanceInit()
     {
+        ObjectsLevelState = LoadCurrentLevelPickupState();
         GameManager.Instance.GameFinished += HandleGameFinished;
         GameManager.Instance.GameRestart += HandleGameRestart;
     }
@@ -81,8 +87,8 @@ public class PersistentLevelStateManager
     {
         PersistentObjects.Add(persistentObject);
 
-        // Loaded only on the first registration and reused afterwards, so it holds the level that
-        // was current when the first object registered.
+        // Loaded again for the current level on each GameManager start; loaded here when no
+        // GameManager has started yet.
         if (ObjectsLevelState == null)
         {
             ObjectsLevelState = LoadCurrentLevelPickupState();

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using ParkingGame.DataManagement;
+using DataManagement;
 using ParkingGame.GameConfiguration;
 using ParkingGame.Levels;
 using UnityEngine;

@@ -79,8 +79,8 @@ namespace ParkingGame.Traffic_v2 {
                     {
                         // The light is read for the side the car's group comes from, not for its
                         // exit side.
-                        if (cGroup.crossing.lightsStates[(int) enterSide] == CrossroadLightState.Red ||
-                            cGroup.crossing.lightsStates[(int) enterSide] == CrossroadLightState.RedAndYellow) {
+                        if (cGroup.crossing.lightsStates[(int) enterSide] == (int) TrafficCrossing.LightState.Red ||
+                            cGroup.crossing.lightsStates[(int) enterSide] == (int) TrafficCrossing.LightState.YellowAndRed) {
                             _enteredOnRed = 1;
                         }
                         else {

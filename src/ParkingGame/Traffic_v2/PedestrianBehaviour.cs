@@ -93,6 +93,7 @@ namespace ParkingGame.Traffic_v2
             // Each walker counts itself in ObjectsOnGroup; every group change, rewind and disable
             // must keep this count balanced.
             CurrentGroup = PedestrianManager.Instance.TrafficGroups[data.groupId];
+            NextGroup = -1;
             GetNextPoint();
             CurrentGroup.ObjectsOnGroup++;
 
@@ -268,7 +269,7 @@ namespace ParkingGame.Traffic_v2
             else if (CurrentGroup.NextGroups.Count > 0)
             {
                 if (NextGroup == -1)
-                    NextGroup = UnityEngine.Random.Range(0, CurrentGroup.NextGroups.Count - 1);
+                    NextGroup = UnityEngine.Random.Range(0, CurrentGroup.NextGroups.Count);
                 
                 TrafficLineGroup nextGroup = CurrentGroup.NextGroups[NextGroup].group;
                 // Stays at the crossing unless it has no restrictions, or the move is onto or off
@@ -281,7 +282,7 @@ namespace ParkingGame.Traffic_v2
                     && !(CurrentGroup.pointType == PointType.Pavement && nextGroup.pointType == PointType.PavementConnector)
                     && !(CurrentGroup.pointType == PointType.PavementConnector && nextGroup.pointType == PointType.Pavement)
                     && !(CurrentGroup.pointType == PointType.PavementConnector && nextGroup.pointType == PointType.PavementConnector
-                        && (CurrentGroup.crossing.AllwaysGreen || CurrentGroup.crossing.lightsStates[(int)CurrentGroup.incomingSide] == (int)LightState.Green))
+                        && (CurrentGroup.crossing.AllwaysGreen || CurrentGroup.crossing.lightsStates[(int)CurrentGroup.incomingSide] == (int)TrafficCrossing.LightState.Green))
                     )
                 {
                     return;
@@ -335,10 +336,12 @@ namespace ParkingGame.Traffic_v2
                 if (Physics.SphereCast(PedestrianPosition, 1f, Forward, out _hit, 5, detectionLayers, QueryTriggerInteraction.Collide))
                 {
                     DetectedObstacle = _hit.transform.gameObject;
+                    DetectedPedestrian = _hit.transform.GetComponentInParent<PedestrianBehaviour>();
                 }
                 else
                 {
                     DetectedObstacle = null;
+                    DetectedPedestrian = null;
                 }
             }
         }

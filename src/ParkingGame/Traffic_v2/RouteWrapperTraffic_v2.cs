@@ -116,6 +116,9 @@ namespace ParkingGame.Traffic_v2
 					TrafficPointData newPoint = new TrafficPointData(nextPoint.position, nextPoint.rotation, group.curvePoint + localPos);
 					newPoint.cachedGlobalPosition = nextPoint.cachedGlobalPosition;
 					newPoint.cachedGlobalRotation = nextPoint.cachedGlobalRotation;
+					newPoint.pointId = nextPoint.pointId;
+					newPoint.groupId = nextPoint.groupId;
+					newPoint.transitionLength = group.transitionLength;
 					newPoint.newGroup = true;
 					newPoint.crossing = crossingReference;
 					return  newPoint;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using ParkingGame.Gameplay;
-using ParkingGame.Traffic;
 using System.Collections.Generic;
 using ParkingGame.TrafficCommon;
 
@@ -427,7 +426,7 @@ namespace ParkingGame.Traffic_v2
 			RouteWrapper.lastCrossing = null;
 			
 			TriggeredStart = triggered;
-			triggered = false;
+			Triggered = false;
 
 			Braking = false;
 			CurrentSteeringAngle = 0;

@@ -43,6 +43,7 @@ namespace ParkingGame.Traffic_v2
                 return;
             
             UpdateWheels();
+            UpdateCarLights();
         }
 
         private void UpdateWheels()
@@ -70,7 +71,7 @@ namespace ParkingGame.Traffic_v2
                 // The turn blink toggles only while no hazard blink is on and the car is not
                 // crashed.
                 _blinkEnabled = !_crashBlinkEnabled && !_blinkEnabled &&
-                                (_car.CarTurnDirection == Direction.None || _car.CarTurnDirection == Direction.Right) &&
+                                (_car.CarTurnDirection == Direction.Left || _car.CarTurnDirection == Direction.Right) &&
                                 !_car.Crashed;
             }
 
@@ -90,7 +91,7 @@ namespace ParkingGame.Traffic_v2
 
             if (leftLight != null)
             {
-                leftLight.SetActive((_car.CarTurnDirection == Direction.None && _blinkEnabled) ||
+                leftLight.SetActive((_car.CarTurnDirection == Direction.Left && _blinkEnabled) ||
                                     _crashBlinkEnabled);
             }
 

@@ -106,7 +106,7 @@ namespace ParkingGame.Traffic_v2
 
 				TrafficLineGroup goal = GetPathToTarget(value);
 
-				if (useTrafficPoints)
+				if (useTrafficPoints && goal != null)
 				{
 					float lowCost = goal.AStarCost;
 
@@ -363,7 +363,7 @@ namespace ParkingGame.Traffic_v2
 			_currentTarget.cachedGlobalPosition = position;
 			// The destination is a separate point linked to the nearest traffic point by a
 			// straight transition.
-			_currentTarget.transitionLength = Vector3.Distance(position, point.cachedGlobalPosition);
+			_currentTarget.transitionLength = point != null ? Vector3.Distance(position, point.cachedGlobalPosition) : 0f;
 			_currentTarget.transitionType = TransitionType.Line;
 
 			if (TargetPoint != null && TrafficManager.Instance != null)

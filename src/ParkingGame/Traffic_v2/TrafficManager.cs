@@ -11,8 +11,6 @@ using ParkingGame.TrafficCommon;
 using Performance;
 using UnityEngine;
 
-using Debug = ParkingGame.Debug;
-
 namespace ParkingGame.Traffic_v2
 {
     public class TrafficManager : MonoBehaviour

@@ -1,4 +1,3 @@
-using PathCreation;
 using UnityEngine;
 
 namespace ParkingGame.Traffic_v2

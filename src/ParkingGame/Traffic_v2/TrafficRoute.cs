@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using PathCreation;
 using UnityEngine;
 
 namespace ParkingGame.Traffic_v2

@@ -1,5 +1,4 @@
 using UnityEngine;
-using BravaTraUnity.UI;
 using UnityEngine.UI;
 
 namespace ParkingGame.UI

@@ -52,6 +52,9 @@ namespace ParkingGame.VehicleDamage
 
         private void HandleInstanceInit()
         {
+            GameManager.Instance.VehicleLoaded -= HandleVehicleLoaded;
+            GameManager.Instance.GameFinished -= HandleGameFinished;
+            GameManager.Instance.GameRestart -= HandleGameRestart;
             GameManager.Instance.VehicleLoaded += HandleVehicleLoaded;
             GameManager.Instance.GameFinished += HandleGameFinished;
             GameManager.Instance.GameRestart += HandleGameRestart;
@@ -76,6 +79,7 @@ namespace ParkingGame.VehicleDamage
         private void HandleVehicleLoaded()
         {
             currentVehicleDamage = LoadCurrentVehicleDamage();
+            GameManager.Instance.Vehicle.VehicleCollision -= HandleVehicleCollision;
             GameManager.Instance.Vehicle.VehicleCollision += HandleVehicleCollision;
         }
 
@@ -90,6 +94,7 @@ namespace ParkingGame.VehicleDamage
             }
 
             int penalty = (int)Mathf.Clamp(velocity, minVelocityDamage, maxVelocityDamage);
+            currentVehicleDamage += penalty;
             Debug.Log("collision penalty " + penalty);
         }
 

@@ -518,19 +518,19 @@ namespace ParkingGame.Waypoints {
 
 		private GameObject[] GetTrailerPlacement() {
 			if(trailerPlacement == null) {
-				trailerPlacement = transform.GetComponent<VehicleVisualPlacement>().trailerOutlines;
+				trailerPlacement = transform.GetComponent<VehicleVisualPlacementLift>().trailerOutlines;
 			}
 			return trailerPlacement;
 		}
 
 		private GameObject GetTruckPlacement() {
 			if(truckPlacement == null) {
-				truckPlacement = transform.GetComponent<VehicleVisualPlacement>().cabOutline;
+				truckPlacement = transform.GetComponent<VehicleVisualPlacementLift>().cabOutline;
 			}
 			// The frame and vehiclePlacement are cached here too, so SetActive and the frame
 			// colouring depend on this having run.
 			if(vehiclePlacement == null) {
-				vehiclePlacement = transform.GetComponent<VehicleVisualPlacement>().vehiclePlacement;
+				vehiclePlacement = transform.GetComponent<VehicleVisualPlacementLift>().vehiclePlacement;
 				outlineFrame = transform.GetComponentInChildren<FrameVisual>();
 			}
 			return truckPlacement;

@@ -114,7 +114,7 @@ namespace ParkingGame.Waypoints
 		{
             Gameplay.GameManager.Instance.LevelLoaded -= LevelLoaded;
 
-            VehicleVisualPlacement placement = transform.GetComponent<VehicleVisualPlacement>();
+            VehicleVisualPlacementLift placement = transform.GetComponent<VehicleVisualPlacementLift>();
             if (placement != null && placement.pointerArrow != null)
             {
                 directionArrow = placement.pointerArrow.GetComponentInChildren<MeshRenderer>();
@@ -626,13 +626,13 @@ namespace ParkingGame.Waypoints
         }
 
         /// <summary>
-        /// Both placements are cached on first use from the VehicleVisualPlacement component.
+        /// Both placements are cached on first use from the VehicleVisualPlacementLift component.
         /// </summary>
         private GameObject[] GetTrailerPlacement()
         {
             if (this.trailerPlacement == null)
             {
-                this.trailerPlacement = this.transform.GetComponent<VehicleVisualPlacement>().trailerOutlines;
+                this.trailerPlacement = this.transform.GetComponent<VehicleVisualPlacementLift>().trailerOutlines;
             }
             return this.trailerPlacement;
         }
@@ -641,8 +641,8 @@ namespace ParkingGame.Waypoints
         {
             if (this.truckPlacement == null)
             {
-                this.truckPlacement = this.transform.GetComponent<VehicleVisualPlacement>().cabOutline;
-                this.vehiclePlacement = this.transform.GetComponent<VehicleVisualPlacement>().vehiclePlacement;
+                this.truckPlacement = this.transform.GetComponent<VehicleVisualPlacementLift>().cabOutline;
+                this.vehiclePlacement = this.transform.GetComponent<VehicleVisualPlacementLift>().vehiclePlacement;
             }
             return this.truckPlacement;
         }

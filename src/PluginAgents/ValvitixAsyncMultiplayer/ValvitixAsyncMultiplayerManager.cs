@@ -1,17 +1,14 @@
 using CyroRex;
-using P31BaseFramework;
 using ParkingGame;
 using ParkingGame.Gameplay;
 using ParkingGame.Levels;
-using ParkingGame.Map;
-using ParkingGame.Net;
-using ParkingGame.Settings;
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 
 using UnityEngine;
+using Settings;
 
 namespace PluginAgents.ValvitixAsyncMultiplayer
 {

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using ParkingGame.TrafficCommon;
 using PerformanceData = Performance.DevicePerformanceClass;
-using VehiclePools = Performance.TrafficVehiclePools;
 
 namespace ParkingGame.Traffic_v2.Pool
 {

@@ -1,0 +1,8 @@
+public enum AirplaneState {
+	inAirSpeedUp,
+	inAirSpeedDown,
+	onLandRespawnSpeedUp,
+	onLandRespawnSpeedDown,
+	onLandSpeedUp,
+	onLandSpeedDown
+}

@@ -1,0 +1,4 @@
+public enum ColliderTypes {
+	wheels,
+	body
+}

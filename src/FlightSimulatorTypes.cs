@@ -1,0 +1,5 @@
+public enum FlightSimulatorTypes {
+	pro,
+	casual1,
+	casual2
+}

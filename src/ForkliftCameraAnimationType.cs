@@ -1,0 +1,5 @@
+public enum ForkliftCameraAnimationType {
+	NoAnimation,
+	Left,
+	Right
+}

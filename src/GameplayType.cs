@@ -1,0 +1,6 @@
+public enum GameplayType
+{
+    SinglePlayer,
+    AsyncMultiplayer,
+    AsyncMultiplayerTournament
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// The recorded state of one object, kept by its IObjectStateRecorder for rewinding.
+/// </summary>
+public interface IObjectState
+{
+}

@@ -1,0 +1,4 @@
+public enum LandingGearState {
+	isShow,
+	isHide
+}

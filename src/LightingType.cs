@@ -1,0 +1,6 @@
+public enum LightingType
+{
+	NONE,
+	BAKED,
+	REALTIME
+}

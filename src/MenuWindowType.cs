@@ -1,0 +1,5 @@
+public enum MenuWindowType
+{
+	NormalWindow,
+	PopupWindow
+}

@@ -1,0 +1,5 @@
+public enum MessageIcon
+{
+    None,
+    Warning
+}

@@ -1,0 +1,9 @@
+namespace NORMENO
+{
+	public enum ModelPivotType {
+		PivotLAileron,
+		PivotRAileron,
+		PivotRudder,
+		PivotStabilator
+	}
+}

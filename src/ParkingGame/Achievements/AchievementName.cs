@@ -1,0 +1,5 @@
+namespace ParkingGame.Achievements {
+	public enum AchievementName {
+		Achievement01
+	}
+}

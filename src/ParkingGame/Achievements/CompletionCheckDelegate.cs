@@ -1,0 +1,5 @@
+using ParkingGame.Statistics;
+
+namespace ParkingGame.Achievements {
+	public delegate bool CompletionCheckDelegate(Achievement achievement, StatisticsData stats);
+}

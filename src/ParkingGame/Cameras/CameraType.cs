@@ -1,0 +1,9 @@
+namespace ParkingGame.Cameras
+{
+    public enum CameraType
+    {
+        Outside,
+        Cabin,
+        Car
+    }
+}

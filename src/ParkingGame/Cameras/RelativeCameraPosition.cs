@@ -1,0 +1,13 @@
+namespace ParkingGame.Cameras
+{
+    public enum RelativeCameraPosition
+    {
+        Back,
+        Front,
+        Left,
+        Right,
+        Center,
+        Bonnet,
+        Free
+    }
+}

@@ -1,0 +1,7 @@
+namespace ParkingGame.GameConfiguration {
+	public enum ScoringMode {
+		ReversedTime,
+		Drift,
+		Comfort
+	}
+}

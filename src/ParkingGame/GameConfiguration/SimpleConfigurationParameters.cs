@@ -1,0 +1,5 @@
+namespace ParkingGame.GameConfiguration {
+	public enum SimpleConfigurationParameters {
+		LevelUnlockInterval
+	}
+}

@@ -1,0 +1,7 @@
+namespace ParkingGame.GameConfiguration {
+	public enum TimeFlow {
+		Decrease,
+		Increase,
+		Standing
+	}
+}

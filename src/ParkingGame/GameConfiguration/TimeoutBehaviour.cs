@@ -1,0 +1,6 @@
+namespace ParkingGame.GameConfiguration {
+	public enum TimeoutBehaviour {
+		EndGame,
+		DoNothing
+	}
+}

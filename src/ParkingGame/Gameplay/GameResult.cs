@@ -1,0 +1,8 @@
+namespace ParkingGame.Gameplay
+{
+    public enum GameResult
+    {
+        Finished = 0,
+        Failed
+    }
+}

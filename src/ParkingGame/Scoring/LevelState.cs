@@ -1,0 +1,10 @@
+namespace ParkingGame.Scoring
+{
+    public enum LevelState
+    {
+        Locked,
+        Unlocked,
+        Gold,
+        Undiscovered
+    }
+}

@@ -1,0 +1,8 @@
+namespace ParkingGame.TrafficCommon
+{
+	public enum PreferedVehicle
+	{
+		Random,
+		Defined
+	}
+}

@@ -1,0 +1,8 @@
+namespace ParkingGame.TrafficCommon
+{
+	public enum SpawnType
+	{
+		Certain,
+		Optional
+	}
+}

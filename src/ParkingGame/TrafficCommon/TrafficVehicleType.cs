@@ -1,0 +1,7 @@
+namespace ParkingGame.TrafficCommon
+{
+	public enum TrafficVehicleType
+	{
+		Car0
+	}
+}

@@ -1,0 +1,10 @@
+namespace ParkingGame.Traffic_v2
+{
+	public enum ArrowState
+	{
+		Default,
+		Midlight,
+		Highlight,
+		MidlightAfter
+	}
+}

@@ -1,0 +1,10 @@
+namespace ParkingGame.Traffic_v2
+{
+	public enum CrossroadSide
+	{
+		Bottom,
+		Right,
+		Top,
+		Left
+	}
+}

@@ -1,0 +1,11 @@
+namespace Performance {
+
+  public enum PerformanceFunctionality {
+    NONE,
+    UNDEFINED,
+    CAMERA_SETTINGS,
+    QUALITY_SETTINGS,
+    MIRRORS,
+    TRAFFIC
+  }
+}

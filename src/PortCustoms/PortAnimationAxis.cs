@@ -1,0 +1,9 @@
+namespace PortCustoms
+{
+	public enum PortAnimationAxis
+	{
+		X,
+		Y,
+		Z
+	}
+}

@@ -1,0 +1,5 @@
+public enum PrefNames
+{
+	Sound,
+	Music
+}

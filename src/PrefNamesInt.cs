@@ -1,0 +1,19 @@
+public enum PrefNamesInt
+{
+	RunsCount,
+	WasMenuSkipped,
+	WasCrossPromoDisplayed,
+	WasAppRated,
+	WasRatePopupDisplayed,
+	WasHelpOpened,
+	FirstModeSelectLogged,
+	RetryCountSinceModePopup,
+	EndGameBuyNextVehiclePopupSkippedCount,
+	CrashCountSinceAdPopup,
+	CrashCountSincePopup,
+	OutOfTimeCountSinceAd,
+	OutOfTimeCountSincePopup,
+	UseAdPopupInterval,
+	SteeringHand,
+	SteeringType
+}

@@ -1,0 +1,4 @@
+public enum Radar3DObjectType {
+	ENEMY,
+	TARGET
+}

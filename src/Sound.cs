@@ -1,0 +1,19 @@
+public enum Sound
+{
+	EngineStart,
+	EngineStop,
+	Button,
+	Vroom,
+	Fail,
+	Highscore,
+	Lowscore,
+	Star1,
+	Star2,
+	Star3,
+	Star4,
+	Unlock,
+	Bong,
+	Proximity,
+	MineExplode,
+	Coins
+}

@@ -1,0 +1,9 @@
+public enum SteeringSetupName
+{
+	Car,
+	Boat,
+	Forklift,
+	Airplane,
+	Helicopter,
+	Spaceship
+}

@@ -1,0 +1,5 @@
+public enum TextDisplayMode {
+    Normal,
+    ForceUpper,
+    ForceLower,
+}

@@ -1,0 +1,12 @@
+// Stand-in for the Unity engine: gizmos, which draw nothing.
+namespace UnityEngine
+{
+	public static class Gizmos
+	{
+		public static Color color { get; set; } = Color.white;
+		public static Matrix4x4 matrix { get; set; } = Matrix4x4.identity;
+
+		public static void DrawSphere(Vector3 center, float radius) { }
+		public static void DrawRay(Vector3 from, Vector3 direction) { }
+	}
+}
