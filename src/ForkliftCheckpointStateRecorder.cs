@@ -52,8 +52,11 @@ public class ForkliftCheckpointStateRecorder : MonoBehaviour, IObjectStateRecord
     {
         lastEnabledValue = false;
         lastIsActive = false;
+        lastPlayedAnimation = false;
         checkpointVisitRecorded = false;
         checkpointState.scriptEnabledChanges.RemoveToTime(0);
+        checkpointState.isActiveChanges.RemoveToTime(0);
+        checkpointState.playedAnimationChanges.RemoveToTime(0);
     }
 
     public void InitObject(float bufferLengthSeconds)

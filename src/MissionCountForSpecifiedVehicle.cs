@@ -32,7 +32,8 @@ public class MissionCountForSpecifiedVehicle : MonoBehaviour
         if (vehicleType == (VehicleType)(-1) && transform.GetComponentInParent<GarageVehicleTypeID>())
             vehicleType = GetComponentInParent<GarageVehicleTypeID>().vehicleType;
 
-        IAP.IAPStoreData.vehiclesToIAPsMap.TryGetValue(vehicleType, out iap);
+        if (!IAP.IAPStoreData.vehiclesToIAPsMap.TryGetValue(vehicleType, out iap))
+            iap = (IAP.IAPItemID)(-1);
 
         Refresh();
 

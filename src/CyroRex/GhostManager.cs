@@ -282,14 +282,14 @@ namespace CyroRex
         }
 
         /// <summary>
-        /// With a ghost level element or loadGhostAssetOnStart, this reads only the bundled
-        /// Resources asset: fileExtension and local saves are ignored. Returns null when the source
-        /// is missing.
+        /// With a ghost level element set to load from resources, or loadGhostAssetOnStart, this
+        /// reads only the bundled Resources asset: fileExtension and local saves are ignored.
+        /// Returns null when the source is missing.
         /// </summary>
         public byte[] LoadFromFile(string fileExtension)
         {
             GhostLevelElement ghostLevel = FindObjectOfType(typeof(GhostLevelElement)) as GhostLevelElement;
-            if (ghostLevel != null || loadGhostAssetOnStart)
+            if ((ghostLevel != null && ghostLevel.loadGhostFileFromResources) || loadGhostAssetOnStart)
             {
                 TextAsset file = Resources.Load("Ghosts/GhostsFiles/" + filename) as TextAsset;
                 if (file != null)

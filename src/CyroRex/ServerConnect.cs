@@ -10,7 +10,7 @@ namespace CyroRex
     /// </summary>
     public class ServerConnect : MonoBehaviour
     {
-        private static readonly string URL = "http://test.uploads.example/FileUpload.php";
+        public static string URL = "http://127.0.0.1:8765/ghosts/FileUpload.php";
         static string settingsData;
         static string settingsDataTrailer;
 
@@ -111,8 +111,7 @@ namespace CyroRex
             else
             {
                 Debug.Log("Error during upload: " + upload.error);
-                // Failure passes the response text, not the error message.
-                OnConnectionFailed(upload.text);
+                OnConnectionFailed(upload.error);
             }
         }
 

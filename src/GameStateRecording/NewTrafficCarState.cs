@@ -66,6 +66,9 @@ namespace GameStateRecording
             carActive.RemoveToTime(-1);
             initialized.RemoveToTime(-1);
             breaking.RemoveToTime(-1);
+            sign.RemoveToTime(-1);
+            checkForSign.RemoveToTime(-1);
+            signTime.RemoveToTime(-1);
 
             turnDirection.RemoveToTime(-1);
             currentCrossing.RemoveToTime(-1);

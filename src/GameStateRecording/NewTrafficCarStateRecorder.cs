@@ -166,7 +166,7 @@ namespace GameStateRecording
                 // The behaviour gets its own copy, so it can change its route without altering the
                 // list stored in the history.
                 _carBehaviour.Route = CopyList(_currentRoute);
-                _lastPathGroup = _carBehaviour.RouteWrapper.nextCrossroadDirection;
+                _lastPathGroup = _carBehaviour.RouteWrapper.currentGroupOnPath;
                 _lastCrossroadDecisionIndex = _carBehaviour.LastDecisionIndex;
                 _lastNextCrosroadDirection = _carBehaviour.RouteWrapper.nextCrossroadDirection;
                 _breaking = _carBehaviour.Braking;
@@ -354,6 +354,9 @@ namespace GameStateRecording
             _carBehaviour.LastDecisionIndex = _trafficCarState.currentCrossRoadDecisionIndexChanges.GetValue(time);
             _carBehaviour.Braking = _trafficCarState.breaking.GetValue(time);
             _carBehaviour.CarTurnDirection = _trafficCarState.turnDirection.GetValue(time);
+            _carBehaviour.Sign = _trafficCarState.sign.GetValue(time);
+            _carBehaviour.CheckForSign = _trafficCarState.checkForSign.GetValue(time);
+            _carBehaviour.SignTime = _trafficCarState.signTime.GetValue(time);
             // Cars without a route wrapper get only the flags above.
             if (_carBehaviour.RouteWrapper == null)
             {

@@ -244,6 +244,7 @@ namespace GameStateRecording
             _object.SetActive(_pedestrianState.isActive.GetValue(time));
             _pedestrianBehaviour.Initialized = _pedestrianState.initialized.GetValue(time);
 
+            _initialized = _pedestrianBehaviour.Initialized;
             _crashed = _pedestrianState.crashed.GetValue(time);
             _velocity = _pedestrianState.velocity.GetValue(time);
             _invisibleStartTime = _pedestrianState.invisibleStartTime.GetValue(time);
@@ -256,8 +257,6 @@ namespace GameStateRecording
             _nextPoint = _pedestrianState.nextPoint.GetValue(time);
 
             _pedestrianBehaviour.Crashed = _crashed;
-            // This writes the cached flag, not the tracker value set a few lines above, so the two
-            // assignments must agree.
             _pedestrianBehaviour.Initialized = _initialized;
             _pedestrianBehaviour.Velocity = _velocity;
             _pedestrianBehaviour.InvisibleStartTime = _invisibleStartTime;

@@ -143,6 +143,7 @@ namespace UnityEngine
 		{
 			if (componentType == typeof(Transform)) return ownTransform;
 			Component component = (Component)Activator.CreateInstance(componentType, true);
+			if (component is MonoBehaviour) SerializedDefaults.Fill(component, 0);
 			AttachSilently(component);
 			foreach (RequireComponent require in componentType.GetCustomAttributes(typeof(RequireComponent), true))
 				foreach (Type needed in new[] { require.m_Type0, require.m_Type1, require.m_Type2 })

@@ -6,7 +6,7 @@ namespace UnityEngine
 		static readonly string[] names =
 		{
 			"Default", "TransparentFX", "Ignore Raycast", null, "Water", "UI", null, null,
-			"Vehicle", "Camera", "GUI", "GUIInvisible", "IgnoreVehicleCollisions", "LinesPassingNotAllowed", "Crossroad", "TrafficCar"
+			"TrafficCar", "Camera", "GUI", "GUIInvisible", "IgnoreVehicleCollisions", "LinesPassingNotAllowed", "Crossroad", "Vehicle"
 		};
 
 		int mask;

@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine: the player loop. This is the stand-in's own addition: the start and the tests call it
-// to advance frames (Start, FixedUpdate, Update, coroutines, Invoke, LateUpdate, end of frame, pending destroys).
+// to advance frames (Start, FixedUpdate, Update, coroutines, Invoke, LateUpdate, OnGUI, end of frame, pending destroys).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -95,6 +95,9 @@ namespace UnityEngine
 
 			foreach (MonoBehaviour b in Snapshot())
 				if (b.started && Runs(b)) b.Message("LateUpdate", null, false);
+
+			foreach (MonoBehaviour b in Snapshot())
+				if (b.started && Runs(b)) b.Message("OnGUI", null, false);
 
 			RunCoroutines(c => c.Waiting is WaitForEndOfFrame);
 			RunDestroys();

@@ -1,4 +1,6 @@
 using System;
+using System.Collections;
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using UnityEngine;
@@ -8,15 +10,20 @@ using Xunit;
 
 namespace Game.Tests
 {
-	/// <summary>Base of every test: a fresh engine (no objects, time zero, empty prefs in a new folder) before and after.</summary>
+	/// <summary>
+	/// Base of every test: a fresh engine (no objects, time zero, empty prefs in a new folder) and the game's and
+	/// plugins' static state as a new process has it (singletons, static events and flags), before and after.
+	/// </summary>
 	public abstract class EngineTest : IDisposable
 	{
 		protected readonly string DataPath;
 
+		static readonly List<Action> restoreStatics = SnapshotStatics();
+
 		protected EngineTest()
 		{
 			PlayerLoop.Reset();
-			ResetSingletons();
+			foreach (Action restore in restoreStatics) restore();
 			Resources.Clear();
 			DataPath = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
 			Application.persistentDataPath = DataPath;
@@ -36,16 +43,72 @@ namespace Game.Tests
 			}
 		}
 
-		/// <summary>MonoBehaviourSingleton never finds a new instance once its first one is gone; a fresh engine needs that reset.</summary>
-		static void ResetSingletons()
+		/// <summary>
+		/// Records every static field of the game's and plugins' types as it is right after the type's initialisation,
+		/// and returns the actions that put it back: plain fields are set again; read-only ones get their object's
+		/// fields, or their collection's items, back.
+		/// </summary>
+		static List<Action> SnapshotStatics()
 		{
-			foreach (Type type in typeof(MonoBehaviourSingleton<>).Assembly.GetTypes())
+			List<Action> restore = new List<Action>();
+			HashSet<Type> types = new HashSet<Type>();
+			foreach (Assembly assembly in new[] { typeof(ApplicationInitialization).Assembly, typeof(iTween).Assembly })
+				foreach (Type type in assembly.GetTypes())
+				{
+					if (!type.IsGenericTypeDefinition) types.Add(type);
+					for (Type b = type.BaseType; b != null; b = b.BaseType)
+						if (b.IsConstructedGenericType && !b.ContainsGenericParameters && (b.Assembly == assembly)) types.Add(b);
+				}
+			foreach (Type type in types)
 			{
-				Type baseType = type.BaseType;
-				if (baseType == null || !baseType.IsGenericType || baseType.GetGenericTypeDefinition() != typeof(MonoBehaviourSingleton<>)) continue;
-				foreach (FieldInfo field in baseType.GetFields(BindingFlags.Static | BindingFlags.NonPublic))
-					field.SetValue(null, field.FieldType.IsValueType ? Activator.CreateInstance(field.FieldType) : null);
+				if (type.Name.Contains("<")) continue;
+				foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				{
+					if (field.IsLiteral) continue;
+					object value = field.GetValue(null);
+					if (!field.IsInitOnly)
+					{
+						restore.Add(() => field.SetValue(null, value));
+						if (value == null || value is string || value.GetType().IsValueType || value is UnityEngine.Object) continue;
+					}
+					if (value != null) restore.Add(RestoreContents(value));
+				}
 			}
+			return restore;
+		}
+
+		static Action RestoreContents(object target)
+		{
+			if (target is IDictionary dictionary)
+			{
+				List<DictionaryEntry> entries = new List<DictionaryEntry>();
+				foreach (DictionaryEntry entry in dictionary) entries.Add(entry);
+				return () =>
+				{
+					dictionary.Clear();
+					foreach (DictionaryEntry entry in entries) dictionary[entry.Key] = entry.Value;
+				};
+			}
+			if (target is IList list && !list.IsFixedSize)
+			{
+				List<object> items = new List<object>();
+				foreach (object item in list) items.Add(item);
+				return () =>
+				{
+					list.Clear();
+					foreach (object item in items) list.Add(item);
+				};
+			}
+			if (target is Array || target is Delegate || target is UnityEngine.Object || target.GetType().Assembly != typeof(ApplicationInitialization).Assembly && target.GetType().Assembly != typeof(iTween).Assembly)
+				return () => { };
+			List<KeyValuePair<FieldInfo, object>> fields = new List<KeyValuePair<FieldInfo, object>>();
+			for (Type t = target.GetType(); t != null && t != typeof(object); t = t.BaseType)
+				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+					if (!f.IsInitOnly) fields.Add(new KeyValuePair<FieldInfo, object>(f, f.GetValue(target)));
+			return () =>
+			{
+				foreach (KeyValuePair<FieldInfo, object> pair in fields) pair.Key.SetValue(target, pair.Value);
+			};
 		}
 
 		/// <summary>A GameObject with the given components, awake as if the scene held it.</summary>

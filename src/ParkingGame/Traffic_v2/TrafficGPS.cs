@@ -106,7 +106,7 @@ namespace ParkingGame.Traffic_v2
 
 				TrafficLineGroup goal = GetPathToTarget(value);
 
-				if (useTrafficPoints && goal != null)
+				if (useTrafficPoints)
 				{
 					float lowCost = goal.AStarCost;
 

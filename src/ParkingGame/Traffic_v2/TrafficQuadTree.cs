@@ -76,7 +76,9 @@ namespace ParkingGame.Traffic_v2
                     {
                         Bounds bounds = new Bounds();
                         bounds.center = centerOffset + new Vector3(x * size, y * size, z * size);
-                        bounds.size = new Vector3(size, size, size);
+                        // Slightly larger than half, so float rounding leaves no gap between
+                        // children for points on a dividing plane.
+                        bounds.size = new Vector3(size, size, size) * 1.0001f;
 
                         _children.Add(new TrafficQuadTree(bounds));
                     }
