@@ -6,15 +6,15 @@ using UnityEngine;
 /// </summary>
 public class AnalogInputHelper : InputControll
 {
-	private string registeredName;
+    private string registeredName;
 
-	public void SetValue(float value)
-	{
-		if (registeredName != name)
-		{
-			registeredName = name;
-			PlayerInput.Instance.RegisterControll(this);
-		}
-		Value = value;
-	}
+    public void SetValue(float value)
+    {
+        if (registeredName != name)
+        {
+            registeredName = name;
+            PlayerInput.Instance.RegisterControll(this);
+        }
+        Value = value;
+    }
 }

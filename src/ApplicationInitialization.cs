@@ -74,6 +74,7 @@ public class ApplicationInitialization : MonoBehaviour {
 	}
 	
 	void InitializeComponentsStatic(){
+		PluginManager.Init();
 	}
 	//Should be called only once! Components that has & must be initialized more then once are responsible to do so on their own
 	void InitializeComponents(){

@@ -103,6 +103,7 @@ public class PadInput : MonoBehaviour {
 
 	void OnPadConnected()
 	{
+		InputManagement.InputManager.AttachPad(padInputData);
 		// The null check covers the case with no subscribers.
 		if(PadConnected != null)
 		{
@@ -112,6 +113,7 @@ public class PadInput : MonoBehaviour {
 
 	void OnPadDisconnected()
 	{
+		InputManagement.InputManager.DetachPad();
 		if(PadDisconnected != null)
 		{
 			PadDisconnected();

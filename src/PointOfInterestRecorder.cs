@@ -104,6 +104,7 @@ public class PointOfInterestRecorder : MonoBehaviour, IObjectStateRecorder {
 
 	public void StopRewind(float time)
 	{
+		pointState.wasPointVisited.RemoveToTime(time);
 		RecordFrame(time);
 	}
 }

@@ -67,7 +67,7 @@ public class SlideListElementHider : MonoBehaviour
         Debug.Log(visibleLayer);
         foreach (var item in list.elements)
         {
-            Util.MoveToLayer(item.transform, visibleLayer);
+            item.transform.MoveToLayer(visibleLayer);
         }
     }
 
@@ -90,7 +90,7 @@ public class SlideListElementHider : MonoBehaviour
                 }
                 else
                 {
-                    Util.MoveToLayer(list.elements[i].transform, visibleLayer);
+                    list.elements[i].transform.MoveToLayer(visibleLayer);
                 }
             }
             else if (list.elements[i] != item)
@@ -103,6 +103,6 @@ public class SlideListElementHider : MonoBehaviour
 
     void HideListElement(ListElement element)
     {
-        Util.MoveToLayer(element.transform, invisibleLayer);
+        element.transform.MoveToLayer(invisibleLayer);
     }
 }

@@ -34,7 +34,7 @@ public class StretchScaleToScreen : MonoBehaviour
 		#if UNITY_EDITOR
 		#else
 		Camera cam = PlacementManager.Instance.Cam;
-		float sceenX = Util.ScreenWorldWidth(cam);
+		float sceenX = cam.ScreenWorldWidth();
 		float screenY = cam.orthographicSize;
 
 		Vector3 size = this.GetComponent<Renderer>().bounds.size;

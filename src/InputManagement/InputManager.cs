@@ -5,8 +5,8 @@ using System.Collections.ObjectModel;
 namespace InputManagement
 {
     /// <summary>
-    /// Keeps the connected game controllers and reports the ones that connect and disconnect. The
-    /// pad found by PadInput is taken in as a device; the device connected last is the active one.
+    /// Keeps the connected game controllers and reports the ones that connect and disconnect. PadInput
+    /// hands in the pad it finds; the device connected last is the active one.
     /// </summary>
     public static class InputManager
     {
@@ -14,18 +14,6 @@ namespace InputManagement
 
         public static event Action<IInputDevice> DeviceConnected;
         public static event Action<IInputDevice> DeviceDisconnected;
-
-        static InputManager()
-        {
-            PadInput.PadConnected += HandlePadConnected;
-            PadInput.PadDisconnected += HandlePadDisconnected;
-
-            // A pad found before the first use of this class is taken in at once.
-            if (PadInput.padInputData != null && PadInput.padInputData.padConnected)
-            {
-                AttachDevice(new PadInputDevice(PadInput.padInputData));
-            }
-        }
 
         public static ReadOnlyCollection<IInputDevice> ConnectedDevices
         {
@@ -37,14 +25,19 @@ namespace InputManagement
         /// </summary>
         public static IInputDevice ActiveDevice { get; private set; }
 
-        private static void HandlePadConnected()
+        /// <summary>
+        /// Takes in the pad that PadInput has found; PadInput updates its data every frame.
+        /// </summary>
+        public static void AttachPad(PadInputData data)
         {
-            AttachDevice(new PadInputDevice(PadInput.padInputData));
+            AttachDevice(new PadInputDevice(data));
         }
 
-        private static void HandlePadDisconnected()
+        /// <summary>
+        /// PadInput follows a single pad, so its disconnect removes every pad device.
+        /// </summary>
+        public static void DetachPad()
         {
-            // PadInput follows a single pad, so its disconnect removes every pad device.
             IInputDevice[] devices = connectedDevices.ToArray();
             for (int i = 0; i < devices.Length; i++)
             {

@@ -173,7 +173,7 @@ namespace ParkingGame
 		/// <summary>
 		/// Iterative depth-first walk, so a deep hierarchy cannot overflow the call stack.
 		/// </summary>
-		public static void MoveToLayer (Transform root, int layer)
+		public static void MoveToLayer (this Transform root, int layer)
 		{
 			Stack<Transform> stack = new Stack<Transform>();
 			stack.Push(root);
@@ -499,7 +499,7 @@ namespace ParkingGame
         /// </summary>
         /// <param name="camera"></param>
         /// <returns>Ширину экрана в юнитах. В случае, если что-то пошло совсим не так, возвращает -1</returns>
-        public static float ScreenWorldWidth(Camera camera)
+        public static float ScreenWorldWidth(this Camera camera)
 		{
 			if (camera == null)
 			{

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using ParkingGame.Gameplay;
 
 namespace ParkingGame.Levels
 {
@@ -10,6 +11,18 @@ namespace ParkingGame.Levels
 
         public virtual void ReactToCollision(Collision collision)
         {
+        }
+
+        /// <summary>
+        /// A hit by the vehicle makes the obstacle react and costs collisionPenalty seconds.
+        /// </summary>
+        protected virtual void OnCollisionEnter(Collision collision)
+        {
+            if (collision.gameObject.layer == LayerMask.NameToLayer("Vehicle"))
+            {
+                ReactToCollision(collision);
+                GameManager.Instance.ApplyTimePenalty(collisionPenalty);
+            }
         }
 
         /// <summary>

@@ -460,7 +460,7 @@ namespace ParkingGame.Traffic_v2
 				int line = IncommingGroups(group.incomingSide).IndexOf(group);
 
 				// The value 1 is LightState.Green.
-				bool isGreenLine = lightsStates[(int)group.incomingSide] == 1;
+				bool isGreenLine = AllwaysGreen || lightsStates[(int)group.incomingSide] == 1;
 
 				bool canDo = isGreenLine && !carQueue[(int)group.incomingSide][line].Contains(car) &&
 				             carQueue[(int)group.incomingSide][line].IndexOf(car) < 1 &&

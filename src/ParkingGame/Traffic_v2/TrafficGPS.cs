@@ -106,7 +106,7 @@ namespace ParkingGame.Traffic_v2
 
 				TrafficLineGroup goal = GetPathToTarget(value);
 
-				if (useTrafficPoints)
+				if (useTrafficPoints && goal != null)
 				{
 					float lowCost = goal.AStarCost;
 

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Reflection;
 using ParkingGame.Cameras;
 using Performance;
 using UnityEngine;
@@ -180,8 +179,6 @@ namespace Game.Tests.Cameras
 		[Fact]
 		public void CameraModeZonesFollowTheCarAndRestoreTheModeWhenTheLastIsLeft()
 		{
-			typeof(VehicleCameraModeTrigger).GetField("cameraModeDefault", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, (CarCameras.CameraMode)(-1));
-			typeof(VehicleCameraModeTrigger).GetField("activeTriggersCount", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0);
 			DrivingScene();
 			GameObject ramp = Zone<VehicleCameraModeTrigger>("Ramp");
 			GameObject bridge = Zone<VehicleCameraModeTrigger>("Bridge");

@@ -4,7 +4,6 @@ using ParkingGame.Cameras;
 using ParkingGame.Gameplay;
 using ParkingGame.Levels;
 using ParkingGame.VehicleSettings;
-using Performance;
 using UnityEngine;
 
 namespace Game.Tests.Cameras
@@ -19,22 +18,6 @@ namespace Game.Tests.Cameras
 		protected CarCameras CarCam;
 		protected CabinCamera Cabin;
 		protected Camera Gui;
-
-		protected CamerasTest()
-		{
-			// The game's plain (non-scene) singletons outlive a scene; a fresh start of the game has none.
-			Forget(typeof(CameraSettingsManager), "instance");
-			Forget(typeof(DevicePerformance), "instance");
-			Forget(typeof(VehicleSettingsManager), "instance");
-			Forget(typeof(GameManager), "InstanceInit");
-			PlayerInput.Instance.ReverseSteering = false;
-			DragObserver.BlockTouches = false;
-		}
-
-		static void Forget(Type type, string field)
-		{
-			type.GetField(field, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-		}
 
 		protected static CameraSettingsManager Cameras { get { return CameraSettingsManager.Instance; } }
 

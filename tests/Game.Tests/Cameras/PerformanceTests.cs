@@ -213,7 +213,7 @@ namespace Game.Tests.Cameras
 		}
 
 		[Fact]
-		public void RenderSetupSetsQueuesShadowPoseAndScreenTexturesAndDropsLightmapsOnGles2()
+		public void RenderSetupSetsQueuesShadowPoseAndTexturesAndDropsLightmapsOnGles2()
 		{
 			GameScene();
 			SystemInfo.graphicsDeviceVersion = "OpenGL ES 2.0";
@@ -237,11 +237,19 @@ namespace Game.Tests.Cameras
 			car.transform.SetPositionAndRotation(new Vector3(3f, 1f, 2f), Quaternion.Euler(10f, 90f, 0f));
 			GameObject shadow = new GameObject("BlobShadow", typeof(BlobShadowController));
 			shadow.transform.SetParent(car.transform, false);
-			PlayerLoop.Frame();
+			Material gui = new Material(Shader.Find("ex2D/Alpha Blended (Clipping)"));
+			gui.mainTexture = new Texture2D(4, 4) { name = "hud" };
+			gui.SetTexture("_AlphaTex", null);
+			gui.SetFloat("_HasAlphaChannel", 1f);
+			new GameObject("Label", typeof(MeshFilter), typeof(MeshRenderer)).GetComponent<MeshRenderer>().sharedMaterial = gui;
+			new GameObject("Clipping", typeof(ExClippingShaderHandler));
+			PlayerLoop.Frames(3);
 
 			Assert.Equal(3000, signRenderer.sharedMaterials[0].renderQueue);
 			Assert.Equal(secondQueue, signRenderer.sharedMaterials[1].renderQueue);
 			Assert.Equal("hud_hi", hud.mainTexture.name);
+			Assert.Equal("hud_alpha", gui.GetTexture("_AlphaTex").name);
+			Assert.Equal(0f, gui.GetFloat("_HasAlphaChannel"));
 			Near(new Vector3(3f, 11f, 2f), shadow.transform.position);
 			Near(Vector3.down, shadow.transform.forward);
 			Vector3 heading = car.transform.forward;

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.IO;
 using System.Reflection;
 using ParkingGame.Cameras;
 using ParkingGame.Gameplay;
@@ -16,9 +18,20 @@ namespace Game.Tests.LevelFlow
 	{
 		static int assetCount;
 
+		readonly string shippedResources = Resources.RootPath;
+
 		protected GameManager Game;
 
 		protected LevelFlowTest()
+		{
+			FreshStart();
+		}
+
+		/// <summary>
+		/// The game as a new start finds it: none of the plain singletons and static event subscribers of an
+		/// earlier run, the device's performance established as the boot does, input through remote values.
+		/// </summary>
+		protected static void FreshStart()
 		{
 			foreach (Type type in typeof(GameManager).Assembly.GetTypes())
 			{
@@ -35,6 +48,56 @@ namespace Game.Tests.LevelFlow
 			PlayerInput.Instance.UseRemote = true;
 			PlayerInput.Instance.Throttle = 0f;
 			PlayerInput.Instance.Brakes = 0f;
+		}
+
+		/// <summary>A game manager that loads no level: the level objects under test are the scene's own.</summary>
+		protected GameManager IdleGameManager()
+		{
+			Game = new GameObject("GameManager", typeof(GameManager)).GetComponent<GameManager>();
+			Game.enabled = false;
+			return Game;
+		}
+
+		/// <summary>A collider of the vehicle, two levels below its rigidbody as the vehicle prefabs have it.</summary>
+		protected static Collider VehicleCollider(string root = "Car")
+		{
+			GameObject car = new GameObject(root, typeof(Rigidbody));
+			GameObject body = new GameObject("Body");
+			body.transform.SetParent(car.transform, false);
+			GameObject part = new GameObject("Part", typeof(BoxCollider));
+			part.layer = LayerMask.NameToLayer("Vehicle");
+			part.transform.SetParent(body.transform, false);
+			return part.GetComponent<Collider>();
+		}
+
+		public override void Dispose()
+		{
+			Resources.RootPath = shippedResources;
+			base.Dispose();
+		}
+
+		/// <summary>The shipped resources with level01 changed as the level editor would save it.</summary>
+		protected void EditShippedLevel(Action<LevelData> edit)
+		{
+			LevelData level = LevelDataManager.Instance.GetLevelData("level01", GameMode.Template);
+			edit(level);
+			string root = Path.Combine(DataPath, "Resources");
+			foreach (string file in Directory.GetFiles(shippedResources, "*", SearchOption.AllDirectories))
+			{
+				string copy = Path.Combine(root, Path.GetRelativePath(shippedResources, file));
+				Directory.CreateDirectory(Path.GetDirectoryName(copy));
+				File.Copy(file, copy);
+			}
+			File.WriteAllBytes(Path.Combine(root, "Levels", "Template", "level01.bytes"), Serializer.Serialize(level));
+			Resources.RootPath = root;
+		}
+
+		protected static LevelElementSerializable Element(Vector3 position, params object[] parameters)
+		{
+			LevelElementSerializable element = new LevelElementSerializable();
+			element.TransformValue = new TransformValue(position, Quaternion.identity, Vector3.one);
+			for (int i = 0; i < parameters.Length; i += 2) element.ElementParameters[parameters[i]] = parameters[i + 1];
+			return element;
 		}
 
 		/// <summary>An object as a prefab is: outside the scene, so nothing of it runs until it is instantiated.</summary>

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net;
@@ -10,6 +11,7 @@ using ParkingGame.VehicleSettings;
 using Settings;
 using UnityEngine;
 using Xunit;
+using Object = UnityEngine.Object;
 
 namespace Game.Tests.LevelFlow
 {
@@ -79,32 +81,38 @@ namespace Game.Tests.LevelFlow
 			Assert.Equal(new object[] { limit, defaultLimit, infinite }, new object[] { Game.TimeLimit, Game.TimeLimitDefault, Game.IsInfiniteTime });
 		}
 
+		/// <summary>The level server stand-in on this machine: answers one request with the status and body.</summary>
+		HttpListener LevelServer(int status, byte[] body, Action<string> requested)
+		{
+			HttpListener server = new HttpListener();
+			int port = FreePort();
+			server.Prefixes.Add("http://127.0.0.1:" + port + "/levels/");
+			server.Start();
+			server.BeginGetContext(result =>
+			{
+				HttpListenerContext context = server.EndGetContext(result);
+				requested(context.Request.Url.AbsolutePath);
+				context.Response.StatusCode = status;
+				context.Response.OutputStream.Write(body, 0, body.Length);
+				context.Response.Close();
+			}, null);
+			GameSettings.Instance.levelSettings.GameMode = GameMode.Template;
+			LevelAssets();
+			GameScene();
+			Game.levelURL = "http://127.0.0.1:" + port + "/levels/";
+			LoadToWaitingForPlayer();
+			return server;
+		}
+
 		[Fact]
 		public void LoadLevelWWWPlacesTheLevelFetchedFromTheLevelServer()
 		{
 			LevelData served = LevelDataManager.Instance.GetLevelData("level01", GameMode.Template);
 			served.Settings.LevelName = "level02";
 			served.Elements["Obstacles/Cone"].Add(served.Elements["Obstacles/Cone"][0]);
-			byte[] body = Serializer.Serialize(served);
-			HttpListener server = new HttpListener();
-			int port = FreePort();
-			server.Prefixes.Add("http://127.0.0.1:" + port + "/levels/");
-			server.Start();
 			string requested = null;
-			server.BeginGetContext(result =>
+			using (HttpListener server = LevelServer(200, Serializer.Serialize(served), path => requested = path))
 			{
-				HttpListenerContext context = server.EndGetContext(result);
-				requested = context.Request.Url.AbsolutePath;
-				context.Response.OutputStream.Write(body, 0, body.Length);
-				context.Response.Close();
-			}, null);
-			try
-			{
-				GameSettings.Instance.levelSettings.GameMode = GameMode.Template;
-				LevelAssets();
-				GameScene();
-				Game.levelURL = "http://127.0.0.1:" + port + "/levels/";
-				LoadToWaitingForPlayer();
 				int levelLoaded = 0;
 				Game.LevelLoaded += () => levelLoaded++;
 				List<string> results = new List<string>();
@@ -117,9 +125,26 @@ namespace Game.Tests.LevelFlow
 				Assert.Equal("level02", Game.CurrentLevelSettings.LevelName);
 				Assert.Equal(3, Object.FindObjectsOfType<Obstacle>().Length);
 			}
-			finally
+		}
+
+		[Theory]
+		[InlineData(200, "Serialization error")]
+		[InlineData(404, "404")]
+		public void LoadLevelWWWReportsAFailedDownloadAndKeepsTheLevel(int status, string error)
+		{
+			using (HttpListener server = LevelServer(status, new byte[] { 1, 2, 3 }, path => { }))
 			{
-				server.Close();
+				List<string> results = new List<string>();
+
+				Game.LoadLevelWWW("level02", results.Add);
+
+				Assert.True(PlayerLoop.Until(() => { Thread.Sleep(5); return results.Count > 0; }, 1000));
+				PlayerLoop.Frames(10);
+				Assert.Single(results);
+				Assert.Contains(error, results[0]);
+				Assert.Equal("level01", Game.CurrentLevelSettings.LevelName);
+				Assert.Equal(2, Object.FindObjectsOfType<Obstacle>().Length);
+				Assert.Empty(PlayerLoop.Exceptions);
 			}
 		}
 

@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Reflection;
 using ParkingGame.Gameplay;
 using PluginAgents;
 using Settings;
@@ -99,7 +98,6 @@ namespace Game.Tests.Platform
 			Assert.True(StartPluginManager());
 			SceneManager.LoadScene(UnitySceneManager.GameSceneName);
 			PlayerLoop.Frame();
-			typeof(MonoBehaviourSingleton<CoroutineHost>).GetField("wasInitialized", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
 			GameSettings.Instance.levelSettings.GameMode = GameMode.Template;
 			new GameObject("GUICamera", typeof(Camera), typeof(DragObserver)).GetComponent<Camera>().orthographic = true;
 			MenuWindow end = Window("EndGameMenu", false);

@@ -1,11 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Net;
-using System.Reflection;
-using ParkingGame.Gameplay;
-using ParkingGame.Scoring;
-using PluginAgents;
-using Settings;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
@@ -80,28 +75,8 @@ namespace Game.Tests.Platform
 			return PluginManager.IsPluginManagerReady;
 		}
 
-		/// <summary>The agents are process-wide and stay subscribed (the boot starts them too); later tests start without them.</summary>
-		static void Unsubscribe(Type type, object source, string name, object target)
-		{
-			FieldInfo field = type.GetField(name, BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Instance);
-			Delegate handlers = (Delegate)field.GetValue(source);
-			if (handlers == null) return;
-			foreach (Delegate handler in handlers.GetInvocationList())
-				if (handler.Target == target) handlers = Delegate.Remove(handlers, handler);
-			field.SetValue(source, handlers);
-		}
-
 		public override void Dispose()
 		{
-			object agent = typeof(CustomPluginAgent).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-			foreach (object target in new object[] { StatsTrackingController.Instance, agent })
-			{
-				Unsubscribe(typeof(GameManager), null, "InstanceInit", target);
-				Unsubscribe(typeof(UnitySceneManager), null, "LoadSceneStarted", target);
-				Unsubscribe(typeof(UnitySceneManager), null, "LoadSceneFinished", target);
-				Unsubscribe(typeof(LevelSettings), GameSettings.Instance.levelSettings, "GameModeChanged", target);
-				Unsubscribe(typeof(LevelScoreDataManager), LevelScoreDataManager.Instance, "LevelUnlocked", target);
-			}
 			Application.isEditor = false;
 			if (Server != null) Server.Close();
 			base.Dispose();

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using DataManagement;
 using PluginAgents;
 using UnityEngine;
@@ -36,19 +35,6 @@ namespace Game.Tests.Platform
 			Assert.Equal(7, AndroidSave.GetInt("car", 7));
 		}
 
-		/// <summary>FastHash caches the settings once read; each case starts without them.</summary>
-		static void ForgetHashSettings()
-		{
-			foreach (string field in new[] { "updateVersionBelow1913", "updateVersionBelow14", "useUdidToHash" })
-				typeof(FastHash).GetField(field, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-		}
-
-		public override void Dispose()
-		{
-			ForgetHashSettings();
-			base.Dispose();
-		}
-
 		[Theory]
 		[InlineData(null, "b86fc6b051f63d73de262d4c34e3a0a9")]
 		[InlineData("USE_ID_FOR_VENDOR=FALSE,UPDATE_VERSION_BELOW_1_4=TRUE", "AAAAAAMAAwAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAA=")]
@@ -58,7 +44,6 @@ namespace Game.Tests.Platform
 		[InlineData("USE_ID_FOR_VENDOR=TRUE", "b86fc6b051f63d73de262d4c34e3a0a9")]
 		public void PurchaseKeyHashFollowsTheLocalHashSettings(string localParams, string expected)
 		{
-			ForgetHashSettings();
 			if (localParams != null)
 			{
 				List<string> config = new List<string> { "xml_url", "http://127.0.0.1:9/none.xml" };

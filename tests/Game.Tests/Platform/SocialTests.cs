@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using ParkingGame.Achievements;
 using Settings;
 using UnityEngine;
 using Xunit;
@@ -45,10 +46,12 @@ namespace Game.Tests.Platform
 				OpenAppStorePageCommand rate = Command<OpenAppStorePageCommand>();
 				OpenURLCommand link = Command<OpenURLCommand>(c => c.url = " http://127.0.0.1/news ");
 				OpenCurrentLeaderbordsCommand leaderboards = Command<OpenCurrentLeaderbordsCommand>();
+				RegisterAchievementCommand achievement = Command<RegisterAchievementCommand>();
 				PlayerLoop.Frame();
 				Press(rate);
 				Press(link);
 				Press(leaderboards);
+				Press(achievement);
 				ValvitixAndroidNative.Instance.OpenSharePanel("I parked it!", "Parking");
 				ValvitixAndroidNative.Instance.CopyToClippboard("code");
 				PlayerLoop.Frame();
@@ -61,6 +64,7 @@ namespace Game.Tests.Platform
 			Assert.Equal(1, PlayerPrefs.GetInt("WasAppRated"));
 			Assert.Equal("http://127.0.0.1/news", Application.OpenedUrls[Application.OpenedUrls.Count - 1]);
 			Assert.Contains("ShowLeaderboard leaderboard_Kids: not signed in", log.ToString());
+			Assert.Contains("======ACH Achievement01 for (achievement plist ID: achievement_Achievement01)", log.ToString());
 			Assert.Contains("com.tes.aidemandroidnative.MainActivity.Instance.shareText", AndroidJavaObject.Calls);
 			Assert.Contains("com.tes.aidemandroidnative.MainActivity.Instance.copyToClipboard", AndroidJavaObject.Calls);
 			Assert.Empty(PlayerLoop.Exceptions);

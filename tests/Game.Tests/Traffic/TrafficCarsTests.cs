@@ -81,19 +81,20 @@ namespace Game.Tests.Traffic
 		public void CarDrivesItsRouteWaitsAtRedGoesOnGreenAndLeavesAtTheEnd()
 		{
 			CrossingRoad();
-			TrafficManager traffic = Traffic(CarPrefab(), 1);
+			TrafficManager traffic = Traffic(CarPrefab(), 1, greenLightTime: 30f);
 			Routes(false, 2, entry, exit);
 			PlayerLoop.Frame();
 			LoadPlayer(new Vector3(30f, 0f, 110f));
+			LevelLoaded();
 			TrafficCarBehaviour car = traffic.activeTrafficCars.Single();
 			car.CarBody.SendMessage("OnBecameVisible");
-			// The light cycle is 16 s; in an odd cycle the bottom side is red.
-			Game.ElapsedTime = 16f;
+			// A 36 s light cycle: in an odd cycle the bottom side stays red past 60 s.
+			Game.ElapsedTime = 36f;
 			Game.StartGame();
 
 			bool waitedAtRed = false, enteredOnRed = false, stopLightsOn = false;
 			float leftAt = -1f;
-			for (int frame = 0; frame < 60 * 60 && traffic.activeTrafficCars.Count > 0; frame++)
+			for (int frame = 0; frame < 60 * 90 && traffic.activeTrafficCars.Count > 0; frame++)
 			{
 				if (car.OnCrossroad && crossing.lightsStates[0] != (int)TrafficCrossing.LightState.Green && car.transform.position.z < 100f) enteredOnRed = true;
 				if (car.WaitingOnCrossroad && car.CurrentVelocity < 0.1f)
@@ -126,10 +127,12 @@ namespace Game.Tests.Traffic
 			CrossingRoad();
 			TrafficManager traffic = Traffic(CarPrefab(), 1);
 			Routes(false, 2, entry, exit);
+			// The lights last ran in an odd cycle, red for the bottom side, before the player came.
+			Game.ElapsedTime = 16f;
 			PlayerLoop.Frame();
 			LoadPlayer(new Vector3(300f, 0f, 110f));
 			TrafficCarBehaviour car = traffic.activeTrafficCars.Single();
-			Game.ElapsedTime = 16f;
+			Assert.NotEqual((int)TrafficCrossing.LightState.Green, crossing.lightsStates[0]);
 			Game.StartGame();
 
 			for (int frame = 0; frame < 60 * 20 && car.transform.position.z < 130f; frame++)

@@ -87,6 +87,9 @@ namespace Game.Tests.Traffic
 			visual.leftLight.transform.SetParent(go.transform, false);
 			visual.rightLight.transform.SetParent(go.transform, false);
 			visual.stopLights.transform.SetParent(go.transform, false);
+			visual.leftLight.SetActive(false);
+			visual.rightLight.SetActive(false);
+			visual.stopLights.SetActive(false);
 			GameObject body = new GameObject("Body", typeof(TrafficCarBody));
 			body.transform.SetParent(go.transform, false);
 			go.AddComponent<RouteWrapperTraffic_v2>();
@@ -94,11 +97,12 @@ namespace Game.Tests.Traffic
 		}
 
 		/// <summary>The scene's traffic manager with a pool of the given car prefab.</summary>
-		protected TrafficManager Traffic(GameObject carPrefab, int poolSize, bool allPointsOptional = false)
+		protected TrafficManager Traffic(GameObject carPrefab, int poolSize, bool allPointsOptional = false, float greenLightTime = 10f)
 		{
 			return Add<TrafficManager>("TrafficManager", m =>
 			{
 				m.enabledNewTraffic = true;
+				m.greenLightTime = greenLightTime;
 				m.makeAllPointsOptional = allPointsOptional;
 				m.spawnCarsInView = true;
 				m.vehicleData.Add(new ParkingGame.Traffic_v2.Pool.TrafficVehiclePoolData

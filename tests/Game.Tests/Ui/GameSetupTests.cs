@@ -7,18 +7,6 @@ namespace Game.Tests.Ui
 {
 	public class GameSetupTests : UiTest
 	{
-		readonly LevelSettings saved = new LevelSettings(GameSettings.Instance.levelSettings);
-
-		public override void Dispose()
-		{
-			LevelSettings level = GameSettings.Instance.levelSettings;
-			level.GameMode = saved.GameMode;
-			level.GameDifficulty = saved.GameDifficulty;
-			level.VehicleType = saved.VehicleType;
-			level.LevelName = saved.LevelName;
-			base.Dispose();
-		}
-
 		GameObject CommandButton<T>(string name, float x) where T : ButtonCommand
 		{
 			GameObject go = Touchable(name, new Vector3(x, 0f, 0f), new Vector3(2f, 1f, 0f), typeof(ObserverCollider), typeof(Button), typeof(T));
@@ -106,7 +94,6 @@ namespace Game.Tests.Ui
 			MenuManager.Instance.GoBack();
 			Assert.False(back.activeSelf);
 
-			FreshSceneLoading();
 			UnitySceneManager.LoadUnityScene("garage");
 			Assert.True(PlayerLoop.Until(() => !UnitySceneManager.IsLoading, 10));
 			Assert.True(garageOnly.activeSelf);

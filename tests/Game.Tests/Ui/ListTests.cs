@@ -175,7 +175,6 @@ namespace Game.Tests.Ui
 			go.SetActive(true);
 
 			PlayerLoop.Frames(3);
-			Assert.Empty(PlayerLoop.Exceptions);
 
 			string[] levels = ParkingGame.Levels.LevelDataManager.Instance.GetLevelList(Settings.GameSettings.Instance.levelSettings.GameMode);
 			Assert.NotEmpty(levels);

@@ -156,7 +156,6 @@ namespace Game.Tests.Ui
 			menus.OpenMenu("QuitPopup");
 			Assert.Equal(2, menus.WindowsInCycle);
 
-			FreshSceneLoading();
 			UnitySceneManager.LoadUnityScene("menu");
 			Assert.True(PlayerLoop.Until(() => !UnitySceneManager.IsLoading, 10));
 

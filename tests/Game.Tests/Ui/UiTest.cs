@@ -1,5 +1,4 @@
 using System;
-using System.Reflection;
 using UnityEngine;
 
 namespace Game.Tests.Ui
@@ -8,11 +7,6 @@ namespace Game.Tests.Ui
 	public abstract class UiTest : EngineTest
 	{
 		protected Camera Cam;
-
-		protected UiTest()
-		{
-			DragObserver.BlockTouches = false;
-		}
 
 		/// <summary>The GUI camera the scene holds: orthographic, half height 5, 10 units in front of z = 0.</summary>
 		protected Camera GuiCamera()
@@ -24,16 +18,6 @@ namespace Game.Tests.Ui
 			Cam.orthographicSize = 5f;
 			go.AddComponent<DragObserver>();
 			return Cam;
-		}
-
-		/// <summary>
-		/// Scene loads finish on the game's coroutine host, a singleton that an earlier test's engine reset
-		/// destroyed for good; a fresh start of the game would find or create it again.
-		/// </summary>
-		protected static void FreshSceneLoading()
-		{
-			typeof(MonoBehaviourSingleton<CoroutineHost>).GetField("wasInitialized", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
-			typeof(UnitySceneManager).GetProperty("IsLoading").GetSetMethod(true).Invoke(null, new object[] { false });
 		}
 
 		/// <summary>An inactive object, so that fields can be set before Awake runs.</summary>
