@@ -1,0 +1,78 @@
+using Game.Tests.LevelFlow;
+using ParkingGame.Gameplay;
+using Settings;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Game.Tests.Boot
+{
+	public class BackButtonTests : LevelFlowTest
+	{
+		static MenuWindow Window(string name, MenuWindowType type, bool isDefault)
+		{
+			GameObject go = new GameObject(name);
+			go.SetActive(false);
+			go.AddComponent<BoxCollider>();
+			MenuWindow window = go.AddComponent<MenuWindow>();
+			window.defaultPlacementData = new MenuWindow.WindowPlacementData();
+			window.windowType = type;
+			window.isDefault = isDefault;
+			go.SetActive(true);
+			return window;
+		}
+
+		static void Back()
+		{
+			Input.PressKey(KeyCode.Escape);
+			PlayerLoop.Frame();
+			Input.ReleaseKey(KeyCode.Escape);
+			PlayerLoop.Seconds(1f);
+		}
+
+		[Fact]
+		public void BackClosesThePopupThenGoesBackAndInGameTogglesThePauseMenu()
+		{
+			SceneManager.LoadScene(UnitySceneManager.MenuSceneName);
+			PlayerLoop.Frame();
+			new GameObject("GUICamera", typeof(Camera), typeof(DragObserver)).GetComponent<Camera>().orthographic = true;
+			MenuWindow main = Window("MainMenu", MenuWindowType.NormalWindow, true);
+			MenuWindow options = Window("Options", MenuWindowType.NormalWindow, false);
+			MenuWindow popup = Window("RatePopup", MenuWindowType.PopupWindow, false);
+			new GameObject("BackButtonHandler", typeof(BackButtonHandler));
+			PlayerLoop.Frame();
+			MenuManager.Instance.OpenMenu("Options");
+			PlayerLoop.Seconds(1f);
+			MenuManager.Instance.OpenMenu("RatePopup");
+			PlayerLoop.Seconds(1f);
+
+			Back();
+			Assert.Null(MenuManager.Instance.CurrentPopupMenu);
+			Assert.Equal(MenuWindow.MenuState.Closed, popup.CurrentMenuState);
+			Assert.Same(options, MenuManager.Instance.CurrentMenu);
+
+			Back();
+			Assert.Same(main, MenuManager.Instance.CurrentMenu);
+			Assert.Equal(MenuWindow.MenuState.Closed, options.CurrentMenuState);
+
+			GameSettings.Instance.levelSettings.GameMode = GameMode.Template;
+			LevelAssets();
+			SceneManager.LoadScene("game_city");
+			PlayerLoop.Frame();
+			new GameObject("GUICamera", typeof(Camera), typeof(DragObserver)).GetComponent<Camera>().orthographic = true;
+			MenuWindow pause = Window("PauseMenu", MenuWindowType.PopupWindow, false);
+			new GameObject("BackButtonHandler", typeof(BackButtonHandler));
+			GameScene();
+			LoadToWaitingForPlayer();
+			PlayerInput.Instance.Throttle = 1f;
+			PlayerLoop.Frames(2);
+			Assert.Equal(GameState.Playing, Game.GameState);
+
+			Back();
+			Assert.Equal(MenuWindow.MenuState.Open, pause.CurrentMenuState);
+			Back();
+			Assert.Equal(MenuWindow.MenuState.Closed, pause.CurrentMenuState);
+			Assert.Empty(PlayerLoop.Exceptions);
+		}
+	}
+}
