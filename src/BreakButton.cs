@@ -20,6 +20,7 @@ public class BreakButton : MonoBehaviour
     // Use this for initialization
     void Start()
     {
+        instance = this;
         oc = GetComponent<ObserverCollider>();
         oc.TouchDown += HandleTouchDown;
         // The button starts hidden until Show is called.

@@ -26,6 +26,8 @@ public class CyclicController : MonoBehaviour {
 
 		inputControll[0].name = "CyclicUpDown";
 		inputControll[1].name = "CyclicLeftRight";
+		PlayerInput.Instance.RegisterControll(inputControll[0]);
+		PlayerInput.Instance.RegisterControll(inputControll[1]);
 
 	}
 

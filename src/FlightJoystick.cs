@@ -63,6 +63,11 @@ public class FlightJoystick : MonoBehaviour
     {
         oc.TouchDown -= HandleTouchDown;
         oc.TouchUp -= HandleTouchUp;
+        if (GameManager.Instance != null)
+        {
+            GameManager.Instance.VehicleLoaded -= HandleVehicleLoaded;
+            GameManager.Instance.GameFinished -= HandleGameFinished;
+        }
     }
     private void Start()
     {
@@ -78,6 +83,8 @@ public class FlightJoystick : MonoBehaviour
         oc.TouchDown += HandleTouchDown;
         oc.TouchUp += HandleTouchUp;
         FlightManager.Instance.InvertInput += HandleInvertInput;
+        GameManager.Instance.VehicleLoaded += HandleVehicleLoaded;
+        GameManager.Instance.GameFinished += HandleGameFinished;
 
         // Helper 0 takes the vertical value and helper 1 the horizontal value (see the end of
         // Update).

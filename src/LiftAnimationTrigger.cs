@@ -106,7 +106,7 @@ public class LiftAnimationTrigger : MonoBehaviour
         while (isActive)
         {
             boxCenter = myColliderTransform.position;
-            numberOfCollidersInTrigger = Physics.OverlapBoxNonAlloc(boxCenter, boxSize, results, transform.rotation, layerMask);
+            numberOfCollidersInTrigger = Physics.OverlapBoxNonAlloc(boxCenter, boxSize / 2, results, transform.rotation, layerMask);
             TriggerRightAnimation();
 
             yield return new WaitForSeconds(actualCheckInterval);

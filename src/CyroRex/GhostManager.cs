@@ -289,7 +289,7 @@ namespace CyroRex
         public byte[] LoadFromFile(string fileExtension)
         {
             GhostLevelElement ghostLevel = FindObjectOfType(typeof(GhostLevelElement)) as GhostLevelElement;
-            if (ghostLevel != null || loadGhostAssetOnStart)
+            if ((ghostLevel != null && ghostLevel.loadGhostFileFromResources) || loadGhostAssetOnStart)
             {
                 TextAsset file = Resources.Load("Ghosts/GhostsFiles/" + filename) as TextAsset;
                 if (file != null)

@@ -135,9 +135,8 @@ namespace PortCustoms
     {
       while (true)
       {
-        // The BoxCollider size is passed as half-extents, so the overlap region is twice the
-        // collider's size.
-        numberOfCollidersInTrigger = Physics.OverlapBoxNonAlloc(boxCenter, boxSize, results, transform.rotation, layerMask);
+        // The overlap query takes half-extents, so the region is the collider's own box.
+        numberOfCollidersInTrigger = Physics.OverlapBoxNonAlloc(boxCenter, boxSize / 2, results, transform.rotation, layerMask);
         TriggerRightAnimation();
         yield return new WaitForSeconds(waitFor);
       }

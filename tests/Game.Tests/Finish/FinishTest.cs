@@ -15,8 +15,8 @@ namespace Game.Tests.Finish
 {
 	/// <summary>
 	/// Base of the finishing, scoring and end-screen tests: an empty resources root (the levels a test
-	/// needs are registered), the game's static managers started afresh, and the scene a level is
-	/// played in: the game manager, end animation, crash handling, cameras and waypoint manager.
+	/// needs are registered) and the scene a level is played in: the game manager, end animation,
+	/// crash handling, cameras and waypoint manager.
 	/// </summary>
 	public abstract class FinishTest : EngineTest
 	{
@@ -34,9 +34,6 @@ namespace Game.Tests.Finish
 		{
 			resourcesRoot = Resources.RootPath;
 			Resources.RootPath = Path.Combine(DataPath, "Resources");
-			foreach (Type type in new[] { typeof(GameSettings), typeof(GameConfigDataManager), typeof(LevelDataManager), typeof(LevelScoreDataManager),
-				typeof(LevelSettingsModifierManager), typeof(MenuManager), typeof(CameraSettingsManager), typeof(IAP.StoreManager), typeof(PlacementManager) })
-				type.GetField("instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
 			foreach (string level in Levels) Resources.Register("Levels/Template/" + level, new TextAsset("") { name = level });
 
 			Settings.LevelSettings settings = GameSettings.Instance.levelSettings;
@@ -137,7 +134,11 @@ namespace Game.Tests.Finish
 				typeof(GameManager).GetProperty("FinishMonitor").SetValue(Game, finish);
 				finish.FinishGame += (Action)Delegate.CreateDelegate(typeof(Action), Game, "HandleFinishGame");
 			}
-			LevelDataManager.Instance.LastLoadedLevelData = new LevelData { Settings = new ParkingGame.Levels.LevelSettings { TargetTime = targetTime } };
+			LevelDataManager.Instance.LastLoadedLevelData = new LevelData
+			{
+				Settings = new ParkingGame.Levels.LevelSettings { TargetTime = targetTime },
+				Elements = new Dictionary<string, List<LevelElementSerializable>>()
+			};
 			Step("ResetStateParams");
 			PlayerLoop.Frame();
 			Step("OnVehicleLoaded");

@@ -25,7 +25,13 @@ namespace Game.Tests.Finish
 			Scene();
 			WaypointVisualPrefab();
 			Waypoint first = Element<Waypoint>("First", new Vector3(0f, 0f, 20f), Vector3.one * 4f, w => w.index = 0);
-			Waypoint second = Element<Waypoint>("Second", new Vector3(0f, 0f, 40f), Vector3.one * 4f, w => w.index = 1);
+			exSpriteFont label = new GameObject("Label", typeof(exSpriteFont)).GetComponent<exSpriteFont>();
+			LabeledWaypoint second = Element<LabeledWaypoint>("Second", new Vector3(0f, 0f, 40f), Vector3.one * 4f, w =>
+			{
+				w.index = 1;
+				w.message = LabeledWaypoint.Message.Message2;
+				w.font = label;
+			});
 			EnterZoneFinish zone = Element<EnterZoneFinish>("Finish", new Vector3(0f, 0f, 60f), new Vector3(6f, 2f, 8f));
 			List<string> visits = new List<string>();
 			int allVisited = 0;
@@ -38,6 +44,8 @@ namespace Game.Tests.Finish
 			Assert.Same(first, WaypointManager.Instance.ActiveWaypoint);
 			Assert.True(first.waypointVisualInstance.Enabled);
 			Assert.False(second.waypointVisualInstance.Enabled);
+			Assert.Equal("Msg 2", label.text);
+			Assert.False(label.gameObject.activeSelf);
 
 			Enter(second);
 			Enter(zone);
@@ -46,6 +54,8 @@ namespace Game.Tests.Finish
 			Assert.Equal(GameState.Playing, Game.GameState);
 
 			Enter(first);
+			Assert.True(label.gameObject.activeSelf);
+			Assert.Equal(1f, label.topColor.a);
 			Enter(second);
 			Assert.Equal(new[] { "First:True", "Second:True" }, visits);
 			Assert.Equal(1, allVisited);

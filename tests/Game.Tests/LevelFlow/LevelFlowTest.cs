@@ -33,6 +33,15 @@ namespace Game.Tests.LevelFlow
 		/// </summary>
 		protected static void FreshStart()
 		{
+			ForgetStatics();
+			DevicePerformance.Instance.InitPerformance();
+			PlayerInput.Instance.UseRemote = true;
+			PlayerInput.Instance.Throttle = 0f;
+			PlayerInput.Instance.Brakes = 0f;
+		}
+
+		static void ForgetStatics()
+		{
 			foreach (Type type in typeof(GameManager).Assembly.GetTypes())
 			{
 				if (type.IsGenericTypeDefinition) continue;
@@ -44,10 +53,6 @@ namespace Game.Tests.LevelFlow
 				}
 			}
 			typeof(IOUtils).GetField("dataPath", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
-			DevicePerformance.Instance.InitPerformance();
-			PlayerInput.Instance.UseRemote = true;
-			PlayerInput.Instance.Throttle = 0f;
-			PlayerInput.Instance.Brakes = 0f;
 		}
 
 		/// <summary>A game manager that loads no level: the level objects under test are the scene's own.</summary>
@@ -74,6 +79,7 @@ namespace Game.Tests.LevelFlow
 		{
 			Resources.RootPath = shippedResources;
 			base.Dispose();
+			ForgetStatics();
 		}
 
 		/// <summary>The shipped resources with level01 changed as the level editor would save it.</summary>

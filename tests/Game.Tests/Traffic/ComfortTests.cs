@@ -1,6 +1,7 @@
 using ParkingGame.Gameplay;
 using ParkingGame.Scoring;
 using ParkingGame.Traffic_v2;
+using ParkingGame.Waypoints;
 using UnityEngine;
 using Xunit;
 
@@ -16,7 +17,7 @@ namespace Game.Tests.Traffic
 		/// A 50 km/h road north to a crossing with lights at z 110 (exits east and north), the GPS, the
 		/// comfort score and the HUD messages; the player on the road, belted with lights on.
 		/// </summary>
-		void Level(float lightsTime, float startPoints)
+		void Level(float lightsTime, float startPoints, System.Action scene = null)
 		{
 			GameObject cam = new GameObject("GUICamera", typeof(Camera), typeof(DragObserver));
 			cam.GetComponent<Camera>().orthographic = true;
@@ -46,6 +47,7 @@ namespace Game.Tests.Traffic
 				c.objectsToDisableOnCutScene = new GameObject[0];
 				c.startPoints = startPoints;
 			});
+			scene?.Invoke();
 			PlayerLoop.Frame();
 
 			player = LoadPlayer(new Vector3(0.5f, 0f, 10f));
@@ -114,6 +116,64 @@ namespace Game.Tests.Traffic
 
 			Assert.Equal(500f + change, comfort.currentPoints);
 			Assert.False(player.LeftBlinkers || player.RightBlinkers);
+		}
+
+		static BusStop Stop(string name, int index, Vector3 position)
+		{
+			return Add<BusStop>(name, b =>
+			{
+				BoxCollider box = b.gameObject.AddComponent<BoxCollider>();
+				box.size = new Vector3(4f, 2f, 8f);
+				box.isTrigger = true;
+				b.index = index;
+				b.CamPos = b.transform;
+				b.transform.position = position;
+			});
+		}
+
+		[Fact]
+		public void OpeningTheDoorsAtTheBusStopRunsTheCutSceneAndSendsTheBusOnToTheNextStop()
+		{
+			BusStop first = null, second = null;
+			GameObject hud = new GameObject("Hud");
+			Button doors = null;
+			Level(0f, 500f, () =>
+			{
+				GameObject carCamera = new GameObject("CarCamera");
+				new GameObject("Camera", typeof(Camera)).transform.parent = carCamera.transform;
+				carCamera.AddComponent<CarCameras>();
+				ParkingGame.Cameras.CameraSettingsManager.Instance.RegisterCabinCam(new GameObject("CabCamera", typeof(Camera)).GetComponent<Camera>());
+				GameObject visual = new GameObject("waypoint", typeof(WaypointVisual), typeof(MeshRenderer));
+				visual.transform.SetParent(Prefabs.transform, false);
+				Resources.Register("Prefabs/Particles/waypoint", visual);
+				Add<WaypointManager>("WaypointManager");
+				first = Stop("FirstStop", 0, new Vector3(5f, 0f, 40f));
+				second = Stop("SecondStop", 1, new Vector3(5f, 0f, 80f));
+				doors = Add<Button>("ChangeDoorButton", b => b.gameObject.AddComponent<BoxCollider>());
+				doors.gameObject.AddComponent<ChangeDoorCommand>();
+			});
+			comfort.objectsToDisableOnCutScene = new[] { hud };
+			Assert.False(doors.gameObject.activeSelf);
+			Assert.Same(first, WaypointManager.Instance.ActiveWaypoint);
+
+			player.transform.position = first.transform.position;
+			first.SendMessage("OnTriggerEnter", player.GetComponent<Collider>());
+			Assert.True(doors.gameObject.activeSelf);
+
+			doors.SendMessage("HandleButtonUp", doors);
+			PlayerLoop.Frame();
+			Assert.Equal(540f, comfort.currentPoints);
+			Assert.False(hud.activeSelf);
+			Assert.False(doors.gameObject.activeSelf);
+			Assert.True(first.IsVisited);
+			Assert.Same(second, WaypointManager.Instance.ActiveWaypoint);
+
+			Game.ElapsedTime = 10f;
+			PlayerLoop.Seconds(6.5f);
+			Assert.True(hud.activeSelf);
+			Assert.True(doors.gameObject.activeSelf);
+			Assert.Equal(70f, comfort.NextBusStopTime);
+			Assert.Equal(GameState.Playing, Game.GameState);
 		}
 	}
 }
