@@ -56,8 +56,11 @@ namespace UnityEngine
 			return condition();
 		}
 
+		static bool inFrame;
+
 		public static void Frame()
 		{
+			inFrame = true;
 			Time.unscaledDeltaTime = FrameStep;
 			Time.frameDelta = Mathf.Min(FrameStep, Time.maximumDeltaTime) * Time.timeScale;
 			Time.time += Time.frameDelta;
@@ -102,6 +105,7 @@ namespace UnityEngine
 			RunCoroutines(c => c.Waiting is WaitForEndOfFrame);
 			RunDestroys();
 			Time.frameCount++;
+			inFrame = false;
 		}
 
 		static bool Runs(MonoBehaviour b)
@@ -206,7 +210,7 @@ namespace UnityEngine
 				}
 				object current = top.Current;
 				c.Waiting = current;
-				c.WakeFrame = Time.frameCount + 1;
+				c.WakeFrame = inFrame ? Time.frameCount + 1 : Time.frameCount;
 				if (current is WaitForSeconds seconds)
 				{
 					c.WakeTime = Time.time + seconds.Seconds;
@@ -283,6 +287,7 @@ namespace UnityEngine
 			Exceptions.Clear();
 			Time.time = Time.unscaledTime = Time.realtimeSinceStartup = Time.fixedTime = Time.levelLoadTime = 0f;
 			Time.frameCount = 0;
+			inFrame = false;
 			Time.timeScale = 1f;
 			Time.fixedDeltaTime = 0.02f;
 			Input.ResetState();
