@@ -89,6 +89,8 @@ public class ApplicationInitialization : MonoBehaviour {
 		GameStateAgent.Init();
 
         ControllerMenuSupportAgent.Init();
+
+		Performance.DevicePerformance.Instance.InitPerformance();
 	}
 	
 	void LeaveLoadingScene(){

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using ParkingGame.GameConfiguration;
 using ParkingGame.Gameplay;
 using ParkingGame.Scoring;
 using Settings;
@@ -130,7 +131,7 @@ namespace Game.Tests.Finish
 		[InlineData(3, 50f, 3, 0)]
 		public void CoinsArePaidOnlyForNewlyEarnedStars(int savedStars, float seconds, int stars, int coins)
 		{
-			GameConfigDataManager().TimeSettings.TimeLimitMultiplier = 2f;
+			GameConfigDataManager.Instance.Config.TimeSettings.TimeLimitMultiplier = 2f;
 			ModeConfig(100);
 			List<LevelScoreData> scores = LevelScoreDataManager.Instance.LoadModeScores(GameMode.Template, GameDifficulty.Normal, VehicleType.Car0);
 			scores[1] = new LevelScoreData { LevelState = LevelState.Unlocked, StarCount = savedStars, ScoreBest = 100 };
@@ -148,11 +149,6 @@ namespace Game.Tests.Finish
 			Assert.Equal(stars, Game.Score.StarCount);
 			Assert.Equal(coins, PlayerPrefs.GetInt(Gemm.totalCoins));
 			Assert.Equal(new[] { coins }, rewards);
-		}
-
-		static ParkingGame.GameConfiguration.GameConfig GameConfigDataManager()
-		{
-			return ParkingGame.GameConfiguration.GameConfigDataManager.Instance.Config;
 		}
 
 		[Fact]
