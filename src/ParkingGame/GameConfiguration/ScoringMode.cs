@@ -1,5 +1,6 @@
 namespace ParkingGame.GameConfiguration {
 	public enum ScoringMode {
+		Time,
 		ReversedTime,
 		Drift,
 		Comfort

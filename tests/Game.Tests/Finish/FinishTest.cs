@@ -44,6 +44,7 @@ namespace Game.Tests.Finish
 			settings.GameplayType = GameplayType.SinglePlayer;
 			GameConfig config = GameConfigDataManager.Instance.Config;
 			config.EndGameAtCrash = true;
+			config.ScoringMode = ScoringMode.ReversedTime;
 			config.TimeSettings.TimeFlow = TimeFlow.Decrease;
 			config.TimeSettings.TimeoutBehaviour = TimeoutBehaviour.EndGame;
 			PlayerInput.Instance.UseRemote = false;
