@@ -128,7 +128,7 @@ namespace UnityEngine
 			GameObject clone = CopyTree(sourceGo, map);
 			clone.name = sourceGo.name + "(Clone)";
 			foreach (KeyValuePair<object, object> pair in map)
-				if (pair.Key is Component src) CopyFields(src, (Component)pair.Value, map);
+				if (pair.Key is Component src && !(src is Transform)) CopyFields(src, (Component)pair.Value, map);
 			Transform t = clone.transform;
 			if (parent != null)
 			{
