@@ -60,6 +60,7 @@ namespace PluginAgents
         private void LoadFirstLevelImmediate()
         {
             WasDirectLaunchExecuted = true;
+            CoroutineHost.HostCoroutine(WaitAndLoadLevel());
         }
 
         private IEnumerator WaitAndLoadLevel()

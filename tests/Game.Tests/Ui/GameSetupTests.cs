@@ -110,6 +110,8 @@ namespace Game.Tests.Ui
 			GameSettings.Instance.levelSettings.GameModeChanged += onMode;
 			try
 			{
+				global::Garage.GarageConfigDataManager.Instance.Config.CurrentVehicleType = VehicleType.Car0;
+				ParkingGame.GameConfiguration.GameConfigDataManager.Instance.Config.ModeConfigs[GameMode.Template].LevelsConfig["level01"].VehicleType = VehicleType.Car0;
 				PlayerLoop.Frame();
 				Tap(Vector3.zero);
 			}
@@ -120,6 +122,10 @@ namespace Game.Tests.Ui
 
 			Assert.Equal(1, changes);
 			Assert.True(PluginAgents.CustomPluginAgent.WasDirectLaunchExecuted);
+			PlayerLoop.Frames(3);
+			Assert.Equal("level01", GameSettings.Instance.levelSettings.LevelName);
+			Assert.True(UnitySceneManager.CurrentSceneEquals(UnitySceneManager.GameSceneName));
+			Assert.Empty(PlayerLoop.Exceptions);
 		}
 
 		[Theory]

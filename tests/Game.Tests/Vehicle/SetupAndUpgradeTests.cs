@@ -35,6 +35,19 @@ namespace Game.Tests.VehicleControls
 		}
 
 		[Fact]
+		public void SettingsLoaderHandsTheCarSetupToThePhysicsAndLeavesNoLoaderOnTheCar()
+		{
+			Manager();
+			Car car = MakeCar(Vector3.zero);
+			new GameObject("SettingsLoader", typeof(SettingsLoader));
+			SettingsLoader.LoadCar("", null);
+			SettingsLoader.LoadCar("car setup", "trailer setup");
+
+			Assert.Equal(new[] { "car setup" }, Setup.LoadedSetups);
+			Assert.Null(car.GetComponent<Setup>());
+		}
+
+		[Fact]
 		public void UpgradeLevelsRaiseTheCarsPhysicsValues()
 		{
 			Car car = MakeCar(Vector3.zero, go => go.GetComponent<Axles>().otherAxles = new[] { new Axle() });
