@@ -197,6 +197,13 @@ namespace ParkingGame.Scoring
             // With this at zero, a crash before ElapsedTime reaches nextPenalityTimeForCrash is
             // not penalised.
             _lastCrashTime = 0f;
+
+            GameStateRecording.ComfortStateRecorder recorder = GetComponent<GameStateRecording.ComfortStateRecorder>();
+            if (recorder != null && recorder.ObjectState != null)
+            {
+                recorder.RestartClear();
+                recorder.InitVariables();
+            }
         }
 
         private void OnVehicleCrashed(Collision collision)

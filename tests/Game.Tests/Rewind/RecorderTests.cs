@@ -202,6 +202,33 @@ namespace Game.Tests.Rewind
 		}
 
 		[Fact]
+		public void ComfortPointsRewoundAfterARestartComeFromTheNewAttemptOnly()
+		{
+			Scene();
+			Func<string> state = null;
+			Action change = null;
+			Game.VehicleLoaded += () =>
+			{
+				if (state == null) state = LevelObject("comfort points", out change);
+			};
+			LoadAndStart();
+			PlayerLoop.Seconds(1f);
+			change();
+			PlayerLoop.Seconds(1f);
+			string changed = state();
+
+			Game.RestartLevel();
+			LoadAndStart();
+			string fresh = state();
+			Assert.NotEqual(changed, fresh);
+			PlayerLoop.Seconds(2.5f);
+			Recorder.StartRewind();
+			Recorder.SetTime(0.5f);
+			Assert.Equal(fresh, state());
+			Assert.Empty(PlayerLoop.Exceptions);
+		}
+
+		[Fact]
 		public void AGateIsPosedFromItsOpenAndCloseTriggersWhenRewound()
 		{
 			Scene();
