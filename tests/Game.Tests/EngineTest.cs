@@ -23,7 +23,7 @@ namespace Game.Tests
 		protected EngineTest()
 		{
 			PlayerLoop.Reset();
-			foreach (Action restore in restoreStatics) restore();
+			RestoreStatics();
 			Resources.Clear();
 			DataPath = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
 			Application.persistentDataPath = DataPath;
@@ -41,6 +41,12 @@ namespace Game.Tests
 			catch (IOException)
 			{
 			}
+		}
+
+		/// <summary>The game's and plugins' static state as a new process has it.</summary>
+		protected static void RestoreStatics()
+		{
+			foreach (Action restore in restoreStatics) restore();
 		}
 
 		/// <summary>

@@ -33,26 +33,11 @@ namespace Game.Tests.LevelFlow
 		/// </summary>
 		protected static void FreshStart()
 		{
-			ForgetStatics();
+			RestoreStatics();
 			DevicePerformance.Instance.InitPerformance();
 			PlayerInput.Instance.UseRemote = true;
 			PlayerInput.Instance.Throttle = 0f;
 			PlayerInput.Instance.Brakes = 0f;
-		}
-
-		static void ForgetStatics()
-		{
-			foreach (Type type in typeof(GameManager).Assembly.GetTypes())
-			{
-				if (type.IsGenericTypeDefinition) continue;
-				foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
-				{
-					if (field.IsInitOnly || field.IsLiteral) continue;
-					bool singleton = (field.Name == "instance" || field.Name == "_instance") && !field.FieldType.IsValueType;
-					if (singleton || typeof(Delegate).IsAssignableFrom(field.FieldType)) field.SetValue(null, null);
-				}
-			}
-			typeof(IOUtils).GetField("dataPath", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
 		}
 
 		/// <summary>A game manager that loads no level: the level objects under test are the scene's own.</summary>
@@ -79,7 +64,6 @@ namespace Game.Tests.LevelFlow
 		{
 			Resources.RootPath = shippedResources;
 			base.Dispose();
-			ForgetStatics();
 		}
 
 		/// <summary>The shipped resources with level01 changed as the level editor would save it.</summary>

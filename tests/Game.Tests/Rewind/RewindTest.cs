@@ -26,17 +26,6 @@ namespace Game.Tests.Rewind
 
 		protected RewindTest()
 		{
-			foreach (Type type in typeof(GameManager).Assembly.GetTypes())
-			{
-				if (type.IsGenericTypeDefinition) continue;
-				foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
-				{
-					if (field.IsInitOnly || field.IsLiteral) continue;
-					bool singleton = (field.Name == "instance" || field.Name == "_instance") && !field.FieldType.IsValueType;
-					if (singleton || typeof(Delegate).IsAssignableFrom(field.FieldType)) field.SetValue(null, null);
-				}
-			}
-			typeof(IOUtils).GetField("dataPath", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
 			DevicePerformance.Instance.InitPerformance();
 			PlayerInput.Instance.UseRemote = true;
 			PlayerInput.Instance.Throttle = 0f;
