@@ -117,6 +117,32 @@ namespace Game.Tests
 			};
 		}
 
+		/// <summary>A menu window as the scene holds it (a collider, its bounds, placement data), registered under its name.</summary>
+		protected static MenuWindow Window(string name, MenuWindowType type = MenuWindowType.NormalWindow, bool isDefault = false)
+		{
+			GameObject go = new GameObject(name);
+			go.SetActive(false);
+			go.AddComponent<BoxCollider>();
+			go.AddComponent<BoundsObject>().boundsMode = BoundsObject.BoundsCalculation.MainCollider;
+			MenuWindow window = go.AddComponent<MenuWindow>();
+			window.defaultPlacementData = new MenuWindow.WindowPlacementData();
+			window.windowType = type;
+			window.isDefault = isDefault;
+			go.SetActive(true);
+			return window;
+		}
+
+		/// <summary>One finger at the world point, seen through the camera, in the given phase for one frame; it stays down until it ends.</summary>
+		protected static void Touch(Camera camera, Vector3 world, TouchPhase phase, int finger = 0)
+		{
+			Vector3 p = camera.WorldToScreenPoint(world);
+			Vector2 screen = new Vector2(p.x, p.y);
+			Input.SetTouches(new Touch { fingerId = finger, position = screen, phase = phase });
+			PlayerLoop.Frame();
+			if (phase == TouchPhase.Ended || phase == TouchPhase.Canceled) Input.SetTouches();
+			else Input.SetTouches(new Touch { fingerId = finger, position = screen, phase = TouchPhase.Stationary });
+		}
+
 		/// <summary>A GameObject with the given components, awake as if the scene held it.</summary>
 		protected static GameObject Make(string name, params Type[] components)
 		{

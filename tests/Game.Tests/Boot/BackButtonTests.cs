@@ -9,18 +9,6 @@ namespace Game.Tests.Boot
 {
 	public class BackButtonTests : LevelFlowTest
 	{
-		static MenuWindow Window(string name, MenuWindowType type, bool isDefault)
-		{
-			GameObject go = new GameObject(name);
-			go.SetActive(false);
-			go.AddComponent<BoxCollider>();
-			MenuWindow window = go.AddComponent<MenuWindow>();
-			window.defaultPlacementData = new MenuWindow.WindowPlacementData();
-			window.windowType = type;
-			window.isDefault = isDefault;
-			go.SetActive(true);
-			return window;
-		}
 
 		static void Back()
 		{

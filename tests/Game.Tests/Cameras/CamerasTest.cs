@@ -98,12 +98,7 @@ namespace Game.Tests.Cameras
 
 		protected void Touch(Vector3 world, TouchPhase phase, int finger = 0)
 		{
-			Vector3 p = Gui.WorldToScreenPoint(world);
-			Vector2 screen = new Vector2(p.x, p.y);
-			Input.SetTouches(new Touch { fingerId = finger, position = screen, phase = phase });
-			PlayerLoop.Frame();
-			if (phase == TouchPhase.Ended || phase == TouchPhase.Canceled) Input.SetTouches();
-			else Input.SetTouches(new Touch { fingerId = finger, position = screen, phase = TouchPhase.Stationary });
+			Touch(Gui, world, phase, finger);
 		}
 
 		protected void Tap(GameObject control)

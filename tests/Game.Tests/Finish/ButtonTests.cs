@@ -25,7 +25,7 @@ namespace Game.Tests.Finish
 		void FinishedWith(System.Action buttons)
 		{
 			Scene();
-			Menu("Loading");
+			Window("Loading");
 			buttons();
 			Play(60f, Vector3.zero);
 			Game.ElapsedTime = 30f;

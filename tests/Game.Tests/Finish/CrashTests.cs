@@ -22,7 +22,7 @@ namespace Game.Tests.Finish
 		public void CrashOpensTheCrashMenuAndContinuingAddsTheTimeBonusAndProtection()
 		{
 			Scene();
-			Menu(CrashMenu);
+			Window(CrashMenu);
 			List<float> protection = new List<float>();
 			CrashHandling.Instance.InvulnerabilityStarted += seconds => protection.Add(seconds);
 			Play(60f, Vector3.zero);
@@ -59,7 +59,7 @@ namespace Game.Tests.Finish
 		public void TheCrashMenuIsOfferedEveryRemoteIntervalCrashesOtherwiseTheGameEnds(string interval, bool[] offered)
 		{
 			Scene();
-			Menu(CrashMenu);
+			Window(CrashMenu);
 			PluginManager.Instance.RemoteParameters[RemoteParamName.CRASH_AD_POPUP_INTERVAL.ToString()] = interval;
 			List<CrashHandling.CrashHandlingResult> results = new List<CrashHandling.CrashHandlingResult>();
 			CrashHandling.Instance.ShouldGameEnd += r => results.Add(r);
@@ -92,7 +92,7 @@ namespace Game.Tests.Finish
 		{
 			GameConfigDataManager.Instance.Config.EndGameAtCrash = endGameAtCrash;
 			Scene();
-			Menu(CrashMenu);
+			Window(CrashMenu);
 			List<CrashHandling.CrashHandlingResult> results = new List<CrashHandling.CrashHandlingResult>();
 			CrashHandling.Instance.ShouldGameEnd += r => results.Add(r);
 			Play(60f, Vector3.zero);

@@ -238,18 +238,6 @@ namespace Game.Tests.Finish
 			return command;
 		}
 
-		protected static GameObject Menu(string name)
-		{
-			GameObject go = new GameObject(name);
-			go.SetActive(false);
-			go.AddComponent<BoxCollider>();
-			go.AddComponent<BoundsObject>().boundsMode = BoundsObject.BoundsCalculation.MainCollider;
-			MenuWindow window = go.AddComponent<MenuWindow>();
-			window.defaultPlacementData = new MenuWindow.WindowPlacementData();
-			window.windowType = MenuWindowType.NormalWindow;
-			go.SetActive(true);
-			return go;
-		}
 
 		protected static bool IsOpen(string menu)
 		{

@@ -29,16 +29,6 @@ namespace Game.Tests.Garage
 			PlayerPrefs.Reload();
 		}
 
-		/// <summary>A menu window as the scene holds it: a collider and its placement data.</summary>
-		protected static MenuWindow Menu(string name)
-		{
-			GameObject go = Inactive(name, typeof(BoxCollider), typeof(MenuWindow));
-			MenuWindow menu = go.GetComponent<MenuWindow>();
-			menu.defaultPlacementData = new MenuWindow.WindowPlacementData();
-			go.SetActive(true);
-			return menu;
-		}
-
 		static void SetStatic(Type type, string field, object value)
 		{
 			type.GetField(field, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, value);

@@ -26,8 +26,8 @@ namespace Game.Tests.Garage
 			DragObserver.Instance.CarName = new[] { "Truck", "Van", "Lorry" };
 			DragObserver.Instance.lockImage = new[] { new GameObject("Lock0"), new GameObject("Lock1"), new GameObject("Lock2") };
 			new GameObject("GarageCamera");
-			Menu("Garage");
-			Menu("Levels");
+			Window("Garage");
+			Window("Levels");
 
 			next = Touchable("Next", new Vector3(4f, -3f, 0f), Vector3.one, typeof(ObserverCollider), typeof(Button));
 			previous = Touchable("Previous", new Vector3(-4f, -3f, 0f), Vector3.one, typeof(ObserverCollider), typeof(Button));

@@ -41,7 +41,7 @@ namespace Game.Tests.Garage
 		public void StarsEarnedInLevelsUnlockTheItemAndOpenItsMenu()
 		{
 			GuiCamera();
-			MenuWindow congratulations = Menu("StarUnlockCongratulations");
+			MenuWindow congratulations = Window("StarUnlockCongratulations");
 			Make("StarUnlock", typeof(OpenMenuOnStarUnlock)).GetComponent<OpenMenuOnStarUnlock>().itemID = IAPItemID.iap_level_Kids;
 			GameObject mode = Inactive("KidsMode", typeof(ShowElementWithIAPAndStars), typeof(StarOrIAPCondition));
 			mode.GetComponent<ShowElementWithIAPAndStars>().itemID = IAPItemID.iap_level_Kids;

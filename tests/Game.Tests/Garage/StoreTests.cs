@@ -75,8 +75,8 @@ namespace Game.Tests.Garage
 		{
 			GuiCamera();
 			StoreManager.Instance.SetCurrencyCount(100);
-			MenuWindow enough = Menu(CurrencyMenus.CommonEnoughCurrencyMenuName);
-			MenuWindow notEnough = Menu(CurrencyMenus.CommonNotEnoughCurrencyMenuName);
+			MenuWindow enough = Window(CurrencyMenus.CommonEnoughCurrencyMenuName);
+			MenuWindow notEnough = Window(CurrencyMenus.CommonNotEnoughCurrencyMenuName);
 			Label cost = CountLabel("Cost");
 			cost.gameObject.SetActive(true);
 			GameObject buy = GatedButton(new Vector3(0f, 0f, -1f), typeof(CurrencyOnlyCondition));
@@ -124,8 +124,8 @@ namespace Game.Tests.Garage
 		{
 			GuiCamera();
 			StoreManager.Instance.SetCurrencyCount(100);
-			MenuWindow enough = Menu(CurrencyMenus.CommonEnoughCurrencyMenuName);
-			MenuWindow notEnough = Menu(CurrencyMenus.CommonNotEnoughCurrencyMenuName);
+			MenuWindow enough = Window(CurrencyMenus.CommonEnoughCurrencyMenuName);
+			MenuWindow notEnough = Window(CurrencyMenus.CommonNotEnoughCurrencyMenuName);
 			Label cost = CountLabel("Cost");
 			cost.gameObject.SetActive(true);
 			GameObject pack = GatedButton(new Vector3(0f, 0f, -1f), typeof(IAPCondition));

@@ -25,19 +25,6 @@ namespace Game.Tests.Platform
 			base.Dispose();
 		}
 
-		static MenuWindow Window(string name, bool isDefault)
-		{
-			GameObject go = new GameObject(name);
-			go.SetActive(false);
-			go.AddComponent<BoxCollider>();
-			go.AddComponent<BoundsObject>().boundsMode = BoundsObject.BoundsCalculation.MainCollider;
-			MenuWindow window = go.AddComponent<MenuWindow>();
-			window.defaultPlacementData = new MenuWindow.WindowPlacementData();
-			window.windowType = MenuWindowType.NormalWindow;
-			window.isDefault = isDefault;
-			go.SetActive(true);
-			return window;
-		}
 
 		/// <summary>The menu scene with its GUI camera and a main menu open.</summary>
 		static void MenuScene(params string[] otherMenus)
@@ -46,8 +33,8 @@ namespace Game.Tests.Platform
 			PlayerLoop.Frame();
 			GameObject cam = new GameObject("GUICamera", typeof(Camera), typeof(DragObserver));
 			cam.GetComponent<Camera>().orthographic = true;
-			Window("MainMenu", true);
-			foreach (string menu in otherMenus) Window(menu, false);
+			Window("MainMenu", isDefault: true);
+			foreach (string menu in otherMenus) Window(menu);
 			PlayerLoop.Frame();
 		}
 
@@ -100,9 +87,9 @@ namespace Game.Tests.Platform
 			PlayerLoop.Frame();
 			GameSettings.Instance.levelSettings.GameMode = GameMode.Template;
 			new GameObject("GUICamera", typeof(Camera), typeof(DragObserver)).GetComponent<Camera>().orthographic = true;
-			MenuWindow end = Window("EndGameMenu", false);
+			MenuWindow end = Window("EndGameMenu");
 			end.windowType = MenuWindowType.PopupWindow;
-			MenuWindow rate = Window("RatePopup", false);
+			MenuWindow rate = Window("RatePopup");
 			rate.windowType = MenuWindowType.PopupWindow;
 			GameObject gameObject = new GameObject("GameManager");
 			gameObject.SetActive(false);

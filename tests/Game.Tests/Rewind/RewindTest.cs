@@ -150,12 +150,7 @@ namespace Game.Tests.Rewind
 
 		protected void Touch(Vector3 world, TouchPhase phase)
 		{
-			Vector3 p = Gui.WorldToScreenPoint(world);
-			Vector2 screen = new Vector2(p.x, p.y);
-			Input.SetTouches(new Touch { fingerId = 0, position = screen, phase = phase });
-			PlayerLoop.Frame();
-			if (phase == TouchPhase.Ended) Input.SetTouches();
-			else Input.SetTouches(new Touch { fingerId = 0, position = screen, phase = TouchPhase.Stationary });
+			Touch(Gui, world, phase);
 		}
 
 		protected void Tap(GameObject control)
@@ -169,20 +164,6 @@ namespace Game.Tests.Rewind
 			Touch(from, TouchPhase.Began);
 			for (int i = 1; i <= 4; i++) Touch(Vector3.Lerp(from, to, i / 4f), TouchPhase.Moved);
 			Touch(to, TouchPhase.Ended);
-		}
-
-		/// <summary>A menu window of the scene, registered under its name.</summary>
-		protected static MenuWindow Menu(string name)
-		{
-			GameObject go = new GameObject(name);
-			go.SetActive(false);
-			go.AddComponent<BoxCollider>();
-			go.AddComponent<BoundsObject>().boundsMode = BoundsObject.BoundsCalculation.MainCollider;
-			MenuWindow window = go.AddComponent<MenuWindow>();
-			window.defaultPlacementData = new MenuWindow.WindowPlacementData();
-			window.windowType = MenuWindowType.NormalWindow;
-			go.SetActive(true);
-			return window;
 		}
 
 		protected static bool IsOpen(MenuWindow window)

@@ -14,7 +14,7 @@ namespace Game.Tests.Rewind
 		public void RewindButtonSliderAndPlayButtonTakeTheLevelBackToTheChosenMomentAndPlayOnFromThere()
 		{
 			Scene();
-			MenuWindow menu = Menu("TimeRewind");
+			MenuWindow menu = Window("TimeRewind");
 			Add<RewindMenuController>("RewindMenu");
 			GameObject hud = new GameObject("RewindHud", typeof(ShowElementWithGameRecorderState));
 			hud.GetComponent<ShowElementWithGameRecorderState>().stateEnabled = RecorderState.Rewinding;

@@ -118,12 +118,7 @@ namespace Game.Tests.SideModes
 		/// <summary>One finger at the GUI's world point in the given phase for one frame; it stays down until it ends.</summary>
 		protected void Touch(Vector3 world, TouchPhase phase, int finger = 0)
 		{
-			Vector3 p = Gui.WorldToScreenPoint(world);
-			Vector2 screen = new Vector2(p.x, p.y);
-			Input.SetTouches(new Touch { fingerId = finger, position = screen, phase = phase });
-			PlayerLoop.Frame();
-			if (phase == TouchPhase.Ended || phase == TouchPhase.Canceled) Input.SetTouches();
-			else Input.SetTouches(new Touch { fingerId = finger, position = screen, phase = TouchPhase.Stationary });
+			Touch(Gui, world, phase, finger);
 		}
 
 		protected void Tap(Vector3 world)

@@ -47,11 +47,9 @@ namespace Game.Tests.Ui
 		/// <summary>One finger in the given phase for one frame.</summary>
 		protected void Touch(Vector3 world, TouchPhase phase, int finger = 0)
 		{
-			Input.SetTouches(new Touch { fingerId = finger, position = ScreenPoint(world), phase = phase });
-			PlayerLoop.Frame();
-			if (phase == TouchPhase.Ended || phase == TouchPhase.Canceled) Input.SetTouches();
-			else Input.SetTouches(new Touch { fingerId = finger, position = ScreenPoint(world), phase = TouchPhase.Stationary });
+			Touch(Cam, world, phase, finger);
 		}
+
 
 		protected void Tap(Vector3 world)
 		{

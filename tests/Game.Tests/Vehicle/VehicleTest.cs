@@ -124,26 +124,7 @@ namespace Game.Tests.VehicleControls
 		/// <summary>One finger at the world point in the given phase for one frame; it stays down until it ends.</summary>
 		protected void Touch(Vector3 world, TouchPhase phase, int finger = 0)
 		{
-			Vector3 p = Cam.WorldToScreenPoint(world);
-			Vector2 screen = new Vector2(p.x, p.y);
-			Input.SetTouches(new Touch { fingerId = finger, position = screen, phase = phase });
-			PlayerLoop.Frame();
-			if (phase == TouchPhase.Ended || phase == TouchPhase.Canceled) Input.SetTouches();
-			else Input.SetTouches(new Touch { fingerId = finger, position = screen, phase = TouchPhase.Stationary });
-		}
-
-		/// <summary>A menu window as the scene holds it, closed until the menu manager opens it.</summary>
-		protected static MenuWindow Window(string name)
-		{
-			GameObject go = new GameObject(name);
-			go.SetActive(false);
-			go.AddComponent<BoxCollider>();
-			go.AddComponent<BoundsObject>().boundsMode = BoundsObject.BoundsCalculation.MainCollider;
-			MenuWindow window = go.AddComponent<MenuWindow>();
-			window.defaultPlacementData = new MenuWindow.WindowPlacementData();
-			window.windowType = MenuWindowType.NormalWindow;
-			go.SetActive(true);
-			return window;
+			Touch(Cam, world, phase, finger);
 		}
 
 		protected void Tap(Vector3 world)
