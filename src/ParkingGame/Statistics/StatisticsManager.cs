@@ -19,6 +19,7 @@ namespace ParkingGame.Statistics
         private static StatisticsManager instance;
 
         private string currentLevelKey;
+        private Vehicle measuredVehicle;
         private int consecutiveHits;
         private float lastHitTime = float.MinValue;
 
@@ -71,10 +72,11 @@ namespace ParkingGame.Statistics
         private void HandleVehicleLoaded()
         {
             Vehicle vehicle = GameManager.Instance.Vehicle;
-            if (vehicle == null)
+            if (vehicle == null || vehicle == measuredVehicle)
             {
                 return;
             }
+            measuredVehicle = vehicle;
             vehicle.VehicleCollision += HandleVehicleCollision;
             CoroutineHost.Instance.StartCoroutine(MeasureDistances(vehicle));
         }

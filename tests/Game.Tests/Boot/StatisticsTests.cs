@@ -21,6 +21,7 @@ namespace Game.Tests.Boot
 		public void AFinishedRunGoesToTheHistoryWithTheModeTotalsAndTheDistancesDriven()
 		{
 			PlayWithStatistics();
+			Step("OnVehicleLoaded");
 			for (int i = 0; i < 10; i++)
 			{
 				Car.transform.position += Car.transform.forward * 0.5f;
