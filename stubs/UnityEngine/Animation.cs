@@ -127,5 +127,5 @@ namespace UnityEngine
 		public float length { get; set; }
 	}
 
-	public enum WrapMode { Default = 0, Once = 1, Loop = 2 }
+	public enum WrapMode { Loop = 2 }
 }

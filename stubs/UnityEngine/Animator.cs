@@ -37,7 +37,6 @@ namespace UnityEngine
 		public void SetBool(string name, bool value) { bools[StringToHash(name)] = value; }
 		public bool GetBool(string name) { bool value; return bools.TryGetValue(StringToHash(name), out value) && value; }
 		public void SetFloat(string name, float value) { floats[StringToHash(name)] = value; }
-		public float GetFloat(string name) { float value; return floats.TryGetValue(StringToHash(name), out value) ? value : 0f; }
 		public void SetTrigger(string name) { triggers.Add(StringToHash(name)); }
 		public void SetTrigger(int id) { triggers.Add(id); }
 

@@ -27,19 +27,15 @@ namespace UnityEngine
 			}
 		}
 
-		public static string temporaryCachePath { get { return Path.GetTempPath(); } }
 		public static RuntimePlatform platform { get; set; } = RuntimePlatform.Android;
 		public static bool isEditor { get; set; }
 		public static bool isPlaying { get { return true; } }
-		public static bool isMobilePlatform { get { return platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer; } }
 		public static int targetFrameRate { get; set; } = -1;
 		public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
 		public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
 		public static string version { get; set; } = "1.0";
 		public static string bundleIdentifier { get; set; } = "";
 		public static string identifier { get { return bundleIdentifier; } }
-		public static string unityVersion { get { return "stand-in"; } }
-		public static string loadedLevelName { get { return SceneManagement.SceneManager.GetActiveScene().name; } }
 
 		/// <summary>URLs the game asked to open, in order.</summary>
 		public static readonly List<string> OpenedUrls = new List<string>();
@@ -58,8 +54,6 @@ namespace UnityEngine
 			Debug.Log("Application.Quit");
 		}
 
-		public static void LoadLevel(string name) { SceneManagement.SceneManager.LoadScene(name); }
-
 		public static void LoadLevelAdditive(string name) { SceneManagement.SceneManager.LoadScene(name, SceneManagement.LoadSceneMode.Additive); }
 
 		public static AsyncOperation LoadLevelAdditiveAsync(string name)
@@ -68,9 +62,9 @@ namespace UnityEngine
 		}
 	}
 
-	public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
+	public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11 }
 
-	public enum NetworkReachability { NotReachable = 0, ReachableViaCarrierDataNetwork = 1, ReachableViaLocalAreaNetwork = 2 }
+	public enum NetworkReachability { NotReachable = 0, ReachableViaLocalAreaNetwork = 2 }
 
-	public enum SystemLanguage { English = 10, Unknown = 42 }
+	public enum SystemLanguage { English = 10 }
 }

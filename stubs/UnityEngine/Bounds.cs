@@ -71,58 +71,6 @@ namespace UnityEngine
 				&& mn.z <= omx.z && mx.z >= omn.z;
 		}
 
-		public bool IntersectRay(Ray ray)
-		{
-			float distance;
-			return IntersectRay(ray, out distance);
-		}
-
-		public bool IntersectRay(Ray ray, out float distance)
-		{
-			Vector3 origin = ray.origin;
-			Vector3 direction = ray.direction;
-			Vector3 mn = min;
-			Vector3 mx = max;
-			float tMin = float.NegativeInfinity;
-			float tMax = float.PositiveInfinity;
-			for (int i = 0; i < 3; i++)
-			{
-				if (Math.Abs(direction[i]) < 1e-12f)
-				{
-					if (origin[i] < mn[i] || origin[i] > mx[i])
-					{
-						distance = 0f;
-						return false;
-					}
-				}
-				else
-				{
-					float t1 = (mn[i] - origin[i]) / direction[i];
-					float t2 = (mx[i] - origin[i]) / direction[i];
-					if (t1 > t2)
-					{
-						float t = t1;
-						t1 = t2;
-						t2 = t;
-					}
-					tMin = Math.Max(tMin, t1);
-					tMax = Math.Min(tMax, t2);
-					if (tMin > tMax)
-					{
-						distance = 0f;
-						return false;
-					}
-				}
-			}
-			if (tMax < 0f)
-			{
-				distance = 0f;
-				return false;
-			}
-			distance = tMin < 0f ? 0f : tMin;
-			return true;
-		}
-
 		public static bool operator ==(Bounds lhs, Bounds rhs)
 		{
 			return lhs.center == rhs.center && lhs.extents == rhs.extents;

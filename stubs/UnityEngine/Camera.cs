@@ -41,7 +41,6 @@ namespace UnityEngine
 
 		public bool orthographic { get { return orthographicFlag; } set { orthographicFlag = value; } }
 		public float orthographicSize { get { return orthographicHalfHeight; } set { orthographicHalfHeight = value; } }
-		public float fieldOfView { get { return fov; } set { fov = value; } }
 		public float nearClipPlane { get { return near; } set { near = value; } }
 		public float farClipPlane { get { return far; } set { far = value; } }
 		public int cullingMask { get; set; } = -1;

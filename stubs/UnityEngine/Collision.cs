@@ -16,7 +16,6 @@ namespace UnityEngine
 		public Collider collider { get; }
 		public Vector3 relativeVelocity { get; }
 		public GameObject gameObject { get { return collider == null ? null : collider.gameObject; } }
-		public Transform transform { get { return collider == null ? null : collider.transform; } }
 		public ContactPoint[] contacts { get { return (ContactPoint[])contactList.Clone(); } }
 	}
 

@@ -12,5 +12,5 @@ namespace UnityEngine
 		public EventType GetTypeForControl(int controlID) { return type; }
 	}
 
-	public enum EventType { MouseDown = 0, MouseUp = 1, Repaint = 7, Layout = 8 }
+	public enum EventType { MouseDown = 0, MouseUp = 1, Repaint = 7 }
 }

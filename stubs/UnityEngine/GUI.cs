@@ -49,5 +49,5 @@ namespace UnityEngine
 		public static int GetControlID(int hint, FocusType focus) { return nextControlId++; }
 	}
 
-	public enum FocusType { Keyboard = 1, Passive = 2 }
+	public enum FocusType { Passive = 2 }
 }

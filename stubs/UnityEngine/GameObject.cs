@@ -38,10 +38,7 @@ namespace UnityEngine
 		public GameObject gameObject { get { return this; } }
 		public string tag { get; set; } = "Untagged";
 		public int layer { get; set; }
-		public bool isStatic { get; set; }
 		public bool activeSelf { get { return activeSelfFlag; } }
-		public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
-		public SceneManagement.Scene scene { get { return new SceneManagement.Scene(sceneName); } }
 
 		public bool activeInHierarchy
 		{
@@ -174,9 +171,7 @@ namespace UnityEngine
 			return null;
 		}
 
-		public Component[] GetComponents(Type type) { return ToArray<Component>(Gather(type, false, false, 0)); }
 		public T[] GetComponents<T>() { return ToArray<T>(Gather(typeof(T), false, false, 0)); }
-		public void GetComponents<T>(List<T> results) { results.Clear(); results.AddRange(GetComponents<T>()); }
 
 		public Component GetComponentInChildren(Type type) { return GetComponentInChildren(type, false); }
 
@@ -188,8 +183,6 @@ namespace UnityEngine
 
 		public T GetComponentInChildren<T>() { return (T)(object)GetComponentInChildren(typeof(T), false); }
 		public T GetComponentInChildren<T>(bool includeInactive) { return (T)(object)GetComponentInChildren(typeof(T), includeInactive); }
-		public Component[] GetComponentsInChildren(Type type) { return ToArray<Component>(Gather(type, false, true, 0)); }
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive) { return ToArray<Component>(Gather(type, includeInactive, true, 0)); }
 		public T[] GetComponentsInChildren<T>() { return ToArray<T>(Gather(typeof(T), false, true, 0)); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive) { return ToArray<T>(Gather(typeof(T), includeInactive, true, 0)); }
 
@@ -205,14 +198,6 @@ namespace UnityEngine
 		}
 
 		public T GetComponentInParent<T>() { return (T)(object)GetComponentInParent(typeof(T)); }
-
-		public T[] GetComponentsInParent<T>(bool includeInactive = false)
-		{
-			List<Component> found = new List<Component>();
-			for (Transform t = ownTransform; t != null; t = t.parent)
-				if (includeInactive || t.gameObject.activeInHierarchy) found.AddRange(t.gameObject.GetComponents(typeof(T)));
-			return ToArray<T>(found);
-		}
 
 		List<Component> Gather(Type type, bool includeInactive, bool children, int limit)
 		{
@@ -249,31 +234,6 @@ namespace UnityEngine
 		{
 			if (!Deliver(methodName, value) && options == SendMessageOptions.RequireReceiver)
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
-		}
-
-		public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			bool received = false;
-			for (Transform t = ownTransform; t != null; t = t.parent) received |= t.gameObject.Deliver(methodName, value);
-			if (!received && options == SendMessageOptions.RequireReceiver) Debug.LogError("SendMessage " + methodName + " has no receiver!");
-		}
-
-		public void BroadcastMessage(string methodName) { BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-		public void BroadcastMessage(string methodName, object parameter) { BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver); }
-		public void BroadcastMessage(string methodName, SendMessageOptions options) { BroadcastMessage(methodName, null, options); }
-
-		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
-		{
-			if (!Broadcast(methodName, parameter) && options == SendMessageOptions.RequireReceiver)
-				Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
-		}
-
-		bool Broadcast(string methodName, object parameter)
-		{
-			if (!activeInHierarchy) return false;
-			bool received = Deliver(methodName, parameter);
-			foreach (Transform child in ownTransform.Children.ToArray()) received |= child.gameObject.Broadcast(methodName, parameter);
-			return received;
 		}
 
 		internal bool Deliver(string methodName, object value)

@@ -14,12 +14,10 @@ namespace UnityEngine
 
 		public static Vector3 mousePosition { get; set; }
 		public static Vector3 acceleration { get; set; }
-		public static bool multiTouchEnabled { get; set; } = true;
 		public static string[] JoystickNames { get; set; } = new string[0];
 
 		public static Touch[] touches { get { return (Touch[])touchList.Clone(); } }
 		public static int touchCount { get { return touchList.Length; } }
-		public static Touch GetTouch(int index) { return touchList[index]; }
 
 		/// <summary>Host: the touches that the screen reports from now on.</summary>
 		public static void SetTouches(params Touch[] current) { touchList = current ?? new Touch[0]; }
@@ -41,9 +39,7 @@ namespace UnityEngine
 		public static void SetAxis(string axisName, float value) { axes[axisName] = value; }
 
 		public static bool GetKey(KeyCode key) { return held.Contains(key); }
-		public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
 		public static bool GetKeyUp(KeyCode key) { return up.Contains(key); }
-		public static bool anyKey { get { return held.Count > 0 || mouseHeld[0] || mouseHeld[1] || mouseHeld[2]; } }
 		public static bool anyKeyDown { get { return down.Count > 0 || mouseDown[0] || mouseDown[1] || mouseDown[2]; } }
 		public static bool GetMouseButton(int button) { return mouseHeld[button]; }
 		public static bool GetMouseButtonDown(int button) { return mouseDown[button]; }
@@ -55,7 +51,6 @@ namespace UnityEngine
 			return axes.TryGetValue(axisName, out value) ? value : 0f;
 		}
 
-		public static float GetAxisRaw(string axisName) { return GetAxis(axisName); }
 		public static string[] GetJoystickNames() { return JoystickNames; }
 
 		internal static void BeginFrame()
@@ -104,9 +99,6 @@ namespace UnityEngine
 	{
 		public int fingerId { get; set; }
 		public Vector2 position { get; set; }
-		public Vector2 deltaPosition { get; set; }
-		public float deltaTime { get; set; }
-		public int tapCount { get; set; }
 		public TouchPhase phase { get; set; }
 	}
 
@@ -114,11 +106,10 @@ namespace UnityEngine
 
 	public enum KeyCode
 	{
-		None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
+		None = 0, Escape = 27,
 		UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276, Menu = 319,
-		Mouse0 = 323, Mouse1 = 324, Mouse2 = 325,
 		JoystickButton0 = 330, JoystickButton1 = 331, JoystickButton2 = 332, JoystickButton3 = 333, JoystickButton4 = 334,
-		JoystickButton5 = 335, JoystickButton6 = 336, JoystickButton7 = 337, JoystickButton8 = 338, JoystickButton9 = 339,
+		JoystickButton5 = 335, JoystickButton8 = 338, JoystickButton9 = 339,
 		JoystickButton10 = 340
 	}
 }

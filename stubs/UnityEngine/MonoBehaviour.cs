@@ -12,8 +12,6 @@ namespace UnityEngine
 		internal bool started;
 		bool enableRunning;
 
-		public bool useGUILayout { get; set; } = true;
-
 		internal void RunAwake()
 		{
 			if (awoken) return;
@@ -46,8 +44,6 @@ namespace UnityEngine
 			}
 			else RunDisable();
 		}
-
-		internal bool HasMessage(string name) { return FindMethod(GetType(), name) != null; }
 
 		internal bool Message(string name, object value, bool passValue)
 		{
@@ -100,16 +96,10 @@ namespace UnityEngine
 		}
 
 		public void StopCoroutine(IEnumerator routine) { PlayerLoop.StopCoroutines(this, c => c.Root == routine); }
-		public void StopCoroutine(Coroutine routine) { PlayerLoop.StopCoroutines(this, c => c == routine); }
 		public void StopCoroutine(string methodName) { PlayerLoop.StopCoroutines(this, c => c.MethodName == methodName); }
 		public void StopAllCoroutines() { PlayerLoop.StopCoroutines(this, c => true); }
 
-		public void Invoke(string methodName, float time) { PlayerLoop.Invoke(this, methodName, time, -1f); }
-		public void InvokeRepeating(string methodName, float time, float repeatRate) { PlayerLoop.Invoke(this, methodName, time, repeatRate); }
-		public void CancelInvoke() { PlayerLoop.CancelInvoke(this, null); }
-		public void CancelInvoke(string methodName) { PlayerLoop.CancelInvoke(this, methodName); }
-		public bool IsInvoking() { return PlayerLoop.IsInvoking(this, null); }
-		public bool IsInvoking(string methodName) { return PlayerLoop.IsInvoking(this, methodName); }
+		public void Invoke(string methodName, float time) { PlayerLoop.Invoke(this, methodName, time); }
 
 		public static void print(object message) { Debug.Log(message); }
 	}

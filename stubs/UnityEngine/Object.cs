@@ -16,8 +16,6 @@ namespace UnityEngine
 		public virtual string name { get { return objectName; } set { objectName = value; } }
 		public HideFlags hideFlags { get; set; }
 
-		public int GetInstanceID() { return instanceId; }
-
 		internal void NewInstanceId() { instanceId = nextInstanceId++; }
 
 		public override string ToString() { return name + " (" + GetType().FullName + ")"; }
@@ -60,15 +58,9 @@ namespace UnityEngine
 			if (go != null) go.transform.root.gameObject.keptOnLoad = true;
 		}
 
-		public static Object Instantiate(Object original) { return Cloner.Clone(original, null, null, null, false); }
-		public static Object Instantiate(Object original, Transform parent) { return Cloner.Clone(original, parent, null, null, false); }
-		public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) { return Cloner.Clone(original, parent, null, null, instantiateInWorldSpace); }
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Cloner.Clone(original, null, position, rotation, true); }
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) { return Cloner.Clone(original, parent, position, rotation, true); }
+		public static Object Instantiate(Object original) { return Cloner.Clone(original, null, null); }
+		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Cloner.Clone(original, position, rotation); }
 		public static T Instantiate<T>(T original) where T : Object { return (T)Instantiate((Object)original); }
-		public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Instantiate((Object)original, parent); }
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Instantiate((Object)original, position, rotation); }
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object { return (T)Instantiate((Object)original, position, rotation, parent); }
 
 		public static Object FindObjectOfType(Type type)
 		{
@@ -109,11 +101,11 @@ namespace UnityEngine
 	}
 
 	[Flags]
-	public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8, DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61 }
+	public enum HideFlags { HideInHierarchy = 1 }
 
 	static class Cloner
 	{
-		public static Object Clone(Object original, Transform parent, Vector3? position, Quaternion? rotation, bool worldSpace)
+		public static Object Clone(Object original, Vector3? position, Quaternion? rotation)
 		{
 			if (original == null) throw new ArgumentException("The Object you want to instantiate is null.");
 			GameObject sourceGo = original as GameObject ?? (original as Component)?.gameObject;
@@ -130,15 +122,6 @@ namespace UnityEngine
 			foreach (KeyValuePair<object, object> pair in map)
 				if (pair.Key is Component src && !(src is Transform)) CopyFields(src, (Component)pair.Value, map);
 			Transform t = clone.transform;
-			if (parent != null)
-			{
-				t.SetParent(parent, false);
-				if (worldSpace && !position.HasValue)
-				{
-					t.position = sourceGo.transform.position;
-					t.rotation = sourceGo.transform.rotation;
-				}
-			}
 			if (position.HasValue) t.position = position.Value;
 			if (rotation.HasValue) t.rotation = rotation.Value;
 			clone.RegisterTree();

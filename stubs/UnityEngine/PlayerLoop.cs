@@ -26,7 +26,6 @@ namespace UnityEngine
 			public MonoBehaviour Owner;
 			public string Method;
 			public float Due;
-			public float Repeat;
 		}
 
 		internal static void Register(MonoBehaviour behaviour) { behaviours.Add(behaviour); }
@@ -227,19 +226,9 @@ namespace UnityEngine
 			}
 		}
 
-		internal static void Invoke(MonoBehaviour owner, string method, float time, float repeat)
+		internal static void Invoke(MonoBehaviour owner, string method, float time)
 		{
-			invocations.Add(new Invocation { Owner = owner, Method = method, Due = Time.time + time, Repeat = repeat });
-		}
-
-		internal static void CancelInvoke(MonoBehaviour owner, string method)
-		{
-			invocations.RemoveAll(i => i.Owner == (object)owner && (method == null || i.Method == method));
-		}
-
-		internal static bool IsInvoking(MonoBehaviour owner, string method)
-		{
-			return invocations.Exists(i => i.Owner == (object)owner && (method == null || i.Method == method));
+			invocations.Add(new Invocation { Owner = owner, Method = method, Due = Time.time + time });
 		}
 
 		static void RunInvocations()
@@ -252,8 +241,7 @@ namespace UnityEngine
 					continue;
 				}
 				if (Time.time < i.Due - 0.00001f || !invocations.Contains(i)) continue;
-				if (i.Repeat > 0f) i.Due += i.Repeat;
-				else invocations.Remove(i);
+				invocations.Remove(i);
 				if (i.Owner.gameObject.activeInHierarchy) i.Owner.Message(i.Method, null, false);
 			}
 		}

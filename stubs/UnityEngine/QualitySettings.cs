@@ -9,7 +9,6 @@ namespace UnityEngine
 		public static string[] names { get { return (string[])levelNames.Clone(); } }
 		public static float lodBias { get; set; } = 1f;
 
-		public static int GetQualityLevel() { return level; }
 		public static void SetQualityLevel(int index) { level = Mathf.Clamp(index, 0, levelNames.Length - 1); }
 	}
 }

@@ -108,14 +108,6 @@ namespace UnityEngine
 
 		public static Object[] LoadAll(string path) { return LoadAll(path, typeof(Object)); }
 
-		public static T[] LoadAll<T>(string path) where T : Object
-		{
-			Object[] all = LoadAll(path, typeof(T));
-			T[] result = new T[all.Length];
-			for (int i = 0; i < all.Length; i++) result[i] = (T)all[i];
-			return result;
-		}
-
 		public static Object[] LoadAll(string path, Type systemTypeInstance)
 		{
 			path = Normalize(path);
@@ -142,16 +134,12 @@ namespace UnityEngine
 			return Object.FindObjectsOfTypeIncludingInactive(type);
 		}
 
-		public static T[] FindObjectsOfTypeAll<T>() where T : Object { return (T[])FindObjectsOfTypeAll(typeof(T)); }
-
 		public static AsyncOperation UnloadUnusedAssets()
 		{
 			AsyncOperation operation = new AsyncOperation();
 			operation.Complete();
 			return operation;
 		}
-
-		public static void UnloadAsset(Object assetToUnload) { }
 	}
 
 	public class TextAsset : Object

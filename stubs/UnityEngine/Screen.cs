@@ -5,7 +5,6 @@ namespace UnityEngine
 	{
 		public static int width { get; set; } = 1280;
 		public static int height { get; set; } = 720;
-		public static float dpi { get; set; } = 160f;
 		public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
 		public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
 		public static bool autorotateToPortrait { get; set; }
@@ -14,7 +13,7 @@ namespace UnityEngine
 		public static bool autorotateToLandscapeRight { get; set; } = true;
 	}
 
-	public enum ScreenOrientation { Unknown = 0, Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, LandscapeRight = 4, AutoRotation = 5 }
+	public enum ScreenOrientation { LandscapeLeft = 3, AutoRotation = 5 }
 
 	public static class SleepTimeout
 	{

@@ -16,10 +16,7 @@ namespace UnityEngine
 		public static float fixedDeltaTime { get; set; } = 0.02f;
 		public static float maximumDeltaTime { get; set; } = 0.3333333f;
 		public static float deltaTime { get { return inFixedUpdate ? fixedDeltaTime : frameDelta; } }
-		public static float smoothDeltaTime { get { return frameDelta; } }
 		public static float unscaledDeltaTime { get; internal set; }
-		public static float fixedUnscaledDeltaTime { get { return fixedDeltaTime; } }
-		public static int captureFramerate { get; set; }
 
 		internal static float levelLoadTime;
 	}

@@ -53,15 +53,11 @@ namespace UnityEngine
 			}
 		}
 
-		public Matrix4x4 worldToLocalMatrix { get { return localToWorldMatrix.inverse; } }
-
 		public Vector3 TransformPoint(Vector3 point)
 		{
 			Vector3 p = localPos + localRot * Vector3.Scale(localScl, point);
 			return parentTransform == null ? p : parentTransform.TransformPoint(p);
 		}
-
-		public Vector3 TransformPoint(float x, float y, float z) { return TransformPoint(new Vector3(x, y, z)); }
 
 		public Vector3 InverseTransformPoint(Vector3 point)
 		{
@@ -69,46 +65,13 @@ namespace UnityEngine
 			return Vector3.Scale(Reciprocal(localScl), Quaternion.Inverse(localRot) * (p - localPos));
 		}
 
-		public Vector3 InverseTransformPoint(float x, float y, float z) { return InverseTransformPoint(new Vector3(x, y, z)); }
-
 		public Vector3 TransformDirection(Vector3 direction) { return rotation * direction; }
-		public Vector3 TransformDirection(float x, float y, float z) { return TransformDirection(new Vector3(x, y, z)); }
 		public Vector3 InverseTransformDirection(Vector3 direction) { return Quaternion.Inverse(rotation) * direction; }
-		public Vector3 InverseTransformDirection(float x, float y, float z) { return InverseTransformDirection(new Vector3(x, y, z)); }
-
-		public Vector3 TransformVector(Vector3 vector)
-		{
-			Vector3 v = localRot * Vector3.Scale(localScl, vector);
-			return parentTransform == null ? v : parentTransform.TransformVector(v);
-		}
-
-		public Vector3 InverseTransformVector(Vector3 vector)
-		{
-			Vector3 v = parentTransform == null ? vector : parentTransform.InverseTransformVector(vector);
-			return Vector3.Scale(Reciprocal(localScl), Quaternion.Inverse(localRot) * v);
-		}
 
 		static Vector3 Reciprocal(Vector3 v)
 		{
 			return new Vector3(v.x == 0f ? 0f : 1f / v.x, v.y == 0f ? 0f : 1f / v.y, v.z == 0f ? 0f : 1f / v.z);
 		}
-
-		public void Translate(Vector3 translation) { Translate(translation, Space.Self); }
-
-		public void Translate(Vector3 translation, Space relativeTo)
-		{
-			position += relativeTo == Space.World ? translation : TransformDirection(translation);
-		}
-
-		public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z), Space.Self); }
-		public void Translate(float x, float y, float z, Space relativeTo) { Translate(new Vector3(x, y, z), relativeTo); }
-
-		public void Translate(Vector3 translation, Transform relativeTo)
-		{
-			position += relativeTo == null ? translation : relativeTo.TransformDirection(translation);
-		}
-
-		public void Rotate(Vector3 eulers) { Rotate(eulers, Space.Self); }
 
 		public void Rotate(Vector3 eulers, Space relativeTo)
 		{
@@ -118,7 +81,6 @@ namespace UnityEngine
 		}
 
 		public void Rotate(float xAngle, float yAngle, float zAngle) { Rotate(new Vector3(xAngle, yAngle, zAngle), Space.Self); }
-		public void Rotate(float xAngle, float yAngle, float zAngle, Space relativeTo) { Rotate(new Vector3(xAngle, yAngle, zAngle), relativeTo); }
 		public void Rotate(Vector3 axis, float angle) { Rotate(axis, angle, Space.Self); }
 
 		public void Rotate(Vector3 axis, float angle, Space relativeTo)
@@ -135,7 +97,6 @@ namespace UnityEngine
 		}
 
 		public void LookAt(Transform target) { LookAt(target.position, Vector3.up); }
-		public void LookAt(Transform target, Vector3 worldUp) { LookAt(target.position, worldUp); }
 		public void LookAt(Vector3 worldPosition) { LookAt(worldPosition, Vector3.up); }
 
 		public void LookAt(Vector3 worldPosition, Vector3 worldUp)
@@ -145,8 +106,6 @@ namespace UnityEngine
 		}
 
 		public Transform parent { get { return parentTransform; } set { SetParent(value, true); } }
-
-		public void SetParent(Transform newParent) { SetParent(newParent, true); }
 
 		public void SetParent(Transform newParent, bool worldPositionStays)
 		{
@@ -205,34 +164,8 @@ namespace UnityEngine
 			return current;
 		}
 
-		public Transform FindChild(string name) { return Find(name); }
-
-		public bool IsChildOf(Transform parent)
-		{
-			for (Transform t = this; t != null; t = t.parentTransform)
-				if (t == parent) return true;
-			return false;
-		}
-
-		public void DetachChildren()
-		{
-			foreach (Transform child in Children.ToArray()) child.SetParent(null, true);
-		}
-
-		public int GetSiblingIndex() { return parentTransform == null ? 0 : parentTransform.Children.IndexOf(this); }
-
-		public void SetSiblingIndex(int index)
-		{
-			if (parentTransform == null) return;
-			parentTransform.Children.Remove(this);
-			parentTransform.Children.Insert(Mathf.Clamp(index, 0, parentTransform.Children.Count), this);
-		}
-
-		public void SetAsFirstSibling() { SetSiblingIndex(0); }
-		public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
-
 		public IEnumerator GetEnumerator() { return Children.ToArray().GetEnumerator(); }
 	}
 
-	public enum Space { World = 0, Self = 1 }
+	public enum Space { Self = 1 }
 }

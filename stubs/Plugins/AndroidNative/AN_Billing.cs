@@ -4,15 +4,9 @@ using UnityEngine;
 
 public class AN_Billing : MonoBehaviour
 {
-	readonly HashSet<string> products = new HashSet<string>();
 	readonly HashSet<string> paid = new HashSet<string>();
 
-	public void LoadStore(string[] productIds)
-	{
-		if (productIds != null) products.UnionWith(productIds);
-	}
-
-	public bool IsProductLoaded(string productId) { return products.Contains(productId); }
+	public void LoadStore(string[] productIds) { }
 
 	/// <summary>Starts a purchase; true only when the product is already paid (nothing is ever charged here).</summary>
 	public bool Purchase(string productId) { return paid.Contains(productId); }

@@ -1,7 +1,6 @@
 // Stand-in for the Unity engine: SceneManager. Scenes hold no objects; a single load destroys every object not kept by
 // DontDestroyOnLoad, sets the active scene and raises sceneLoaded (and OnLevelWasLoaded); additive loads keep objects.
 // Loads complete at the start of the next frame, as in Unity.
-using System;
 using System.Collections.Generic;
 using UnityEngine.Events;
 
@@ -17,9 +16,6 @@ namespace UnityEngine.SceneManagement
 
 		public string name { get { return sceneName ?? ""; } }
 		public bool isLoaded { get { return SceneManager.loadedScenes.Contains(name); } }
-		public int buildIndex { get { return SceneManager.BuildIndex(name); } }
-		public string path { get { return "Assets/Scenes/" + name + ".unity"; } }
-		public bool IsValid() { return !string.IsNullOrEmpty(sceneName); }
 	}
 
 	public static class SceneManager
@@ -35,7 +31,6 @@ namespace UnityEngine.SceneManagement
 
 		public static int sceneCount { get { return loadedScenes.Count; } }
 		public static Scene GetActiveScene() { return new Scene(activeScene); }
-		public static Scene GetSceneAt(int index) { return new Scene(loadedScenes[index]); }
 		public static Scene GetSceneByName(string name) { return new Scene(loadedScenes.Contains(name) ? name : null); }
 
 		internal static int BuildIndex(string name)
@@ -54,28 +49,12 @@ namespace UnityEngine.SceneManagement
 
 		public static void LoadScene(string sceneName, LoadSceneMode mode) { LoadSceneAsync(sceneName, mode); }
 
-		public static AsyncOperation LoadSceneAsync(string sceneName) { return LoadSceneAsync(sceneName, LoadSceneMode.Single); }
-
 		public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
 		{
 			AsyncOperation operation = new AsyncOperation();
 			PlayerLoop.AtFrameStart(() =>
 			{
 				Complete(sceneName, mode);
-				operation.Complete();
-			});
-			return operation;
-		}
-
-		public static AsyncOperation UnloadSceneAsync(string sceneName)
-		{
-			AsyncOperation operation = new AsyncOperation();
-			PlayerLoop.AtFrameStart(() =>
-			{
-				foreach (GameObject go in GameObject.Live.ToArray())
-					if (go.transform.parent == null && go.sceneName == sceneName && !go.keptOnLoad) go.DestroyNow();
-				loadedScenes.Remove(sceneName);
-				if (sceneUnloaded != null) sceneUnloaded(new Scene(sceneName));
 				operation.Complete();
 			});
 			return operation;
@@ -97,13 +76,6 @@ namespace UnityEngine.SceneManagement
 			Debug.Log("Scene loaded: " + sceneName + " (" + mode + ")");
 			if (sceneLoaded != null) sceneLoaded(new Scene(sceneName), mode);
 			if (mode == LoadSceneMode.Single) PlayerLoop.SendToAll("OnLevelWasLoaded", BuildIndex(sceneName));
-		}
-
-		public static bool SetActiveScene(Scene scene)
-		{
-			if (!scene.isLoaded) return false;
-			activeScene = scene.name;
-			return true;
 		}
 
 		internal static void ResetScenes()
