@@ -143,6 +143,63 @@ namespace Game.Tests
 			else Input.SetTouches(new Touch { fingerId = finger, position = screen, phase = TouchPhase.Stationary });
 		}
 
+		/// <summary>The GUI camera the scene holds, with the game's DragObserver: orthographic, half height 5, 10 units in front of z = 0.</summary>
+		protected static Camera MakeGuiCamera()
+		{
+			GameObject go = new GameObject("GUICamera");
+			go.transform.position = new Vector3(0f, 0f, -10f);
+			Camera camera = go.AddComponent<Camera>();
+			camera.orthographic = true;
+			camera.orthographicSize = 5f;
+			go.AddComponent<DragObserver>();
+			return camera;
+		}
+
+		/// <summary>A car as the level places it: under a level element, with the vehicle-physics parts and its controller.</summary>
+		protected static Car PlacedCar(string name, Vector3 position, Type controller, int layer, Action<GameObject> parts = null)
+		{
+			GameObject level = new GameObject("Level", typeof(ParkingGame.Levels.LevelElement));
+			GameObject go = new GameObject(name);
+			go.SetActive(false);
+			go.transform.parent = level.transform;
+			go.transform.position = position;
+			go.layer = layer;
+			go.AddComponent<BoxCollider>().size = new Vector3(2f, 1.5f, 4f);
+			go.AddComponent<Rigidbody>();
+			go.AddComponent<Drivetrain>();
+			go.AddComponent<Axles>();
+			go.AddComponent<CarDynamics>();
+			go.AddComponent<SoundController>();
+			go.AddComponent(controller);
+			Car car = go.AddComponent<Car>();
+			if (parts != null) parts(go);
+			go.SetActive(true);
+			return car;
+		}
+
+		/// <summary>The game scene's manager with its end-screen buttons, its end animation, crash handling and cameras.</summary>
+		protected static ParkingGame.Gameplay.GameManager GameManagerScene()
+		{
+			new GameObject("EndGameAnimation", typeof(BoxCollider), typeof(ObserverCollider), typeof(EndGameAnimation));
+			new GameObject("CrashHandling", typeof(CrashHandling));
+			GameObject manager = new GameObject("GameManager");
+			manager.SetActive(false);
+			ParkingGame.Gameplay.GameManager game = manager.AddComponent<ParkingGame.Gameplay.GameManager>();
+			game.reviveBtn = new GameObject("ReviveButton");
+			game.DoubleCoinsBtn = new GameObject("DoubleCoinsButton");
+			manager.SetActive(true);
+			new GameObject("CarCamera", typeof(Camera), typeof(CarCameras));
+			GameObject rig = new GameObject("CabinCamera");
+			rig.SetActive(false);
+			ParkingGame.Cameras.CabinCamera cabin = rig.AddComponent<ParkingGame.Cameras.CabinCamera>();
+			GameObject cabCam = new GameObject("CabCam", typeof(Camera));
+			cabCam.transform.SetParent(rig.transform, false);
+			cabin.cabCam = cabCam.transform;
+			cabin.mirrorCameras = new ParkingGame.Cameras.CabinCamera.MirrorCameras();
+			rig.SetActive(true);
+			return game;
+		}
+
 		/// <summary>A GameObject with the given components, awake as if the scene held it.</summary>
 		protected static GameObject Make(string name, params Type[] components)
 		{

@@ -86,12 +86,7 @@ namespace Game.Tests.Finish
 		/// </summary>
 		protected void Scene()
 		{
-			GameObject gui = new GameObject("GUICamera");
-			gui.transform.position = new Vector3(0f, 0f, -10f);
-			Gui = gui.AddComponent<Camera>();
-			Gui.orthographic = true;
-			Gui.orthographicSize = 5f;
-			gui.AddComponent<DragObserver>();
+			Gui = MakeGuiCamera();
 			GameObject carCamera = new GameObject("CarCamera");
 			new GameObject("Camera", typeof(Camera)).transform.parent = carCamera.transform;
 			carCamera.AddComponent<CarCameras>();
@@ -159,23 +154,7 @@ namespace Game.Tests.Finish
 		/// <summary>A car as the level places it, on the vehicle layer, under a level element.</summary>
 		protected Car MakeCar(Vector3 position)
 		{
-			GameObject level = new GameObject("Level", typeof(LevelElement));
-			level.GetComponent<LevelElement>().elementPath = "Vehicles/Car0/Normal/Car";
-			GameObject go = new GameObject("Car");
-			go.SetActive(false);
-			go.transform.parent = level.transform;
-			go.transform.position = position;
-			go.layer = VehicleLayer;
-			go.AddComponent<BoxCollider>().size = new Vector3(2f, 1.5f, 4f);
-			go.AddComponent<Rigidbody>();
-			go.AddComponent<Drivetrain>();
-			go.AddComponent<Axles>();
-			go.AddComponent<CarDynamics>();
-			go.AddComponent<SoundController>();
-			go.AddComponent<TouchScreenCarController>();
-			Car car = go.AddComponent<Car>();
-			go.SetActive(true);
-			return car;
+			return PlacedCar("Car", position, typeof(TouchScreenCarController), VehicleLayer, go => go.transform.parent.GetComponent<LevelElement>().elementPath = "Vehicles/Car0/Normal/Car");
 		}
 
 		/// <summary>A level element with a trigger box of the given size, fields set before it wakes.</summary>

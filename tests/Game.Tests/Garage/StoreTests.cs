@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using Garage;
 using IAP;
@@ -70,27 +71,41 @@ namespace Game.Tests.Garage
 			Assert.Equal(VehicleType.Car2, GarageConfigDataManager.Instance.Config.CurrentVehicleType);
 		}
 
-		[Fact]
-		public void VehicleOfferTurnsAffordableAndBuyingMakesItTheGarageVehicle()
+		/// <summary>
+		/// The scene's currency menus with 100 currency: the vehicle-offer windows, the cost label, and a button gated
+		/// by the given condition in the window where it is shown (currency in the enough one, coin pack in the other).
+		/// </summary>
+		CurrencyMenus OfferMenus(Type buttonCondition, out MenuWindow enough, out MenuWindow notEnough, out Label cost, out GameObject button)
 		{
 			GuiCamera();
 			StoreManager.Instance.SetCurrencyCount(100);
-			MenuWindow enough = Window(CurrencyMenus.CommonEnoughCurrencyMenuName);
-			MenuWindow notEnough = Window(CurrencyMenus.CommonNotEnoughCurrencyMenuName);
-			Label cost = CountLabel("Cost");
+			enough = Window(CurrencyMenus.CommonEnoughCurrencyMenuName);
+			notEnough = Window(CurrencyMenus.CommonNotEnoughCurrencyMenuName);
+			cost = CountLabel("Cost");
 			cost.gameObject.SetActive(true);
-			GameObject buy = GatedButton(new Vector3(0f, 0f, -1f), typeof(CurrencyOnlyCondition));
-			buy.transform.parent = enough.transform;
-			buy.SetActive(true);
-			GameObject menusObject = Inactive("CurrencyMenus", typeof(CurrencyMenus), typeof(IAPCondition));
+			bool currency = buttonCondition == typeof(CurrencyOnlyCondition);
+			button = GatedButton(new Vector3(0f, 0f, -1f), buttonCondition);
+			button.transform.parent = (currency ? enough : notEnough).transform;
+			button.SetActive(true);
+			GameObject menusObject = Inactive("CurrencyMenus", typeof(CurrencyMenus), typeof(CurrencyOnlyCondition), typeof(IAPCondition));
 			CurrencyMenus menus = menusObject.GetComponent<CurrencyMenus>();
 			menus.EnoughCurrencyMenu = enough;
 			menus.NotEnoughCurrencyMenu = notEnough;
-			menus.unlockCarCurrencyCondition = buy.GetComponent<CurrencyOnlyCondition>();
+			menus.unlockCarCurrencyCondition = (currency ? button : menusObject).GetComponent<CurrencyOnlyCondition>();
 			menus.unlockCarDisplayIAPCurrencyCount = cost.gameObject.AddComponent<DisplayIAPCurrencyCost>();
 			menus.notEnoughCurrencyIAPCurrencyCount = menus.unlockCarDisplayIAPCurrencyCount;
-			menus.buyCoinsPackIAPCondition = menusObject.GetComponent<IAPCondition>();
+			menus.buyCoinsPackIAPCondition = (currency ? menusObject : button).GetComponent<IAPCondition>();
 			menusObject.SetActive(true);
+			return menus;
+		}
+
+		[Fact]
+		public void VehicleOfferTurnsAffordableAndBuyingMakesItTheGarageVehicle()
+		{
+			MenuWindow enough, notEnough;
+			Label cost;
+			GameObject buy;
+			CurrencyMenus menus = OfferMenus(typeof(CurrencyOnlyCondition), out enough, out notEnough, out cost, out buy);
 			int bought = 0;
 			CurrencyMenus.SpecificGarageVehicleBought += () => bought++;
 			PlayerLoop.Frames(2);
@@ -122,24 +137,10 @@ namespace Game.Tests.Garage
 		[Fact]
 		public void CoinPackIsSoldForRealMoneyOnlyOnceTheStoreIsPaid()
 		{
-			GuiCamera();
-			StoreManager.Instance.SetCurrencyCount(100);
-			MenuWindow enough = Window(CurrencyMenus.CommonEnoughCurrencyMenuName);
-			MenuWindow notEnough = Window(CurrencyMenus.CommonNotEnoughCurrencyMenuName);
-			Label cost = CountLabel("Cost");
-			cost.gameObject.SetActive(true);
-			GameObject pack = GatedButton(new Vector3(0f, 0f, -1f), typeof(IAPCondition));
-			pack.transform.parent = notEnough.transform;
-			pack.SetActive(true);
-			GameObject menusObject = Inactive("CurrencyMenus", typeof(CurrencyMenus), typeof(CurrencyOnlyCondition));
-			CurrencyMenus menus = menusObject.GetComponent<CurrencyMenus>();
-			menus.EnoughCurrencyMenu = enough;
-			menus.NotEnoughCurrencyMenu = notEnough;
-			menus.unlockCarCurrencyCondition = menusObject.GetComponent<CurrencyOnlyCondition>();
-			menus.unlockCarDisplayIAPCurrencyCount = cost.gameObject.AddComponent<DisplayIAPCurrencyCost>();
-			menus.notEnoughCurrencyIAPCurrencyCount = menus.unlockCarDisplayIAPCurrencyCount;
-			menus.buyCoinsPackIAPCondition = pack.GetComponent<IAPCondition>();
-			menusObject.SetActive(true);
+			MenuWindow enough, notEnough;
+			Label cost;
+			GameObject pack;
+			CurrencyMenus menus = OfferMenus(typeof(IAPCondition), out enough, out notEnough, out cost, out pack);
 			PlayerLoop.Frames(2);
 			CurrencyMenus.OpenCommon(VehicleType.Car2);
 			PlayerLoop.Frames(2);

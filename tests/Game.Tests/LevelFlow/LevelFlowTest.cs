@@ -114,23 +114,7 @@ namespace Game.Tests.LevelFlow
 		/// <summary>The game scene's manager with its end-screen buttons, its end animation, crash handling and cameras.</summary>
 		protected GameManager GameScene()
 		{
-			new GameObject("EndGameAnimation", typeof(BoxCollider), typeof(ObserverCollider), typeof(EndGameAnimation));
-			new GameObject("CrashHandling", typeof(CrashHandling));
-			GameObject manager = new GameObject("GameManager");
-			manager.SetActive(false);
-			Game = manager.AddComponent<GameManager>();
-			Game.reviveBtn = new GameObject("ReviveButton");
-			Game.DoubleCoinsBtn = new GameObject("DoubleCoinsButton");
-			manager.SetActive(true);
-			new GameObject("CarCamera", typeof(Camera), typeof(CarCameras));
-			GameObject rig = new GameObject("CabinCamera");
-			rig.SetActive(false);
-			CabinCamera cabin = rig.AddComponent<CabinCamera>();
-			GameObject cabCam = new GameObject("CabCam", typeof(Camera));
-			cabCam.transform.SetParent(rig.transform, false);
-			cabin.cabCam = cabCam.transform;
-			cabin.mirrorCameras = new CabinCamera.MirrorCameras();
-			rig.SetActive(true);
+			Game = GameManagerScene();
 			return Game;
 		}
 

@@ -79,27 +79,8 @@ namespace Game.Tests.Rewind
 		/// <summary>The game scene: GUI camera, cameras, end animation, crash handling, the game manager and the state recorder.</summary>
 		protected void Scene(float bufferSeconds = 8f)
 		{
-			GameObject gui = new GameObject("GUICamera");
-			gui.transform.position = new Vector3(0f, 0f, -10f);
-			Gui = gui.AddComponent<Camera>();
-			Gui.orthographic = true;
-			Gui.orthographicSize = 5f;
-			gui.AddComponent<DragObserver>();
-			new GameObject("EndGameAnimation", typeof(BoxCollider), typeof(ObserverCollider), typeof(EndGameAnimation));
-			new GameObject("CrashHandling", typeof(CrashHandling));
-			GameObject manager = new GameObject("GameManager");
-			manager.SetActive(false);
-			Game = manager.AddComponent<GameManager>();
-			Game.reviveBtn = new GameObject("ReviveButton");
-			Game.DoubleCoinsBtn = new GameObject("DoubleCoinsButton");
-			manager.SetActive(true);
-			new GameObject("CarCamera", typeof(Camera), typeof(CarCameras));
-			GameObject rig = new GameObject("CabinCamera");
-			rig.SetActive(false);
-			CabinCamera cabin = rig.AddComponent<CabinCamera>();
-			cabin.cabCam = Child(rig, "CabCam", typeof(Camera)).transform;
-			cabin.mirrorCameras = new CabinCamera.MirrorCameras();
-			rig.SetActive(true);
+			Gui = MakeGuiCamera();
+			Game = GameManagerScene();
 			Recorder = Add<GameStateRecorder>("GameStateRecorder", r => r.bufferLengthSecondsHighPerformance = r.bufferLengthSecondsLowPerformance = bufferSeconds);
 		}
 

@@ -27,12 +27,7 @@ namespace Game.Tests.SideModes
 
 		protected void Scene()
 		{
-			GameObject gui = new GameObject("GUICamera");
-			gui.transform.position = new Vector3(0f, 0f, -10f);
-			Gui = gui.AddComponent<Camera>();
-			Gui.orthographic = true;
-			Gui.orthographicSize = 5f;
-			gui.AddComponent<DragObserver>();
+			Gui = MakeGuiCamera();
 			GameObject label = new GameObject("Label", typeof(exSpriteFont), typeof(MessageLabel));
 			Add<MessageDisplayManager>("Messages", m => m.label = label.GetComponent<MessageLabel>());
 			new GameObject("EndGameAnimation", typeof(BoxCollider), typeof(ObserverCollider), typeof(EndGameAnimation)).GetComponent<Collider>().enabled = false;

@@ -137,21 +137,7 @@ namespace Game.Tests.Traffic
 		/// <summary>The player's car as the level places it, then GameManager's own step that finds it and raises VehicleLoaded.</summary>
 		protected Car LoadPlayer(Vector3 position)
 		{
-			GameObject level = new GameObject("Level", typeof(LevelElement));
-			GameObject go = new GameObject("Player");
-			go.SetActive(false);
-			go.transform.parent = level.transform;
-			go.transform.position = position;
-			go.layer = LayerMask.NameToLayer("Vehicle");
-			go.AddComponent<BoxCollider>().size = new Vector3(2f, 1.5f, 4f);
-			go.AddComponent<Rigidbody>();
-			go.AddComponent<Drivetrain>();
-			go.AddComponent<Axles>();
-			go.AddComponent<CarDynamics>();
-			go.AddComponent<SoundController>();
-			go.AddComponent<TouchScreenCarController>();
-			Car car = go.AddComponent<Car>();
-			go.SetActive(true);
+			Car car = PlacedCar("Player", position, typeof(TouchScreenCarController), LayerMask.NameToLayer("Vehicle"));
 			VehicleLoaded();
 			return car;
 		}

@@ -11,12 +11,7 @@ namespace Game.Tests.Ui
 		/// <summary>The GUI camera the scene holds: orthographic, half height 5, 10 units in front of z = 0.</summary>
 		protected Camera GuiCamera()
 		{
-			GameObject go = new GameObject("GUICamera");
-			go.transform.position = new Vector3(0f, 0f, -10f);
-			Cam = go.AddComponent<Camera>();
-			Cam.orthographic = true;
-			Cam.orthographicSize = 5f;
-			go.AddComponent<DragObserver>();
+			Cam = MakeGuiCamera();
 			return Cam;
 		}
 

@@ -76,22 +76,7 @@ namespace Game.Tests.VehicleControls
 
 		protected static Car MakeCar<TController>(Vector3 position, Action<GameObject> parts = null) where TController : TouchScreenCarController
 		{
-			GameObject level = new GameObject("Level", typeof(LevelElement));
-			GameObject go = new GameObject("Car");
-			go.SetActive(false);
-			go.transform.parent = level.transform;
-			go.transform.position = position;
-			go.AddComponent<BoxCollider>().size = new Vector3(2f, 1.5f, 4f);
-			go.AddComponent<Rigidbody>();
-			go.AddComponent<Drivetrain>();
-			go.AddComponent<Axles>();
-			go.AddComponent<CarDynamics>();
-			go.AddComponent<SoundController>();
-			go.AddComponent<TController>();
-			Car car = go.AddComponent<Car>();
-			if (parts != null) parts(go);
-			go.SetActive(true);
-			return car;
+			return PlacedCar("Car", position, typeof(TController), 0, parts);
 		}
 
 		protected static Collision Hit(Collider other, Vector3 relativeVelocity, Vector3 point)
@@ -102,12 +87,7 @@ namespace Game.Tests.VehicleControls
 		/// <summary>The GUI camera with the game's DragObserver: orthographic, half height 5, 10 units in front of z = 0.</summary>
 		protected void GuiCamera()
 		{
-			GameObject go = new GameObject("GUICamera");
-			go.transform.position = new Vector3(0f, 0f, -10f);
-			Cam = go.AddComponent<Camera>();
-			Cam.orthographic = true;
-			Cam.orthographicSize = 5f;
-			go.AddComponent<DragObserver>();
+			Cam = MakeGuiCamera();
 		}
 
 		/// <summary>An inactive object with a box collider at the position, so fields can be set before Awake.</summary>
