@@ -57,6 +57,7 @@ namespace Garage
             if (GarageConfigDataManager.Instance.Config.CurrentVehicleType == VehicleType.None)
             {
                 CurrentGarageVehicle.Show();
+                GarageConfigDataManager.Instance.Config.CurrentVehicleType = CurrentGarageVehicle.vehicleType;
             } else
             {
                 TryShowSpecificVehicle(GarageConfigDataManager.Instance.Config.CurrentVehicleType);

@@ -25,13 +25,9 @@ namespace Game.Tests.Cameras
 			intro.IntroCameraAnimationStarted += () => events.Add("started");
 			intro.IntroCameraAnimationFinished += () => events.Add("finished");
 
-			// The level load: its data names the intro, then the vehicle comes and the level is signalled loaded.
-			GameSettings.Instance.loadedLevelSettings.LevelName = "Level01";
-			LevelDataManager.Instance.LoadLevel(new LevelData
-			{
-				Settings = new ParkingGame.Levels.LevelSettings { LevelName = "Level01", TargetTime = 60f, EnableIntroCameraAnim = true, LastSelectedIntroCameraAnimation = "IntroSweep", LevelParameters = new Dictionary<object, object>() },
-				Elements = new Dictionary<string, List<LevelElementSerializable>>()
-			});
+			// The shipped level01's load: its data names the intro, then the vehicle comes and the level is signalled loaded.
+			GameSettings.Instance.loadedLevelSettings.LevelName = "level01";
+			LevelDataManager.Instance.LoadLevel(LevelDataManager.Instance.GetLevelData("level01", GameMode.Template));
 			Invoke("ResetStateParams");
 			MakeCar(Vector3.zero);
 			PlayerLoop.Frame();

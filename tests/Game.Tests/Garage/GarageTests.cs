@@ -176,23 +176,18 @@ namespace Game.Tests.Garage
 		[Fact]
 		public void UpgradesStopAtTheVehiclesUpgradeFilesAndAreSaved()
 		{
-			foreach (string file in new[] { "upgradeLevel01", "upgradeLevel02", "upgradeLevel01" + SettingsLoader.trailerAppendix })
-			{
-				Resources.Register("UnityCarSettingsUpgrades/Car3/" + file, new TextAsset("") { name = file });
-			}
-
-			Assert.True(GarageUpgrades.UpgradeVehicle(VehicleType.Car3));
-			Assert.True(GarageUpgrades.UpgradeVehicle(VehicleType.Car3));
-			Assert.False(GarageUpgrades.UpgradeVehicle(VehicleType.Car3));
+			Assert.True(GarageUpgrades.UpgradeVehicle(VehicleType.Car0));
+			Assert.True(GarageUpgrades.UpgradeVehicle(VehicleType.Car0));
+			Assert.False(GarageUpgrades.UpgradeVehicle(VehicleType.Car0));
 			Assert.False(GarageUpgrades.UpgradeVehicle(VehicleType.Car4));
 
 			Restart();
-			GarageVehicleSerializableParameters saved = GarageConfigDataManager.Instance.Config.GetSerializableParameters(VehicleType.Car3);
+			GarageVehicleSerializableParameters saved = GarageConfigDataManager.Instance.Config.GetSerializableParameters(VehicleType.Car0);
 			Assert.Equal(2, saved.upgradeLevel);
 			Assert.Equal(2, saved.maxUpgradeLevel);
-			Assert.True(GarageUpgrades.DowngradeVehicle(VehicleType.Car3));
-			Assert.True(GarageUpgrades.DowngradeVehicle(VehicleType.Car3));
-			Assert.False(GarageUpgrades.DowngradeVehicle(VehicleType.Car3));
+			Assert.True(GarageUpgrades.DowngradeVehicle(VehicleType.Car0));
+			Assert.True(GarageUpgrades.DowngradeVehicle(VehicleType.Car0));
+			Assert.False(GarageUpgrades.DowngradeVehicle(VehicleType.Car0));
 		}
 
 		[Fact]

@@ -1,6 +1,4 @@
 using System;
-using System.Collections.Generic;
-using System.IO;
 using System.Reflection;
 using ParkingGame.Cameras;
 using ParkingGame.Gameplay;
@@ -17,8 +15,6 @@ namespace Game.Tests.LevelFlow
 	public abstract class LevelFlowTest : EngineTest
 	{
 		static int assetCount;
-
-		readonly string shippedResources = Resources.RootPath;
 
 		protected GameManager Game;
 
@@ -58,36 +54,6 @@ namespace Game.Tests.LevelFlow
 			part.layer = LayerMask.NameToLayer("Vehicle");
 			part.transform.SetParent(body.transform, false);
 			return part.GetComponent<Collider>();
-		}
-
-		public override void Dispose()
-		{
-			Resources.RootPath = shippedResources;
-			base.Dispose();
-		}
-
-		/// <summary>The shipped resources with level01 changed as the level editor would save it.</summary>
-		protected void EditShippedLevel(Action<LevelData> edit)
-		{
-			LevelData level = LevelDataManager.Instance.GetLevelData("level01", GameMode.Template);
-			edit(level);
-			string root = Path.Combine(DataPath, "Resources");
-			foreach (string file in Directory.GetFiles(shippedResources, "*", SearchOption.AllDirectories))
-			{
-				string copy = Path.Combine(root, Path.GetRelativePath(shippedResources, file));
-				Directory.CreateDirectory(Path.GetDirectoryName(copy));
-				File.Copy(file, copy);
-			}
-			File.WriteAllBytes(Path.Combine(root, "Levels", "Template", "level01.bytes"), Serializer.Serialize(level));
-			Resources.RootPath = root;
-		}
-
-		protected static LevelElementSerializable Element(Vector3 position, params object[] parameters)
-		{
-			LevelElementSerializable element = new LevelElementSerializable();
-			element.TransformValue = new TransformValue(position, Quaternion.identity, Vector3.one);
-			for (int i = 0; i < parameters.Length; i += 2) element.ElementParameters[parameters[i]] = parameters[i + 1];
-			return element;
 		}
 
 		/// <summary>An object as a prefab is: outside the scene, so nothing of it runs until it is instantiated.</summary>

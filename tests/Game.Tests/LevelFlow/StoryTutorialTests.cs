@@ -1,7 +1,5 @@
-using System.Collections.Generic;
 using System.IO;
 using ParkingGame.Gameplay;
-using ParkingGame.Levels;
 using ParkingGame.Story;
 using Settings;
 using UnityEngine;
@@ -11,9 +9,6 @@ namespace Game.Tests.LevelFlow
 {
 	public class StoryTutorialTests : LevelFlowTest
 	{
-		static readonly string[] StartLines = { "Morning, driver.", "Park it between the cones." };
-		static readonly string[] EndLines = { "Nicely done." };
-
 		StoryLineWindow window;
 
 		void StoryScene()
@@ -49,7 +44,6 @@ namespace Game.Tests.LevelFlow
 
 		MenuWindow StoryLevel()
 		{
-			EditShippedLevel(level => level.Elements["Story"] = new List<LevelElementSerializable> { Element(Vector3.zero, "startLines", StartLines, "endLines", EndLines, "failedLines", null) });
 			GameSettings.Instance.levelSettings.GameMode = GameMode.Template;
 			LevelAssets();
 			Resources.Register("Prefabs/PerLevel/Story", Asset("Story", typeof(StoryLevelElement)));

@@ -110,8 +110,10 @@ namespace Game.Tests.Ui
 			GameSettings.Instance.levelSettings.GameModeChanged += onMode;
 			try
 			{
-				global::Garage.GarageConfigDataManager.Instance.Config.CurrentVehicleType = VehicleType.Car0;
-				ParkingGame.GameConfiguration.GameConfigDataManager.Instance.Config.ModeConfigs[GameMode.Template].LevelsConfig["level01"].VehicleType = VehicleType.Car0;
+				GameObject garage = new GameObject("Vehicles");
+				Inactive("Car0", typeof(global::Garage.GarageVehicle)).transform.parent = garage.transform;
+				garage.GetComponentInChildren<global::Garage.GarageVehicle>(true).wheels = new Transform[0];
+				garage.AddComponent<global::Garage.GarageVehiclesList>();
 				PlayerLoop.Frame();
 				Tap(Vector3.zero);
 			}
@@ -124,6 +126,7 @@ namespace Game.Tests.Ui
 			Assert.True(PluginAgents.CustomPluginAgent.WasDirectLaunchExecuted);
 			PlayerLoop.Frames(3);
 			Assert.Equal("level01", GameSettings.Instance.levelSettings.LevelName);
+			Assert.Equal(VehicleType.Car0, GameSettings.Instance.levelSettings.VehicleType);
 			Assert.True(UnitySceneManager.CurrentSceneEquals(UnitySceneManager.GameSceneName));
 			Assert.Empty(PlayerLoop.Exceptions);
 		}

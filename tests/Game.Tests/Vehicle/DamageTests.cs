@@ -56,6 +56,7 @@ namespace Game.Tests.VehicleControls
 
 		Car Drive(VehicleType type, float hitSpeed)
 		{
+			Settings.GameSettings.Instance.levelSettings.LevelName = "unconfigured";
 			Settings.GameSettings.Instance.levelSettings.VehicleType = type;
 			Car car = MakeCar(Vector3.zero, go => go.AddComponent<CarDamageBones>());
 			PlayerLoop.Frame();

@@ -1,0 +1,101 @@
+using System.IO;
+using System.Linq;
+using ParkingGame.Gameplay;
+using ParkingGame.Levels;
+using ParkingGame.Waypoints;
+using Settings;
+using UnityEngine;
+using Xunit;
+using Object = UnityEngine.Object;
+
+namespace Game.Tests.LevelFlow
+{
+	public class ShippedLevelTests : LevelFlowTest
+	{
+		/// <summary>The prefabs the shipped levels place beside the car and cones: a waypoint and the parking spot.</summary>
+		static void FinishAssets()
+		{
+			LevelAssets();
+			GameObject waypoint = Asset("Waypoint", typeof(BoxCollider), typeof(Waypoint));
+			waypoint.GetComponent<BoxCollider>().isTrigger = true;
+			Resources.Register("Prefabs/PerLevel/Waypoints/Waypoint", waypoint);
+			Resources.Register("Prefabs/Particles/waypoint", Asset("waypoint", typeof(WaypointVisual), typeof(MeshRenderer)));
+			GameObject spot = Asset("ParkingSpot", typeof(BoxCollider), typeof(PreciseParkingFinish), typeof(VehicleVisualPlacementLift));
+			spot.GetComponent<BoxCollider>().isTrigger = true;
+			Resources.Register("Prefabs/PerLevel/Finish/ParkingSpot", spot);
+		}
+
+		static GameObject EndScreenButton<T>(string name, float x) where T : ButtonCommand
+		{
+			GameObject go = new GameObject(name);
+			go.SetActive(false);
+			go.transform.position = new Vector3(x, 0f, 0f);
+			go.AddComponent<BoxCollider>();
+			go.AddComponent<ObserverCollider>();
+			go.AddComponent<Button>();
+			go.AddComponent<T>();
+			go.SetActive(true);
+			return go;
+		}
+
+		void PlayTheMode()
+		{
+			GameSettings.Instance.levelSettings.GameMode = GameMode.Template;
+			GameSettings.Instance.levelSettings.GameDifficulty = GameDifficulty.Normal;
+			new GameObject("WaypointManager", typeof(WaypointManager));
+			GameScene();
+			LoadToWaitingForPlayer();
+			PlayerInput.Instance.Throttle = 1f;
+			PlayerLoop.Frames(2);
+			PlayerInput.Instance.Throttle = 0f;
+		}
+
+		[Fact]
+		public void Level01IsDrivenThroughItsWaypointsIntoTheSpotAndNextPlaysLevel02()
+		{
+			FinishAssets();
+			Camera gui = MakeGuiCamera();
+			PlayTheMode();
+			Assert.Equal("level01", Game.CurrentLevelSettings.LevelName);
+			Waypoint[] waypoints = Object.FindObjectsOfType<Waypoint>().OrderBy(w => w.Index).ToArray();
+			Assert.Equal(new[] { 0, 1 }, waypoints.Select(w => w.Index).ToArray());
+			GameObject next = EndScreenButton<LoadNextLevelCommand>("Next", -2f);
+			GameObject skip = EndScreenButton<UnlockNextLevelCommand>("Skip", 2f);
+
+			Collider body = Game.Vehicle.GetComponent<Collider>();
+			foreach (Waypoint waypoint in waypoints) waypoint.SendMessage("OnTriggerEnter", body);
+			Assert.True(WaypointManager.Instance.VisitedAll);
+			Game.Vehicle.transform.position = Object.FindObjectOfType<PreciseParkingFinish>().transform.position;
+			Game.Vehicle.SendMessage("OnTriggerEnter", GameObject.FindWithTag("TruckPlacement").GetComponent<Collider>());
+			Assert.True(PlayerLoop.Until(() => Game.GameState == GameState.EndGameScreen, 600), Game.GameState + string.Join("\n", PlayerLoop.Exceptions));
+			Assert.Equal(GameResult.Finished, Game.GameResult);
+			Assert.Equal(3, Game.CurrentScoreData.StarCount);
+			Assert.False(next.activeSelf);
+			Assert.True(skip.activeSelf);
+
+			Touch(gui, skip.transform.position, TouchPhase.Began);
+			Touch(gui, skip.transform.position, TouchPhase.Ended);
+			Assert.True(next.activeSelf);
+			Touch(gui, next.transform.position, TouchPhase.Began);
+			Touch(gui, next.transform.position, TouchPhase.Ended);
+			Assert.True(PlayerLoop.Until(() => !UnitySceneManager.IsLoading && UnitySceneManager.CurrentSceneEquals(UnitySceneManager.GameSceneName), 60));
+			PlayTheMode();
+			Assert.Equal("level02", Game.CurrentLevelSettings.LevelName);
+			Assert.Single(Object.FindObjectsOfType<PreciseParkingFinish>());
+			Assert.Equal(VehicleType.Car0, GameSettings.Instance.loadedLevelSettings.VehicleType);
+			Assert.Empty(PlayerLoop.Exceptions);
+		}
+
+		[Fact]
+		public void AnUpgradedCar0IsPlayedWithItsShippedUpgradeSetup()
+		{
+			LevelAssets();
+			new GameObject("SettingsLoader", typeof(SettingsLoader));
+			Assert.True(global::Garage.GarageUpgrades.UpgradeVehicle(VehicleType.Car0));
+
+			PlayTheMode();
+
+			Assert.Equal(new[] { File.ReadAllText(Path.Combine(Resources.RootPath, "UnityCarSettingsUpgrades", "Car0", "upgradeLevel01.txt")) }, Setup.LoadedSetups);
+		}
+	}
+}
