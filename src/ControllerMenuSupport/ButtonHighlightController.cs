@@ -54,6 +54,7 @@ namespace ControllerMenuSupport
 
 			UnitySceneManager.LoadSceneFinished += HandleLoadSceneFinished;
 			UnitySceneManager.LoadSceneStarted += HandleLoadSceneStarted;
+			ControllerMenuSupportAgent.AllButtonsDeactivate += HandleAllButtonsDeactivate;
 		}
 
 		private void OnDestroy()
@@ -69,6 +70,7 @@ namespace ControllerMenuSupport
 
 			UnitySceneManager.LoadSceneFinished -= HandleLoadSceneFinished;
 			UnitySceneManager.LoadSceneStarted -= HandleLoadSceneStarted;
+			ControllerMenuSupportAgent.AllButtonsDeactivate -= HandleAllButtonsDeactivate;
 		}
 
 		private void Update ()

@@ -27,6 +27,35 @@ namespace ControllerMenuSupport
 
 		}
 
+		private ControllerMenuSupportAgent()
+		{
+			settings = ControllerMenuSupportSettings.LoadSettings();
+			MenuManager.Instance.MenuOpened += HandleMenuOpened;
+		}
+
+		private void HandleMenuOpened(MenuWindow menuWindow)
+		{
+			refreshWindowCoroutine = RefreshWindow(menuWindow);
+			CoroutineHost.HostCoroutine(refreshWindowCoroutine);
+		}
+
+		private IEnumerator RefreshWindow(MenuWindow menuWindow)
+		{
+			yield return null;
+			MenuConfiguration configuration = Array.Find(settings.menuConfigurations, c => c.menuName == menuWindow.name);
+			Transform button = configuration != null ? menuWindow.transform.Find(configuration.defaultButtonName) : null;
+			ButtonHighlightController highlight = UnityEngine.Object.FindObjectOfType<ButtonHighlightController>();
+			if (button != null && highlight != null)
+			{
+				highlight.UpdateHighlight(button.GetComponent<Collider>().bounds);
+				OnButtonActivate();
+			}
+			else
+			{
+				OnAllButtonsDeactivate();
+			}
+		}
+
 		private static void OnButtonActivate()
 		{
 			if (ButtonActivate != null)

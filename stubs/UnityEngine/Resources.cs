@@ -1,8 +1,11 @@
 // Stand-in for the Unity engine: Resources, loading the files under the resources root (src/Resources unless the host
-// sets another) as TextAssets; a prefab or art with no file is what the host registered, or a blank placeholder.
+// sets another) as TextAssets, and a .asset file (JSON naming its ScriptableObject class in m_Script) as that object; a
+// prefab or art with no file is what the host registered, or a blank placeholder.
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
+using System.Text.Json;
 
 namespace UnityEngine
 {
@@ -58,6 +61,11 @@ namespace UnityEngine
 			Object asset;
 			if (registered.TryGetValue(path, out asset) && systemTypeInstance.IsInstanceOfType(asset)) return asset;
 			string file = FindFile(path);
+			if (file != null && file.EndsWith(".asset"))
+			{
+				asset = LoadAsset(path, file);
+				return systemTypeInstance.IsInstanceOfType(asset) ? asset : null;
+			}
 			if (file != null && (systemTypeInstance == typeof(Object) || systemTypeInstance == typeof(TextAsset)))
 				return LoadText(path, file);
 			if (systemTypeInstance == typeof(TextAsset)) return null;
@@ -77,6 +85,23 @@ namespace UnityEngine
 			{
 				asset = new TextAsset(File.ReadAllBytes(file)) { name = Path.GetFileNameWithoutExtension(file) };
 				loaded["text:" + path] = asset;
+			}
+			return asset;
+		}
+
+		static Object LoadAsset(string path, string file)
+		{
+			Object asset;
+			if (!loaded.TryGetValue("asset:" + path, out asset))
+			{
+				string json = File.ReadAllText(file);
+				string script = JsonDocument.Parse(json).RootElement.GetProperty("m_Script").GetString();
+				Type type = null;
+				foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
+					if ((type = assembly.GetType(script)) != null) break;
+				asset = (Object)JsonSerializer.Deserialize(json, type, new JsonSerializerOptions { IncludeFields = true });
+				asset.name = Path.GetFileNameWithoutExtension(file);
+				loaded["asset:" + path] = asset;
 			}
 			return asset;
 		}

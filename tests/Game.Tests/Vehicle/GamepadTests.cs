@@ -114,5 +114,44 @@ namespace Game.Tests.VehicleControls
 			PlayerLoop.Frame();
 			Assert.False(frame.activeSelf);
 		}
+
+		[Fact]
+		public void OpenedMenuFramesItsDefaultButtonAndAnUnconfiguredMenuHidesTheFrame()
+		{
+			GuiCamera();
+			MenuManager.Instance.GoBack(false);
+			ControllerMenuSupportAgent.Init();
+			new GameObject("Audio", typeof(AudioSource), typeof(AudioSource), typeof(AudioSource), typeof(AudioManager));
+			MenuWindow pause = Window("PauseMenu"), settings = Window("Settings");
+			Window("Loading");
+			new GameObject("ResumeButton", typeof(BoxCollider)).transform.parent = pause.transform;
+			GameObject back = new GameObject("BackButton");
+			back.transform.parent = settings.transform;
+			back.transform.localPosition = new Vector3(2f, -3f, 0f);
+			back.AddComponent<BoxCollider>().size = new Vector3(1f, 0.4f, 0f);
+			GameObject frame = new GameObject("Highlight");
+			frame.SetActive(false);
+			frame.AddComponent<exSpriteBorder>();
+			frame.AddComponent<ButtonHighlightController>();
+			frame.SetActive(true);
+			PlayerLoop.Frame();
+			exSpriteBorder border = frame.GetComponent<exSpriteBorder>();
+
+			MenuManager.Instance.OpenMenu("PauseMenu", false);
+			PlayerLoop.Seconds(0.5f);
+			Assert.Equal(new Vector3(0f, 0f, -0.5f), frame.transform.position);
+			Assert.Equal(100f, border.width, 3);
+
+			MenuManager.Instance.OpenMenu("Settings", false);
+			PlayerLoop.Seconds(0.5f);
+			Assert.Equal(new Vector3(2f, -3f, -0.5f), frame.transform.position);
+			Assert.Equal(100f, border.width, 3);
+			Assert.Equal(40f, border.height, 3);
+
+			MenuManager.Instance.OpenMenu("Loading", false);
+			PlayerLoop.Frame();
+			Assert.False(frame.activeSelf);
+			Assert.Empty(PlayerLoop.Exceptions);
+		}
 	}
 }
