@@ -1,4 +1,4 @@
-// Stand-in for the channel ad SDK: no ad is ever available, a video ad that is asked for reports FAILED on the next frame, and exit quits at once.
+// Stand-in for the channel ad SDK: no ad is ever available, a video ad that is asked for reports FAILED on the next frame, and the exit dialog is never confirmed.
 using System;
 using System.Collections;
 using UnityEngine;
@@ -57,8 +57,11 @@ public class ASCSDKInterface : MonoBehaviour
 		return false;
 	}
 
+	/// <summary>
+	/// The channel's exit confirmation dialog: none is shown and it is never confirmed, so nothing quits.
+	/// </summary>
 	public void SDKExit()
 	{
-		Application.Quit();
+		Debug.Log("ASCSDKInterface: exit dialog asked for");
 	}
 }

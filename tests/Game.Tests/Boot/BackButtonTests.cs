@@ -62,5 +62,24 @@ namespace Game.Tests.Boot
 			Assert.Equal(MenuWindow.MenuState.Closed, pause.CurrentMenuState);
 			Assert.Empty(PlayerLoop.Exceptions);
 		}
+
+		[Fact]
+		public void BackInTheMenuAfterTheBootGoesBackAndQuitsNothing()
+		{
+			SceneManager.LoadScene(UnitySceneManager.MenuSceneName);
+			PlayerLoop.Frame();
+			new GameObject("ApplicationInitializer", typeof(ApplicationInitialization));
+			MakeGuiCamera();
+			MenuWindow main = Window("MainMenu", MenuWindowType.NormalWindow, true);
+			Window("Options");
+			new GameObject("BackButtonHandler", typeof(BackButtonHandler));
+			PlayerLoop.Frame();
+			MenuManager.Instance.OpenMenu("Options");
+			PlayerLoop.Seconds(1f);
+
+			Back();
+			Assert.Same(main, MenuManager.Instance.CurrentMenu);
+			Assert.False(Application.QuitRequested);
+		}
 	}
 }
