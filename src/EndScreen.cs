@@ -155,7 +155,7 @@ public class EndScreen : MonoBehaviour
 		isEndAnimationPlaying = false;
 		// Snapshot of the stars held before this run, later compared with the new count to decide
 		// which stars or medals count as newly earned.
-		starCountSave = GameManager.Instance.CurrentScoreData.StarCount;		
+		starCountSave = GameManager.Instance.CurrentScoreData != null ? GameManager.Instance.CurrentScoreData.StarCount : 0;
 	}
 
 	private void HandleGameRestart()

@@ -387,7 +387,7 @@ namespace PluginAgents
             currentLevelData.gameMode = GameSettings.Instance.levelSettings.GameMode;
             // A level that already has stars starts as finished, so the tries and rewinds events
             // only cover a first completion.
-            currentLevelData.wasFinished = GameManager.Instance.CurrentScoreData.StarCount > 0;
+            currentLevelData.wasFinished = GameManager.Instance.CurrentScoreData != null && GameManager.Instance.CurrentScoreData.StarCount > 0;
         }
 
         private void HandleGameRestart()

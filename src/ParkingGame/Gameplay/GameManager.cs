@@ -157,7 +157,7 @@ namespace ParkingGame.Gameplay
         {
             get
             {
-                if (CurrentModeScoreData.Count > LevelIndex)
+                if (LevelIndex >= 0 && CurrentModeScoreData.Count > LevelIndex)
                 {
                     return CurrentModeScoreData[LevelIndex];
                 }
@@ -289,7 +289,11 @@ namespace ParkingGame.Gameplay
                     downloadCallback(null);
                 }
 
-                CurrentLevelSettings = SetLevelSettings(levelData);
+                ResetStateParams();
+
+                yield return StartCoroutine(Util.WaitForFrames(3));
+
+                OnVehicleLoaded();
 
                 StartCoroutine("WaitForAwakesAndSignalLevelLoaded");
             }

@@ -81,21 +81,25 @@ namespace Game.Tests.LevelFlow
 			Assert.Equal(new object[] { limit, defaultLimit, infinite }, new object[] { Game.TimeLimit, Game.TimeLimitDefault, Game.IsInfiniteTime });
 		}
 
-		/// <summary>The level server stand-in on this machine: answers one request with the status and body.</summary>
-		HttpListener LevelServer(int status, byte[] body, Action<string> requested)
+		/// <summary>The level server stand-in on this machine: answers each request, in turn, with the status and the next body.</summary>
+		HttpListener LevelServer(int status, Action<string> requested, params byte[][] bodies)
 		{
 			HttpListener server = new HttpListener();
-			int port = FreePort();
+			int port = FreePort(), served = 0;
 			server.Prefixes.Add("http://127.0.0.1:" + port + "/levels/");
 			server.Start();
-			server.BeginGetContext(result =>
+			AsyncCallback answer = null;
+			answer = result =>
 			{
 				HttpListenerContext context = server.EndGetContext(result);
 				requested(context.Request.Url.AbsolutePath);
 				context.Response.StatusCode = status;
+				byte[] body = bodies[served++];
 				context.Response.OutputStream.Write(body, 0, body.Length);
 				context.Response.Close();
-			}, null);
+				if (served < bodies.Length) server.BeginGetContext(answer, null);
+			};
+			server.BeginGetContext(answer, null);
 			GameSettings.Instance.levelSettings.GameMode = GameMode.Template;
 			LevelAssets();
 			GameScene();
@@ -104,26 +108,43 @@ namespace Game.Tests.LevelFlow
 			return server;
 		}
 
-		[Fact]
-		public void LoadLevelWWWPlacesTheLevelFetchedFromTheLevelServer()
+		static byte[] ServedLevel(string name, float targetTime)
 		{
 			LevelData served = LevelDataManager.Instance.GetLevelData("level01", GameMode.Template);
-			served.Settings.LevelName = "level02";
+			served.Settings.LevelName = name;
+			served.Settings.TargetTime = targetTime;
 			served.Elements["Obstacles/Cone"].Add(served.Elements["Obstacles/Cone"][0]);
-			string requested = null;
-			using (HttpListener server = LevelServer(200, Serializer.Serialize(served), path => requested = path))
+			return Serializer.Serialize(served);
+		}
+
+		[Fact]
+		public void LoadLevelWWWPlacesEachServerLevelWithItsCarAndTimeLimitAndStartsOnThrottle()
+		{
+			new GameObject("EndScreen", typeof(BoxCollider), typeof(ObserverCollider), typeof(EndScreen));
+			List<string> requested = new List<string>();
+			using (HttpListener server = LevelServer(200, requested.Add, ServedLevel("level01", 40f), ServedLevel("level02", 30f)))
 			{
 				int levelLoaded = 0;
 				Game.LevelLoaded += () => levelLoaded++;
 				List<string> results = new List<string>();
+				for (int i = 1; i <= 2; i++)
+				{
+					string level = "level0" + i;
+					PlayerInput.Instance.Throttle = 0f;
+					Game.LoadLevelWWW(level, results.Add);
 
-				Game.LoadLevelWWW("level02", results.Add);
-
-				Assert.True(PlayerLoop.Until(() => { Thread.Sleep(5); return levelLoaded == 1; }, 1000), string.Join("\n", PlayerLoop.Exceptions));
-				Assert.Equal("/levels/level02.txt", requested);
-				Assert.Null(results.Last());
-				Assert.Equal("level02", Game.CurrentLevelSettings.LevelName);
-				Assert.Equal(3, Object.FindObjectsOfType<Obstacle>().Length);
+					Assert.True(PlayerLoop.Until(() => { Thread.Sleep(5); return levelLoaded == i; }, 1000), string.Join("\n", PlayerLoop.Exceptions));
+					Assert.Null(results.Last());
+					Assert.Equal(level, Game.CurrentLevelSettings.LevelName);
+					Assert.Equal(i == 1 ? 40f : 30f, Game.TimeLimit);
+					Assert.True(Game.Vehicle);
+					Assert.Equal(3, Object.FindObjectsOfType<Obstacle>().Length);
+					PlayerInput.Instance.Throttle = 1f;
+					PlayerLoop.Frames(2);
+					Assert.Equal(GameState.Playing, Game.GameState);
+				}
+				Assert.Equal(new[] { "/levels/level01.txt", "/levels/level02.txt" }, requested);
+				Assert.Empty(PlayerLoop.Exceptions);
 			}
 		}
 
@@ -132,7 +153,7 @@ namespace Game.Tests.LevelFlow
 		[InlineData(404, "404")]
 		public void LoadLevelWWWReportsAFailedDownloadAndKeepsTheLevel(int status, string error)
 		{
-			using (HttpListener server = LevelServer(status, new byte[] { 1, 2, 3 }, path => { }))
+			using (HttpListener server = LevelServer(status, path => { }, new byte[] { 1, 2, 3 }))
 			{
 				List<string> results = new List<string>();
 
