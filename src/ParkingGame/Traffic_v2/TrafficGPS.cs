@@ -389,6 +389,10 @@ namespace ParkingGame.Traffic_v2
 			}
 			else
 			{
+				_targetGroup = null;
+				_startGroup = null;
+				FindClosestTrafficPointsToPlayer(true);
+
 				if (destinationTargetMinimap != null)
 				{
 					destinationTargetMinimap.gameObject.SetActive(false);

@@ -62,11 +62,6 @@ namespace Game.Tests.Traffic
 			LoadPlayer(new Vector3(0.5f, 0f, 10f));
 			PlayerLoop.Frame();
 
-			map.OnPointerClick(new PointerEventData { position = new Vector2(0.5f, 100f) });
-			PlayerLoop.Frames(5);
-			Assert.Same(north, gps._targetGroup);
-			Assert.Equal(new[] { south, north }, gps.path);
-
 			TrafficLineGroup island = Lane("Island", new Vector3(300f, 0f, 0f), new Vector3(300f, 0f, 40f));
 			PlayerLoop.Frame();
 			gps.SetTargetPoint(island.points[1], island.points[1].cachedGlobalPosition);
@@ -74,9 +69,18 @@ namespace Game.Tests.Traffic
 			Assert.Empty(gps.path);
 			Assert.False(gps.IsUpdating);
 
+			map.OnPointerClick(new PointerEventData { position = new Vector2(0.5f, 100f) });
+			PlayerLoop.Frames(5);
+			Assert.Same(north, gps._targetGroup);
+			Assert.Equal(new[] { south, north }, gps.path);
+
 			map.OnPointerClick(new PointerEventData { position = new Vector2(2000f, 2000f) });
+			PlayerLoop.Frames(5);
 			Assert.Null(gps.TargetPoint);
 			Assert.False(gps.destinationTargetMinimap.gameObject.activeSelf);
+			Assert.Empty(gps.path);
+			Assert.DoesNotContain(gps.GetComponentsInChildren<MeshRenderer>(), r => r.enabled);
+			Assert.DoesNotContain(PlayerLoop.Exceptions, e => e.TargetSite.DeclaringType == typeof(TrafficGPS));
 		}
 	}
 }
