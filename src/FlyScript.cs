@@ -443,6 +443,7 @@ public class FlyScript : MonoBehaviour {
 
     private void OnCollisionEnter(Collision coll)
     {
+        CanAirPlaneCrash(coll);
         if (coll.gameObject.layer == roadLayer)
         {
             planeIsOnLand = true;

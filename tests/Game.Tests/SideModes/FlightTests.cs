@@ -336,7 +336,7 @@ namespace Game.Tests.SideModes
 		}
 
 		[Fact]
-		public void OlderPlaneRetractsItsGearAfterTheFirstWaypointShowsItForLandingAndBrakesFromTheBrakeButton()
+		public void OlderPlaneRetractsItsGearAfterTheFirstWaypointShowsItForLandingBrakesFromTheBrakeButtonAndExplodesOnAHill()
 		{
 			Scene();
 			Waypoint first = Element<Waypoint>("First", new Vector3(0f, 20f, 100f), Vector3.one * 20f, w => w.index = 0);
@@ -353,7 +353,13 @@ namespace Game.Tests.SideModes
 				b.gameObject.AddComponent<BoxCollider>();
 				b.gameObject.AddComponent<ObserverCollider>();
 			}).gameObject;
-			FlyScript plane = Vehicle<FlyScript>(new Vector3(0f, 10f, 0f), p => p.centerOfMass = Child(p, "CenterOfMass", Vector3.down).gameObject);
+			FlyScript plane = Vehicle<FlyScript>(new Vector3(0f, 10f, 0f), p =>
+			{
+				p.centerOfMass = Child(p, "CenterOfMass", Vector3.down).gameObject;
+				p.explosion = new GameObject("Explosion");
+				p.GetComponent<Rigidbody>().mass = 20000f;
+			});
+			Collider wheels = Child(plane, "Wheels", Vector3.down, typeof(BoxCollider), typeof(AirPlaneDestroyCollider)).GetComponent<Collider>();
 			Animation wings = Add<WignAnim>("Wings", w => w.gameObject.AddComponent<Animation>(), plane.transform).GetComponent<Animation>();
 			int brakeEvents = 0;
 			FlyScript.breakButtonEvent += () => brakeEvents++;
@@ -380,11 +386,16 @@ namespace Game.Tests.SideModes
 			PlayerInput.Instance.Throttle = 0f;
 			GameObject road = new GameObject("Road", typeof(BoxCollider));
 			road.layer = plane.roadLayer;
-			plane.SendMessage("OnCollisionEnter", Hit(plane.GetComponent<Collider>(), road.GetComponent<Collider>()));
+			plane.SendMessage("OnCollisionEnter", Hit(wheels, road.GetComponent<Collider>()));
 			PlayerLoop.Frames(3);
 			Assert.True(brake.activeSelf);
 			Tap(new Vector3(5f, -3f, 0f));
 			Assert.Equal(1, brakeEvents);
+			Assert.True(plane.gameObject.activeSelf);
+
+			plane.SendMessage("OnCollisionEnter", Hit(plane.GetComponent<Collider>(), new GameObject("Hill", typeof(BoxCollider)).GetComponent<Collider>()));
+			Assert.False(plane.gameObject.activeSelf);
+			Assert.Equal(plane.transform.position, plane.explosion.transform.position);
 			Assert.Empty(PlayerLoop.Exceptions);
 		}
 
