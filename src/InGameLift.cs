@@ -485,13 +485,8 @@ public class InGameLift : MonoBehaviour
         //If we still have no config - return to starting position
         if (myConfig == null)
         {
-            //Return to initial position if we are not there
-            if (currentFloor != 0)
-            {
-                // The compare is against 0, not defaultFloor. ResetValues has already set
-                // currentFloor to defaultFloor.
-                ReturnToStartingPosition();
-            }
+            //Return to initial position
+            ReturnToStartingPosition();
             myAnimationTrigger.DisableTrigger();
         }
         //We have a config, setup sequences

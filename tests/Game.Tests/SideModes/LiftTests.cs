@@ -137,5 +137,19 @@ namespace Game.Tests.SideModes
 			Assert.Equal(configured == "A" ? 5f : 0f, lift.transform.localPosition.y);
 			Assert.Empty(PlayerLoop.Exceptions);
 		}
+
+		[Fact]
+		public void LiftLeftUpstairsByOneLevelIsBackOnItsDefaultFloorInTheNext()
+		{
+			LiftScene(Config("A", 2, 0));
+			Assert.Equal(10f, lift.transform.localPosition.y);
+
+			LiftLevelManager.Instance.liftConfigs = new[] { Config("B", 2, 0) };
+			Step("OnLevelPreload");
+			Step("OnLevelLoaded");
+			Assert.Equal(0f, lift.transform.localPosition.y);
+			Assert.Equal(new[] { true, false, false }, FloorsShown());
+			Assert.Empty(PlayerLoop.Exceptions);
+		}
 	}
 }
