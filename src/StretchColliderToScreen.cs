@@ -35,7 +35,7 @@ public class StretchColliderToScreen : MonoBehaviour
     {
         Camera cam = PlacementManager.Instance.Cam;
         float screenWorldWidth = ParkingGame.Util.ScreenWorldWidth(cam);
-        float screenWorldHeigth = cam.orthographicSize;
+        float screenWorldHeigth = cam.orthographicSize * 2f;
         BoxCollider col = GetComponent<BoxCollider>();
         Vector3 v = col.size;
 
@@ -47,7 +47,7 @@ public class StretchColliderToScreen : MonoBehaviour
 
         if (axisY)
         {
-            // orthographicSize is half the screen height, so the y size covers half the screen.
+            // Sets height to the full screen height in world units.
             v.y = screenWorldHeigth;
         }
 

@@ -35,7 +35,7 @@ public class StretchScaleToScreen : MonoBehaviour
 		#else
 		Camera cam = PlacementManager.Instance.Cam;
 		float sceenX = cam.ScreenWorldWidth();
-		float screenY = cam.orthographicSize;
+		float screenY = cam.orthographicSize * 2f;
 
 		Vector3 size = this.GetComponent<Renderer>().bounds.size;
 

@@ -20,14 +20,15 @@ namespace Game.Tests.Ui
 			box.GetComponent<StretchBoxColliderToScreen>().margin = new Vector2(1f, 0.5f);
 			GameObject border = Inactive("Frame", typeof(exSpriteBorder), typeof(StretchBorderToScreen));
 			GameObject wide = Inactive("Wide", typeof(BoxCollider), typeof(StretchColliderToScreen));
-			wide.GetComponent<StretchColliderToScreen>().axisY = false;
+			GameObject backdrop = Inactive("Backdrop", typeof(MeshFilter), typeof(MeshRenderer), typeof(StretchScaleToScreen));
+			backdrop.GetComponent<MeshFilter>().sharedMesh = new Mesh { bounds = new Bounds(Vector3.zero, new Vector3(1f, 1f, 0f)) };
 			GameObject corner = Inactive("Pause", typeof(BoxCollider), typeof(CorneredElement));
 			corner.GetComponent<BoxCollider>().size = new Vector3(2f, 2f, 0f);
 			CorneredElement cornered = corner.GetComponent<CorneredElement>();
 			cornered.screenEdgePosition = ScreenEdgePosition.TopRight;
 			cornered.margin = new Vector2(0.5f, 0.5f);
 			cornered.placeByCollider = true;
-			foreach (GameObject go in new[] { box, border, wide, corner }) go.SetActive(true);
+			foreach (GameObject go in new[] { box, border, wide, backdrop, corner }) go.SetActive(true);
 			GameObject anchored = new GameObject("Hint");
 			anchored.transform.position = new Vector3(3f, 3f, 2f);
 
@@ -37,7 +38,8 @@ namespace Game.Tests.Ui
 			Near(new Vector3(2f * HalfWidth - 2f, 9f, 0f), box.GetComponent<BoxCollider>().size);
 			Assert.Equal(2f * HalfWidth * 10f, border.GetComponent<exSpriteBorder>().width, 3);
 			Assert.Equal(100f, border.GetComponent<exSpriteBorder>().height, 3);
-			Assert.Equal(2f * HalfWidth, wide.GetComponent<BoxCollider>().size.x, 3);
+			Near(new Vector3(2f * HalfWidth, 10f, 1f), wide.GetComponent<BoxCollider>().size);
+			Near(new Vector3(2f * HalfWidth, 10f, 1f), backdrop.transform.localScale);
 			Near(new Vector3(HalfWidth - 1.5f, 3.5f, 0f), corner.transform.position);
 			Assert.True(cornered.WasPlaced);
 			Near(new Vector3(-HalfWidth, -5f, 2f), anchored.transform.position);
