@@ -4,5 +4,6 @@ public class DestroyOnNotDebug : MonoBehaviour
 {
 	void Start ()
 	{
+		if (!Debug.isDebugBuild) Destroy(gameObject);
 	}
 }

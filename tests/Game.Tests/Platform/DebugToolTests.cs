@@ -35,6 +35,15 @@ namespace Game.Tests.Platform
 		}
 
 		[Fact]
+		public void DebugToolsAreRemovedFromABuildThatIsNotADebugBuild()
+		{
+			new GameObject("Unlock", typeof(GUIUnlockAll), typeof(DestroyOnNotDebug));
+			PlayerLoop.Frames(2);
+
+			Assert.Null(Object.FindObjectOfType<GUIUnlockAll>());
+		}
+
+		[Fact]
 		public void SerializedMeshIsRebuiltWhenTheCopyHasNoMesh()
 		{
 			GameObject decal = new GameObject("Decal", typeof(MeshFilter));
