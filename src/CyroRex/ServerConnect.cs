@@ -10,7 +10,7 @@ namespace CyroRex
     /// </summary>
     public class ServerConnect : MonoBehaviour
     {
-        public static string URL = "http://127.0.0.1:8765/ghosts/FileUpload.php";
+        public static string URL = "http://test.uploads.example/FileUpload.php";
         static string settingsData;
         static string settingsDataTrailer;
 

@@ -1253,7 +1253,7 @@ namespace ParkingGame.Gameplay
         private float bulletTimeDuration = 3f;
 
         private GameState gameState;
-        public string levelURL = "http://127.0.0.1:8765/levels/";
+        public string levelURL = "http://levels.example/AdManager/Levels/";
 
         private string lastLoadedScenery;
         #endregion
