@@ -157,7 +157,7 @@ namespace ParkingGame.Gameplay
         {
             get
             {
-                if (CurrentModeScoreData.Count > LevelIndex)
+                if (LevelIndex >= 0 && CurrentModeScoreData.Count > LevelIndex)
                 {
                     return CurrentModeScoreData[LevelIndex];
                 }
@@ -289,7 +289,11 @@ namespace ParkingGame.Gameplay
                     downloadCallback(null);
                 }
 
-                CurrentLevelSettings = SetLevelSettings(levelData);
+                ResetStateParams();
+
+                yield return StartCoroutine(Util.WaitForFrames(3));
+
+                OnVehicleLoaded();
 
                 StartCoroutine("WaitForAwakesAndSignalLevelLoaded");
             }
@@ -1249,7 +1253,7 @@ namespace ParkingGame.Gameplay
         private float bulletTimeDuration = 3f;
 
         private GameState gameState;
-        public string levelURL = "http://127.0.0.1:8765/levels/";
+        public string levelURL = "http://levels.example/AdManager/Levels/";
 
         private string lastLoadedScenery;
         #endregion
