@@ -122,14 +122,14 @@ namespace Game.Tests.LevelFlow
 		{
 			new GameObject("EndScreen", typeof(BoxCollider), typeof(ObserverCollider), typeof(EndScreen));
 			List<string> requested = new List<string>();
-			using (HttpListener server = LevelServer(200, requested.Add, ServedLevel("level01", 40f), ServedLevel("level02", 30f)))
+			using (HttpListener server = LevelServer(200, requested.Add, ServedLevel("level01", 40f), ServedLevel("level03", 30f)))
 			{
 				int levelLoaded = 0;
 				Game.LevelLoaded += () => levelLoaded++;
 				List<string> results = new List<string>();
 				for (int i = 1; i <= 2; i++)
 				{
-					string level = "level0" + i;
+					string level = i == 1 ? "level01" : "level03";
 					PlayerInput.Instance.Throttle = 0f;
 					Game.LoadLevelWWW(level, results.Add);
 
@@ -143,7 +143,7 @@ namespace Game.Tests.LevelFlow
 					PlayerLoop.Frames(2);
 					Assert.Equal(GameState.Playing, Game.GameState);
 				}
-				Assert.Equal(new[] { "/levels/level01.txt", "/levels/level02.txt" }, requested);
+				Assert.Equal(new[] { "/levels/level01.txt", "/levels/level03.txt" }, requested);
 				Assert.Empty(PlayerLoop.Exceptions);
 			}
 		}
