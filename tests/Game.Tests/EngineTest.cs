@@ -200,6 +200,21 @@ namespace Game.Tests
 			return game;
 		}
 
+		/// <summary>A GUI button at the world point with the given command on it.</summary>
+		protected static T ButtonWith<T>(string name, Vector3 position, Action<T> setup = null) where T : Component
+		{
+			GameObject go = new GameObject(name);
+			go.SetActive(false);
+			go.transform.position = position;
+			go.AddComponent<BoxCollider>().size = new Vector3(1f, 1f, 1f);
+			go.AddComponent<ObserverCollider>();
+			go.AddComponent<Button>();
+			T command = go.AddComponent<T>();
+			setup?.Invoke(command);
+			go.SetActive(true);
+			return command;
+		}
+
 		/// <summary>A GameObject with the given components, awake as if the scene held it.</summary>
 		protected static GameObject Make(string name, params Type[] components)
 		{

@@ -25,19 +25,6 @@ namespace Game.Tests.LevelFlow
 			Resources.Register("Prefabs/PerLevel/Finish/ParkingSpot", spot);
 		}
 
-		static GameObject EndScreenButton<T>(string name, float x) where T : ButtonCommand
-		{
-			GameObject go = new GameObject(name);
-			go.SetActive(false);
-			go.transform.position = new Vector3(x, 0f, 0f);
-			go.AddComponent<BoxCollider>();
-			go.AddComponent<ObserverCollider>();
-			go.AddComponent<Button>();
-			go.AddComponent<T>();
-			go.SetActive(true);
-			return go;
-		}
-
 		void PlayTheMode()
 		{
 			GameSettings.Instance.levelSettings.GameMode = GameMode.Template;
@@ -59,8 +46,8 @@ namespace Game.Tests.LevelFlow
 			Assert.Equal("level01", Game.CurrentLevelSettings.LevelName);
 			Waypoint[] waypoints = Object.FindObjectsOfType<Waypoint>().OrderBy(w => w.Index).ToArray();
 			Assert.Equal(new[] { 0, 1 }, waypoints.Select(w => w.Index).ToArray());
-			GameObject next = EndScreenButton<LoadNextLevelCommand>("Next", -2f);
-			GameObject skip = EndScreenButton<UnlockNextLevelCommand>("Skip", 2f);
+			GameObject next = ButtonWith<LoadNextLevelCommand>("Next", new Vector3(-2f, 0f, 0f)).gameObject;
+			GameObject skip = ButtonWith<UnlockNextLevelCommand>("Skip", new Vector3(2f, 0f, 0f)).gameObject;
 
 			Collider body = Game.Vehicle.GetComponent<Collider>();
 			foreach (Waypoint waypoint in waypoints) waypoint.SendMessage("OnTriggerEnter", body);
