@@ -15,57 +15,6 @@ namespace Game.Tests.Finish
 			return new GameObject(name, typeof(exSpriteFont)).GetComponent<exSpriteFont>();
 		}
 
-		PointOfInterest Point(string name, float z)
-		{
-			return Element<PointOfInterest>(name, new Vector3(0f, 0f, z), new Vector3(4f, 2f, 4f), p =>
-			{
-				p.visualGameObject = new GameObject(name + "Visual", typeof(MeshRenderer));
-				p.visualRenderer = p.visualGameObject.GetComponent<MeshRenderer>();
-				p.visualRenderer.sharedMaterial = new Material((Shader)null);
-				p.materialColorPropertyName = "_TintColor";
-				p.visualsColor = new Color(1f, 1f, 0f, 0.5f);
-				p.colorChangeSpeed = 2f;
-				p.visualToCollidrScaleFactor = 1f;
-				p.timeBonus = 15f;
-			});
-		}
-
-		[Fact]
-		public void PointsOfInterestAddBonusTimeAndTheLastOneEndsTheLevel()
-		{
-			Scene();
-			Add<AudioManager>("Audio", a =>
-			{
-				a.gameObject.AddComponent<AudioSource>();
-				a.gameObject.AddComponent<AudioSource>();
-			});
-			PointsOfInterestManager manager = Add<PointsOfInterestManager>("PointsOfInterest", m => m.allowGameFinishOnLastPoint = true);
-			PointOfInterest first = Point("First", 20f);
-			PointOfInterest second = Point("Second", 40f);
-			List<string> visited = new List<string>();
-			manager.PointOfInterestVisited += p => visited.Add(p.name);
-			Play(60f, Vector3.zero);
-			Assert.Equal(2, manager.remainingPoints);
-			float limit = Game.TimeLimit;
-
-			Enter(first);
-			Enter(first, true);
-			Enter(first);
-			PlayerLoop.Seconds(0.5f);
-			Assert.Equal(limit + 15f, Game.TimeLimit);
-			Assert.Equal(1, manager.visitedPoints);
-			Assert.Equal(new[] { "Bonus time: +15 sec." }, Messages());
-			Assert.Equal(0f, first.visualRenderer.material.GetColor("_TintColor").a);
-			Assert.Equal(GameState.Playing, Game.GameState);
-
-			Enter(second);
-			Assert.Equal(new[] { "First", "Second" }, visited);
-			Assert.Equal(0, manager.remainingPoints);
-			Assert.Equal(GameState.EndGameAnimation, Game.GameState);
-			Assert.Equal(GameResult.Finished, Game.GameResult);
-			Assert.Empty(PlayerLoop.Exceptions);
-		}
-
 		[Fact]
 		public void DriftPointsAreBankedWhenTheDriftEndsAndVoidedByACrash()
 		{

@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using ParkingGame.Gameplay;
@@ -25,12 +27,13 @@ namespace Game.Tests.LevelFlow
 			Resources.Register("Prefabs/PerLevel/Finish/ParkingSpot", spot);
 		}
 
-		void PlayTheMode()
+		void PlayTheMode(Action scene = null)
 		{
 			GameSettings.Instance.levelSettings.GameMode = GameMode.Template;
 			GameSettings.Instance.levelSettings.GameDifficulty = GameDifficulty.Normal;
 			new GameObject("WaypointManager", typeof(WaypointManager));
 			GameScene();
+			scene?.Invoke();
 			LoadToWaitingForPlayer();
 			PlayerInput.Instance.Throttle = 1f;
 			PlayerLoop.Frames(2);
@@ -70,6 +73,56 @@ namespace Game.Tests.LevelFlow
 			Assert.Equal("level02", Game.CurrentLevelSettings.LevelName);
 			Assert.Single(Object.FindObjectsOfType<PreciseParkingFinish>());
 			Assert.Equal(VehicleType.Car0, GameSettings.Instance.loadedLevelSettings.VehicleType);
+			Assert.Empty(PlayerLoop.Exceptions);
+		}
+
+		[Fact]
+		public void Level02sPointsOfInterestAddTheirBonusOnceAndTheLastOneEndsTheLevel()
+		{
+			FinishAssets();
+			GameObject point = Asset("Point", typeof(BoxCollider), typeof(PointOfInterest));
+			GameObject visual = Asset("Visual", typeof(MeshRenderer));
+			visual.transform.SetParent(point.transform, false);
+			PointOfInterest prefab = point.GetComponent<PointOfInterest>();
+			prefab.visualGameObject = visual;
+			prefab.visualRenderer = visual.GetComponent<MeshRenderer>();
+			prefab.materialColorPropertyName = "_TintColor";
+			prefab.visualsColor = new Color(1f, 1f, 0f, 0.5f);
+			prefab.colorChangeSpeed = 2f;
+			prefab.visualToCollidrScaleFactor = 1f;
+			Resources.Register("Prefabs/PerLevel/PointsOfInterest/Point", point);
+			new GameObject("Audio", typeof(AudioSource), typeof(AudioSource), typeof(AudioManager));
+			MessageLabel label = new GameObject("Label", typeof(exSpriteFont), typeof(MessageLabel)).GetComponent<MessageLabel>();
+			GameObject messages = new GameObject("Messages");
+			messages.SetActive(false);
+			messages.AddComponent<MessageDisplayManager>().label = label;
+			messages.SetActive(true);
+			MakeGuiCamera();
+			GameSettings.Instance.levelSettings.LevelName = "level02";
+			PointsOfInterestManager manager = null;
+			PlayTheMode(() => manager = new GameObject("PointsOfInterest", typeof(PointsOfInterestManager)).GetComponent<PointsOfInterestManager>());
+			manager.allowGameFinishOnLastPoint = true;
+			List<PointOfInterest> visited = new List<PointOfInterest>();
+			manager.PointOfInterestVisited += visited.Add;
+
+			Assert.Equal("level02", Game.CurrentLevelSettings.LevelName);
+			Assert.Equal(2, manager.pointsCount);
+			PointOfInterest[] points = manager.GetAllPoints().OrderBy(p => p.transform.position.z).ToArray();
+			float limit = Game.TimeLimit;
+			Collider body = Game.Vehicle.GetComponent<Collider>();
+			points[0].SendMessage("OnTriggerEnter", body);
+			points[0].SendMessage("OnTriggerEnter", body);
+			PlayerLoop.Seconds(0.5f);
+			Assert.Equal(limit + 10f, Game.TimeLimit);
+			Assert.Equal(1, manager.visitedPoints);
+			Assert.Contains(MessageDisplayManager.Instance.labels, l => l.font.text == "Bonus time: +10 sec.");
+			Assert.Equal(0f, points[0].visualRenderer.material.GetColor("_TintColor").a);
+			Assert.Equal(GameState.Playing, Game.GameState);
+
+			points[1].SendMessage("OnTriggerEnter", body);
+			Assert.Equal(points, visited);
+			Assert.Equal(GameState.EndGameAnimation, Game.GameState);
+			Assert.Equal(GameResult.Finished, Game.GameResult);
 			Assert.Empty(PlayerLoop.Exceptions);
 		}
 
