@@ -218,7 +218,7 @@ public class AddCurrencyRewardAtEndOfGame : MonoBehaviour
 		int num = CalculateRewardValue();
 		// Reads the stars again, so this must run while the finished level's score is still
 		// current.
-		int value = PlayerPrefs.GetInt(Gemm.totalCoins) + 2 * num;
+		int value = PlayerPrefs.GetInt(Gemm.totalCoins) + num;
 		PlayerPrefs.SetInt(Gemm.totalCoins, value);
 		UpdateCoinsNum();
 	}

@@ -124,6 +124,27 @@ namespace Game.Tests.Finish
 			Assert.Empty(PlayerLoop.Exceptions);
 		}
 
+		[Fact]
+		public void AWatchedDoubleCoinsVideoPaysTheRewardOnceMore()
+		{
+			ModeConfig(100);
+			Scene();
+			Add<AddCurrencyRewardAtEndOfGame>("Reward", r => r.totalNum = new GameObject("Coins", typeof(TextMesh)).GetComponent<TextMesh>());
+			ButtonWith<AddCurrencyCommand>("DoubleCoins", new Vector3(3f, -3f, 0f));
+			PlayerPrefs.SetInt(Gemm.totalCoins, 40);
+			Play(60f, Vector3.zero);
+			Game.ElapsedTime = 42.5f;
+			Game.PlayEndGameAnimation();
+			PlayerLoop.Seconds(2f);
+			Assert.Equal(140, PlayerPrefs.GetInt(Gemm.totalCoins));
+
+			Tap(new Vector3(3f, -3f, 0f));
+			ASCSDKInterface.Instance.OnVideoCallBack(CallBackStatus.SUCCEED);
+
+			Assert.Equal(240, PlayerPrefs.GetInt(Gemm.totalCoins));
+			Assert.Empty(PlayerLoop.Exceptions);
+		}
+
 		[Theory]
 		[InlineData(0, 70f, 2, 50)]
 		[InlineData(2, 70f, 2, 0)]
