@@ -447,7 +447,7 @@ public class AnimMaster : MonoBehaviour {
 		{
 			yield return new WaitForEndOfFrame();
 
-			if (ObjectIsNull(ID, cam.gameObject) || Interrupt(ID))
+			if (ObjectIsNull(ID, cam == null ? null : cam.gameObject) || Interrupt(ID))
 			{
 				break;
 			}
@@ -525,7 +525,7 @@ public class AnimMaster : MonoBehaviour {
 		}
 
 		float startCoroutineTime = Time.realtimeSinceStartup;
-		Vector3 startPos = go.transform.position;
+		Vector3 startPos = go != null ? go.transform.position : Vector3.zero;
 
 		if (!ObjectIsNull(ID, go) && !Interrupt(ID))
 		{
@@ -543,9 +543,13 @@ public class AnimMaster : MonoBehaviour {
 				go.transform.position = Vector3.Lerp(startPos, toPos, (Time.realtimeSinceStartup - startCoroutineTime) / (time - wait));
 			}
 		}
-		if (ObjectIsNull(ID, go) && !Interrupt(ID) && !waitOnStart)
+		if (usedID.Contains(ID) && !Interrupt(ID) && !waitOnStart)
 		{
 			yield return new WaitForSeconds(wait);
+			if (!ObjectIsNull(ID, go))
+			{
+				Interrupt(ID);
+			}
 		}
 		if (usedID.Contains(ID))
 		{
