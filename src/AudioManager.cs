@@ -329,8 +329,8 @@ public class AudioManager : MonoBehaviour {
 	void ChangeSourceIndex()
 	{
 		// Cycles through indices 1..Length-1 and never reaches the music source at 0. With 4
-		// sources: 1 → 3 → 2 → 1. A single source would divide by zero.
-		last = (last + 1) % (sources.Length - 1) + 1;
+		// sources: 1 → 2 → 3 → 1. A single source would divide by zero.
+		last = last % (sources.Length - 1) + 1;
 	}
 	
 	void PlayMusic(string path)
