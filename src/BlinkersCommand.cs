@@ -10,6 +10,8 @@ public class BlinkersCommand : ButtonCommand
 		if(GameManager.Instance.Vehicle != null)
 		{
 			Car car = GameManager.Instance.Vehicle as Car;
+			if(car == null)
+				return;
 			// Turning one side on or off always switches the other side off, so both never blink
 			// together.
 			if(left)
