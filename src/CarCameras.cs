@@ -331,6 +331,7 @@ public class CarCameras : MonoBehaviour
         if (this.isAnimatingLookFrom)
         {
             StopAllCoroutines();
+            this.isAnimatingLookFrom = false;
         }
 
         if (!this.isAnimatingLookAt)
@@ -345,6 +346,7 @@ public class CarCameras : MonoBehaviour
         if (this.isAnimatingLookAt)
         {
             StopAllCoroutines();
+            this.isAnimatingLookAt = false;
         }
 
         if (!this.isAnimatingLookFrom)
