@@ -233,6 +233,11 @@ public class CrashHandling : MonoBehaviour
     void TryHandlingCrash()
     {
         Debug.Log("tryhandingcrash");
+        if (TryStartCrashHandlingMethod())
+        {
+            crashBlocksCount++;
+            return;
+        }
         endGameEvent = EndGameEvent.Crash;
         TryOpenCrashMenus();
     }
@@ -308,11 +313,13 @@ public class CrashHandling : MonoBehaviour
         else if (GameSettings.Instance.levelSettings.GameDifficulty == GameDifficulty.Baby)
         {
             HandleCrashWithInvulnerabilityOnly();
+            OnShouldGameEnd(CrashHandlingResult.ContinueGame);
             return true;
         }
         if (IsSecondChanceAvailable())
         {
             HandleCrashWithInvulnerabilityOnly();
+            OnShouldGameEnd(CrashHandlingResult.ContinueGame);
             return true;
         }
         return false;

@@ -52,6 +52,29 @@ namespace Game.Tests.Finish
 			Assert.Empty(PlayerLoop.Exceptions);
 		}
 
+		[Fact]
+		public void OnBabyACrashGivesAnotherGoWithProtectionInsteadOfTheCrashMenu()
+		{
+			Settings.GameSettings.Instance.levelSettings.GameDifficulty = GameDifficulty.Baby;
+			Scene();
+			Window(CrashMenu);
+			List<float> protection = new List<float>();
+			CrashHandling.Instance.InvulnerabilityStarted += seconds => protection.Add(seconds);
+			Play(60f, Vector3.zero);
+
+			Crash();
+			PlayerLoop.Frame();
+			Assert.False(IsOpen(CrashMenu));
+			Assert.Equal(GameState.Playing, Game.GameState);
+			Assert.Equal(new[] { 6f }, protection);
+
+			PlayerLoop.Seconds(7f);
+			Crash();
+			Assert.Equal(GameState.Playing, Game.GameState);
+			Assert.Equal(new[] { 6f, 6f }, protection);
+			Assert.Empty(PlayerLoop.Exceptions);
+		}
+
 		[Theory]
 		[InlineData("1", new[] { true, true, true })]
 		[InlineData("2", new[] { false, true, false })]
