@@ -89,7 +89,7 @@ namespace CyroRex
             lastElapsed = GameManager.Instance.ElapsedTime;
             extraSpeedOffset += deltaElapsed * GhostManager.Instance.ghostSpeed - deltaElapsed;
 
-            time = GameManager.Instance.ElapsedTime;
+            time = GameManager.Instance.ElapsedTime + extraSpeedOffset;
 
             // When records carry real FrameTime values, the even-spacing guess is only a starting
             // point for a search by timestamp.
@@ -175,6 +175,11 @@ namespace CyroRex
             else
             {
                 // Record finished
+                if (state == State.play)
+                {
+                    state = State.finish;
+                    OnPlaybackEnded();
+                }
                 nextTargetBodyPosition = prevTargetBodyPosition;
                 nextTargetBodyRotation = prevTargetBodyRotation;
 
