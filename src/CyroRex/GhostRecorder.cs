@@ -52,6 +52,8 @@ namespace CyroRex
 
         public void Record()
         {
+            if (state != State.record)
+                ghostDataIndex = 0;
             state = State.record;
         }
 
