@@ -51,9 +51,9 @@ public class DestroyOnSpecifiedDevices : MonoBehaviour
         {
             DisabledFunctionalityParams defaultValues = 
                 Performance.DevicePerformance.Instance.GetRemoteSettings(specifiedFunctionality.functionalityType);
-            // Remote class params replace the local ones only when the remote settings also define
-            // devices.
-            if (defaultValues != null && defaultValues.DevicesDefined)
+            // Remote device and class params each replace the local ones when the remote settings
+            // define them.
+            if (defaultValues != null)
             {
                 if (defaultValues.DevicesDefined)
                 {
