@@ -42,6 +42,22 @@ public class DisconnectCameraTargetCommand : MonoBehaviour
 		tmpTransform = new GameObject("TMPDisconnectTarget").transform;
 	}
 
+	void OnDestroy()
+	{
+		if (GameManager.Instance != null)
+		{
+			GameManager.Instance.GameRestart -= HandleGameRestarted;
+		}
+		if (button != null)
+		{
+			button.ButtonUp -= HandleButtonUp;
+		}
+		if (GameStateRecorder.Instance != null)
+		{
+			GameStateRecorder.Instance.StateChanged -= OnStateChange;
+		}
+	}
+
 
 	private void HandleGameRestarted()
 	{
