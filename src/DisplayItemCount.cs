@@ -30,8 +30,7 @@ public class DisplayItemCount : MonoBehaviour
         set
         {
             // Animations only run while the component and its object are active, since coroutines
-            // cannot start on inactive objects; otherwise the value is set without touching the
-            // label.
+            // cannot start on inactive objects; otherwise the label is updated directly.
             if (enabled && animate && gameObject.activeInHierarchy)
             {
                 if (count < value)
@@ -49,6 +48,10 @@ public class DisplayItemCount : MonoBehaviour
                 }
 
                 StartCoroutine(AnimationLerpText(count, value, baseAnimationtime));
+            }
+            else if (label != null)
+            {
+                SetLabelText(value.ToString());
             }
 
             count = value;

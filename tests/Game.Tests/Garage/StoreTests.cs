@@ -203,6 +203,24 @@ namespace Game.Tests.Garage
 			Assert.False(shown.activeSelf);
 		}
 
+		[Fact]
+		public void ItemCountChangedWhileHiddenIsShownWhenTheLabelShowsAgain()
+		{
+			Label count = CountLabel("Continues");
+			DisplayGameItemCount display = count.gameObject.AddComponent<DisplayGameItemCount>();
+			display.itemID = GameItemID.continue_level;
+			display.itemCountDisplay = count.GetComponent<DisplayItemCount>();
+			count.gameObject.SetActive(true);
+			PlayerLoop.Seconds(1f);
+			Assert.Equal("0", count.Text);
+
+			count.gameObject.SetActive(false);
+			StoreManager.Instance.AddGameItems(GameItemID.continue_level, 2);
+			count.gameObject.SetActive(true);
+
+			Assert.Equal("2", count.Text);
+		}
+
 		[Theory]
 		[InlineData(IAPItemID.iap_unlock_car_800, IAPItemID.iap_currency_pack_3k)]
 		[InlineData(IAPItemID.iap_unlock_car_25000, IAPItemID.iap_currency_pack_25k)]
