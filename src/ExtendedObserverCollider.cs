@@ -40,7 +40,7 @@ public class ExtendedObserverCollider : ObserverCollider
 
     public override void OnBeginMove(ObserverTouch touch)
     {
-        if (! IsGestureTap(touch))
+        if (! requirePreciseTap || ! IsGestureTap(touch))
         {
             base.OnBeginMove(touch);
         }
@@ -78,7 +78,7 @@ public class ExtendedObserverCollider : ObserverCollider
 
     public override void OnEndMove(ObserverTouch touch)
     {
-        if (! IsGestureTap(touch))
+        if (! requirePreciseTap || ! IsGestureTap(touch))
         {
             base.OnEndMove(touch);
         }
