@@ -38,7 +38,7 @@ public class ExtendedObserverColliderPMGUI : ObserverColliderPMGUI
 
 	public override void OnBeginMove(ObserverTouchPMGUI touch)
 	{
-		if (!IsGestureTap(touch))
+		if (!requirePreciseTap || !IsGestureTap(touch))
 		{
 			base.OnBeginMove(touch);
 		}
@@ -72,7 +72,7 @@ public class ExtendedObserverColliderPMGUI : ObserverColliderPMGUI
 
 	public override void OnEndMove(ObserverTouchPMGUI touch)
 	{
-		if (!IsGestureTap(touch))
+		if (!requirePreciseTap || !IsGestureTap(touch))
 		{
 			base.OnEndMove(touch);
 		}
