@@ -651,7 +651,7 @@ public class FlightSimulator : Vehicle
 							if(axisVertical < 0f && speedRelativeToMax > takeoffSpeed)
 							{
 								// pull back to raise front landing gear 
-								tempVector /= -axisVertical * 70f;
+								tempVector /= Mathf.Max(1f, -axisVertical * 70f);
 							}
 						}
 						thisRigid.AddRelativeTorque(tempVector, ForceMode.VelocityChange);
@@ -1082,12 +1082,11 @@ public class FlightSimulator : Vehicle
 		foreach (ContactPoint contactPoint in coll.contacts)
 		{
 			// A contact counts as a wheel landing only if it is wheel against landing area and at
-			// or below maxLandingSpeed. collResult reflects only the last contact, so the last
-			// contact in the list decides whether this counts as a crash.
+			// or below maxLandingSpeed. Any contact that is not such a wheel landing makes this
+			// count as a crash.
 			if(isWheelTouchingTheGround(contactPoint) && speedRelativeToMax <= maxLandingSpeed)
 			{
 				numOfWheelsOnLand ++;
-				collResult = false;
 			}
 			else
 			{

@@ -211,6 +211,29 @@ namespace Game.Tests.SideModes
 			Assert.Empty(PlayerLoop.Exceptions);
 		}
 
+		[Fact]
+		public void TheFuselageHittingTheRunwayAlongWithTheWheelsCrashes()
+		{
+			FlightScene(FlightSimulatorTypes.casual2);
+			Element<Waypoint>("First", new Vector3(0f, 20f, 300f), Vector3.one * 20f, w => w.index = 0);
+			Collider runway = Runway(-0.6f);
+			FlightSimulator plane = Plane(Vector3.zero);
+			Load();
+			PlayerInput.Instance.Throttle = 1f;
+			PlayerLoop.Seconds(0.5f);
+
+			plane.speedRelativeToMax = 0.3f;
+			List<ContactPoint> contacts = new List<ContactPoint> { new ContactPoint(plane.transform.position, Vector3.up, plane.GetComponent<Collider>(), runway) };
+			contacts.AddRange(WheelsDown(plane, runway, 3).contacts);
+			plane.SendMessage("OnCollisionEnter", new Collision(runway, Vector3.zero, contacts.ToArray()));
+			PlayerLoop.Frames(2);
+
+			Assert.False(plane.planeIsOnLand);
+			Assert.False(plane.airplaneVisualModel.activeSelf);
+			Assert.True(plane.isRespawing);
+			Assert.Empty(PlayerLoop.Exceptions);
+		}
+
 		/// <summary>A HUD flight stick of the given kind: a touch area with its pad and ring, which move to the finger.</summary>
 		static MonoBehaviour StickOn(System.Type type, Vector3 position)
 		{
