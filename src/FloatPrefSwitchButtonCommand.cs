@@ -22,6 +22,14 @@ public class FloatPrefSwitchButtonCommand : SwitchButtonCommand
 		}
 	}
 
+	void OnDestroy()
+	{
+		if(ParkingGame.Gameplay.GameManager.Instance!=null)
+		{
+			ParkingGame.Gameplay.GameManager.Instance.LevelLoaded-=HandleLevelLoaded;
+		}
+	}
+
 	void HandleLevelLoaded ()
 	{
 		// Applies the current state again on each level load, since settings must take effect in
