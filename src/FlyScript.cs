@@ -141,6 +141,10 @@ public class FlyScript : MonoBehaviour {
 
     void FixedUpdate()
     {
+        if (WaypointManager.Instance.ActiveWaypoint != null)
+        {
+            targetWaypoint = WaypointManager.Instance.ActiveWaypoint.transform;
+        }
         Vector3 targetDirCurrent = targetWaypoint.position - transform.position;
         Quaternion newRotation = Quaternion.LookRotation(targetDirCurrent);
         arrowPP.transform.rotation = newRotation;
