@@ -48,6 +48,9 @@ public class ForkliftCameraAnimation {
 
     public void Animate()
     {
+        if(registered)
+            StopAnimating();
+
         RegisterToProperEvents();
         rotationCoroutine = RotationCoroutine();
 
@@ -69,6 +72,8 @@ public class ForkliftCameraAnimation {
     {
         if(registered)
         {
+            myMonoBehaviour.StopCoroutine(rotationCoroutine);
+
             // Reapplies the back position to undo the sweep.
             if(cameraSettingsInstance.CurrentCameraPosition == RelativeCameraPosition.Back)
                 cameraSettingsInstance.SetCameraPosition(RelativeCameraPosition.Back);
@@ -79,7 +84,8 @@ public class ForkliftCameraAnimation {
 
     public void ResetState(MonoBehaviour newMonoBehaviour)
     {
-        UnregisterFromEvents();
+        if(registered)
+            StopAnimating();
 
         // Called when the owning MonoBehaviour changes; the singletons are fetched again on the
         // next Animate.
