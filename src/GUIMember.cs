@@ -18,14 +18,16 @@ public abstract class GUIMember : TouchSurface
 
 	protected virtual void OnDisable()
 	{
-		OnActiveStateChanged();
+		if (ActiveStateChanged != null)
+		{
+			ActiveStateChanged(this, false);
+		}
 	}
 
 	protected void OnActiveStateChanged()
 	{
 		if (ActiveStateChanged != null)
 		{
-			// Passes activeInHierarchy, so a disable caused by a parent also reports false.
 			ActiveStateChanged(this, gameObject.activeInHierarchy);
 		}
 	}
