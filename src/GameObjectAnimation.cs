@@ -120,6 +120,9 @@ public class GameObjectAnimation : MonoBehaviour
     public bool StartValuesInitialized { get; private set; }
 
     private bool isReversed;
+
+    // Speed and direction of the running play, kept so that UnPause resumes with them.
+    private float playSpeed = 1f;
 	
 	// Awake is called on object creation
     void Awake()
@@ -194,6 +197,7 @@ public class GameObjectAnimation : MonoBehaviour
             startColor[i] = sprites[i].color;
         }
 
+        CleanUpNullElements(ref spriteFonts);
         startFontColorTop = new Color[spriteFonts.Length];
         startFontColorBot = new Color[spriteFonts.Length];
 
@@ -223,6 +227,7 @@ public class GameObjectAnimation : MonoBehaviour
     public void Play(float startTime)
     {
 		isReversed = false;
+        playSpeed = Speed;
         StartAnimationCoroutine(startTime);
     }
 
@@ -240,6 +245,7 @@ public class GameObjectAnimation : MonoBehaviour
     public void PlayReverse(float startTime)
     {
 		isReversed = true;
+		playSpeed = Speed;
 		StartAnimationCoroutine(startTime);
     }
 
@@ -314,7 +320,10 @@ public class GameObjectAnimation : MonoBehaviour
         {
             IsPaused = false;
             // Resuming rebuilds the containers and restarts the timing from CurrentTime.
-            StartAnimationCoroutine(CurrentTime);
+            float resumeTime = CurrentTime;
+            if (playSpeed > 0f) resumeTime = CurrentTime / playSpeed;
+            else if (playSpeed < 0f) resumeTime = (CurrentTime - animationTime) / playSpeed;
+            StartAnimationCoroutine(resumeTime);
         }
     }
 		
@@ -322,6 +331,7 @@ public class GameObjectAnimation : MonoBehaviour
     {
         // IsPlaying is set before the coroutine starts, so it is already true during the start
         // delay.
+        StopAllCoroutines();
         IsPlaying = true;
 			
         InitAnimations();
@@ -371,9 +381,9 @@ public class GameObjectAnimation : MonoBehaviour
 
     IEnumerator AnimationPlayer(float startTime)
     {
-        // Speed is read once per coroutine, so changing it mid-play only takes effect on the next
-        // Play, PlayReverse or UnPause.
-        float speed = Speed;
+        // Speed is read once per Play or PlayReverse, so changing it mid-play only takes effect on
+        // the next Play or PlayReverse.
+        float speed = playSpeed;
 
         // Reference time against which elapsed time is measured, read from game or real time
         // depending on timeMode.
@@ -432,6 +442,7 @@ public class GameObjectAnimation : MonoBehaviour
                 		// reversed play continues forward after its first cycle.
                 		Rewind();
                 		isOver = false;
+                		OnAnimationCycleFinished();
                 		break;
            
 					case AnimationWrapMode.PingPong:
@@ -439,7 +450,9 @@ public class GameObjectAnimation : MonoBehaviour
 						// PingPong flips the direction each cycle, switching between the forward
 						// and the count-down formula.
 						speed = -speed;
+						playSpeed = speed;
 						isOver = false;
+						OnAnimationCycleFinished();
 						break;
 				}
 			}

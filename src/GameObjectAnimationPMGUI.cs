@@ -141,6 +141,7 @@ public class GameObjectAnimationPMGUI : MonoBehaviour
     {
         if (gameObject.activeSelf)
         {
+            StopAllCoroutines();
             IsPlaying = true;
 
             InitAnimations();

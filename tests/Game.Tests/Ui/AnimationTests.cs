@@ -75,6 +75,27 @@ namespace Game.Tests.Ui
 		}
 
 		[Fact]
+		public void PlayingAgainWhileRunningRestartsAndFinishesOnce()
+		{
+			GameObject go = Inactive("Timer");
+			GameObjectAnimation anim = Animation(go, 1f, new AnimationData { animationType = AnimationData.AnimationType.Move, positionFromType = AnimationData.PositionType.LocalPosition, positionToType = AnimationData.PositionType.LocalPosition, positionTo = new Vector3(2f, 0f, 0f) });
+			go.SetActive(true);
+			int finished = 0;
+			anim.AnimationFinished += a => finished++;
+
+			anim.Play();
+			PlayerLoop.Seconds(0.5f);
+			anim.Play();
+			PlayerLoop.Seconds(0.7f);
+			Assert.Equal(0, finished);
+			Assert.True(anim.IsPlaying);
+			PlayerLoop.Seconds(0.5f);
+
+			Assert.Equal(1, finished);
+			Near(new Vector3(2f, 0f, 0f), go.transform.localPosition);
+		}
+
+		[Fact]
 		public void StopLeavesTheFrameAndRewindReturnsToTheStart()
 		{
 			GameObject go = Inactive("Door");
