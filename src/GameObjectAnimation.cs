@@ -438,9 +438,9 @@ public class GameObjectAnimation : MonoBehaviour
                 		// Restarting the reference time keeps each new cycle from inheriting the
                 		// previous cycle's elapsed time.
                 		startTimeCurrent = GameTime;
-                		// Rewind rebuilds the containers with isReversed false, so a looping
-                		// reversed play continues forward after its first cycle.
-                		Rewind();
+                		// The containers are rebuilt with the current isReversed flag, so a looping
+                		// reversed play stays reversed.
+                		SetStartPosition();
                 		isOver = false;
                 		OnAnimationCycleFinished();
                 		break;

@@ -155,15 +155,15 @@ public class GameObjectAnimationPMGUI : MonoBehaviour
     }
 
     /// <summary>
-    /// isReversed is read only while the containers are built, which happens synchronously inside
-    /// Play, so the flag can be cleared again straight away.
+    /// isReversed is read only synchronously inside Play, while the containers are built and the
+    /// player starts, so the flag can be cleared again straight away.
     /// </summary>
     public void PlayReverse(float startTime)
     {
         if (gameObject.activeSelf)
         {
             isReversed = true;
-            Play();
+            Play(startTime);
             isReversed = false;
         }
     }
@@ -224,6 +224,7 @@ public class GameObjectAnimationPMGUI : MonoBehaviour
     IEnumerator AnimationPlayer(float startTime)
     {
         var speed = Speed;
+        var reversed = isReversed;
         // The reference point comes from GameTime, so with RealTime mode the animation ignores
         // Time.timeScale and keeps running while the game is paused.
         var startTimeCurrent = GameTime;
@@ -269,8 +270,16 @@ public class GameObjectAnimationPMGUI : MonoBehaviour
                         // Loop rebuilds the containers from the start values and resets the clock,
                         // so each cycle plays from the beginning.
                         startTimeCurrent = GameTime;
-                        Rewind();
+                        if (reversed)
+                        {
+                            RewindReversed();
+                        }
+                        else
+                        {
+                            Rewind();
+                        }
                         isOver = false;
+                        OnAnimationCycleFinished();
                         break;
                     case AnimationWrapMode.PingPong:
                         // PingPong flips the direction, so the next cycle runs back from
@@ -278,6 +287,7 @@ public class GameObjectAnimationPMGUI : MonoBehaviour
                         startTimeCurrent = GameTime;
                         speed *= -1;
                         isOver = false;
+                        OnAnimationCycleFinished();
                         break;
                 }
             }
