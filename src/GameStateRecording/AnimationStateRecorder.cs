@@ -108,6 +108,10 @@ namespace GameStateRecording
 			// closes, so nested triggers give one open/close pair.
 			if (inZone == 0)
 			{
+				if (craneAnim == null)
+				{
+					craneAnim = this.GetComponent<Animator>();
+				}
 				craneAnim.SetTrigger(onEntry);
 				MyRecordFrame(true);
 			}
@@ -133,6 +137,10 @@ namespace GameStateRecording
 
 		private void MyRecordFrame(bool isStart)
 		{
+			if (animationStart == null)
+			{
+				return;
+			}
 			AnimState _actualState = new AnimState();
 
 			_actualState.animStat = isStart;
