@@ -79,6 +79,17 @@ public class GearStick : StateControll
         // applies the shared gear state once setup is done.
         OnEnable();
     }
+
+    /// <summary>
+    /// On destroy
+    /// </summary>
+    protected void OnDestroy()
+    {
+        if (ParkingGame.Gameplay.GameManager.Instance != null)
+        {
+            ParkingGame.Gameplay.GameManager.Instance.LevelLoaded -= HandleLevelLoaded;
+        }
+    }
     #endregion //////////////////////////////////
     #region Methods /////////////////////////////
     protected void OnEnable()
