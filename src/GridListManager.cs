@@ -94,7 +94,11 @@ public class GridListManager : ListManager
             }
 
             // The grid's bounds combine the child BoundsObjects; elements without one add nothing.
-            BoundsObject gridBoundsObject = grid.gameObject.AddComponent<BoundsObject>();
+            BoundsObject gridBoundsObject = grid.gameObject.GetComponent<BoundsObject>();
+            if (gridBoundsObject == null)
+            {
+                gridBoundsObject = grid.gameObject.AddComponent<BoundsObject>();
+            }
             gridBoundsObject.boundsMode = BoundsObject.BoundsCalculation.BoundsObjects;
             gridBoundsObject.boundsObjects = boundsObjects.ToArray();
 
