@@ -13,7 +13,7 @@ public class IgnorParentScale : MonoBehaviour {
 	void Update () {
 		if (transform.parent!=null)
 		{
-            if (transform.parent.localScale.x>0.01f)
+            if (Mathf.Abs(transform.parent.localScale.x)>0.01f)
             {
                 // Cancels the parent's x scale only; y and z keep the parent's scale. Example:
                 // parent x 2 gives local x 0.5.
