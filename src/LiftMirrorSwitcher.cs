@@ -56,8 +56,10 @@ public class LiftMirrorSwitcher : MonoBehaviour
     {
         if (LiftCameraController.Instance != null)
         {
-            // Each LevelLoaded adds another pair of handlers, so several loads call the handlers
-            // several times.
+            // Any earlier pair of handlers is removed before adding, so each handler is subscribed
+            // once.
+            LiftCameraController.Instance.LiftCamTriggered -= new System.Action(LiftCameraController_Instance_LiftCamTriggered);
+            LiftCameraController.Instance.LiftCameraDisabled -= new System.Action(LiftCameraController_Instance_LiftCameraDisabled);
             LiftCameraController.Instance.LiftCamTriggered += new System.Action(LiftCameraController_Instance_LiftCamTriggered);
             LiftCameraController.Instance.LiftCameraDisabled += new System.Action(LiftCameraController_Instance_LiftCameraDisabled);
         }
