@@ -61,6 +61,7 @@ public class MenuManagerPMGUI {
 
     public void RemoveElement(MenuWindowPMGUI menu) {
         menus.Remove(menu.name);
+        menuCycle.Remove(menu);
     }
 
     public void OpenMenu(string name) {
