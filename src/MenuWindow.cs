@@ -287,6 +287,15 @@ public class MenuWindow : MenuElement {
 
         else if (animationMode == MenuAnimationMode.ChildrenSequential || animationMode == MenuAnimationMode.ChildrenSequentialOnlyEnable) {
             RewindChildrenAnimation(false);
+
+            // Without a main animation nothing else will start the children, so they play now.
+            if (!isAnimatingMain) {
+                IsAnimating = true;
+                SetAnimationTouchDetectionState(false);
+
+                ChildrenAnimationsFinished += HandleChildrenOpenAnimationFinished;
+                PlayChildrenAnimations(false);
+            }
         }
     }
 
@@ -368,6 +377,8 @@ public class MenuWindow : MenuElement {
             isAnimatingMain = true;
             gameObjectAnimation.AnimationFinished += HandleMainAnimationCloseFinished;
             gameObjectAnimation.PlayReverse();
+        } else if (!IsAnimationPlayable && (animationMode == MenuAnimationMode.ChildrenSimultaneousOnlyEnable || animationMode == MenuAnimationMode.ChildrenSequentialOnlyEnable)) {
+            CloseAnimationFinished();
         }
     }
 
@@ -420,14 +431,16 @@ public class MenuWindow : MenuElement {
             isAnimatingMain = false;
             SetAnimationTouchDetectionState(true);
 
-            // Only the main animation handler is removed here; child handlers are dropped in
-            // StopChildrenAnimation.
+            // The main and children-finished handlers are removed here; per-child handlers are
+            // dropped in StopChildrenAnimation.
             if (CurrentMenuState == MenuWindow.MenuState.Opening) {
                 gameObjectAnimation.AnimationFinished -= HandleMainOpeningAnimationFinished;
+                ChildrenAnimationsFinished -= HandleChildrenOpenAnimationFinished;
                 OnFinishedOpening();
 
             } else if (CurrentMenuState == MenuWindow.MenuState.Closing) {
                 gameObjectAnimation.AnimationFinished -= HandleMainAnimationCloseFinished;
+                ChildrenAnimationsFinished -= HandleChildrenAnimationsFinished;
                 OnFinishedClosing();
             }
         }

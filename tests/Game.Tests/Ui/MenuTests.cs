@@ -108,6 +108,37 @@ namespace Game.Tests.Ui
 			Assert.Equal(MenuWindow.MenuState.Open, main.CurrentMenuState);
 		}
 
+		[Fact]
+		public void SequentialWindowWithoutItsOwnAnimationPlaysItsChildrenAndOpens()
+		{
+			GuiCamera();
+			MenuManager menus = MenuManager.Instance;
+			menus.MenuOpened += w => Record(w, "opened");
+			GameObject go = Inactive("Tips", typeof(BoxCollider));
+			GameObject panel = new GameObject("Panel");
+			panel.transform.parent = go.transform;
+			Animation(panel, 0.5f, new AnimationData
+			{
+				animationType = AnimationData.AnimationType.Scale,
+				scaleFrom = Vector3.zero,
+				scaleTo = Vector3.one
+			});
+			panel.AddComponent<MenuElement>();
+			MenuWindow window = go.AddComponent<MenuWindow>();
+			window.defaultPlacementData = new MenuWindow.WindowPlacementData();
+			window.animationMode = MenuWindow.MenuAnimationMode.ChildrenSequential;
+			go.SetActive(true);
+			PlayerLoop.Frame();
+
+			menus.OpenMenu("Tips");
+			PlayerLoop.Seconds(0.6f);
+
+			Assert.Equal(new[] { "opened Tips" }, events);
+			Assert.Equal(MenuWindow.MenuState.Open, window.CurrentMenuState);
+			Assert.Equal(Vector3.one, panel.transform.localScale);
+			Assert.Equal(Vector3.zero, window.transform.position);
+		}
+
 		MenuWindowPMGUI OldWindow(string name, bool isDefault)
 		{
 			GameObject go = Inactive(name, typeof(BoxCollider));
