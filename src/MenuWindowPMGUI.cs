@@ -66,6 +66,7 @@ public class MenuWindowPMGUI : MenuElementPMGUI
 	
 	void OnDestroy()
 	{
+		SceneManager.sceneLoaded -= SceneWasLoaded;
 		MenuManagerPMGUI.Instance.RemoveElement(this);
 	}
 
@@ -124,9 +125,14 @@ public class MenuWindowPMGUI : MenuElementPMGUI
 
 	void PlayChildrenAnimations(bool isReversed)
 	{
-		// The counter is compared with childElements.Count, which also counts children without a
-		// playable animation; with such children the finished event may never fire.
+		// The counter is compared with childElements.Count, so children without a playable
+		// animation are counted as finished before any child starts.
 		childAnimationCounter = 0;
+		for (int i = 0; i < childElements.Count; i++)
+		{
+			if (!childElements[i].IsAnimationPlayable)
+				childAnimationCounter++;
+		}
 		for (int i = 0; i < childElements.Count; i++)
 		{
 			if (childElements[i].IsAnimationPlayable)
@@ -229,9 +235,9 @@ public class MenuWindowPMGUI : MenuElementPMGUI
 				return;
 			}
 
-			// In simultaneous modes children start together with the main animation; in sequential
+			// In simultaneous modes, or without a main animation, children start at once; in sequential
 			// modes they are rewound now and played when the main animation finishes.
-			if (animationMode == MenuAnimationMode.ChildrenSimultaneous || animationMode == MenuAnimationMode.ChildrenSimultaneousOnlyEnable)
+			if (!IsAnimationPlayable || animationMode == MenuAnimationMode.ChildrenSimultaneous || animationMode == MenuAnimationMode.ChildrenSimultaneousOnlyEnable)
 			{
 				// Touches are locked here only when the main animation has not already done it.
 				if (!isAnimatingMain)
@@ -346,6 +352,10 @@ public class MenuWindowPMGUI : MenuElementPMGUI
 					gameObjectAnimation.AnimationFinished += HandleMainAnimationCloseFinished;
 					gameObjectAnimation.PlayReverse();
 				}
+				else if (!isAnimatingChildren)
+				{
+					CloseAnimationFinished();
+				}
 			}
 		}
 	}
@@ -414,11 +424,13 @@ public class MenuWindowPMGUI : MenuElementPMGUI
 			if(CurrentMenuState == MenuState.Opening)
 			{
 				gameObjectAnimation.AnimationFinished -= HandleMainOpeningAnimationFinished;
+				ChildrenAnimationsFinished -= HandleChildrenOpenAnimationFinished;
 				OnFinishedOpening();
 			}
 			else if(CurrentMenuState == MenuState.Closing)
 			{
 				gameObjectAnimation.AnimationFinished -= HandleMainAnimationCloseFinished;
+				ChildrenAnimationsFinished -= HandleChildrenAnimationsFinished;
 				OnFinishedClosing();
 			}
 		}
