@@ -42,6 +42,7 @@ public class ObjectTransparencyController : MonoBehaviour
             GameManager.Instance.LevelPreload -= HandleGameRestart;
             GameManager.Instance.GameRestart -= HandleGameRestart;
             GameManager.Instance.GameFinished -= HandleGameRestart;
+            GameManager.Instance.LevelLoaded -= HandleLevelLoaded;
         }
 
         if(LiftCameraController.Instance != null)
