@@ -297,7 +297,9 @@ namespace ParkingGame
 					StartCoroutine(AnimateForcedTimeRewind(recordingTimeFrom, recordingEndTime));
 					return;
 				}
+				State = RecorderState.Rewinding;
 				SetTime(recordingEndTime);
+				return;
 			}
 			State = RecorderState.Rewinding;
 		}
