@@ -278,6 +278,8 @@ namespace ParkingGame.Levels
 
         private void InitCarEvents()
         {
+            GameManager.Instance.Vehicle.EndGameTriggerEntered -= CarInEndZone;
+            GameManager.Instance.Vehicle.EndGameTriggerExited -= CarOutOfEndZone;
             GameManager.Instance.Vehicle.EndGameTriggerEntered += CarInEndZone;
             GameManager.Instance.Vehicle.EndGameTriggerExited += CarOutOfEndZone;
 
@@ -285,6 +287,8 @@ namespace ParkingGame.Levels
             {
                 for (int i = 0; i < GameManager.Instance.Trailers.Length; i++)
                 {
+                    GameManager.Instance.Trailers[i].EndGameTriggerEntered -= TrailerInEndZone;
+                    GameManager.Instance.Trailers[i].EndGameTriggerExited -= TrailerOutOfEndZone;
                     GameManager.Instance.Trailers[i].EndGameTriggerEntered += TrailerInEndZone;
                     GameManager.Instance.Trailers[i].EndGameTriggerExited += TrailerOutOfEndZone;
                 }
