@@ -194,6 +194,8 @@ namespace ParkingGame.Scoring
             SeatbeltBonusGranted = false;
             HeadLights = false;
             HeadLightsBonusGranted = false;
+            _wipers = false;
+            WipersBonusGranted = false;
             // With this at zero, a crash before ElapsedTime reaches nextPenalityTimeForCrash is
             // not penalised.
             _lastCrashTime = 0f;
