@@ -119,6 +119,8 @@ namespace ParkingGame.Scoring
             else
             {
                 Debug.Log("<<<<>>>> NOT FOUND IN CACHE");
+                cachedScores = LoadModeScoresRaw(gameMode, gameDifficulty);
+                ScoreRules.ApplyScores(vehicleType, scoreList, ref cachedScores);
             }
 
             SaveModeScores(cachedScores, gameMode, gameDifficulty);
@@ -158,7 +160,7 @@ namespace ParkingGame.Scoring
             if (modeScores.Count != 0)
                 foreach (VehicleType type in Enum.GetValues(typeof(VehicleType)))
                 {
-                    for (int i = 0; i < unlockCnt; i++)
+                    for (int i = 0; i < unlockCnt && i < modeScores.Count; i++)
                     {
                         LevelScoreData levelScoreData = new LevelScoreData();
                         levelScoreData.LevelState = LevelState.Unlocked;

@@ -47,6 +47,24 @@ namespace Game.Tests.Finish
 			Assert.Empty(PlayerLoop.Exceptions);
 		}
 
+		[Fact]
+		public void FinishingAfterTheScoresWereReloadedKeepsTheSavedProgress()
+		{
+			GameConfigDataManager.Instance.Config.TimeSettings.TimeLimitMultiplier = 2f;
+			List<LevelScoreData> before = LevelScoreDataManager.Instance.LoadModeScores(GameMode.Template, GameDifficulty.Normal, VehicleType.Car0);
+			before[0] = new LevelScoreData { LevelState = LevelState.Gold, ScoreBest = 5000, StarCount = 3, TimeBest = 60f };
+			LevelScoreDataManager.Instance.SaveModeScores(before, GameMode.Template, GameDifficulty.Normal, VehicleType.Car0);
+			Scene();
+			Play(60f, Vector3.zero);
+			LevelScoreDataManager.Instance.ClearScoresCache();
+
+			FinishAt(70f);
+
+			Assert.Equal(3, Saved(GameDifficulty.Normal)[0].StarCount);
+			Assert.Equal(2, Saved(GameDifficulty.Normal)[1].StarCount);
+			Assert.Empty(PlayerLoop.Exceptions);
+		}
+
 		[Theory]
 		[InlineData(50f, 6000, 3, true, 3)]
 		[InlineData(80f, 3750, 2, false, 3)]
