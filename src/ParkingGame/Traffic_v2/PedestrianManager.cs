@@ -99,6 +99,8 @@ namespace ParkingGame.Traffic_v2
                 // CollectSpawnPoints.
                 TrafficGroups[i].CachedForOptional = false;
             }
+
+            SpawnPoints = new List<TrafficPointData>();
         }
 
         void OnDestroy()
@@ -118,6 +120,7 @@ namespace ParkingGame.Traffic_v2
         private void RespawnOnLevelLoaded()
         {
             Debug.Log("RespawnOnLevelLoaded");
+            SpawnPoints.AddRange(CollectSpawnPoints());
             if (SpawnPoints.Count > 0)
             {
                 Debug.Log("RespawnOnLevelLoaded2");

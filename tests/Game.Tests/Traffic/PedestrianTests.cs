@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Reflection;
 using ParkingGame.Gameplay;
 using ParkingGame.Traffic_v2;
 using ParkingGame.Traffic_v2.Pool;
@@ -56,6 +57,34 @@ namespace Game.Tests.Traffic
 			walker.SendMessage("OnTriggerEnter", playerCollider);
 			Assert.True(walker.Crashed);
 			Assert.Equal(GameState.CheckingContinue, Game.GameState);
+		}
+
+		[Fact]
+		public void TheNextLevelsPedestriansSpawnOnItsOwnPavements()
+		{
+			// GameManager's own step as it is, so that what the manager subscribes while it runs stays subscribed.
+			void VehicleLoadedStep() => typeof(GameManager).GetMethod("OnVehicleLoaded", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(Game, null);
+			PedestrianManager manager = Pedestrians(2);
+			TrafficLineGroup first = Lane("Pavement", new Vector3(10f, 0f, 0f), new Vector3(10f, 0f, 100f), PointType.Pavement);
+			PlayerLoop.Frame();
+			PlacedCar("Player", new Vector3(30f, 0f, 0f), typeof(TouchScreenCarController), LayerMask.NameToLayer("Vehicle"));
+			VehicleLoadedStep();
+			Assert.Equal(2, manager.ActivePedestrians.Count);
+
+			// The next level: its data reloaded, the old pavement gone and the new one placed, then the vehicle loaded.
+			Raise("LevelDataReloaded");
+			Object.Destroy(first.gameObject);
+			TrafficLineGroup next = Lane("NextPavement", new Vector3(-10f, 0f, 0f), new Vector3(-10f, 0f, 100f), PointType.Pavement);
+			PlayerLoop.Frame();
+			VehicleLoadedStep();
+
+			Assert.Equal(2, manager.ActivePedestrians.Count);
+			Assert.All(manager.ActivePedestrians, p =>
+			{
+				Assert.Same(next, p.CurrentGroup);
+				Assert.Equal(-10f, p.transform.position.x, 2);
+			});
+			Assert.Equal(2, next.ObjectsOnGroup);
 		}
 
 		[Fact]
