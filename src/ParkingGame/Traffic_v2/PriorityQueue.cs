@@ -65,8 +65,8 @@ namespace ParkingGame.Traffic_v2
 
     public void BuildHeap()
     {
-      // Visits nodes Count down to 2; node 1 is never sifted here.
-      for(int i = heap.Count - 1; i > 0; i--)
+      // Visits nodes Count down to 1.
+      for(int i = heap.Count - 1; i >= 0; i--)
       {
         this.Heapify(i + 1);
       }
