@@ -453,7 +453,10 @@ namespace ParkingGame.Traffic_v2
             // be handed out twice.
             _vehiclesInstances[(int)type].Remove(trafficVehicle);
 
-            activeTrafficCars.Add(trafficVehicle);
+            if (!activeTrafficCars.Contains(trafficVehicle))
+            {
+                activeTrafficCars.Add(trafficVehicle);
+            }
 
             RouteWrapperTraffic_v2 routeWrapperTraffic = trafficVehicle.GetComponent<RouteWrapperTraffic_v2>();
             
