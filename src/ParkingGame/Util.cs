@@ -47,7 +47,7 @@ namespace ParkingGame
 			DateTime date1 = new DateTime(1970, 1, 1, 0, 0, 0, 0);
 			// Milliseconds since the epoch exceed int range, so the cast keeps only the low 32
 			// bits and the result can be negative.
-			return (int)(DateTime.Now - date1.ToLocalTime()).TotalMilliseconds;
+			return (int)(long)(DateTime.Now - date1.ToLocalTime()).TotalMilliseconds;
 		}
 		public static bool Contains (Rect rect, Vector2 position)
 		{
@@ -97,11 +97,11 @@ namespace ParkingGame
 		{
 			if (material.HasProperty ("_Mode")) {
 				float mode = material.GetFloat ("_Mode");
-				// Cutout (1) and transparent (3) both go to the Transparent queue, while fade (2)
+				// Fade (2) and transparent (3) both go to the Transparent queue, while cutout (1)
 				// goes to AlphaTest.
-				if ((Math.Abs (mode - 1) < 0.1) || (Math.Abs (mode - 3) < 0.1))
+				if ((Math.Abs (mode - 2) < 0.1) || (Math.Abs (mode - 3) < 0.1))
 					material.renderQueue = (int)UnityEngine.Rendering.RenderQueue.Transparent;
-				else if (Math.Abs (mode - 2) < 0.1)
+				else if (Math.Abs (mode - 1) < 0.1)
 					material.renderQueue = (int)UnityEngine.Rendering.RenderQueue.AlphaTest;
 				else
 					material.renderQueue = (int)UnityEngine.Rendering.RenderQueue.Geometry;
@@ -286,15 +286,11 @@ namespace ParkingGame
 			return result.Distinct ().ToArray ();
 		}
 
-		/// <summary>
-		/// GetComponentsInChildren already covers every descendant, so each component is added once
-		/// per ancestor level inside t. A component two levels down is returned three times.
-		/// </summary>
 		public static List<T> GetComponentsInChildrenRecursively<T> (Transform t) where T : Component
 		{
 			List<T> result = new List<T> ();
 
-			result.AddRange (t.GetComponentsInChildren<T> ());
+			result.AddRange (t.GetComponents<T> ());
 
 			foreach (Transform child in t)
 			{
