@@ -47,6 +47,8 @@ namespace ParkingGame.Waypoints {
 			tmpCheckpoint = checkpointTime;
 
 			if(GameManager.Instance.Vehicle != null) {
+				GetTruckPlacement();
+				SetVehiclePlacementFrameColor(0);
 				InitTextObject();
 			}
 			else {
@@ -279,7 +281,7 @@ namespace ParkingGame.Waypoints {
                 if (collidersCount == 0)
                     IsInFinishZone = false;
 
-				if(timer.text == goText) {
+				if(timer != null && timer.text == goText) {
 					timer.text = string.Empty;
 				}
 
@@ -377,6 +379,9 @@ namespace ParkingGame.Waypoints {
 					}
 					waypointVisualInstance.Visibility = visibility;
 				}
+				truckPlacement.SetActive(true);
+				if(!IsVisited)
+					enabled = true;
 				SetVehiclePlacementFrameColor(1);
 			}
 		}
