@@ -93,7 +93,8 @@ namespace ParkingGame.Waypoints
 
 			if (Gameplay.GameManager.Instance.Vehicle != null)
 			{
-				InitTextObject();
+				LevelLoaded();
+				HandleVehicleLoaded();
 			}
 			else
 			{
@@ -484,6 +485,7 @@ namespace ParkingGame.Waypoints
                     this.enabled = false;
                     waypointVisualInstance.Enabled = false;
                     truckPlacement.SetActive(false);
+                    vehiclePlacement.SetActive(false);
                     // Text is kept during the animation so WAIT is not cleared.
                     if (timer != null && !isActive)
                     {
@@ -506,6 +508,7 @@ namespace ParkingGame.Waypoints
                     }
                     waypointVisualInstance.Visibility = visibility;
                     vehiclePlacement.SetActive(true);
+                    truckPlacement.SetActive(true);
                 }
             }
         }
