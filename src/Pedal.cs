@@ -12,15 +12,15 @@ public class Pedal : InputControll
 
 	ObserverCollider collider;
 	float targetValue = 0;
-	Vector2 targetScale;
-	Vector2 startScale;
+	Vector3 targetScale;
+	Vector3 startScale;
 
 	float animationValue = 0;
 	float lastTime;
 
 	void Start()
 	{
-		model = GetComponentInChildren<Transform>();
+		model = transform.childCount > 0 ? transform.GetChild(0) : transform;
 
 		collider = GetComponent<ObserverCollider>();
 		collider.TouchDown += HandleColliderTouchDown;
