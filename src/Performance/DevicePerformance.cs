@@ -129,7 +129,7 @@ namespace Performance {
 			        if (functionalityParams.classParams == null || functionalityParams.classParams.Length == 0) {
 			            return DevicePerformanceClass.None;
 			        } else {
-			            if (Enum.IsDefined (typeof(PerformanceFunctionality), (int) (functionalityParams.classParams [0].performanceClass))) {
+			            if (Enum.IsDefined (typeof(DevicePerformanceClass), (int) (functionalityParams.classParams [0].performanceClass))) {
 			                return functionalityParams.classParams [0].performanceClass;
 			            }
 			        }
