@@ -46,7 +46,7 @@ namespace Performance {
         if (elementsSplit.Length == 0) {
           continue;
         }
-        List<string> devicesList = new List<string>();
+        List<string> devicesList = new List<string>(elementsSplit);
         currentRecord.deviceTypes = devicesList.ToArray ();
         recordList.Add (currentRecord);
       }
