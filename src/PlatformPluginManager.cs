@@ -1017,7 +1017,7 @@ public abstract class PlatformPluginManager : MonoBehaviour, IPlatformPluginMana
 	}
 
 	protected bool CanUseBackupXmlServer(){
-		if (PluginManager.GetLocalParameter (@"disable_backup_xml").ToUpper() == "FALSE")
+		if (PluginManager.GetLocalParameter (@"disable_backup_xml").ToUpper() == "TRUE")
 		{
 			return false;
 		}
@@ -1322,6 +1322,7 @@ public abstract class PlatformPluginManager : MonoBehaviour, IPlatformPluginMana
 			string tmp;
 			if (systemMemory <= ads_memories [i] && TryGetString (config, @"ADS_CAMP_MEMORY_" + ads_memories [i], out tmp)) {
 				conf = tmp;
+				break;
 			}
 		}
 		

@@ -64,6 +64,22 @@ namespace Game.Tests.Platform
 			Assert.Equal(BaseUrl + "configs/campaign_b.xml", PlayerPrefs.GetString("PMLoadedCampaign"));
 		}
 
+		[Fact]
+		public void LowMemoryDeviceGetsTheCampaignOfItsMemoryTier()
+		{
+			SystemInfo.systemMemorySize = 1024;
+			StartConfigServer();
+			Files["main.xml"] = Config("ADS_CAMP_MEMORY_1024", "campaign_1gb.xml", "ADS_CAMP_MEMORY_4096", "campaign_4gb.xml");
+			Files["configs/campaign_1gb.xml"] = Config("VIDEO_AD_CURRENCY_COUNT", "20");
+			Files["configs/campaign_4gb.xml"] = Config("VIDEO_AD_CURRENCY_COUNT", "40");
+			LocalConfig("xml_url", BaseUrl + "main.xml", "ftp_url", BaseUrl + "configs/");
+
+			Assert.True(StartPluginManager());
+
+			Assert.Equal(BaseUrl + "configs/campaign_1gb.xml", PlayerPrefs.GetString("PMLoadedCampaign"));
+			Assert.Equal(20, PluginManagerUtil.GetRemoteParameterInt("VIDEO_AD_CURRENCY_COUNT", 0));
+		}
+
 		[Theory]
 		[InlineData("FALSE", false, false)]
 		[InlineData("TRUE", false, true)]
@@ -95,6 +111,12 @@ namespace Game.Tests.Platform
 			Assert.Equal(editor ? typeof(EditorPluginManager) : typeof(AndroidPluginManager), PluginManager.Instance.GetType());
 			Assert.Equal(bought, PluginManager.IsInappBought("iap_unlock_all"));
 			Assert.False(PluginManager.IsInappBought("iap_other"));
+		}
+
+		public override void Dispose()
+		{
+			SystemInfo.systemMemorySize = 4096;
+			base.Dispose();
 		}
 	}
 }
