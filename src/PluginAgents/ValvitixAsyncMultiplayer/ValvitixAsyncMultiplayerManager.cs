@@ -198,8 +198,8 @@ namespace PluginAgents.ValvitixAsyncMultiplayer
                         GameSettings.Instance.levelSettings.LevelName = lastMatchData.levelName;
 
                         // The avatar must be the exact name of a VehicleType, or the player's
-                        // current vehicle stays. Enum.IsDefined throws on a null avatar.
-                        if (Enum.IsDefined(typeof(VehicleType), avatar))
+                        // current vehicle stays. A null avatar also keeps the current vehicle.
+                        if (avatar != null && Enum.IsDefined(typeof(VehicleType), avatar))
                         {
                             GameSettings.Instance.levelSettings.VehicleType = (VehicleType)Enum.Parse(typeof(VehicleType), avatar);
                         }
