@@ -165,6 +165,8 @@ public class PointsManager : MonoBehaviour
 
         drift = false;
 
+        this.enabled = false;
+
         // If the level is not loaded yet, wheel lookup is deferred to the LevelLoaded event.
         if (GameManager.Instance.IsLevelLoaded)
         {
@@ -174,8 +176,6 @@ public class PointsManager : MonoBehaviour
         {
             GameManager.Instance.LevelLoaded += FindPoweredWheels;
         }
-
-        this.enabled = false;
     }
 
     private void FindPoweredWheels()
@@ -248,11 +248,14 @@ public class PointsManager : MonoBehaviour
 
     public void FinishLevel()
     {
-        // Disabled first so later collisions cannot recolour the banked result; EndDrift banks
-        // currentPoints even if no drift is running.
+        // Disabled first so later collisions cannot recolour the banked result; only a running
+        // drift is banked.
         this.enabled = false;
 
-        EndDrift();
+        if (drift)
+        {
+            EndDrift();
+        }
         UpdateDisplayedTxts();
     }
 
