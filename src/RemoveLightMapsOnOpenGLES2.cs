@@ -19,8 +19,8 @@ public class RemoveLightMapsOnOpenGLES2 : MonoBehaviour {
     }
 
     private void RemoveLightMapsOnOGL2(){
-        // Any device version string containing "2.0" counts as a match.
-        if(SystemInfo.graphicsDeviceVersion.IndexOf("2.0") != -1){
+        // Only a device version string naming OpenGL ES 2 counts as a match.
+        if(SystemInfo.graphicsDeviceVersion.IndexOf("OpenGL ES 2.", System.StringComparison.Ordinal) != -1){
             Debug.Log("------------------------- DEACTIVATE");
 
             Renderer[] allRenderers = FindObjectsOfType<Renderer>();
