@@ -29,6 +29,8 @@ public class SA_BackButton : DefaultPreviewButton  {
 			DontDestroyOnLoad(gameObject);
 			
 			if(firstLevel == string.Empty) {
+				firstLevel = UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;
+				currentLevel = firstLevel;
 				SwitchState();
 			}
 		}
@@ -45,6 +47,7 @@ public class SA_BackButton : DefaultPreviewButton  {
 			Initialize();
 		}
 
+		currentLevel = UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;
 		SwitchState();
 	}
 	
