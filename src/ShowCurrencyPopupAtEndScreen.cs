@@ -11,15 +11,15 @@ using UnityEngine;
 public class ShowCurrencyPopupAtEndScreen : MonoBehaviour
 {
     private static VehicleType[] vehicleTypesOrder;
+    private static GameMode vehicleTypesOrderMode;
     /// <summary>
-    /// Built lazily and cached for the rest of the session, so a later change of game mode keeps
-    /// the first mode's order.
+    /// Built lazily and cached until the game mode changes, when it is rebuilt for the new mode.
     /// </summary>
     public static VehicleType[] VehicleTypesOrder
     {
         get
         {
-            if (vehicleTypesOrder == null)
+            if (vehicleTypesOrder == null || vehicleTypesOrderMode != GameSettings.Instance.levelSettings.GameMode)
             {
                 InitializeVehicleTypesOrderArray();
             }
@@ -38,6 +38,7 @@ public class ShowCurrencyPopupAtEndScreen : MonoBehaviour
         // Keys are compared as strings, so a key of "10" comes before "2".
         System.Array.Sort(modeLevelConfigs, (x, y) => x.Key.CompareTo(y.Key));
         vehicleTypesOrder = (from x in modeLevelConfigs select x.Value.VehicleType).Distinct().ToArray();
+        vehicleTypesOrderMode = GameSettings.Instance.levelSettings.GameMode;
     }
 
     public static bool TryGetNextVehicle(VehicleType currentVehicle, out VehicleType nextVehicle)
@@ -215,10 +216,9 @@ public class ShowCurrencyPopupAtEndScreen : MonoBehaviour
             GameSettings.Instance.levelSettings.GameDifficulty,
             GameSettings.Instance.levelSettings.VehicleType);
 
-        for (int i = beginLevelIndex; i < endLevelIndex; i++)
+        for (int i = beginLevelIndex; i < endLevelIndex && i < levelScores.Count; i++)
         {
-            // Assumes the score list covers every index in the block; a level missing from the
-            // list throws.
+            // Indexes of the block beyond the end of the score list are not checked.
             if (!(levelScores[i].StarCount > 0))
             {
                 return false;
