@@ -14,6 +14,7 @@ public class ShowElementWithGameRecorderState : MonoBehaviour
     {
 		if (GameStateRecorder.Instance != null && GameStateRecorder.Instance.RecordingEnabled == true) {
 			GameStateRecorder.Instance.StateChanged += this.HandleStateChanged;
+			this.SetState();
 		} else {
 			this.SetState(GameStateRecorder.RecorderState.Idle);
 		}
