@@ -95,11 +95,11 @@ public class ShowInMode : MonoBehaviour
 
         if (currentObject == null || InstalledAppsBase.Instance.IsAppInstalled(currentObject.appID))
         {
-            // The upper bound is exclusive. An empty NotInstalledIDs makes the lookup below throw.
+            // The upper bound is exclusive. An empty NotInstalledIDs leaves nothing to show.
             int index = UnityEngine.Random.Range(0, InstalledAppsBase.Instance.NotInstalledIDs.Length);
 
 
-            currentObject = objects.FirstOrDefault(x => x.appID == InstalledAppsBase.Instance.NotInstalledIDs[index]);
+            currentObject = InstalledAppsBase.Instance.NotInstalledIDs.Length == 0 ? null : objects.FirstOrDefault(x => x.appID == InstalledAppsBase.Instance.NotInstalledIDs[index]);
         }
 
         // Null when the random ID has no entry. Nothing is shown, yet isShowing stays true.
