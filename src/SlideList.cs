@@ -202,6 +202,8 @@ public class SlideList : StoringMonoBehaviour {
 		
 		SetIntEnums();
 		
+		SetMovementBlock();
+		
 		blockSlideWithOpenGL1 = false; 
 	}
    
@@ -271,6 +273,7 @@ public class SlideList : StoringMonoBehaviour {
 		if(!blockSlideWithOpenGL1 && hasEnoughElementsForMovement) {
 			previousRealTime = Time.realtimeSinceStartup;
 		
+			fingerVelocity = 0;
 			isMoving = true;
 			startingFocusedElement = CalculateCurrentElement();
 			
@@ -404,7 +407,7 @@ public class SlideList : StoringMonoBehaviour {
 		int lastVisibleIndex = -1;
 		int firstVisibleIndex = -1;
 		float defaultElementScaleFactor = 0.3f;
-		float halfBoxSize = boxCollider.size[intAlignment]/2;
+		float halfBoxSize = BoxCol.size[intAlignment]/2;
 		
 		float elementEdgeOffset = 0;
 		
@@ -628,6 +631,7 @@ public class SlideList : StoringMonoBehaviour {
 					currentElement = Mathf.Clamp(currentElement*direction, 0, elements.Count-1)*direction;
 				} else {
 					currentElement = startingFocusedElement + ((int)Mathf.Sign(fingerVelocity)*-intDirection);
+					currentElement = Mathf.Clamp(currentElement, 0, elements.Count-1);
 				}
 			}
 
@@ -867,6 +871,7 @@ public class SlideList : StoringMonoBehaviour {
 		desiredPosition[intAlignment] = currentPosition[intAlignment] = 0;
 		elements.Clear();
 		elementData.Clear();
+		SetMovementBlock();
 
 		MoveElements();
 		

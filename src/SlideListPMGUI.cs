@@ -124,6 +124,7 @@ public class SlideListPMGUI : MonoBehaviour
         // scroll.
         if (!blockMoving && hasEnoughElementsForMovement) {
             previousRealTime = Time.realtimeSinceStartup;
+            fingerVelocity = 0;
             isMoving = true;
             startingFocusedElement = CalculateCurrentElement ();
             OnBeginMove ();

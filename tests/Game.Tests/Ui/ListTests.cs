@@ -66,6 +66,24 @@ namespace Game.Tests.Ui
 		}
 
 		[Fact]
+		public void AWheelFlickedPastItsLastElementStaysOnIt()
+		{
+			GuiCamera();
+			SlideList list = List(new Vector2(6f, 3f));
+			list.movementBounds = SlideList.ElementMovementBounds.Rotation;
+			list.slideMode = SlideList.SlideMode.Wheel;
+			Pages(list, "A", "B", "C");
+			PlayerLoop.Frame();
+			list.SetCurrentElement(2, false);
+
+			Drag(new Vector3(1.5f, 0f, 0f), new Vector3(0f, 0f, 0f), 2);
+			PlayerLoop.Seconds(1f);
+
+			Assert.Empty(PlayerLoop.Exceptions);
+			Assert.Equal(2, list.CalculateCurrentElement());
+		}
+
+		[Fact]
 		public void ElementIndicatorShowsOnePageDotPerElementAndMarksTheFocusedOne()
 		{
 			GuiCamera();
