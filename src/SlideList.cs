@@ -685,7 +685,7 @@ public class SlideList : StoringMonoBehaviour {
 					ListElement start = elements[0];
 					ListElement end = elements[elements.Count-1];
 					
-					float startEndDiff = (Mathf.Abs(start.transform.localPosition[intAlignment] - end.transform.localPosition[intAlignment]) + start.Size[intAlignment] + end.Size[intAlignment]);
+					float startEndDiff = (Mathf.Abs(start.transform.localPosition[intAlignment] - end.transform.localPosition[intAlignment]) + start.Size[intAlignment]/2 + end.Size[intAlignment]/2);
 					
 					hasEnoughElementsForMovement = (startEndDiff) > VisibleArea[intAlignment];
 				} else {

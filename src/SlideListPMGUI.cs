@@ -50,7 +50,7 @@ public class SlideListPMGUI : MonoBehaviour
 				if (matchColliderToVisibleArea) {
 					SetBoxCollider ();
 				}
-                if (createBlockingColliders) {
+                if (createBlockingColliders && blockingColliders != null) {
                     SetBlockers ();
                 }
                 OnListVisibleAreaChanged (visibleArea);
@@ -303,11 +303,11 @@ public class SlideListPMGUI : MonoBehaviour
                     ListElementPMGUI firstElement = elements[0];
                     ListElementPMGUI lastElement = elements[elements.Count - 1];
 
-                    // The span runs from centre to centre and then adds the sizes of both edge
+                    // The span runs from centre to centre and then adds half the sizes of both edge
                     // elements, so scrolling is turned on only when the content is longer than the
                     // visible area.
                     float totalSize = Mathf.Abs(firstElement.transform.localPosition[intAlignment] - lastElement.transform.localPosition[intAlignment]);
-                    totalSize += firstElement.Size[intAlignment] + lastElement.Size[intAlignment];
+                    totalSize += firstElement.Size[intAlignment] / 2 + lastElement.Size[intAlignment] / 2;
 
                     hasEnoughElementsForMovement = totalSize > VisibleArea[intAlignment];
                 }
