@@ -134,7 +134,7 @@ public class Spaceship : Vehicle
                     forceInputMultiplier = throttle;
                     if (forceInputMultiplier != 0)
                     {
-                        GetComponent<Rigidbody>().AddRelativeForce(-thrusters[i].transform.forward * thrusters[i].maxForce * forceInputMultiplier);
+                        GetComponent<Rigidbody>().AddRelativeForce(-transform.InverseTransformDirection(thrusters[i].transform.forward) * thrusters[i].maxForce * forceInputMultiplier);
                     }
 
                     break;
@@ -143,7 +143,7 @@ public class Spaceship : Vehicle
                     forceInputMultiplier = brakes;
                     if (forceInputMultiplier != 0)
                     {
-                        GetComponent<Rigidbody>().AddRelativeForce(-thrusters[i].transform.forward * thrusters[i].maxForce * forceInputMultiplier);
+                        GetComponent<Rigidbody>().AddRelativeForce(-transform.InverseTransformDirection(thrusters[i].transform.forward) * thrusters[i].maxForce * forceInputMultiplier);
                     }
                     break;
 
@@ -151,7 +151,7 @@ public class Spaceship : Vehicle
                     forceInputMultiplier = horizontalTurn;
                     if (forceInputMultiplier != 0)
                     {
-                         GetComponent<Rigidbody>().AddRelativeTorque(thrusters[i].transform.up * thrusters[i].maxForce * forceInputMultiplier);
+                         GetComponent<Rigidbody>().AddRelativeTorque(transform.InverseTransformDirection(thrusters[i].transform.up) * thrusters[i].maxForce * forceInputMultiplier);
                     }
 
                     break;
