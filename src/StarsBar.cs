@@ -83,7 +83,7 @@ public class StarsBar: MonoBehaviour {
 
     private void ManageCurrentStar(int starIndex) {
         // Rating dropped. The lost star settles at its half-way pose, turns off, and the star
-        // below lights up again.
+        // for the new rating lights up again.
         if (currentStar > starIndex) {
             if (currentStar >= 0 && currentStar < stars.Length) {
                 if (stars[currentStar].starAnimation != null && stars[currentStar].starAnimation.IsPlaying) {
@@ -96,7 +96,7 @@ public class StarsBar: MonoBehaviour {
                     stars[currentStar].starOn.SetActive(false);
                 }
                 if (currentStar > 0) {
-                    stars[currentStar - 1].starOn.SetActive(true);
+                    stars[starIndex].starOn.SetActive(true);
                 }
             }
             currentStar = starIndex;
