@@ -112,6 +112,7 @@ public class SteeringOptionsManager : MonoBehaviour
             this.DisableAllSetups();
             this.ChangeGearBoxVisibility(!PlayerInput.Instance.ManualReverse);
             CurrentSteeringSetup = this.steeringSetups.FirstOrDefault(x => x.setupName == newSetupName);
+            CurrentType = CurrentType < CurrentSteeringSetup.steeringTypes.Length ? CurrentType : CurrentSteeringSetup.defaultType;
             CurrentSteeringSetup.steeringTypes[CurrentType].SetSteeringTypeState(CurrentHand, true);
             this.SetSteerinLayoutObject();
             this.OnSteeringSetupSet();

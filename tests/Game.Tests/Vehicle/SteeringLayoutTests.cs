@@ -13,9 +13,9 @@ namespace Game.Tests.VehicleControls
 
 		readonly Dictionary<string, GameObject> layouts = new Dictionary<string, GameObject>();
 
-		SteeringOptionsManager.SteeringSetup Setup(SteeringSetupName name, SteeringHand hand, int type)
+		SteeringOptionsManager.SteeringSetup Setup(SteeringSetupName name, SteeringHand hand, int type, int count = 2)
 		{
-			SteeringOptionsManager.SteeringType[] types = new SteeringOptionsManager.SteeringType[2];
+			SteeringOptionsManager.SteeringType[] types = new SteeringOptionsManager.SteeringType[count];
 			for (int i = 0; i < types.Length; i++)
 			{
 				types[i] = new SteeringOptionsManager.SteeringType { left = new GameObject(name.ToString() + i + "L"), right = new GameObject(name.ToString() + i + "R") };
@@ -34,7 +34,7 @@ namespace Game.Tests.VehicleControls
 		}
 
 		/// <summary>The HUD of a level: the layouts of two setups, the hand and type switches, and a car of the given setup.</summary>
-		void Level(SteeringSetupName setup)
+		void Level(SteeringSetupName setup, int carTypes = 2)
 		{
 			Manager();
 			CameraRig();
@@ -44,7 +44,7 @@ namespace Game.Tests.VehicleControls
 			VehicleSettingsManager.Instance.CurrentVehicleSettings.SteeringSettings.SteeringSetup = setup;
 			GameObject hud = new GameObject("SteeringLayouts");
 			hud.SetActive(false);
-			hud.AddComponent<SteeringOptionsManager>().steeringSetups = new[] { Setup(SteeringSetupName.Car, SteeringHand.Right, 1), Setup(SteeringSetupName.Boat, SteeringHand.Right, 1) };
+			hud.AddComponent<SteeringOptionsManager>().steeringSetups = new[] { Setup(SteeringSetupName.Car, SteeringHand.Right, 1, carTypes), Setup(SteeringSetupName.Boat, SteeringHand.Right, 1) };
 			hud.SetActive(true);
 			new GameObject("SteeringButtons", typeof(SteeringButtonsControll));
 			LayoutButton<SetSteeringLayoutHandCommand>("LeftHand", LeftHandAt, c => c.handValue = SteeringHand.Left);
@@ -85,6 +85,21 @@ namespace Game.Tests.VehicleControls
 
 			PlayerLoop.Reset();
 			Level(SteeringSetupName.Boat);
+			AssertOnlyActive("Boat1R");
+			Assert.Empty(PlayerLoop.Exceptions);
+		}
+
+		[Fact]
+		public void AVehicleOfASetupWithoutThePadLayoutGetsItsDefaultLayout()
+		{
+			Level(SteeringSetupName.Car, 4);
+			new GameObject("PadInput", typeof(PadInput));
+			Input.JoystickNames = new[] { "MOGA Pro Controller" };
+			PlayerLoop.Seconds(1.1f);
+			AssertOnlyActive("Car3R");
+
+			VehicleSettingsManager.Instance.CurrentVehicleSettings.SteeringSettings.SteeringSetup = SteeringSetupName.Boat;
+			VehicleLoaded();
 			AssertOnlyActive("Boat1R");
 			Assert.Empty(PlayerLoop.Exceptions);
 		}
