@@ -74,7 +74,7 @@ public class TextureOperations : MonoBehaviour {
 
 	public MeshFilter CreateMeshFilterOfType(GraphicsComponent type)
 	{
-		MeshFilter actMeshFilter = new MeshFilter();
+		MeshFilter actMeshFilter = new GameObject(type.ToString()).AddComponent<MeshFilter>();
 
 		actMeshFilter.mesh = CreateMeshOfType(type);
 
