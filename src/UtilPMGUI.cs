@@ -33,8 +33,8 @@ public static class UtilPMGUI
 	
 	public static int TimeStamp()
 	{
-		// Milliseconds since 1970, with the epoch converted to local time.
-		return (int)(DateTime.Now - new DateTime(1970, 1, 1, 0, 0, 0, 0).ToLocalTime()).TotalMilliseconds;
+		// Milliseconds since 1970, wrapped to the int range, with the epoch converted to local time.
+		return (int)(long)(DateTime.Now - new DateTime(1970, 1, 1, 0, 0, 0, 0).ToLocalTime()).TotalMilliseconds;
 	}
 	
 	public static bool Contains(Rect rect, Vector2 position)
@@ -249,7 +249,7 @@ public static class UtilPMGUI
 	public static List<T> GetComponentsInChildrenRecursively<T>(Transform t) where T: Component
 	{
 		List<T> result = new List<T>();
-		result.AddRange(t.GetComponentsInChildren<T>());
+		result.AddRange(t.GetComponents<T>());
 		foreach (Transform tChild in t)
 		{
 			result.AddRange(GetComponentsInChildrenRecursively<T>(tChild));
