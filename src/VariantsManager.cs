@@ -47,7 +47,7 @@ public class VariantsManager : MonoBehaviour
                     ExperimentsTable[i].SaveVariant(type);
                 }
             }
-            isFirstTime = true;
+            isFirstTime = false;
         }
         else
         {
@@ -73,7 +73,7 @@ public class VariantsManager : MonoBehaviour
                     ExperimentsTable[i].SaveVariant(type);
                 }
             }
-            isFirstTime = true;
+            isFirstTime = false;
         }
         else
         {
