@@ -198,7 +198,6 @@ public class Vehicle : MonoBehaviour
             {
                 CorrectApproachAngle = false;
                 StopCoroutine("CheckpointAgain");
-                OnEndGameTriggerExited(collider.transform);
             }
         }
     }
