@@ -63,24 +63,24 @@ public abstract class IntervalFrameRecorder<T> : MonoBehaviour, IObjectStateReco
 		{
 			// Average seconds per frame gives a first guess at the index; example: 10 s over 100
 			// frames and time 3.4 give index 34.
-			float num = recordingTime / (float)recordedFrames;
-			int num2 = (int)(time / num);
-			int frameIndex = GetFrameIndex(time, num2);
-			T t = Records[frameIndex];
+			float secondsPerFrame = recordingTime / recordedFrames;
+			int estimatedIndex = (int)(time / secondsPerFrame);
+			int frameIndex = GetFrameIndex(time, estimatedIndex);
+			T record = Records[frameIndex];
 			// Recording after a seek continues from the frame after the sampled one.
 			currentRecordIndex = IncrementIndex(frameIndex);
-			nextRecordTime = t.FrameTime + recordInterval;
-			T t2 = Records[IncrementIndex(frameIndex)];
+			nextRecordTime = record.FrameTime + recordInterval;
+			T nextRecord = Records[IncrementIndex(frameIndex)];
 			// Interpolates only when the next record is later; a wrapped or empty next slot gives
 			// the exact sampled state.
-			if (t2 != null && t2.FrameTime > t.FrameTime)
+			if (nextRecord != null && nextRecord.FrameTime > record.FrameTime)
 			{
-				float interpolationProgress = (time - t.FrameTime) / (t2.FrameTime - t.FrameTime);
-				SetObjectState(t, t2, interpolationProgress);
+				float interpolationProgress = (time - record.FrameTime) / (nextRecord.FrameTime - record.FrameTime);
+				SetObjectState(record, nextRecord, interpolationProgress);
 			}
 			else
 			{
-				SetObjectState(t, null, 0f);
+				SetObjectState(record, null, 0f);
 			}
 		}
 	}
@@ -121,61 +121,61 @@ public abstract class IntervalFrameRecorder<T> : MonoBehaviour, IObjectStateReco
 	/// </summary>
 	protected int GetFrameIndex(float frameTime, int aproximateFrameIndex)
 	{
-		T t = Records[aproximateFrameIndex];
-		if (frameTime == t.FrameTime)
+		T record = Records[aproximateFrameIndex];
+		if (frameTime == record.FrameTime)
 		{
 			return aproximateFrameIndex;
 		}
-		int num = aproximateFrameIndex;
-		if (t.FrameTime > frameTime)
+		int index = aproximateFrameIndex;
+		if (record.FrameTime > frameTime)
 		{
-			int num2 = 0;
-			int num3 = aproximateFrameIndex;
-			while (t.FrameTime != -1f && t.FrameTime > frameTime)
+			int steps = 0;
+			int closestIndex = aproximateFrameIndex;
+			while (record.FrameTime != -1f && record.FrameTime > frameTime)
 			{
-				num = DecrementIndex(num);
-				t = Records[num];
-				if (Mathf.Abs(frameTime - Records[num3].FrameTime) > Mathf.Abs(frameTime - t.FrameTime))
+				index = DecrementIndex(index);
+				record = Records[index];
+				if (Mathf.Abs(frameTime - Records[closestIndex].FrameTime) > Mathf.Abs(frameTime - record.FrameTime))
 				{
-					num3 = num;
+					closestIndex = index;
 				}
-				num2++;
+				steps++;
 				// After more steps than the buffer holds, returns the closest record seen so the
 				// loop stops on a wrapped buffer.
-				if (num2 > Records.Length)
+				if (steps > Records.Length)
 				{
-					num = num3;
+					index = closestIndex;
 					break;
 				}
 			}
 		}
 		else
 		{
-			int num4 = 0;
-			int num5 = aproximateFrameIndex;
-			while (t.FrameTime != -1f && t.FrameTime < frameTime)
+			int steps = 0;
+			int closestIndex = aproximateFrameIndex;
+			while (record.FrameTime != -1f && record.FrameTime < frameTime)
 			{
-				num = IncrementIndex(num);
-				t = Records[num];
-				if (Mathf.Abs(frameTime - Records[num5].FrameTime) > Mathf.Abs(frameTime - t.FrameTime))
+				index = IncrementIndex(index);
+				record = Records[index];
+				if (Mathf.Abs(frameTime - Records[closestIndex].FrameTime) > Mathf.Abs(frameTime - record.FrameTime))
 				{
-					num5 = num;
+					closestIndex = index;
 				}
-				num4++;
-				if (num4 > Records.Length)
+				steps++;
+				if (steps > Records.Length)
 				{
-					num = num5;
+					index = closestIndex;
 					break;
 				}
 			}
 			// The forward walk ends one past the target, so it steps back unless it stopped on the
 			// step limit.
-			if (num4 < Records.Length)
+			if (steps < Records.Length)
 			{
-				num = DecrementIndex(num);
+				index = DecrementIndex(index);
 			}
 		}
-		return num;
+		return index;
 	}
 
 	private int IncrementIndex(int index)
