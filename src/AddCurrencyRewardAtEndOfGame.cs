@@ -18,7 +18,7 @@ public class AddCurrencyRewardAtEndOfGame : MonoBehaviour
 
 	private int rewardValue;
 
-	private object tmp;
+	private object rewardParameter;
 
 	private GameMode gameMode;
 
@@ -101,8 +101,9 @@ public class AddCurrencyRewardAtEndOfGame : MonoBehaviour
 	private void HandleGameStarted()
 	{
 		GetLevelParams();
-		// Without a "reward" parameter tmp stays unset and HandleGameFinished gives nothing.
-		if (!GameConfigDataManager.Instance.Config.TryGetCustomParameter(gameMode, levelName, "reward", out tmp))
+		// Without a "reward" parameter, rewardParameter stays unset and HandleGameFinished gives
+		// nothing.
+		if (!GameConfigDataManager.Instance.Config.TryGetCustomParameter(gameMode, levelName, "reward", out rewardParameter))
 		{
 			return;
 		}
@@ -118,19 +119,19 @@ public class AddCurrencyRewardAtEndOfGame : MonoBehaviour
 			return;
 		}
 		System.Collections.Generic.List<LevelScoreData> list = LevelScoreDataManager.Instance.LoadModeScores(gameMode, gameDifficulty, vehicleType);
-		int num = -1;
+		int levelIndex = -1;
 		for (int i = 0; i < levelList.Length; i++)
 		{
 			if (levelList[i] == levelName)
 			{
-				num = i;
+				levelIndex = i;
 				break;
 			}
 		}
-		if (num != -1)
+		if (levelIndex != -1)
 		{
 			// Assumes the score list is indexed like the level list for this mode.
-			startStarCount = list[num].StarCount;
+			startStarCount = list[levelIndex].StarCount;
 		}
 	}
 
@@ -141,15 +142,15 @@ public class AddCurrencyRewardAtEndOfGame : MonoBehaviour
 	private void HandleGameFinished()
 	{
 		UnityEngine.Debug.Log("dasdsdasdassssadsadasdsadasdqe");
-		// tmp keeps a value from an earlier level if a later level has no reward parameter, since
-		// the failed lookup does not clear it here.
-		if (tmp != null)
+		// rewardParameter keeps a value from an earlier level if a later level has no reward
+		// parameter, since the failed lookup does not clear it here.
+		if (rewardParameter != null)
 		{
 			UnityEngine.Debug.Log("10000000000000293120391230123");
-			int num = CalculateRewardValue();
-			if (num > 0)
+			int reward = CalculateRewardValue();
+			if (reward > 0)
 			{
-				PlayerPrefs.SetInt(Gemm.totalCoins, PlayerPrefs.GetInt(Gemm.totalCoins) + num);
+				PlayerPrefs.SetInt(Gemm.totalCoins, PlayerPrefs.GetInt(Gemm.totalCoins) + reward);
 				UpdateCoinsNum();
 			}
 			// The "not earned yet" hint shows only when three stars were neither held before nor
@@ -160,15 +161,15 @@ public class AddCurrencyRewardAtEndOfGame : MonoBehaviour
 			}
 			if (doubleRewardButton != null)
 			{
-				doubleRewardButton.SetActive(num > 0);
+				doubleRewardButton.SetActive(reward > 0);
 			}
 			if (startStarCount < 3)
 			{
-				OnCurrencyRewardCalculated(num, alreadyMax: false);
+				OnCurrencyRewardCalculated(reward, alreadyMax: false);
 				return;
 			}
 			UnityEngine.Debug.Log("asdsadsadsadaswq");
-			OnCurrencyRewardCalculated(num, alreadyMax: true);
+			OnCurrencyRewardCalculated(reward, alreadyMax: true);
 		}
 	}
 
@@ -177,48 +178,48 @@ public class AddCurrencyRewardAtEndOfGame : MonoBehaviour
 		totalNum.text = PlayerPrefs.GetInt(Gemm.totalCoins).ToString();
 	}
 
-	private void HandleVideoWatched(Button obj)
+	private void HandleVideoWatched(Button button)
 	{
 		if (doubleRewardButton != null)
 		{
 			doubleRewardButton.SetActive(value: false);
 		}
-		int num = CalculateRewardValue();
-		if (num > 0)
+		int reward = CalculateRewardValue();
+		if (reward > 0)
 		{
-			StoreManager.Instance.SetCurrencyCount(StoreManager.Instance.CurrencyCount + num);
+			StoreManager.Instance.SetCurrencyCount(StoreManager.Instance.CurrencyCount + reward);
 			// Coins already paid at game end plus this second payment make twice the reward, which
 			// is the amount reported.
-			OnCurrencyRewardCalculated(2 * num, alreadyMax: false);
+			OnCurrencyRewardCalculated(2 * reward, alreadyMax: false);
 		}
 	}
 
 	private int CalculateRewardValue()
 	{
-		int num = 0;
+		int reward = 0;
 		endStarCount = GameManager.Instance.Score.StarCount;
-		// Pays only when GameResult is 0, stars improved and the level was not already at three
-		// stars.
-		if ((int)GameManager.Instance.GameResult == 0 && endStarCount - startStarCount > 0 && startStarCount < 3)
+		// Pays only when the level was finished, stars improved and the level was not already at
+		// three stars.
+		if (GameManager.Instance.GameResult == GameResult.Finished && endStarCount - startStarCount > 0 && startStarCount < 3)
 		{
 			// Each new star is worth a quarter of the reward, and reaching three adds another
 			// quarter; from 1 to 3 stars with reward 100 gives 50 + 25 = 75.
-			num = (int)((int)tmp * ((endStarCount - startStarCount) * 0.25f));
+			reward = (int)((int)rewardParameter * ((endStarCount - startStarCount) * 0.25f));
 			if (endStarCount == 3)
 			{
-				num += (int)((int)tmp * 0.25f);
+				reward += (int)((int)rewardParameter * 0.25f);
 			}
-			return num;
+			return reward;
 		}
 		return 0;
 	}
 
 	public void AddCoinsDouble()
 	{
-		int num = CalculateRewardValue();
+		int reward = CalculateRewardValue();
 		// Reads the stars again, so this must run while the finished level's score is still
 		// current.
-		int value = PlayerPrefs.GetInt(Gemm.totalCoins) + num;
+		int value = PlayerPrefs.GetInt(Gemm.totalCoins) + reward;
 		PlayerPrefs.SetInt(Gemm.totalCoins, value);
 		UpdateCoinsNum();
 	}
@@ -235,14 +236,14 @@ public class AddCurrencyRewardAtEndOfGame : MonoBehaviour
 	{
 		addCoinsNum = CalculateRewardValue();
 		UnityEngine.Debug.Log(addCoinsNum);
-		int num = PlayerPrefs.GetInt(Gemm.totalCoins);
+		int coins = PlayerPrefs.GetInt(Gemm.totalCoins);
 		if (addCoinsNum != 0)
 		{
 			AudioManager.Instance.Play(Sound.Coins);
 			addCoinsNum--;
-			num++;
-			UnityEngine.Debug.Log(num);
-			totalNum.text = num.ToString();
+			coins++;
+			UnityEngine.Debug.Log(coins);
+			totalNum.text = coins.ToString();
 		}
 		else
 		{
