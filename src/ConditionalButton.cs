@@ -168,20 +168,20 @@ public class ConditionalButton : Button
 
 	private void HandleConditionFullfilledEvent(ButtonConditionAsync buttonCondition)
 	{
-		bool flag = false;
-		int num = Array.IndexOf(buttonConditions, buttonCondition);
+		bool fulfilled = false;
+		int conditionIndex = Array.IndexOf(buttonConditions, buttonCondition);
 		switch (logicMerger)
 		{
 		case ConditionLogicMerger.OR:
-			flag = true;
+			fulfilled = true;
 			break;
 		case ConditionLogicMerger.AND:
 			// Under AND, a condition that is async or last ends the chain as fulfilled; otherwise
 			// the remaining conditions are tried from the next index.
-			flag = ((!(num < buttonConditions.Length - 1) || buttonConditions[num] is ButtonConditionAsync) ? true : TryFullfill(num + 1));
+			fulfilled = ((!(conditionIndex < buttonConditions.Length - 1) || buttonConditions[conditionIndex] is ButtonConditionAsync) ? true : TryFullfill(conditionIndex + 1));
 			break;
 		}
-		if (flag && conditionFullfiledAction == ConditionFullfiledAction.Immediate)
+		if (fulfilled && conditionFullfiledAction == ConditionFullfiledAction.Immediate)
 		{
 			base.OnButtonUp();
 		}
@@ -189,15 +189,15 @@ public class ConditionalButton : Button
 
 	private void HandleConditionFailedEvent(ButtonConditionAsync buttonCondition)
 	{
-		int num = Array.IndexOf(buttonConditions, buttonCondition);
+		int conditionIndex = Array.IndexOf(buttonConditions, buttonCondition);
 		switch (logicMerger)
 		{
 		case ConditionLogicMerger.OR:
 			// Under OR a failed async condition hands over to the next one; the last failing ends
 			// silently.
-			if (num < buttonConditions.Length - 1)
+			if (conditionIndex < buttonConditions.Length - 1)
 			{
-				TryFullfill(num + 1);
+				TryFullfill(conditionIndex + 1);
 			}
 			break;
 		}
