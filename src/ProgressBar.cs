@@ -54,7 +54,7 @@ public class ProgressBar : MonoBehaviour
 			return;
 		}
 		// Each threshold segment covers a third of the bar width.
-		float num = 0.333f;
+		float segmentWidth = 0.333f;
 		elapsed = GameManager.Instance.ElapsedTime + GameManager.Instance.PenaltyTime;
 		if (starIndex < timeThresholds.Length)
 		{
@@ -66,7 +66,7 @@ public class ProgressBar : MonoBehaviour
 			segmentCurrentTime = timeThresholds[starIndex] - elapsed;
 			// With one threshold at 60 s and 30 s used, the first segment gives 1 - 0.333 + 30/60
 			// * 0.333 = 0.83.
-			min = 1f - (float)(starIndex + 1) * num;
+			min = 1f - (starIndex + 1) * segmentWidth;
 		}
 		else
 		{
@@ -74,11 +74,11 @@ public class ProgressBar : MonoBehaviour
 			segmentTime = GameManager.Instance.BestTime - timeThresholds[timeThresholds.Length - 1];
 			segmentCurrentTime = GameManager.Instance.BestTime - elapsed;
 			min = 0f;
-			num = 1f - num * (float)timeThresholds.Length;
+			segmentWidth = 1f - segmentWidth * timeThresholds.Length;
 		}
-		float num2 = min + segmentCurrentTime / segmentTime * num;
+		float fill = min + segmentCurrentTime / segmentTime * segmentWidth;
 		// Clamping keeps the bar between empty and full when time runs past a segment.
-		scale.x = Mathf.Clamp01(num2);
+		scale.x = Mathf.Clamp01(fill);
 	}
 
 	private void CheckStars()
@@ -103,10 +103,9 @@ public class ProgressBar : MonoBehaviour
 		if (GameManager.Instance.CurrentLevelSettings != null)
 		{
 			timeThresholds = new float[1] { GameManager.Instance.CurrentLevelSettings.TargetTime };
-			exSpriteAnimation[] array = stars;
-			foreach (exSpriteAnimation obj in array)
+			foreach (exSpriteAnimation star in stars)
 			{
-				obj.SetFrame(obj.defaultAnimation.name, 0);
+				star.SetFrame(star.defaultAnimation.name, 0);
 			}
 			starIndex = 0;
 			// Resets the bar and stars for each level so a restart starts full.
