@@ -83,12 +83,11 @@ public class EditorPopupWithIcon : MonoBehaviour
 		yield return www;
 		if (www.isDone && string.IsNullOrEmpty(www.error))
 		{
-			string text = www.text;
 			// A duplicate app id keeps its first result. The stored value is null when no artwork
 			// field is found.
 			if (!iconsUrl.ContainsKey(appId))
 			{
-				iconsUrl.Add(appId, GetUrlFromAppInfo(text));
+				iconsUrl.Add(appId, GetUrlFromAppInfo(www.text));
 			}
 		}
 		else
@@ -101,15 +100,15 @@ public class EditorPopupWithIcon : MonoBehaviour
 
 	private string GetUrlFromAppInfo(string appInfo)
 	{
-		string text = "artworkUrl60\":\"";
-		int num = appInfo.IndexOf(text);
-		if (num == -1)
+		string artworkKey = "artworkUrl60\":\"";
+		int start = appInfo.IndexOf(artworkKey);
+		if (start == -1)
 		{
 			return null;
 		}
-		num += text.Length;
-		int num2 = appInfo.IndexOf('"', num);
-		return appInfo.Substring(num, num2 - num);
+		start += artworkKey.Length;
+		int end = appInfo.IndexOf('"', start);
+		return appInfo.Substring(start, end - start);
 	}
 
 	private IEnumerator TryGetIconTex(string url)
@@ -128,17 +127,17 @@ public class EditorPopupWithIcon : MonoBehaviour
 		{
 			return;
 		}
-		GUI.Box(new Rect((float)Screen.width * 0.25f, (float)Screen.height * 0.05f, (float)Screen.width * 0.5f, (float)Screen.height * 0.75f), title);
-		GUI.Label(new Rect((float)Screen.width * 0.3f, (float)Screen.height * 0.35f, (float)Screen.width * 0.4f, (float)Screen.height * 0.1f), message);
+		GUI.Box(new Rect(Screen.width * 0.25f, Screen.height * 0.05f, Screen.width * 0.5f, Screen.height * 0.75f), title);
+		GUI.Label(new Rect(Screen.width * 0.3f, Screen.height * 0.35f, Screen.width * 0.4f, Screen.height * 0.1f), message);
 		if (tex != null)
 		{
-			GUI.DrawTexture(new Rect((float)Screen.width * 0.3f, (float)Screen.height * 0.06f, (float)Screen.width * 0.4f, (float)Screen.height * 0.18f), tex);
+			GUI.DrawTexture(new Rect(Screen.width * 0.3f, Screen.height * 0.06f, Screen.width * 0.4f, Screen.height * 0.18f), tex);
 		}
 		// Buttons share 40% of screen width from the 30% mark; two buttons get 20% each.
-		float num = 0.4f / (float)buttons.Length;
+		float buttonWidth = 0.4f / buttons.Length;
 		for (int i = 0; i != buttons.Length; i++)
 		{
-			if (GUI.Button(new Rect((float)Screen.width * (0.3f + (float)i * num), (float)Screen.height * 0.5f, (float)Screen.width * num, (float)Screen.height * 0.1f), buttons[i]))
+			if (GUI.Button(new Rect(Screen.width * (0.3f + i * buttonWidth), Screen.height * 0.5f, Screen.width * buttonWidth, Screen.height * 0.1f), buttons[i]))
 			{
 				popupActive = false;
 				// The icon is cleared so the next popup doesn't show this one's icon before its
