@@ -36,14 +36,14 @@ public class MenuManager
 	{
 		get
 		{
-			bool flag = false;
-			foreach (MenuWindow value in menus.Values)
+			bool animating = false;
+			foreach (MenuWindow window in menus.Values)
 			{
 				// Only windows flagged as locking count; animating non-locking windows never
 				// block.
-				flag |= value.IsAnimating && value.isLockingMenu;
+				animating |= window.IsAnimating && window.isLockingMenu;
 			}
-			return flag;
+			return animating;
 		}
 	}
 
@@ -103,7 +103,7 @@ public class MenuManager
 		UnitySceneManager.LoadSceneStarted += HandleLoadSceneStarting;
 	}
 
-	private void HandleLoadSceneStarting(string obj)
+	private void HandleLoadSceneStarting(string sceneName)
 	{
 		// Window registrations survive scene loads; only the navigation history and popup stack
 		// are reset.
