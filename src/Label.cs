@@ -12,7 +12,8 @@ public class Label : MonoBehaviour {
     public TextDisplayMode textDisplayMode;
 
     /// <summary>
-    /// Box in world units that the rendered text must fit when scaleToArea is set.
+    /// Box, in the label's units before its own transform scale, that the rendered text must fit
+    /// when scaleToArea is set.
     /// </summary>
     public Vector2 limitBoxSize = new Vector2(20, 10);
 
