@@ -9,7 +9,7 @@ public class LiftAnimationTriggerVisualizer : MonoBehaviour
 
 	private WaypointVisual waypointVisualInstance;
 
-	private VehicleVisualPlacementLift vHPL;
+	private VehicleVisualPlacementLift visualPlacement;
 
 	private GameObject truckPlacement;
 
@@ -17,22 +17,22 @@ public class LiftAnimationTriggerVisualizer : MonoBehaviour
 
 	private void Start()
 	{
-		vHPL = base.transform.GetComponent<VehicleVisualPlacementLift>();
+		visualPlacement = base.transform.GetComponent<VehicleVisualPlacementLift>();
 		// When the placement visual is not loaded yet, setup waits for its LoadedVisual event.
-		if (vHPL.vehiclePlacement != null)
+		if (visualPlacement.vehiclePlacement != null)
 		{
 			SetupVisual();
 		}
 		else
 		{
-			vHPL.LoadedVisual += InitVisuals;
+			visualPlacement.LoadedVisual += InitVisuals;
 		}
 	}
 
 	private void InitVisuals()
 	{
 		// Unsubscribes first so setup runs only once.
-		vHPL.LoadedVisual -= InitVisuals;
+		visualPlacement.LoadedVisual -= InitVisuals;
 		SetupVisual();
 	}
 
@@ -62,9 +62,9 @@ public class LiftAnimationTriggerVisualizer : MonoBehaviour
 		GetTruckPlacement();
 		if (Application.isPlaying)
 		{
-			GameObject gameObject = Resources.Load(waypointVisualPath) as GameObject;
-			gameObject = Object.Instantiate(gameObject);
-			waypointVisualInstance = gameObject.GetComponent<WaypointVisual>();
+			GameObject waypointVisualObject = Resources.Load(waypointVisualPath) as GameObject;
+			waypointVisualObject = Object.Instantiate(waypointVisualObject);
+			waypointVisualInstance = waypointVisualObject.GetComponent<WaypointVisual>();
 			// The cast requires the collider to be a BoxCollider.
 			BoxCollider boxCollider = (BoxCollider)GetComponent<Collider>();
 			Vector3 size = ParkingGame.Gameplay.GameManager.Instance.VehicleSize.totalBounds.size;
