@@ -23,8 +23,7 @@ public class ExClippingShaderHandler : MonoBehaviour
 		Renderer[] renderers = Object.FindObjectsOfType(typeof(Renderer)) as Renderer[];
 		Shader exClippingMaterial = Shader.Find("ex2D/Alpha Blended (Clipping)");
 		string alpha_texture = string.Empty;
-		Renderer[] array = renderers;
-		foreach (Renderer renderer in array)
+		foreach (Renderer renderer in renderers)
 		{
 			// Only materials using the clipping shader with a main texture are handled; all others
 			// are skipped.
