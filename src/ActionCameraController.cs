@@ -64,10 +64,10 @@ public class ActionCameraController : MonoBehaviour
 		}
 	}
 
-	void HandleStateChanged (GameStateRecorder.RecorderState obj)
+	void HandleStateChanged (GameStateRecorder.RecorderState state)
 	{
 		// Passing true leaves Time.timeScale as it is while rewinding.
-		if (obj == GameStateRecorder.RecorderState.Rewinding && cam.enabled)
+		if (state == GameStateRecorder.RecorderState.Rewinding && cam.enabled)
 			DisactivateActionCam (true);
 	}
 
