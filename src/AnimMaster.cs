@@ -636,7 +636,7 @@ public class AnimMaster : MonoBehaviour {
 	private IEnumerator animRotate(GameObject go, Quaternion toRotation, float time, int ID)
 	{
 		float startCoroutineTime = Time.realtimeSinceStartup;
-		Quaternion startPos = go.transform.localRotation;
+		Quaternion startRotation = go.transform.localRotation;
 
 		while (Time.realtimeSinceStartup - startCoroutineTime < time)
 		{
@@ -648,12 +648,12 @@ public class AnimMaster : MonoBehaviour {
 			}
 			else
 			{
-				go.transform.localRotation = Quaternion.Lerp(startPos, toRotation, (Time.realtimeSinceStartup - startCoroutineTime) / time);
+				go.transform.localRotation = Quaternion.Lerp(startRotation, toRotation, (Time.realtimeSinceStartup - startCoroutineTime) / time);
 			}
 		}
 		if (usedID.Contains(ID))
 		{
-			go.transform.localRotation = Quaternion.Lerp(startPos, toRotation, 1);
+			go.transform.localRotation = Quaternion.Lerp(startRotation, toRotation, 1);
 			usedID.Remove(ID);
 
 			OnStopAnim(ID);
