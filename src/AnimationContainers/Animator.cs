@@ -22,7 +22,7 @@ namespace AnimationContainers
         /// Starts from the transform's current local position, read once when the coroutine first
         /// runs.
         /// </summary>
-        public static IEnumerator MoveTo(Transform transform, Vector3 position, float waitTime)
+        public static IEnumerator MoveTo(Transform transform, Vector3 position, float animationTime)
         {
             float startTime = Time.time;
             float elapsedTime = Time.time - startTime;
@@ -30,14 +30,14 @@ namespace AnimationContainers
 
             // The body runs at least once, so the first frame applies the start value even when
             // the duration is already over. Progress comes from time taken before the previous
-            // yield, so each frame shows the previous frame's time. With waitTime 2 and 0.5 s
+            // yield, so each frame shows the previous frame's time. With animationTime 2 and 0.5 s
             // gone, Lerp gets 0.25 and the object is a quarter of the way.
             do
             {
-                transform.localPosition = Vector3.Lerp(startPosition, position, elapsedTime / waitTime);
+                transform.localPosition = Vector3.Lerp(startPosition, position, elapsedTime / animationTime);
                 elapsedTime = Time.time - startTime;
                 yield return 0;
-            } while (elapsedTime < waitTime);
+            } while (elapsedTime < animationTime);
 
             // The loop exits before a frame with progress 1 is applied, so this snaps to the exact
             // target.
@@ -47,22 +47,22 @@ namespace AnimationContainers
         /// <summary>
         /// Ignores the current position; the object jumps to startPosition on the first frame.
         /// </summary>
-        public static IEnumerator MoveTo(Transform transform, Vector3 startPosition, Vector3 position, float waitTime)
+        public static IEnumerator MoveTo(Transform transform, Vector3 startPosition, Vector3 position, float animationTime)
         {
             float startTime = Time.time;
             float elapsedTime = Time.time - startTime;
             
             do
             {
-                transform.localPosition = Vector3.Lerp(startPosition, position, elapsedTime / waitTime);
+                transform.localPosition = Vector3.Lerp(startPosition, position, elapsedTime / animationTime);
                 elapsedTime = Time.time - startTime;
                 yield return 0;
-            } while (elapsedTime < waitTime);
+            } while (elapsedTime < animationTime);
 
             transform.localPosition = position;
         }
 
-        public static IEnumerator MoveTo(Transform transform, Vector3 position, float waitTime, Ease ease)
+        public static IEnumerator MoveTo(Transform transform, Vector3 position, float animationTime, Ease ease)
         {
             float startTime = Time.time;
             float elapsedTime = Time.time - startTime;
@@ -73,15 +73,15 @@ namespace AnimationContainers
 
             do
             {
-                transform.localPosition = Equations.ChangeVector(elapsedTime, startPosition, change, waitTime, ease);
+                transform.localPosition = Equations.ChangeVector(elapsedTime, startPosition, change, animationTime, ease);
                 elapsedTime = Time.time - startTime;
                 yield return 0;
-            } while (elapsedTime < waitTime);
+            } while (elapsedTime < animationTime);
 
             transform.localPosition = position;
         }
 
-        public static IEnumerator MoveTo(Transform transform, Vector3 startPosition, Vector3 position, float waitTime, Ease ease)
+        public static IEnumerator MoveTo(Transform transform, Vector3 startPosition, Vector3 position, float animationTime, Ease ease)
         {
             float startTime = Time.time;
             float elapsedTime = Time.time - startTime;
@@ -89,10 +89,10 @@ namespace AnimationContainers
 
             do
             {
-                transform.localPosition = Equations.ChangeVector(elapsedTime, startPosition, change, waitTime, ease);
+                transform.localPosition = Equations.ChangeVector(elapsedTime, startPosition, change, animationTime, ease);
                 elapsedTime = Time.time - startTime;
                 yield return 0;
-            } while (elapsedTime < waitTime);
+            } while (elapsedTime < animationTime);
 
             transform.localPosition = position;
         }
