@@ -102,7 +102,6 @@ public class BackButtonHandler : MonoBehaviour
 				return;
 			}
 			actionText = "GameManager!=null ";
-			MenuWindow menu = MenuManager.Instance.GetMenu(pauseMenuName);
 			// These states are transitions, so the key is ignored until they settle.
 			if (GameManager.Instance.GameState == GameState.EndGameAnimation || GameManager.Instance.GameState == GameState.LoadingLevel || GameManager.Instance.GameState == GameState.None || GameManager.Instance.GameState == GameState.RestartingLevel)
 			{
@@ -116,15 +115,15 @@ public class BackButtonHandler : MonoBehaviour
 				UnitySceneManager.LoadUnityScene("menu");
 				return;
 			}
-			MenuWindow menu2 = MenuManager.Instance.GetMenu(pauseMenuName);
+			MenuWindow pauseMenu = MenuManager.Instance.GetMenu(pauseMenuName);
 			// Opening or closing states count as open or closed, so repeated presses toggle the
 			// pause menu reliably.
-			if (menu2 != null && (menu2.CurrentMenuState == MenuWindow.MenuState.Open || menu2.CurrentMenuState == MenuWindow.MenuState.Opening))
+			if (pauseMenu != null && (pauseMenu.CurrentMenuState == MenuWindow.MenuState.Open || pauseMenu.CurrentMenuState == MenuWindow.MenuState.Opening))
 			{
 				actionText = actionText + "Close Pause Menu" + pauseMenuName;
 				MenuManager.Instance.CloseMenu(pauseMenuName);
 			}
-			else if (menu2 != null && (menu2.CurrentMenuState == MenuWindow.MenuState.Closed || menu2.CurrentMenuState == MenuWindow.MenuState.Closing))
+			else if (pauseMenu != null && (pauseMenu.CurrentMenuState == MenuWindow.MenuState.Closed || pauseMenu.CurrentMenuState == MenuWindow.MenuState.Closing))
 			{
 				actionText = actionText + " Cycle:" + MenuManager.Instance.WindowsInCycle + " GameState:" + ((GameManager.Instance == null) ? "NULL" : GameManager.Instance.GameState.ToString()) + " GameStateRecorder:" + ((GameStateRecorder.Instance == null) ? "NULL" : GameStateRecorder.Instance.State.ToString()) + " IsHandlingCrash: " + ((CrashHandling.Instance == null) ? "NULL" : (CrashHandling.Instance.IsHandlingCrash + " CurrentMenu.name:" + ((MenuManager.Instance.CurrentMenu == null) ? "NULL" : MenuManager.Instance.CurrentMenu.name) + " CurrentPopupMenu.name:" + ((MenuManager.Instance.CurrentPopupMenu == null) ? "NULL" : MenuManager.Instance.CurrentPopupMenu.name)));
 				MenuManager.Instance.OpenMenu(pauseMenuName);
