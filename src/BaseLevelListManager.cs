@@ -100,7 +100,7 @@ public abstract class BaseLevelListManager <T> : GridListManager where T : Butto
         InitList();
     }
 
-    private void HandleLevelUnlocked(GameMode arg1, GameDifficulty arg2, VehicleType arg3, int arg4)
+    private void HandleLevelUnlocked(GameMode mode, GameDifficulty difficulty, VehicleType vehicle, int levelIndex)
     {
         UpdateAllLevelData();
         ReloadList();
@@ -116,7 +116,7 @@ public abstract class BaseLevelListManager <T> : GridListManager where T : Butto
     /// ReloadList runs first so Init refreshes gameMode, gameDifficulty and vehicleType before the
     /// scores are read. A selection with a single level opens it directly.
     /// </summary>
-    private void HandleGameSettingsInstancelevelSettingsGameDifficultyChanged(GameDifficulty obj)
+    private void HandleGameSettingsInstancelevelSettingsGameDifficultyChanged(GameDifficulty difficulty)
     {
         ReloadList();
 
@@ -128,7 +128,7 @@ public abstract class BaseLevelListManager <T> : GridListManager where T : Butto
         }
     }
 
-    private void HandleGameSettingsInstancelevelSettingsVehicleTypeChanged(VehicleType obj)
+    private void HandleGameSettingsInstancelevelSettingsVehicleTypeChanged(VehicleType vehicle)
     {
         ReloadList();
 
@@ -163,13 +163,13 @@ public abstract class BaseLevelListManager <T> : GridListManager where T : Butto
 	
 	public void UpdateAllLevelData()
 	{
-		foreach (GameMode item in Enum.GetValues(typeof(GameMode)))
+		foreach (GameMode mode in Enum.GetValues(typeof(GameMode)))
 		{
-			foreach (GameDifficulty item2 in Enum.GetValues(typeof(GameDifficulty)))
+			foreach (GameDifficulty difficulty in Enum.GetValues(typeof(GameDifficulty)))
 			{
-				foreach (VehicleType item3 in Enum.GetValues(typeof(VehicleType)))
+				foreach (VehicleType vehicle in Enum.GetValues(typeof(VehicleType)))
 				{
-					LoadLevelData(item, item2, item3);
+					LoadLevelData(mode, difficulty, vehicle);
 				}
 			}
 		}
@@ -222,7 +222,7 @@ public abstract class BaseLevelListManager <T> : GridListManager where T : Butto
 	{
 		for (int i = 0; i < maxElementCount; i++)
 		{
-			T component = ((GameObject)UnityEngine.Object.Instantiate(listElement.gameObject)).GetComponent<T>();
+			T component = UnityEngine.Object.Instantiate(listElement.gameObject).GetComponent<T>();
 			component.transform.parent = base.transform;
 			component.transform.localPosition = Vector3.zero;
 			listElements.Add(component);
