@@ -4,7 +4,7 @@ public class BreakButton : MonoBehaviour
 {
     private static BreakButton instance;
 
-    private ObserverCollider oc;
+    private ObserverCollider observerCollider;
 
     public static BreakButton Instance
     {
@@ -21,8 +21,8 @@ public class BreakButton : MonoBehaviour
     void Start()
     {
         instance = this;
-        oc = GetComponent<ObserverCollider>();
-        oc.TouchDown += HandleTouchDown;
+        observerCollider = GetComponent<ObserverCollider>();
+        observerCollider.TouchDown += HandleTouchDown;
         // The button starts hidden until Show is called.
         hide();
     }
@@ -39,7 +39,7 @@ public class BreakButton : MonoBehaviour
 
     void OnDestroy()
     {
-        oc.TouchDown -= HandleTouchDown;
+        observerCollider.TouchDown -= HandleTouchDown;
     }
 
 
