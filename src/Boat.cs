@@ -23,7 +23,7 @@ public class Boat : Vehicle
 	{
 		get
 		{
-			if ((bool)BoatController)
+			if (BoatController)
 			{
 				return BoatController.steerSensivity;
 			}
@@ -33,7 +33,7 @@ public class Boat : Vehicle
 		{
 			// The base value is set as well, so it still holds if no BoatController exists.
 			base.SteeringSensitivity = value;
-			if ((bool)BoatController)
+			if (BoatController)
 			{
 				boatController.steerSensivity = value;
 			}
