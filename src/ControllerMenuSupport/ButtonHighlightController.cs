@@ -17,8 +17,8 @@ namespace ControllerMenuSupport
 		private GameObject gObj;
 		private Color activeColor;
 
-		private float tmpTime;
-		private float deltaTime;
+		private float highlightStartTime;
+		private float timeSinceHighlight;
 		private float lastPlayedSoundTime;
 
 		public float zPosOffset = -0.5f;
@@ -78,16 +78,16 @@ namespace ControllerMenuSupport
 			// Time since the last UpdateHighlight, not since the last frame. With speed 4 the
 			// factor reaches 1 after 0.25 s and the frame lands, even while timeScale is 0. The
 			// color factor reaches 1 after 1 s.
-			deltaTime = Time.realtimeSinceStartup - tmpTime;
+			timeSinceHighlight = Time.realtimeSinceStartup - highlightStartTime;
 
-			currentPosition = Vector3.Lerp (currentPosition, targetPosition, deltaTime * speed);
+			currentPosition = Vector3.Lerp (currentPosition, targetPosition, timeSinceHighlight * speed);
 			currentPosition.z += zPosOffset;
 			trans.position = currentPosition;
 
-			currentScale = Vector2.Lerp (currentScale, targetScale, deltaTime * speed);
+			currentScale = Vector2.Lerp (currentScale, targetScale, timeSinceHighlight * speed);
 			SetBoarderDimensions (currentScale);
 
-			border.color = Color.Lerp (border.color, activeColor, deltaTime * 0.25f * speed);
+			border.color = Color.Lerp (border.color, activeColor, timeSinceHighlight * 0.25f * speed);
 
 			// The snap check uses x and y only, so the z offset cannot block it. The exact final
 			// values are set before Update stops.
@@ -123,11 +123,11 @@ namespace ControllerMenuSupport
 			DisableHighlight ();
 		}
 
-		private void HandleMenuClosed (MenuWindow obj)
+		private void HandleMenuClosed (MenuWindow menuWindow)
 		{
 			// Only a closing popup re-shows the highlight, and only if another popup or a menu is
 			// still open.
-			if (obj.windowType == MenuWindowType.PopupWindow)
+			if (menuWindow.windowType == MenuWindowType.PopupWindow)
 			{
 				// ak je zatvoreny, ale otvereny je popup
 				if (MenuManager.Instance.CurrentPopupMenu != null)
@@ -174,7 +174,7 @@ namespace ControllerMenuSupport
 			targetScale = bounds.extents * boarderScaleFactor;
 			targetScale += new Vector2(addScaleFactor, addScaleFactor);
 			// Restarts the animation clock that Update measures from.
-			tmpTime = Time.realtimeSinceStartup;
+			highlightStartTime = Time.realtimeSinceStartup;
 			enabled = true;
 
 			// The first target is placed at once so the frame does not slide in from the origin.
