@@ -26,17 +26,17 @@ public class CabinWheel : MonoBehaviour {
 		{
 			// Maps steering -1..1 to -maxAngle..maxAngle. For example, steering 0.5 with inverse
 			// off gives lerp(-180, 180, 0.25) = -90.
-			float am = Mathf.Lerp(-1f * maxAngle, maxAngle,
+			float targetAngle = Mathf.Lerp(-1f * maxAngle, maxAngle,
 		                      ((_carController.steering * (inverse == true ? 1f : -1f)) + 1f) / 2f);
-			float sm = smooth;
+			float smoothTime = smooth;
 
 			// Returning toward centre on the same side uses backSmooth instead of smooth.
-			if ((rotation.z > 0f && rotation.z > am) || (rotation.z < 0f && rotation.z < am))
+			if ((rotation.z > 0f && rotation.z > targetAngle) || (rotation.z < 0f && rotation.z < targetAngle))
 			{
-				sm = backSmooth;
+				smoothTime = backSmooth;
 			}
 
-			rotation.z = Mathf.SmoothDamp(rotation.z, am, ref _zVelo, sm);
+			rotation.z = Mathf.SmoothDamp(rotation.z, targetAngle, ref _zVelo, smoothTime);
 			
 			// Skips applying a NaN angle.
 			if (!float.IsNaN(rotation.z))
