@@ -45,7 +45,7 @@ public class CabinWheelAnimation : MonoBehaviour
 
 		if ((steering < 0 && state.fullPathHash == LeftState) || ((steering > 0 && state.fullPathHash == RightState)))
 		{
-			float tmpSpeed = forwardSpeed;
+			float targetSpeed = forwardSpeed;
 			if (_speed < 0)
 			{
 				// Switching from reverse to forward restarts at a fifth of forwardSpeed instead of
@@ -53,7 +53,7 @@ public class CabinWheelAnimation : MonoBehaviour
 				_speed = forwardSpeed/5;
 				_speedVelo = 0;
 			}
-			_speed = Mathf.SmoothDamp(_speed, tmpSpeed, ref _speedVelo, smooth);
+			_speed = Mathf.SmoothDamp(_speed, targetSpeed, ref _speedVelo, smooth);
 		}
 		else if ((steering >= 0 && state.fullPathHash == LeftState) || ((steering <= 0 && state.fullPathHash == RightState)))
 		{
@@ -63,13 +63,13 @@ public class CabinWheelAnimation : MonoBehaviour
 				// not from past it.
 				_controller.Play(state.fullPathHash, 0, 1);
 			}
-			float tmpSpeed = backSpeed;
+			float targetSpeed = backSpeed;
 			if (_speed > 0)
 			{
 				_speed = 0;
 				_speedVelo = 0;
 			}
-			_speed = Mathf.SmoothDamp(_speed, tmpSpeed, ref _speedVelo, backSmooth);
+			_speed = Mathf.SmoothDamp(_speed, targetSpeed, ref _speedVelo, backSmooth);
 		}
 		else
 		{
