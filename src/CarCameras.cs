@@ -83,12 +83,12 @@ public class CarCameras : MonoBehaviour
 	public float distanceMax = 100.0f;
 
     /// <summary>
-    /// Target position local space offset
+    /// Look-ahead offset in world space, set by Update
     /// </summary>
 	public Vector3 targetOffset = Vector3.zero;
 
     /// <summary>
-    /// Target position world space offset
+    /// Target position offset: z along the target's forward, x along its right, y along world up
     /// </summary>
     public Vector3 targetOffset_2 = Vector3.zero;
 
@@ -287,13 +287,13 @@ public class CarCameras : MonoBehaviour
     /// Wraps values only once, by 360, before clamping; inputs beyond plus or minus 720 are not
     /// fully wrapped.
     /// </summary>
-    static float ClampAngle(float yawAngle, float min, float max)
+    static float ClampAngle(float angle, float min, float max)
 	{
-		if (yawAngle < -360)
-			yawAngle += 360;
-		if (yawAngle > 360)
-			yawAngle -= 360;
-		return Mathf.Clamp(yawAngle, min, max);
+		if (angle < -360)
+			angle += 360;
+		if (angle > 360)
+			angle -= 360;
+		return Mathf.Clamp(angle, min, max);
 	}
 
 
