@@ -288,15 +288,15 @@ public class CarDamageBones : MonoBehaviour
 				}
 
 				Vector2 hittingVector = (new Vector2(colRelVel.x, colRelVel.z));
-				float hittinAngle = Vector2.Angle(hittingVector, new Vector2(myTransform.forward.x, myTransform.forward.z));
-				float angleDamageMultiplayer = 1;
+				float hitAngle = Vector2.Angle(hittingVector, new Vector2(myTransform.forward.x, myTransform.forward.z));
+				float angleDamageMultiplier = 1;
 				// The hit angle is measured between the impact velocity and this car's forward
 				// vector in the XZ plane. An angle above the converted front width takes the front
 				// multiplier, one below backAngleWide takes the back multiplier, and anything
 				// between is a side hit.
-				angleDamageMultiplayer = (forntAngleWide < hittinAngle) ?
-					angleDamageMultiplayer * forntDamageMultiplayer : (backAngleWide > hittinAngle) ?
-					angleDamageMultiplayer * backDamageMultiplayer : angleDamageMultiplayer * sideDamageMultiplayer;
+				angleDamageMultiplier = (forntAngleWide < hitAngle) ?
+					angleDamageMultiplier * forntDamageMultiplayer : (backAngleWide > hitAngle) ?
+					angleDamageMultiplier * backDamageMultiplayer : angleDamageMultiplier * sideDamageMultiplayer;
 
 				if (other != null)
 				{
@@ -304,12 +304,12 @@ public class CarDamageBones : MonoBehaviour
 					float attackingAngle = Vector2.Angle(attackingVector, new Vector2(other.transform.forward.x, other.transform.forward.z));
 					// The other car's attack multiplier is applied with the same rule, using the
 					// reversed velocity against that car's forward vector.
-					angleDamageMultiplayer = (other.forntAngleWide < attackingAngle) ?
-						angleDamageMultiplayer * other.attackForntDamageMultiplayer : (other.backAngleWide > attackingAngle) ? angleDamageMultiplayer * other.attackBackDamageMultiplayer : angleDamageMultiplayer * other.attackSideDamageMultiplayer;
+					angleDamageMultiplier = (other.forntAngleWide < attackingAngle) ?
+						angleDamageMultiplier * other.attackForntDamageMultiplayer : (other.backAngleWide > attackingAngle) ? angleDamageMultiplier * other.attackBackDamageMultiplayer : angleDamageMultiplier * other.attackSideDamageMultiplayer;
 				}
 				// Car health is clamped at zero only after it drops to or below zero, so it never
 				// goes negative.
-				carHitPoints -= collisionMagnitude * angleDamageMultiplayer;
+				carHitPoints -= collisionMagnitude * angleDamageMultiplier;
 				if (carHitPoints <= 0f)
 				{
 					carHitPoints = Mathf.Max(0, carHitPoints);
