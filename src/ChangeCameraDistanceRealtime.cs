@@ -84,7 +84,7 @@ public class ChangeCameraDistanceRealtime : MonoBehaviour
     private float bias;
 
     private float distFactor;
-    private float baseFPS;
+    private float currentFPS;
 
     public float MinLODBias;
     public float MaxLODBias;
@@ -99,18 +99,18 @@ public class ChangeCameraDistanceRealtime : MonoBehaviour
             return;
         }
 
-        baseFPS = 1f / Time.unscaledDeltaTime;
+        currentFPS = 1f / Time.unscaledDeltaTime;
 
-        // With baseFPS 20 and a minimum of 30, the factor is 0.67 and detail drops. With 90 over a
-        // maximum of 60, it is 1.5. Both thresholds must be non-zero. Between them nothing
+        // With currentFPS 20 and a minimum of 30, the factor is 0.67 and detail drops. With 90 over
+        // a maximum of 60, it is 1.5. Both thresholds must be non-zero. Between them nothing
         // changes.
-        if (baseFPS < MinFPSThreshold)
+        if (currentFPS < MinFPSThreshold)
         {
-            distFactor = baseFPS/MinFPSThreshold;
+            distFactor = currentFPS/MinFPSThreshold;
         }
-        else if (baseFPS > MaxFPSThreshold)
+        else if (currentFPS > MaxFPSThreshold)
         {
-            distFactor = baseFPS/MaxFPSThreshold;
+            distFactor = currentFPS/MaxFPSThreshold;
         }
         else
         {
