@@ -69,11 +69,11 @@ public abstract class ChangeParametersOnTargetPerformanceBaseClass : MonoBehavio
 
         DisabledFunctionalityParams settings = DevicePerformance.Instance.GetRemoteSettings(func);
 
-        DisabledDeviceParam temp = settings != null && settings.DevicesDefined ? settings.GetParamsForCurrentDevice() : localParameters.GetParamsForCurrentDevice(); // local xml performance data file
+        DisabledDeviceParam deviceParams = settings != null && settings.DevicesDefined ? settings.GetParamsForCurrentDevice() : localParameters.GetParamsForCurrentDevice(); // local xml performance data file
 
-        if (temp != null)
+        if (deviceParams != null)
         {
-            singleDeviceParamsFound = SetParameters(temp.parameters);
+            singleDeviceParamsFound = SetParameters(deviceParams.parameters);
         }
 
         if (!singleDeviceParamsFound)
