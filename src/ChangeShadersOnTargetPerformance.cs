@@ -11,7 +11,7 @@ public class ChangeShadersOnTargetPerformance : ChangeParametersOnTargetPerforma
     /// These keys are written into parameter dictionaries by InitFunctionalityParams and read back
     /// by SetParameters, so both sides must use the same strings.
     /// </summary>
-    readonly string qualityChagned = "qualityChanged";
+    readonly string qualityChangedKey = "qualityChanged";
     readonly string deviceTypeChanged = "deviceTypeChanged";
 
     #region Serializeble Class
@@ -96,11 +96,11 @@ public class ChangeShadersOnTargetPerformance : ChangeParametersOnTargetPerforma
         base.Awake();
     }
 
-    void HandleLoadSceneFinished(string obj)
+    void HandleLoadSceneFinished(string sceneName)
     {
         // The menu scene is handled immediately. Other scenes wait for the GameManager LevelLoaded
         // event, if a manager exists.
-        if (obj == "menu")
+        if (sceneName == "menu")
         {
             LevelLoaded();
         }
@@ -144,9 +144,9 @@ public class ChangeShadersOnTargetPerformance : ChangeParametersOnTargetPerforma
         shadersPair = new Dictionary<string, Shader>();
 
         // When both keys are present, qualityChanged wins.
-        if (parameters.Keys.Contains(qualityChagned))
+        if (parameters.Keys.Contains(qualityChangedKey))
         {
-            var value = parameters[qualityChagned];
+            var value = parameters[qualityChangedKey];
             for (int i = 0; i < shaderQualityChange.Length; i++)
             {
                 for (int j = 0; j < shaderQualityChange[i].shaderQualityPair.Length; j++)
@@ -179,39 +179,38 @@ public class ChangeShadersOnTargetPerformance : ChangeParametersOnTargetPerforma
     /// </summary>
     bool changeShaders()
     {
-        bool succ = false;
+        bool anyShaderMapped = false;
         if (shadersPair.Count > 0)
         {
-            foreach (var p in gameObjectsBaseShaderList)
+            foreach (var entry in gameObjectsBaseShaderList)
             {
-                if (gameObjectsBaseShaderList.Keys.Contains(p.Key) && shadersPair.Keys.Contains(p.Value))
+                if (gameObjectsBaseShaderList.Keys.Contains(entry.Key) && shadersPair.Keys.Contains(entry.Value))
                 {
-                    succ = true;
-                    if (p.Key.shader != shadersPair[p.Value])
+                    anyShaderMapped = true;
+                    if (entry.Key.shader != shadersPair[entry.Value])
                     {
-                        p.Key.shader = shadersPair[p.Value];
-                        ParkingGame.Util.setBackStandardShaderRenderQueue(p.Key);
+                        entry.Key.shader = shadersPair[entry.Value];
+                        ParkingGame.Util.setBackStandardShaderRenderQueue(entry.Key);
                     }
                 }
             }
 
-            return succ;
+            return anyShaderMapped;
         }
         else
-            return succ;
+            return anyShaderMapped;
     }
 
     #region searchObjects
     protected void UpdateGameObjectList()
     {
-        var gameObjects = FindObjectsOfType(typeof(Renderer)) as Renderer[];
+        var renderers = FindObjectsOfType(typeof(Renderer)) as Renderer[];
         Dictionary<Material, string> gameObjectsTempShaderList = new Dictionary<Material, string>();
-        if (gameObjects != null)
+        if (renderers != null)
         {
-            foreach (var obj in gameObjects)
+            foreach (var renderer in renderers)
             {
-                var mats = obj.sharedMaterials;
-                foreach (var mat in mats)
+                foreach (var mat in renderer.sharedMaterials)
                 {
                     // Null material slots are skipped, and a material shared by several renderers
                     // is added once.
@@ -275,7 +274,7 @@ public class ChangeShadersOnTargetPerformance : ChangeParametersOnTargetPerforma
                         var cdParam = new DisabledClassParam();
                         cdParam.performanceClass = shaderQualityChange[i].shaderQualityPair[j].devicePerformance;
                         cdParam.parameters = new Dictionary<string, string>();
-                        cdParam.parameters[qualityChagned] = shaderQualityChange[i].shaderQualityPair[j].devicePerformance.ToString();
+                        cdParam.parameters[qualityChangedKey] = shaderQualityChange[i].shaderQualityPair[j].devicePerformance.ToString();
                         classListTemp.Add(cdParam);
                     }
                     
