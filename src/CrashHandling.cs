@@ -101,15 +101,15 @@ public class CrashHandling : MonoBehaviour
 
     void Start()
     {
-        int startZero = 1;
+        int startCount = 1;
 
         // Crash and out-of-time popups keep separate counters but share the same remote interval
         // parameters.
-        crashAdPopupInterval = new IntervalAction(PrefNamesInt.CrashCountSinceAdPopup, RemoteParamName.CRASH_AD_POPUP_INTERVAL, startZero);
-        crashIAPPopupInterval = new IntervalAction(PrefNamesInt.CrashCountSincePopup, RemoteParamName.GAME_PROTECTION_POPUP_INTERVAL, startZero);
+        crashAdPopupInterval = new IntervalAction(PrefNamesInt.CrashCountSinceAdPopup, RemoteParamName.CRASH_AD_POPUP_INTERVAL, startCount);
+        crashIAPPopupInterval = new IntervalAction(PrefNamesInt.CrashCountSincePopup, RemoteParamName.GAME_PROTECTION_POPUP_INTERVAL, startCount);
 
-        outOfTimeAdPopupInterval = new IntervalAction(PrefNamesInt.OutOfTimeCountSinceAd, RemoteParamName.CRASH_AD_POPUP_INTERVAL, startZero);
-        outOfTimeIAPInterval = new IntervalAction(PrefNamesInt.OutOfTimeCountSincePopup, RemoteParamName.GAME_PROTECTION_POPUP_INTERVAL, startZero);
+        outOfTimeAdPopupInterval = new IntervalAction(PrefNamesInt.OutOfTimeCountSinceAd, RemoteParamName.CRASH_AD_POPUP_INTERVAL, startCount);
+        outOfTimeIAPInterval = new IntervalAction(PrefNamesInt.OutOfTimeCountSincePopup, RemoteParamName.GAME_PROTECTION_POPUP_INTERVAL, startCount);
 
         GameManager.Instance.LevelLoaded += HandleLevelLoaded;
         GameManager.Instance.GameRestart += HandleLevelRestart;
