@@ -32,7 +32,7 @@ public class Credits : MonoBehaviour
 	/// <summary>
 	/// Closing any menu stops the roll and puts the text back at its start.
 	/// </summary>
-	private void HandleMenuManagerInstanceMenuClosed(MenuWindow obj)
+	private void HandleMenuManagerInstanceMenuClosed(MenuWindow menuWindow)
 	{
 		StopCredits();
 		ResetPosition();
@@ -47,10 +47,10 @@ public class Credits : MonoBehaviour
 		lines = lines.OrderBy(x => -x.transform.position.y).ToList();
 	}
 
-	private void HandleMenuManagerInstanceMenuOpened (MenuWindow obj)
+	private void HandleMenuManagerInstanceMenuOpened (MenuWindow menuWindow)
 	{
 		// Only the window named "Credits" starts the roll.
-		if (obj.name == "Credits")
+		if (menuWindow.name == "Credits")
 		{
 			StartCredits();
 		}
@@ -137,16 +137,14 @@ public class Credits : MonoBehaviour
 			}
 			else
 			{
-				float bottom2 = lines[i].transform.position.y - lines[i].GetComponent<Renderer>().bounds.extents.y;
 				// Bottom is clear of the lower fade band: fully visible.
-				if (bottom2 > bounds.min.y + hidingDistance)
+				if (bottom > bounds.min.y + hidingDistance)
 				{
 					SetTextAlpha(lines[i], 1f);
 				}
 				else
 				{
-					float top2 = lines[i].transform.position.y - lines[i].GetComponent<Renderer>().bounds.extents.y;
-					if (top2 > bounds.min.y)
+					if (bottom > bounds.min.y)
 					{
 						float newDistance = Mathf.Abs(bottom - bounds.min.y);
 						if (hidingDistance == 0)
