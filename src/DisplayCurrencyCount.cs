@@ -25,7 +25,7 @@ public class DisplayCurrencyCount : MonoBehaviour {
 		}
 	}
 	
-	private void HandleCurrencyCountChanged(int obj) {
+	private void HandleCurrencyCountChanged(int currencyCount) {
 		SetFont();
 	}
 	private void ApplicationInitialized() {
