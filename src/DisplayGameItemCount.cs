@@ -25,9 +25,9 @@ public class DisplayGameItemCount : MonoBehaviour
         }
     }
 
-    private void HandleGameItemChange(GameItemID obj)
+    private void HandleGameItemChange(GameItemID changedItemId)
     {
-        if (obj == itemID)
+        if (changedItemId == itemID)
         {
             SetItemCount();
         }
