@@ -49,20 +49,20 @@ public class DestroyOnSpecifiedDevices : MonoBehaviour
         InitSpecifiedDevices();
         if (specifiedFunctionality.functionalityType != PerformanceFunctionality.NONE)
         {
-            DisabledFunctionalityParams defaultValues = 
+            DisabledFunctionalityParams remoteParams = 
                 Performance.DevicePerformance.Instance.GetRemoteSettings(specifiedFunctionality.functionalityType);
             // Remote device and class params each replace the local ones when the remote settings
             // define them.
-            if (defaultValues != null)
+            if (remoteParams != null)
             {
-                if (defaultValues.DevicesDefined)
+                if (remoteParams.DevicesDefined)
                 {
-                    specifiedFunctionality.deviceParams = defaultValues.deviceParams;
+                    specifiedFunctionality.deviceParams = remoteParams.deviceParams;
                 }
 
-                if (defaultValues.ClassDefined)
+                if (remoteParams.ClassDefined)
                 {
-                    specifiedFunctionality.classParams = defaultValues.classParams;
+                    specifiedFunctionality.classParams = remoteParams.classParams;
                 }
             }
         }
