@@ -3,12 +3,12 @@ using UnityEngine;
 [RequireComponent(typeof(ObserverCollider))]
 public class DisableGuiCameraButton : MonoBehaviour {
 	
-	private ObserverCollider col;
+	private ObserverCollider observerCollider;
 	
 	void OnDestroy() {
 		
-		if (col != null) {
-			col.TouchUp -= Col_TouchUp;
+		if (observerCollider != null) {
+			observerCollider.TouchUp -= Col_TouchUp;
 		}
 
 		if (MenuManager.Instance != null)
@@ -26,14 +26,14 @@ public class DisableGuiCameraButton : MonoBehaviour {
 				gameObject.SetActive(false);
 			}
 		}
-		col = GetComponent<ObserverCollider>();
-		col.TouchUp += Col_TouchUp;
+		observerCollider = GetComponent<ObserverCollider>();
+		observerCollider.TouchUp += Col_TouchUp;
 		MenuManager.Instance.MenuOpen += MenuManager_Instance_MenuOpen;
 	}
 
-	void MenuManager_Instance_MenuOpen(MenuWindow obj) {
+	void MenuManager_Instance_MenuOpen(MenuWindow menuWindow) {
 		// Opening the pause menu turns the drag camera back on after a touch has switched it off.
-		if(obj.name == "PauseMenu")
+		if(menuWindow.name == "PauseMenu")
 			DragObserver.Instance.Cam.enabled = true;
 	}
 
