@@ -10,7 +10,7 @@ public class DisconnectCameraTargetCommand : MonoBehaviour
 	public Button button;
 	private float lastTime;
 	private Vector3 tmpPosition;
-	private Transform tmpTransform;
+	private Transform detachedTarget;
 	private Transform lastTarget;
 	void Awake()
 	{
@@ -39,7 +39,7 @@ public class DisconnectCameraTargetCommand : MonoBehaviour
 		GameStateRecorder.Instance.StateChanged += OnStateChange;
 		// Empty transform the camera follows while detached, so the view stays where the target
 		// was.
-		tmpTransform = new GameObject("TMPDisconnectTarget").transform;
+		detachedTarget = new GameObject("TMPDisconnectTarget").transform;
 	}
 
 	void OnDestroy()
@@ -71,7 +71,7 @@ public class DisconnectCameraTargetCommand : MonoBehaviour
 		{
 			// When recording starts, a detached camera goes back to its previous target and the
 			// button resets.
-			if (CameraSettingsManager.Instance.CarCamera.target == tmpTransform)
+			if (CameraSettingsManager.Instance.CarCamera.target == detachedTarget)
 			{
 				CameraSettingsManager.Instance.CarCamera.target = lastTarget;
 
@@ -87,7 +87,7 @@ public class DisconnectCameraTargetCommand : MonoBehaviour
 		CameraSettingsManager.Instance.isInLockedState = !isConnected;
 		// Remember only a real target, never the detached transform, so reconnecting returns to
 		// it.
-		if (CameraSettingsManager.Instance.CarCamera.target != tmpTransform)
+		if (CameraSettingsManager.Instance.CarCamera.target != detachedTarget)
 		{
 			lastTarget = CameraSettingsManager.Instance.CarCamera.target;
 		}
@@ -98,11 +98,11 @@ public class DisconnectCameraTargetCommand : MonoBehaviour
 	{
 		// Copies the target pose before switching, so the detached camera holds still at that
 		// spot.
-		tmpTransform.position = CameraSettingsManager.Instance.CarCamera.target.position;
-		tmpTransform.rotation = CameraSettingsManager.Instance.CarCamera.target.rotation;
+		detachedTarget.position = CameraSettingsManager.Instance.CarCamera.target.position;
+		detachedTarget.rotation = CameraSettingsManager.Instance.CarCamera.target.rotation;
 		if (!isConnected)
 		{
-			CameraSettingsManager.Instance.CarCamera.target = tmpTransform;
+			CameraSettingsManager.Instance.CarCamera.target = detachedTarget;
 		}
 		else
 		{
