@@ -30,7 +30,7 @@ public class DragSlider : TouchSurface
     private float sliderValue;
     private float desiredValue;
     private int intAlignment;
-    private Bounds tmpBounds;
+    private Bounds dragBounds;
     private float lastRealTime;
     private Vector3 tmpScale;
 
@@ -76,7 +76,7 @@ public class DragSlider : TouchSurface
         lastRealTime = Time.realtimeSinceStartup;
         
         // Bounds are cached for the whole drag.
-        tmpBounds = slideBounds.Bounds;
+        dragBounds = slideBounds.Bounds;
 
         HandleSliderMove(touch.worldPosition);
     }
@@ -134,12 +134,12 @@ public class DragSlider : TouchSurface
 
     void SetHandlePosition(Vector3 touchPosition)
     {
-        var screenPosition = sliderHandle.position;
+        var worldPosition = sliderHandle.position;
         // Only the aligned axis follows the finger, clamped to the bounds. The other axes keep the
         // handle's world position.
-        screenPosition[intAlignment] = Mathf.Clamp(touchPosition[intAlignment], tmpBounds.min[intAlignment], tmpBounds.max[intAlignment]);
+        worldPosition[intAlignment] = Mathf.Clamp(touchPosition[intAlignment], dragBounds.min[intAlignment], dragBounds.max[intAlignment]);
 
-        var newPosition = screenPosition;
+        var newPosition = worldPosition;
         if (sliderHandle.parent != null)
             newPosition = sliderHandle.parent.InverseTransformPoint(newPosition);
 
@@ -150,7 +150,7 @@ public class DragSlider : TouchSurface
     {
         // With bounds min 2, size 4 and the handle at 3, this gives 0.25. A zero size along the
         // axis divides by zero.
-        desiredValue = (sliderHandle.position[intAlignment] - tmpBounds.min[intAlignment]) / tmpBounds.size[intAlignment];
+        desiredValue = (sliderHandle.position[intAlignment] - dragBounds.min[intAlignment]) / dragBounds.size[intAlignment];
 
         if (!lerpValue)
         {
@@ -167,19 +167,19 @@ public class DragSlider : TouchSurface
 
     public void SetValueWithoutEvent(float value)
     {
-        tmpBounds = slideBounds.Bounds;
+        dragBounds = slideBounds.Bounds;
 
         value = Mathf.Clamp01(value);
         this.sliderValue = value;
         this.desiredValue = value;
         SetBar();
 
-        var screenPosition = sliderHandle.position;
+        var worldPosition = sliderHandle.position;
         // The clamped value is mapped back to a world position and passed through
         // SetHandlePosition for the same clamp and space conversion.
-        screenPosition[intAlignment] = tmpBounds.min[intAlignment] + (tmpBounds.size[intAlignment] * Value);
+        worldPosition[intAlignment] = dragBounds.min[intAlignment] + (dragBounds.size[intAlignment] * Value);
 
-        SetHandlePosition(screenPosition);
+        SetHandlePosition(worldPosition);
     }
 
     void SetBar()
