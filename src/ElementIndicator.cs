@@ -40,7 +40,7 @@ public class ElementIndicator : MonoBehaviour
         }
     }
 
-    private void HandleButtonPreviusButtonPressed(Button obj)
+    private void HandleButtonPreviusButtonPressed(Button button)
     {
         slideList.SwitchToElementByOne(-1);
     }
@@ -50,7 +50,7 @@ public class ElementIndicator : MonoBehaviour
         slideList.SwitchToElementByOne(1);
     }
 
-    private void HandleButtonNextButtonPressed(Button obj)
+    private void HandleButtonNextButtonPressed(Button button)
     {
         slideList.SwitchToElementByOne(1);
     }
@@ -115,7 +115,7 @@ public class ElementIndicator : MonoBehaviour
         }
     }
 
-    void HandleSlideListElementAdded(ListElement obj)
+    void HandleSlideListElementAdded(ListElement element)
     {
         CreateIndicator();
         // A single element shows no dots or buttons; from the second element on, all of them are
@@ -161,27 +161,27 @@ public class ElementIndicator : MonoBehaviour
 
     void CreateIndicator()
     {
-        SwitchButton temp = null;
+        SwitchButton indicator = null;
 
         if (indicatorModel != null)
         {
-            temp = Instantiate(indicatorModel) as SwitchButton;
-            temp.transform.parent = transform;
+            indicator = Instantiate(indicatorModel);
+            indicator.transform.parent = transform;
 
             // All indicators should have same layer as parent
-            temp.gameObject.layer = gameObject.layer;
+            indicator.gameObject.layer = gameObject.layer;
 
             // The model needs a Collider, and the last created dot's width is used as the size for
             // every dot.
-            Vector3 size = temp.GetComponent<Collider>().bounds.size;
+            Vector3 size = indicator.GetComponent<Collider>().bounds.size;
             indicatorSize = size.x;
 
-            temp.ButtonUp += HandleButtonPressed;
+            indicator.ButtonUp += HandleButtonPressed;
         }
 
         // A null entry is still added when there is no model, so dot indices stay aligned with
         // element indices.
-        indicators.Add(temp);
+        indicators.Add(indicator);
         PlaceIndicators();
     }
 
