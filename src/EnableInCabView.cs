@@ -64,20 +64,20 @@ public class EnableInCabView : MonoBehaviour
         }
     }
 
-    void HandleCameraSettingsManagerInstanceCameraPositionChanged(RelativeCameraPosition arg1, ParkingGame.Cameras.CameraType arg2)
+    void HandleCameraSettingsManagerInstanceCameraPositionChanged(RelativeCameraPosition position, ParkingGame.Cameras.CameraType cameraType)
     {
         // There is no else branch, so a camera change with mirrors off leaves the current state as
         // it is.
         if (!mirrorOff && VehicleSettingsManager.Instance.CurrentVehicleSettings.CameraSettings.UseMirrors)
         {
-            SetState(arg2 == ParkingGame.Cameras.CameraType.Cabin);
+            SetState(cameraType == ParkingGame.Cameras.CameraType.Cabin);
         }
     }
 
-    private void SetState(bool type)
+    private void SetState(bool active)
     {
         // Both subscriptions are made in Awake, so events still reach this object while it is
         // inactive and can turn it back on.
-        gameObject.SetActive(type);
+        gameObject.SetActive(active);
     }
 }
