@@ -11,7 +11,7 @@ public class FireworksTrigger : LevelElement
     public ParticleSystem fireworksAnim1;
     public ParticleSystem fireworksAnim2;
 
-    private int inZone; //0: vehicle not in fireworks zone; 1: vehicle in fireworks zone
+    private int zoneEntryCount; // Vehicle entries since the level loaded; exits never lower it
 
     public AudioClip[] fireworksSounds;
 
@@ -59,7 +59,7 @@ public class FireworksTrigger : LevelElement
     void HandleLevelLoaded()
     {
         // Resets the count and wipes particles still in flight so the next entry fires again.
-        inZone = 0;
+        zoneEntryCount = 0;
 
         fireworksAnim1.Stop();
         fireworksAnim2.Stop();
@@ -69,7 +69,7 @@ public class FireworksTrigger : LevelElement
 
     void HandleGameRestart()
     {
-        inZone = 0;
+        zoneEntryCount = 0;
 
         fireworksAnim1.Stop();
         fireworksAnim2.Stop();
@@ -84,7 +84,7 @@ public class FireworksTrigger : LevelElement
         if (otherCollider.gameObject.layer == LayerMask.NameToLayer("Vehicle") && !otherCollider.transform.parent.transform.parent.name.Equals("Trailer"))
         {
             // Only the first entry plays effects; later entries just raise the count.
-            if (inZone == 0)
+            if (zoneEntryCount == 0)
             {
                 fireworksAnim1.Play();
                 fireworksAnim2.Play();
@@ -97,7 +97,7 @@ public class FireworksTrigger : LevelElement
 
             }
 
-            inZone++;
+            zoneEntryCount++;
         }
     }
 
@@ -105,9 +105,9 @@ public class FireworksTrigger : LevelElement
     {
         if (otherCollider.gameObject.layer == LayerMask.NameToLayer("Vehicle") && !otherCollider.transform.parent.transform.parent.name.Equals("Trailer"))
         {
-            if (inZone < 0)
+            if (zoneEntryCount < 0)
             {
-                inZone = 0;
+                zoneEntryCount = 0;
             }
         }
     }
