@@ -80,13 +80,13 @@ public class FlightCamera : CarCameras
 	/// <summary>
 	/// Wraps by 360 only once before clamping, so -370 becomes -10.
 	/// </summary>
-	static float ClampAngle (float yawAngle, float min, float max)
+	static float ClampAngle (float angle, float min, float max)
 	{
-		if (yawAngle < -360)
-			yawAngle += 360;
-		if (yawAngle > 360)
-			yawAngle -= 360;
-		return Mathf.Clamp (yawAngle, min, max);
+		if (angle < -360)
+			angle += 360;
+		if (angle > 360)
+			angle -= 360;
+		return Mathf.Clamp (angle, min, max);
 	}
 	
 	private void SetOffsetCam()
