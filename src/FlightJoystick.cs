@@ -51,18 +51,18 @@ public class FlightJoystick : MonoBehaviour
     private Vector3 vecClamp;
     private Vector3 joyDefPos;
     private Color col_halfAlpha = new Color(1, 1, 1, 0.35f);
-    private Color col_fullAlpha2 = new Color(1, 1, 1, 0.75f);
-    private Color col_fullAlpha1 = new Color(1, 1, 1, 0.55f);
+    private Color padActiveColor = new Color(1, 1, 1, 0.75f);
+    private Color ringActiveColor = new Color(1, 1, 1, 0.55f);
     private Camera GuiCamera;
     private Touch touchJoy;
-    private ObserverCollider oc;
+    private ObserverCollider observerCollider;
     private AnalogInputHelper[] inputHelpers;
     private exSprite exDpad;
     private exSprite exOuter;
     private void OnDestroy()
     {
-        oc.TouchDown -= HandleTouchDown;
-        oc.TouchUp -= HandleTouchUp;
+        observerCollider.TouchDown -= HandleTouchDown;
+        observerCollider.TouchUp -= HandleTouchUp;
         if (GameManager.Instance != null)
         {
             GameManager.Instance.VehicleLoaded -= HandleVehicleLoaded;
@@ -74,14 +74,14 @@ public class FlightJoystick : MonoBehaviour
         GuiCamera = DragObserver.Instance.Cam;
         // Screens wider than 1.4 (16:9 is about 1.78) get a larger range, for example 20 * 1.5 =
         // 30 units.
-        if (((float)Screen.width / (float)Screen.height) > 1.4f)
+        if (((float)Screen.width / Screen.height) > 1.4f)
         {
             joystickRange *= iPhoneAspectMultiplier;
         }
 
-        oc = GetComponent<ObserverCollider>();
-        oc.TouchDown += HandleTouchDown;
-        oc.TouchUp += HandleTouchUp;
+        observerCollider = GetComponent<ObserverCollider>();
+        observerCollider.TouchDown += HandleTouchDown;
+        observerCollider.TouchUp += HandleTouchUp;
         FlightManager.Instance.InvertInput += HandleInvertInput;
         GameManager.Instance.VehicleLoaded += HandleVehicleLoaded;
         GameManager.Instance.GameFinished += HandleGameFinished;
@@ -118,8 +118,8 @@ public class FlightJoystick : MonoBehaviour
     {
         if (fullAlpha)
         {
-            exDpad.color = col_fullAlpha2;
-            exOuter.color = col_fullAlpha1;
+            exDpad.color = padActiveColor;
+            exOuter.color = ringActiveColor;
         }
         else
         {
@@ -207,12 +207,12 @@ public class FlightJoystick : MonoBehaviour
         if (useJoy)
         {
             // If no touch matches, touchJoy keeps the touch from an earlier frame.
-            Touch[] tlist = Input.touches;
-            foreach (Touch t in tlist)
+            Touch[] touches = Input.touches;
+            foreach (Touch touch in touches)
             {
-                if (t.fingerId == currentTouchFingerId)
+                if (touch.fingerId == currentTouchFingerId)
                 {
-                    touchJoy = t;
+                    touchJoy = touch;
                 }
             }
 
