@@ -252,7 +252,7 @@ public class FlightManager : MonoBehaviour {
         }
     }
 
-    void HandleWaypointVisited(Waypoint arg1, bool arg2)
+    void HandleWaypointVisited(Waypoint waypoint, bool result)
     {
         // Counts every visit. The respawn point is saved only while waypoints remain and a
         // simulator is set.
