@@ -97,8 +97,8 @@ public class FlightSimulator : Vehicle
 		vRot,
 		hRot,
 		vChange,
-		time1,
-		speedMultiplierTemp,
+		speedLerpRate,
+		maxThrust,
 		rollRotCheck,
 		rollRotCheckTemp,
 		turnVal;
@@ -157,7 +157,7 @@ public class FlightSimulator : Vehicle
 		altitudeIndicator;
 
 	private AirplaneState
-		gameState;
+		airplaneState;
 
 	private JoystickYaxeMove
 		joystickYaxeMove;
@@ -278,18 +278,18 @@ public class FlightSimulator : Vehicle
 		thisRigid = GetComponent<Rigidbody>();
 		// Scales the inspector multiplier to force units: 1 becomes 500000. speedRelativeToMax is
 		// relativeSpeed divided by this value, so full throttle maps to 1.
-		speedMultiplierTemp = speedMultiplier * 500000;
+		maxThrust = speedMultiplier * 500000;
 
 		// Spawn height decides the start mode: above 10 the level starts in air with an automatic
 		// speed-up, otherwise on land and waiting for throttle.
 		if (Altitude > 10)
 		{
-			gameState = AirplaneState.inAirSpeedUp;
+			airplaneState = AirplaneState.inAirSpeedUp;
 			levelStartInAir = true;
 		}
 		else
 		{
-			gameState = AirplaneState.onLandRespawnSpeedUp;
+			airplaneState = AirplaneState.onLandRespawnSpeedUp;
 		}
 
 		targetWaypoint = thisTrans.position;
@@ -334,7 +334,7 @@ public class FlightSimulator : Vehicle
 		isGameFinished = true;
 	}
 
-	private void HandleWaypointVisited(Waypoint arg1, bool arg2)
+	private void HandleWaypointVisited(Waypoint waypoint, bool result)
 	{
 		if(WaypointManager.Instance.VisitedAll)
 		{
@@ -365,9 +365,9 @@ public class FlightSimulator : Vehicle
 		targetWaypoint = WaypointManager.Instance.ActiveWaypoint.transform.position;
 	}
 
-	void HandleSteeringTypeChanged(int obj)
+	void HandleSteeringTypeChanged(int steeringTypeIndex)
 	{
-		switch(obj)
+		switch(steeringTypeIndex)
 		{
 			case(1):
 			{
@@ -415,7 +415,7 @@ public class FlightSimulator : Vehicle
 			currRot = thisTrans.rotation.eulerAngles;
 			// This uses relativeSpeed from the previous step, so the gauges and thresholds lag one
 			// step behind.
-			speedRelativeToMax = relativeSpeed / speedMultiplierTemp;
+			speedRelativeToMax = relativeSpeed / maxThrust;
 			throttleVal = PlayerInput.Instance.Throttle;
 			switch(steeringType)
 			{
@@ -491,12 +491,12 @@ public class FlightSimulator : Vehicle
 				vecVelocity = thisRigid.transform.forward.normalized * thisRigid.velocity.magnitude;
 				thisRigid.velocity = vecVelocity;
 
-				tempForce = Mathf.Lerp(tempForce, speedMultiplierTemp * 0.6f, dt);
+				tempForce = Mathf.Lerp(tempForce, maxThrust * 0.6f, dt);
 				thisRigid.AddForce(thisTrans.forward * tempForce, ForceMode.Force);
 				thisTrans.rotation = startRotation_airplane;
 
 				throttleVal = 0.7f;
-				speedTo = 0.7f * speedMultiplierTemp;
+				speedTo = 0.7f * maxThrust;
 				relativeSpeed = Mathf.Lerp(relativeSpeed, speedTo, 0.2f);
 			}
 			#endregion
@@ -546,7 +546,7 @@ public class FlightSimulator : Vehicle
 				}
 				else
 				{
-					speedTo = speedMultiplierTemp * 0.8f;
+					speedTo = maxThrust * 0.8f;
 					throttleVal = 1f;
 					speedRelativeToMax = 0.8f;
 				}
@@ -637,9 +637,8 @@ public class FlightSimulator : Vehicle
 
 					if(numOfWheelsOnLand > 0 && airplaneHaveASingleBackWheel)					// Handling airplane behavior after taking off 
 					{
-						var rot = thisTrans.rotation.eulerAngles;
-						float pitch = rot.x; 
-						var tempVector = Vector3.zero;
+						float pitch = thisTrans.rotation.eulerAngles.x; 
+						var noseDownTorque = Vector3.zero;
 
 						// Pitch 180..360 means nose up in Unity's euler angles. Within that range,
 						// or within 10 degrees nose down, a tailwheel plane gets a nose-down
@@ -647,14 +646,14 @@ public class FlightSimulator : Vehicle
 						// it down: full pull back gives 1/70 of it.
 						if((pitch > 180 && pitch <= 360) || (pitch < 10 && pitch >= 0))
 						{
-							tempVector = Vector3.right * 5f * speedRelativeToMax;
+							noseDownTorque = Vector3.right * 5f * speedRelativeToMax;
 							if(axisVertical < 0f && speedRelativeToMax > takeoffSpeed)
 							{
 								// pull back to raise front landing gear 
-								tempVector /= Mathf.Max(1f, -axisVertical * 70f);
+								noseDownTorque /= Mathf.Max(1f, -axisVertical * 70f);
 							}
 						}
-						thisRigid.AddRelativeTorque(tempVector, ForceMode.VelocityChange);
+						thisRigid.AddRelativeTorque(noseDownTorque, ForceMode.VelocityChange);
 					}
 					#endregion
 
@@ -674,11 +673,11 @@ public class FlightSimulator : Vehicle
 
 						if(speedTo > relativeSpeed)
 						{
-							gameState = AirplaneState.onLandRespawnSpeedUp;
+							airplaneState = AirplaneState.onLandRespawnSpeedUp;
 						}
 						else if(speedTo < relativeSpeed)
 						{
-							gameState = AirplaneState.onLandRespawnSpeedDown;
+							airplaneState = AirplaneState.onLandRespawnSpeedDown;
 						}
 						#endregion
 
@@ -732,11 +731,11 @@ public class FlightSimulator : Vehicle
 
 						if(speedTo > relativeSpeed)
 						{
-							gameState = AirplaneState.inAirSpeedUp;
+							airplaneState = AirplaneState.inAirSpeedUp;
 						}
 						else if(speedTo < relativeSpeed)
 						{
-							gameState = AirplaneState.inAirSpeedDown;
+							airplaneState = AirplaneState.inAirSpeedDown;
 						}
 						#endregion
 
@@ -988,32 +987,32 @@ public class FlightSimulator : Vehicle
 
 					// The speed lerp rate depends on state: braking on the ground is fastest (dt),
 					// and all speed-ups are slow (0.1·dt).
-					switch(gameState)
+					switch(airplaneState)
 					{
 						case(AirplaneState.inAirSpeedDown):
 						{
-							time1 = dt * 0.15f;
+							speedLerpRate = dt * 0.15f;
 							break;
 						}
 						case(AirplaneState.inAirSpeedUp):
 						{
-							time1 = dt * 0.1f;
+							speedLerpRate = dt * 0.1f;
 							break;
 						}
 						case(AirplaneState.onLandRespawnSpeedDown):
 						{
 							if(isBreaking)
 							{
-								time1 = dt;
+								speedLerpRate = dt;
 							}else
 							{
-								time1 = dt * 0.4f;
+								speedLerpRate = dt * 0.4f;
 							}
 							break;
 						}
 						case(AirplaneState.onLandRespawnSpeedUp):
 						{
-							time1 = dt * 0.1f;
+							speedLerpRate = dt * 0.1f;
 							break;
 						}
 					}
@@ -1021,16 +1020,16 @@ public class FlightSimulator : Vehicle
 
 					#region Handle changes in speed over time
 
-					speedTo = throttleVal * speedMultiplierTemp;
+					speedTo = throttleVal * maxThrust;
 							
 					if(!planeIsOnLand)
 					{
 						// In the air, speed never targets below a third of the maximum, so
 						// throttle cannot stall the plane.
-						speedTo = Mathf.Clamp(speedTo, speedMultiplierTemp / 3f, speedMultiplierTemp); 
+						speedTo = Mathf.Clamp(speedTo, maxThrust / 3f, maxThrust); 
 					}
 
-					relativeSpeed = Mathf.Lerp(relativeSpeed, speedTo, time1);								// Handle changes in speed over time
+					relativeSpeed = Mathf.Lerp(relativeSpeed, speedTo, speedLerpRate);								// Handle changes in speed over time
 
 					#endregion
 
@@ -1078,7 +1077,7 @@ public class FlightSimulator : Vehicle
 
 	public override void OnCollisionEnter(Collision coll)
 	{
-		var collResult = false;
+		var isCrash = false;
 		foreach (ContactPoint contactPoint in coll.contacts)
 		{
 			// A contact counts as a wheel landing only if it is wheel against landing area and at
@@ -1090,10 +1089,10 @@ public class FlightSimulator : Vehicle
 			}
 			else
 			{
-				collResult = true;
+				isCrash = true;
 			}
 		}
-		if(collResult)
+		if(isCrash)
 		{
 			ManageAirplaneVisual(false);
 			base.OnCollisionEnter(coll);
@@ -1150,7 +1149,7 @@ public class FlightSimulator : Vehicle
 		axisHorizontal = 0f;
 		torque = Vector3.zero;
 		torque2 = Vector3.zero;
-		time1 = 0f;
+		speedLerpRate = 0f;
 	}
 
 	public void GoAfterRespawn()
@@ -1196,8 +1195,8 @@ public class FlightSimulator : Vehicle
 
 			throttleVal = 1f;
 			// The plane restarts at about 77% of maximum speed (1/1.3).
-			speedTo = speedMultiplierTemp / 1.3f;
-			relativeSpeed = speedMultiplierTemp / 1.3f;
+			speedTo = maxThrust / 1.3f;
+			relativeSpeed = maxThrust / 1.3f;
 		}
 
 		// A fuel respawn skips the pose reset above, and FixedUpdate then places the plane at
