@@ -59,9 +59,9 @@ public class FlyScript : MonoBehaviour {
     private float vRot;
     private float hRot;
     private float vChange;
-    private float time2;
-    private float time3;
-    private float goBackXtime;
+    private float rollStep;
+    private float pitchStep;
+    private float levelingPitch;
     private float turnVal;
     private bool isBreaking =false;
 
@@ -124,15 +124,15 @@ public class FlyScript : MonoBehaviour {
 
     }
 
-    void HandleWaypointVisited(Waypoint obj, bool obj2)
+    void HandleWaypointVisited(Waypoint waypoint, bool result)
     {
         // The first waypoint retracts the gear and the last one extends it. With a single waypoint
         // only the retract branch runs.
-        if(obj.index==0)
+        if(waypoint.index==0)
         {
             LandingGearAnimation.ShowHideLandingGear(LandingGearState.isHide);
         }
-        else if (obj.index == WaypointManager.Instance.Count-1)
+        else if (waypoint.index == WaypointManager.Instance.Count-1)
         {
            LandingGearAnimation.ShowHideLandingGear(LandingGearState.isShow);
             MessageDisplayManager.Instance.DisplayMessage("LANDING", MessageStyle.Warning);
@@ -281,22 +281,22 @@ public class FlyScript : MonoBehaviour {
                     // Euler X is in 0..360, so values over 180 become negative first, for example
                     // 350 becomes -10. The smoothed error then serves as degrees per step, so
                     // larger errors turn faster.
-                    time3 = Mathf.Lerp(time3, Mathf.Abs(vRot - (transform.rotation.eulerAngles.x-360)), dt);
+                    pitchStep = Mathf.Lerp(pitchStep, Mathf.Abs(vRot - (transform.rotation.eulerAngles.x-360)), dt);
                 }
                 else
                 {
-                    time3 = Mathf.Lerp(time3, Mathf.Abs(vRot - transform.rotation.eulerAngles.x), dt);
+                    pitchStep = Mathf.Lerp(pitchStep, Mathf.Abs(vRot - transform.rotation.eulerAngles.x), dt);
                 }
-                transform.rotation = Quaternion.RotateTowards(transform.rotation, Quaternion.Euler(vRot, transform.rotation.eulerAngles.y, transform.rotation.eulerAngles.z), time3 * 0.8f);
+                transform.rotation = Quaternion.RotateTowards(transform.rotation, Quaternion.Euler(vRot, transform.rotation.eulerAngles.y, transform.rotation.eulerAngles.z), pitchStep * 0.8f);
                 if (transform.rotation.eulerAngles.z > 180 && transform.rotation.eulerAngles.z < 360)
                 {
-                    time2 = Mathf.Lerp(time2, Mathf.Abs(hRot - (transform.rotation.eulerAngles.z - 360)), dt);
+                    rollStep = Mathf.Lerp(rollStep, Mathf.Abs(hRot - (transform.rotation.eulerAngles.z - 360)), dt);
                 }
                 else
                 {
-                    time2 = Mathf.Lerp(time2, Mathf.Abs(hRot - transform.rotation.eulerAngles.z), dt);
+                    rollStep = Mathf.Lerp(rollStep, Mathf.Abs(hRot - transform.rotation.eulerAngles.z), dt);
                 }
-                transform.rotation = Quaternion.RotateTowards(transform.rotation, Quaternion.Euler(transform.rotation.eulerAngles.x, transform.rotation.eulerAngles.y, hRot), time2);
+                transform.rotation = Quaternion.RotateTowards(transform.rotation, Quaternion.Euler(transform.rotation.eulerAngles.x, transform.rotation.eulerAngles.y, hRot), rollStep);
                 // Yaw torque applies only while the bank already leans toward the stick, and only
                 // when its sign agrees with the stick.
                 if (hAxisRotZ > 0)
@@ -328,7 +328,7 @@ public class FlyScript : MonoBehaviour {
                     }
                 }
             }
-            goBackXtime = 0;
+            levelingPitch = 0;
         }
         else
         {
@@ -338,8 +338,8 @@ public class FlyScript : MonoBehaviour {
             {
                 // With no stick input, the plane levels roll. Below 180 it settles toward a pitch
                 // that grows to 3 degrees.
-                goBackXtime = Mathf.Lerp(goBackXtime, 3f, dt * 0.1f);
-                transform.rotation = Quaternion.RotateTowards(transform.rotation, Quaternion.Euler(goBackXtime, transform.rotation.eulerAngles.y, 0), dt*9);
+                levelingPitch = Mathf.Lerp(levelingPitch, 3f, dt * 0.1f);
+                transform.rotation = Quaternion.RotateTowards(transform.rotation, Quaternion.Euler(levelingPitch, transform.rotation.eulerAngles.y, 0), dt*9);
             }
             else if (!planeIsOnLand)
             {
@@ -477,13 +477,13 @@ public class FlyScript : MonoBehaviour {
 
     private bool canAirPlaneCrash(Collision collision)
     {
-        int N = collision.contacts.Length;
-        if (N > 0 )
+        int contactCount = collision.contacts.Length;
+        if (contactCount > 0 )
         {
             bool result = false;
             // Each contact overwrites result, so the last contact decides. Only a wheel collider
             // on the road below 170 counts as safe.
-            for (int i = 0; i < N; i++)
+            for (int i = 0; i < contactCount; i++)
             {
                 GameObject thisColliderObj = collision.contacts[i].thisCollider.gameObject;
                 GameObject collObj = collision.collider.gameObject;
@@ -517,15 +517,15 @@ public class FlyScript : MonoBehaviour {
         return false;
     }
 
-    static bool exp;
+    static bool crashed;
     public static bool CanAirPlaneCrash(Collision collision)
     {
-        exp= Instance.canAirPlaneCrash(collision);
-        if (exp)
+        crashed= Instance.canAirPlaneCrash(collision);
+        if (crashed)
         {
             Instance.ExploseionAiplane();
         }
-        return exp;
+        return crashed;
     }
 
     private void ExploseionAiplane()
