@@ -10,8 +10,8 @@ public class FloatPrefSwitchButtonCommand : SwitchButtonCommand
 		
 		// The stored value falls back to the button's default, given as 1 or 0; any nonzero stored
 		// float counts as on.
-		float isOn=PluginAgents.RemotePrefsAgent.GetFloat(pref.ToString(), ParkingGame.Util.BoolToInt(button.defaultState));
-		button.defaultState=isOn!=0f;
+		float storedValue=PluginAgents.RemotePrefsAgent.GetFloat(pref.ToString(), ParkingGame.Util.BoolToInt(button.defaultState));
+		button.defaultState=storedValue!=0f;
 	}
 
 	void Start()
