@@ -140,20 +140,20 @@ public class ForkliftCameraAnimation {
         UnregisterFromEvents();
     }
 
-    private void CameraSettingsInstance_CameraPositionChanged(RelativeCameraPosition arg1, CameraType arg2)
+    private void CameraSettingsInstance_CameraPositionChanged(RelativeCameraPosition position, CameraType cameraType)
     {
         // Both checks can fire on one change; the second call runs after events were already
         // removed.
-        if(arg2 == CameraType.Cabin)
+        if(cameraType == CameraType.Cabin)
             StopAnimating();
 
-        if(arg1 != RelativeCameraPosition.Back)
+        if(position != RelativeCameraPosition.Back)
             StopAnimating();
     }
 
-    private void CameraSettingsInstance_ExternalCameraPositionSet(RelativeCameraPosition obj)
+    private void CameraSettingsInstance_ExternalCameraPositionSet(RelativeCameraPosition position)
     {
-        if(obj != RelativeCameraPosition.Back)
+        if(position != RelativeCameraPosition.Back)
             StopAnimating();
     }
 }
