@@ -9,7 +9,7 @@ using PortCustoms;
 public class ForkliftControllerStateRecorder : IntervalFrameRecorder<ForkliftControllerRecord>
 {
     private ForkliftControllerState forkliftControllerState;
-    private ForkliftController recordedAnimation;
+    private ForkliftController forklift;
     private bool isLifted, isAnimating;
     private bool nextIsLifted, nextIsAnimating;
 
@@ -39,7 +39,7 @@ public class ForkliftControllerStateRecorder : IntervalFrameRecorder<ForkliftCon
     {
         if (GameStateRecorder.Instance != null && GameStateRecorder.Instance.RecordingEnabled)
         {
-            recordedAnimation = GetComponent<ForkliftController>();
+            forklift = GetComponent<ForkliftController>();
             base.Awake();
         }
     }
@@ -54,8 +54,8 @@ public class ForkliftControllerStateRecorder : IntervalFrameRecorder<ForkliftCon
 
     public override void RecordFrame(float time)
     {
-        // recordedAnimation stays null when recording is disabled, so no frames are written.
-        if (recordedAnimation != null)
+        // forklift stays null when recording is disabled, so no frames are written.
+        if (forklift != null)
         {
             base.RecordFrame(time);
         }
@@ -74,11 +74,11 @@ public class ForkliftControllerStateRecorder : IntervalFrameRecorder<ForkliftCon
 
         // The flags switch at the earlier record's values; booleans cannot blend, so
         // interpolationProgress does not change them.
-        recordedAnimation.SetValues(isLifted, isAnimating);
+        forklift.SetValues(isLifted, isAnimating);
     }
 
     protected override void SetRecordValue(float time, ref ForkliftControllerRecord record)
     {
-        record.SetRecordValue(time, recordedAnimation);
+        record.SetRecordValue(time, forklift);
     }
 }
