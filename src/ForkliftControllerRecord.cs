@@ -17,9 +17,9 @@ public class ForkliftControllerRecord : IFrameRecord
 	    FrameTime = -1;
 	}
 
-	public ForkliftControllerRecord(float frameTime, PortCustoms.ForkliftController recordedAnimation) : this()
+	public ForkliftControllerRecord(float frameTime, PortCustoms.ForkliftController forklift) : this()
 	{
-	    SetRecordValue(frameTime, recordedAnimation);
+	    SetRecordValue(frameTime, forklift);
 	}
 	#endregion
 
@@ -28,11 +28,11 @@ public class ForkliftControllerRecord : IFrameRecord
 	/// <summary>
 	/// Copies only isLifted and isAnimating; other forklift state is not recorded.
 	/// </summary>
-	public void SetRecordValue(float frameTime, PortCustoms.ForkliftController recordedAnimation)
+	public void SetRecordValue(float frameTime, PortCustoms.ForkliftController forklift)
 	{
 		FrameTime = frameTime;
-		isLifted = recordedAnimation.isLifted;
-		isAnimating = recordedAnimation.isAnimating;
+		isLifted = forklift.isLifted;
+		isAnimating = forklift.isAnimating;
 	}
 	#endregion
 }
