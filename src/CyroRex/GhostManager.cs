@@ -141,7 +141,7 @@ namespace CyroRex
                 // recorder setup below still runs.
                 try
                 {
-                    Transform carCamera = GameManager.Instance.Vehicle.transform;
+                    Transform vehicleTransform = GameManager.Instance.Vehicle.transform;
 
                     if (ghostLevel != null)
                     {
@@ -152,7 +152,7 @@ namespace CyroRex
                     }
                     if (ghostObject == null)
                     {
-                        ghostObject = Instantiate(Resources.Load(ghostPrefabPrefix + Settings.GameSettings.Instance.levelSettings.VehicleType.ToString()), carCamera.position, carCamera.rotation) as GameObject;
+                        ghostObject = Instantiate(Resources.Load(ghostPrefabPrefix + Settings.GameSettings.Instance.levelSettings.VehicleType.ToString()), vehicleTransform.position, vehicleTransform.rotation) as GameObject;
                     }
 
                 }
@@ -276,9 +276,9 @@ namespace CyroRex
             Debug.Log("=-->FILE SAVED<--=");
         }
 
-        void HandleFailedWhenConnectingWithServer(string obj)
+        void HandleFailedWhenConnectingWithServer(string error)
         {
-            Debug.LogWarning("Error while uploading data " + obj);
+            Debug.LogWarning("Error while uploading data " + error);
         }
 
         /// <summary>
