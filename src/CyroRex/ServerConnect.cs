@@ -41,16 +41,16 @@ namespace CyroRex
             form.AddField("fileName", DateTime.Now.TimeOfDay.ToString() + fileName);
             form.AddField("data", data);
 
-            WWW download = new WWW(URL, form);
-            yield return download;
+            WWW request = new WWW(URL, form);
+            yield return request;
 
-            if (download.error != null)
+            if (request.error != null)
             {
-                print("Error submitting XML: " + download.error);
+                print("Error submitting XML: " + request.error);
             }
             else
             {
-                print("data was successfully posted!" + download.text);
+                print("data was successfully posted!" + request.text);
             }
         }
 
@@ -115,19 +115,19 @@ namespace CyroRex
             }
         }
 
-        static void OnDataUploaded(string download)
+        static void OnDataUploaded(string responseText)
         {
             if(DataUploaded != null)
             {
-                DataUploaded(download);
+                DataUploaded(responseText);
             }
         }
 
-        static void OnConnectionFailed(string download)
+        static void OnConnectionFailed(string error)
         {
             if(FailedWhenConnectingWithServer != null)
             {
-                FailedWhenConnectingWithServer(download);
+                FailedWhenConnectingWithServer(error);
             }
         }
     }
