@@ -66,10 +66,10 @@ namespace CyroRex
             {
                 int approximateIndex = loadedGhostData.Data.Length - 1;
 
-                float times = currentTime / loadedGhostData.Time;
-                if (times < 1f)
+                float runFraction = currentTime / loadedGhostData.Time;
+                if (runFraction < 1f)
                 {
-                    float approximateIndexWithDecimal = times * loadedGhostData.Data.Length;
+                    float approximateIndexWithDecimal = runFraction * loadedGhostData.Data.Length;
 
                     approximateIndex = (int)approximateIndexWithDecimal;
                     nextFrameProgress = approximateIndexWithDecimal - approximateIndex;
@@ -217,7 +217,7 @@ namespace CyroRex
             // on or before the target.
             if (frame.FrameTime > frameTime)
             {
-                int debugCount = 0;
+                int stepCount = 0;
                 int bestIndex = aproximateFrameIndex;
                 while (requestedFrameIndex > 0 && frame.FrameTime > frameTime)
                 {
@@ -229,8 +229,8 @@ namespace CyroRex
                         bestIndex = requestedFrameIndex;
                     }
 
-                    debugCount++;
-                    if (debugCount > loadedGhostData.Data.Length)
+                    stepCount++;
+                    if (stepCount > loadedGhostData.Data.Length)
                     {
                         requestedFrameIndex = bestIndex;
                         break;
@@ -239,7 +239,7 @@ namespace CyroRex
             }
             else
             {
-                int debugCount = 0;
+                int stepCount = 0;
                 int bestIndex = aproximateFrameIndex;
 
                 while (requestedFrameIndex < loadedGhostData.Data.Length - 1 && frame.FrameTime < frameTime)
@@ -251,8 +251,8 @@ namespace CyroRex
                     {
                         bestIndex = requestedFrameIndex;
                     }
-                    debugCount++;
-                    if (debugCount > loadedGhostData.Data.Length)
+                    stepCount++;
+                    if (stepCount > loadedGhostData.Data.Length)
                     {
                         requestedFrameIndex = bestIndex;
                         break;
@@ -260,7 +260,7 @@ namespace CyroRex
                 }
                 // The forward walk stops one past the target, so it steps back to keep the record
                 // at or before the requested time as "current".
-                if (debugCount < loadedGhostData.Data.Length)
+                if (stepCount < loadedGhostData.Data.Length)
                 {
                     requestedFrameIndex--;
                 }
