@@ -15,11 +15,11 @@ public class GPSMiniMap : MonoBehaviour
     public GameObject RegisterTrafficCar(Transform target)
     {
         // The icon starts hidden under this map, and the caller decides when to show it.
-        var go = Instantiate(trafficCarIconPrefab).GetComponent<GPSMarker>();
-        go.transform.parent = transform;
-        go.gameObject.SetActive(false);
-        go.SetTarget(target);
-        return go.gameObject;
+        var marker = Instantiate(trafficCarIconPrefab).GetComponent<GPSMarker>();
+        marker.transform.parent = transform;
+        marker.gameObject.SetActive(false);
+        marker.SetTarget(target);
+        return marker.gameObject;
     }
 
 }
