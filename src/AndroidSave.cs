@@ -118,17 +118,17 @@ public static class AndroidSave{
 		}
 	}
 	
-	private static void HandleLoadCloudSaveSuccess(byte[] t){
-		if (t!=null )
+	private static void HandleLoadCloudSaveSuccess(byte[] cloudData){
+		if (cloudData!=null )
 		{
 			// An empty array means there is no cloud save yet, so the local copy is merged as is.
 			// A null array leaves offline mode on.
-			if(t.Length == 0)
+			if(cloudData.Length == 0)
 				HendleLogIn();
 			else
 			try
 			{
-				handleLoadCloud(t);
+				handleLoadCloud(cloudData);
 			}
 			catch (Exception e)
 			{
@@ -143,11 +143,11 @@ public static class AndroidSave{
 		
 	}
 	
-	private static void handleLoadCloud(byte[] t)
+	private static void handleLoadCloud(byte[] cloudData)
 	{
 		// Non-object JSON leaves onLineDict null. HendleLogIn then throws, and the caller catches
 		// and logs it.
-		onLineDict =Json.Deserialize(SomeUtils.GetString(t)) as Dictionary<string,object>;
+		onLineDict =Json.Deserialize(SomeUtils.GetString(cloudData)) as Dictionary<string,object>;
 		HendleLogIn();
 		
 	}
