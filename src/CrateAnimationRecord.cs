@@ -16,7 +16,7 @@ public class CrateAnimationRecord : IFrameRecord
     }
 
     /// <summary>
-    /// Copies the crate's colour and flags at call time.
+    /// Copies the crate's alpha and flags at call time.
     /// </summary>
     public void SetRecordValue(float frameTime, PortCustoms.CrateAnimation crateAnimation)
     {
