@@ -22,7 +22,7 @@ public class GameStateAgent
 	}
 
 	private void init(){
-		UnitySceneManager.LoadSceneStarted += HandleLoadSceneFinished;
+		UnitySceneManager.LoadSceneStarted += HandleLoadSceneStarted;
 		MenuManager.Instance.MenuOpened += HandleMenuOpened;
 		MenuManager.Instance.MenuClosed += HandleMenuClosed;
 	}
@@ -50,7 +50,7 @@ public class GameStateAgent
 		}
 	}
 
-	private void HandleLoadSceneFinished(string scene){
+	private void HandleLoadSceneStarted(string scene){
 		SetGameStateAccordingToScene(scene);
 	}
 
