@@ -59,8 +59,8 @@ public class InvertJoystickButton : MonoBehaviour
 	/// </summary>
 	private void Check()
 	{
-		int currentSoundMode = PluginAgents.RemotePrefsAgent.GetInt("invertInput", 100);
-		switch (currentSoundMode)
+		int invertInputPref = PluginAgents.RemotePrefsAgent.GetInt("invertInput", 100);
+		switch (invertInputPref)
 		{
 			case 0:
 				SetOff();
