@@ -12,7 +12,7 @@ namespace Garage
     /// </summary>
     public class GarageRotation : TouchSurface
     {
-        private Transform trans;
+        private Transform rotatedTransform;
         private Vector3 axis;
 
         public enum RotableObjects
@@ -64,21 +64,21 @@ namespace Garage
                 axis = Vector3.down;
             }
 
-            // With None, trans stays null and NOP is used, so the Rotate calls that would need
-            // trans never run.
+            // With None, rotatedTransform stays null and NOP is used, so the Rotate calls that
+            // would need rotatedTransform never run.
             switch (rotableObject)
             {
                 case RotableObjects.None:
                     platformRotationAngle = 0f;
-                    trans = null;
+                    rotatedTransform = null;
                     AngleCalculationMethod = NOP;
                     break;
                 case RotableObjects.OutsideCamera:
-                    trans = outsideCameraParent;
+                    rotatedTransform = outsideCameraParent;
                     AngleCalculationMethod = NoTouchAngleCalculation;
                     break;
                 case RotableObjects.Platform:
-                    trans = platformParent;
+                    rotatedTransform = platformParent;
                     AngleCalculationMethod = NoTouchAngleCalculation;
                     break;
                 default:
@@ -137,7 +137,7 @@ namespace Garage
             // Moves 4% of the way to the idle angle each frame, so a fast spin slows smoothly
             // rather than stopping.
             platformRotationAngle = Mathf.Lerp(platformRotationAngle, defaultAngle, 0.04f);
-            trans.Rotate(axis, platformRotationAngle);
+            rotatedTransform.Rotate(axis, platformRotationAngle);
         }
 
         void TouchAngleCalculation(ObserverTouch touch)
@@ -165,7 +165,7 @@ namespace Garage
             }
             lastTouchPos = touch.position.x;
 
-            trans.Rotate(axis, platformRotationAngle);
+            rotatedTransform.Rotate(axis, platformRotationAngle);
         }
 
         void NOP(ObserverTouch ot) { }
@@ -248,8 +248,8 @@ namespace Garage
             if (gameObjectAnimation)
             {
                 gameObjectAnimation.Stop();
-                gameObjectAnimation.animationData[0].positionFrom = outsideCamera.transform.localPosition;
-                gameObjectAnimation.animationData[0].positionTo = targetPosVector;
+                gameObjectAnimation.animationData[(int)AnimationData.AnimationType.Move].positionFrom = outsideCamera.transform.localPosition;
+                gameObjectAnimation.animationData[(int)AnimationData.AnimationType.Move].positionTo = targetPosVector;
                 gameObjectAnimation.Play();
             }
         }
@@ -265,12 +265,12 @@ namespace Garage
                 gameObjectAnimation.Stop();
             }
 
-            Vector3 pos = garageVehicle.transform.position + outsideCamera.transform.right * garageVehicle.MaxWidth;
-            Vector3 pos2 = garageVehicle.transform.position - outsideCamera.transform.right * garageVehicle.MaxWidth;
-            Vector3 pos1VP = outsideCamera.WorldToViewportPoint(pos2);
-            Vector3 pos2VP = outsideCamera.WorldToViewportPoint(pos);
+            Vector3 rightEdge = garageVehicle.transform.position + outsideCamera.transform.right * garageVehicle.MaxWidth;
+            Vector3 leftEdge = garageVehicle.transform.position - outsideCamera.transform.right * garageVehicle.MaxWidth;
+            Vector3 leftEdgeViewport = outsideCamera.WorldToViewportPoint(leftEdge);
+            Vector3 rightEdgeViewport = outsideCamera.WorldToViewportPoint(rightEdge);
 
-            float totalWidthVPNow = Mathf.Abs(pos2VP.x - pos1VP.x);
+            float totalWidthVPNow = Mathf.Abs(rightEdgeViewport.x - leftEdgeViewport.x);
             float distToCarNow = Vector3.Distance(outsideCamera.transform.position, garageVehicle.transform.position);
 
             // Screen.width / Screen.height is integer division, so e.g. 1920/1080 gives 1, not
@@ -295,8 +295,8 @@ namespace Garage
             if (gameObjectAnimation)
             {
                 gameObjectAnimation.Stop();
-                gameObjectAnimation.animationData[0].positionFrom = outsideCamera.transform.localPosition;
-                gameObjectAnimation.animationData[0].positionTo = targetPos;
+                gameObjectAnimation.animationData[(int)AnimationData.AnimationType.Move].positionFrom = outsideCamera.transform.localPosition;
+                gameObjectAnimation.animationData[(int)AnimationData.AnimationType.Move].positionTo = targetPos;
                 gameObjectAnimation.Play();
             }
             else
