@@ -172,8 +172,8 @@ namespace ParkingGame.Cameras
         {
             SetOutsideCameraPosition(RelativeCameraPosition.Back);
 
-            var rotationXMinimum = float.MinValue;
-            var rotationXMinimumSecond = float.MinValue;
+            var largestExtent = float.MinValue;
+            var secondLargestExtent = float.MinValue;
 
             var targetSizeExtents = GameManager.Instance.VehicleSize.totalBounds.extents;
             // Both trackers start at float.MinValue, so the first extent always fills the largest
@@ -181,20 +181,20 @@ namespace ParkingGame.Cameras
             for (int i = 0; i < 3; i++)
             {
                 //Find the two largest extents of the vehicle
-                if (targetSizeExtents[i] > rotationXMinimum)
+                if (targetSizeExtents[i] > largestExtent)
                 {
-                    rotationXMinimumSecond = rotationXMinimum;
-                    rotationXMinimum = targetSizeExtents[i];
+                    secondLargestExtent = largestExtent;
+                    largestExtent = targetSizeExtents[i];
                 }
-                else if (targetSizeExtents[i] > rotationXMinimumSecond)
+                else if (targetSizeExtents[i] > secondLargestExtent)
                 {
-                    rotationXMinimumSecond = targetSizeExtents[i];
+                    secondLargestExtent = targetSizeExtents[i];
                 }
             }
 
             // The minimum orbit distance is the diagonal of the two largest half-extents plus 0.5.
             // For extents (1, 0.8, 2.5): sqrt(2.5² + 1²) ≈ 2.69, giving ≈ 3.19.
-            CarCamera.distanceMin = Mathf.Sqrt(rotationXMinimum * rotationXMinimum + rotationXMinimumSecond * rotationXMinimumSecond) + 0.5f;
+            CarCamera.distanceMin = Mathf.Sqrt(largestExtent * largestExtent + secondLargestExtent * secondLargestExtent) + 0.5f;
 
             // set distanceMax from vehicle settings
             CarCamera.distanceMax = VehicleSettingsManager.Instance.CurrentVehicleSettings.CameraSettings.OutsideMaxDistance;
@@ -230,11 +230,11 @@ namespace ParkingGame.Cameras
         /// Only buttons switching on are handled; the off transitions of the other buttons are
         /// ignored.
         /// </summary>
-        private void HandleButtonStateChange(bool arg1, SwitchButton arg2)
+        private void HandleButtonStateChange(bool isOn, SwitchButton switchButton)
         {
-            if (arg1)
+            if (isOn)
             {
-                var cmd = arg2.GetComponent<CameraPositionCommand>();
+                var cmd = switchButton.GetComponent<CameraPositionCommand>();
                 // currentPosition is set before SetCameraType, so cameraTypeChange listeners
                 // already see the new position.
                 currentPosition = cmd.cameraPosition;
