@@ -116,7 +116,7 @@ namespace ParkingGame.Cameras
             }
         }
 
-        private void HandleCameraPositionChanged(RelativeCameraPosition arg1, CameraType arg2)
+        private void HandleCameraPositionChanged(RelativeCameraPosition position, CameraType cameraType)
         {
             // Snaps with no easing when the camera view changes.
             transform.rotation = Quaternion.Euler(CameraEulerAngle);
