@@ -136,18 +136,18 @@ namespace ParkingGame.Achievements {
         bool ReverseDriveCheck(Achievement achievement, StatisticsData stats) {
             // These distance checks cast the parameter to float, so it must be boxed as a float,
             // not an int.
-            RegisterAchievement(achievement, (Mathf.Clamp01((float)stats.currentCarStats.DistanceReverse / (float)achievement.completionConditionParameter)) * 100f);
+            RegisterAchievement(achievement, (Mathf.Clamp01(stats.currentCarStats.DistanceReverse / (float)achievement.completionConditionParameter)) * 100f);
             return false;
         }
 
         bool ForwardsDriveCheck(Achievement achievement, StatisticsData stats) {
-            Debug.Log(stats.currentCarStats.Distance + ":" + (Mathf.Clamp01((float)stats.currentCarStats.Distance / (float)achievement.completionConditionParameter)) * 100f);
-            RegisterAchievement(achievement, (Mathf.Clamp01((float)stats.currentCarStats.Distance / (float)achievement.completionConditionParameter)) * 100f);
+            Debug.Log(stats.currentCarStats.Distance + ":" + (Mathf.Clamp01(stats.currentCarStats.Distance / (float)achievement.completionConditionParameter)) * 100f);
+            RegisterAchievement(achievement, (Mathf.Clamp01(stats.currentCarStats.Distance / (float)achievement.completionConditionParameter)) * 100f);
             return false;
         }
 
         bool CleanDriveCheck(Achievement achievement, StatisticsData stats) {
-            RegisterAchievement(achievement, (Mathf.Clamp01((float)stats.currentCarStats.DistanceClean / (float)achievement.completionConditionParameter)) * 100f);
+            RegisterAchievement(achievement, (Mathf.Clamp01(stats.currentCarStats.DistanceClean / (float)achievement.completionConditionParameter)) * 100f);
             return false;
         }
 
@@ -166,8 +166,8 @@ namespace ParkingGame.Achievements {
             // Each achievement registers once; later calls return false.
             if(!achievement.wasAchieved) {
                 // The parameter's boxed type must exactly match T, or the unboxing throws.
-                var compPram = (T)achievement.completionConditionParameter;
-                if(val.CompareTo(compPram) >= 0) {
+                var target = (T)achievement.completionConditionParameter;
+                if(val.CompareTo(target) >= 0) {
                     achievement.wasAchieved = true;
                     RegisterAchievement(achievement);
                     return true;
@@ -179,8 +179,8 @@ namespace ParkingGame.Achievements {
         bool ValueEqualComparer<T>(Achievement achievement, T val) where T : IComparable
         {
             if(!achievement.wasAchieved) {
-                var compPram = (T)achievement.completionConditionParameter;
-                if(val.CompareTo(compPram) == 0) {
+                var target = (T)achievement.completionConditionParameter;
+                if(val.CompareTo(target) == 0) {
                     achievement.wasAchieved = true;
                     RegisterAchievement(achievement);
                     return true;
@@ -192,8 +192,8 @@ namespace ParkingGame.Achievements {
         bool ValueLesserComparer<T>(Achievement achievement, T val) where T : IComparable
         {
             if(!achievement.wasAchieved) {
-                var compPram = (T)achievement.completionConditionParameter;
-                if(val.CompareTo(compPram) <= 0) {
+                var target = (T)achievement.completionConditionParameter;
+                if(val.CompareTo(target) <= 0) {
                     achievement.wasAchieved = true;
                     RegisterAchievement(achievement);
                     return true;
@@ -206,10 +206,10 @@ namespace ParkingGame.Achievements {
         {
             if(!achievement.wasAchieved) {
                 // Expects an array {min, max} of T; both ends are inclusive.
-                var compPram = (T[])achievement.completionConditionParameter;
-                var targetVal = compPram[0];
-                var targetRange = compPram[1];
-                if(val.CompareTo(targetVal) >=0 && val.CompareTo(targetRange) <= 0) {
+                var target = (T[])achievement.completionConditionParameter;
+                var minValue = target[0];
+                var maxValue = target[1];
+                if(val.CompareTo(minValue) >=0 && val.CompareTo(maxValue) <= 0) {
                     achievement.wasAchieved = true;
                     RegisterAchievement(achievement);
                     return true;
