@@ -27,12 +27,12 @@ namespace ParkingGame.Cameras
         /// </summary>
         private float heightTemp;
         private float heightTempMax;
-        private float pitchAngleTemp;
-        private float pitchAngleTempMin;
-        private float pitchAngleTempMax;
-        private float distanceTemp;
-        private float distanceTempMin;
-        private float distanceTempMax;
+        private float savedPitchAngle;
+        private float savedPitchAngleMin;
+        private float savedPitchAngleMax;
+        private float savedDistance;
+        private float savedDistanceMin;
+        private float savedDistanceMax;
 
         /// <summary>
         /// True between SaveSettings and RestoreToSavedSettings, so a second entry cannot overwrite
@@ -121,23 +121,23 @@ namespace ParkingGame.Cameras
 
         void OnTriggerEnter(Collider other)
         {
-            bool cameraLayer = other.gameObject.layer == this.cameraLayer;
-            bool carLayer = other.gameObject.layer == this.vehicleLayer;
+            bool isCamera = other.gameObject.layer == this.cameraLayer;
+            bool isVehicle = other.gameObject.layer == this.vehicleLayer;
 
-            if (carLayer)
+            if (isVehicle)
             {
                 currentCarTrigger = other;
                 carCounter++;
             }
             else
             {
-                if (!cameraLayer) return;
+                if (!isCamera) return;
                 currentCameraTrigger = other;
             }
 
             // A vehicle entry saves at once; a camera entry, or a vehicle already inside, waits
             // 0.5 s and saves only if the camera is still inside.
-            if (carLayer && !isSaved)
+            if (isVehicle && !isSaved)
             {
                 SaveSettings();
             }
@@ -189,10 +189,10 @@ namespace ParkingGame.Cameras
         }
         void OnTriggerExit(Collider other)
         {
-            bool cameraLayer = other.gameObject.layer == LayerMask.NameToLayer("Camera");
-            bool carLayer = other.gameObject.layer == LayerMask.NameToLayer("Vehicle");
+            bool isCamera = other.gameObject.layer == LayerMask.NameToLayer("Camera");
+            bool isVehicle = other.gameObject.layer == LayerMask.NameToLayer("Vehicle");
 
-            if (carLayer)
+            if (isVehicle)
             {
                 // Not clamped, so an exit without a matching entry makes this negative and the car
                 // never counts as gone until the next level load.
@@ -204,7 +204,7 @@ namespace ParkingGame.Cameras
             }
             else
             {
-                if (!cameraLayer) return;
+                if (!isCamera) return;
                 currentCameraTrigger = null;
             }
 
@@ -212,7 +212,7 @@ namespace ParkingGame.Cameras
             {
                 // A vehicle leaving restores at once; the camera leaving waits 0.5 s so short
                 // exits do not flicker the limits.
-                if (carLayer)
+                if (isVehicle)
                 {
                     RestoreToSavedSettings();
                 }
@@ -231,12 +231,12 @@ namespace ParkingGame.Cameras
             CameraSettingsManager.Instance.BlockTopView = true;
             isSaved = true;
 
-            distanceTemp = CameraSettingsManager.Instance.CarCamera.distance;
-            pitchAngleTemp = CameraSettingsManager.Instance.CarCamera.pitchAngle;
-            pitchAngleTempMin = CameraSettingsManager.Instance.CarCamera.pitchAngleMin;
-            pitchAngleTempMax = CameraSettingsManager.Instance.CarCamera.pitchAngleMax;
-            distanceTempMin = CameraSettingsManager.Instance.CarCamera.distanceMin;
-            distanceTempMax = CameraSettingsManager.Instance.CarCamera.distanceMax;
+            savedDistance = CameraSettingsManager.Instance.CarCamera.distance;
+            savedPitchAngle = CameraSettingsManager.Instance.CarCamera.pitchAngle;
+            savedPitchAngleMin = CameraSettingsManager.Instance.CarCamera.pitchAngleMin;
+            savedPitchAngleMax = CameraSettingsManager.Instance.CarCamera.pitchAngleMax;
+            savedDistanceMin = CameraSettingsManager.Instance.CarCamera.distanceMin;
+            savedDistanceMax = CameraSettingsManager.Instance.CarCamera.distanceMax;
 
             cameraEntrancePosition = CameraSettingsManager.Instance.CurrentCameraPosition;
             // A centred camera is moved behind the car while inside; the restore only returns it
@@ -262,12 +262,12 @@ namespace ParkingGame.Cameras
 
             // The current pitch and distance are restored as well as the limits, so the camera
             // returns to where it was.
-            CameraSettingsManager.Instance.CarCamera.pitchAngle = pitchAngleTemp;
-            CameraSettingsManager.Instance.CarCamera.distance = distanceTemp;
-            CameraSettingsManager.Instance.CarCamera.pitchAngleMin = pitchAngleTempMin;
-            CameraSettingsManager.Instance.CarCamera.pitchAngleMax = pitchAngleTempMax;
-            CameraSettingsManager.Instance.CarCamera.distanceMin = distanceTempMin;
-            CameraSettingsManager.Instance.CarCamera.distanceMax = distanceTempMax;
+            CameraSettingsManager.Instance.CarCamera.pitchAngle = savedPitchAngle;
+            CameraSettingsManager.Instance.CarCamera.distance = savedDistance;
+            CameraSettingsManager.Instance.CarCamera.pitchAngleMin = savedPitchAngleMin;
+            CameraSettingsManager.Instance.CarCamera.pitchAngleMax = savedPitchAngleMax;
+            CameraSettingsManager.Instance.CarCamera.distanceMin = savedDistanceMin;
+            CameraSettingsManager.Instance.CarCamera.distanceMax = savedDistanceMax;
             isSaved = false;
         }
         #endregion
