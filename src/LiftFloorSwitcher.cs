@@ -10,7 +10,7 @@ public class LiftFloorSwitcher : MonoBehaviour
 	
 	private List<MeshRenderer>[] meshRenderers;
 	private bool[] activeFloors;
-	private bool enabled;
+	private bool isStarted;
 	
 	void Start()
 	{
@@ -31,9 +31,7 @@ public class LiftFloorSwitcher : MonoBehaviour
 				
 				for (int j = 0; j < floorToSwitch[i].objectsToSwitch.Length; j++)
 				{
-					MeshRenderer[] mrs = floorToSwitch[i].objectsToSwitch[j].GetComponentsInChildren<MeshRenderer>();
-					
-					foreach(MeshRenderer mr in mrs)
+					foreach(MeshRenderer mr in floorToSwitch[i].objectsToSwitch[j].GetComponentsInChildren<MeshRenderer>())
 					{
 						meshRenderers[i].Add(mr);
 						// Every floor starts hidden, matching activeFloors being false.
@@ -50,7 +48,7 @@ public class LiftFloorSwitcher : MonoBehaviour
 		}
 		
 		// Set last. SwitchFloor ignores calls until Start has run.
-		enabled = true;
+		isStarted = true;
 	}
 	
 	void OnDestroy()
@@ -72,7 +70,7 @@ public class LiftFloorSwitcher : MonoBehaviour
 	
 	public void SwitchFloor(int floor, bool enable)
 	{
-		if (enabled)
+		if (isStarted)
 		{
 			// An out-of-range floor is clamped. For example, floor 7 with 3 floors becomes 2, and
 			// -1 becomes 0.
