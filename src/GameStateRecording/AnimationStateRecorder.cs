@@ -18,9 +18,9 @@ namespace GameStateRecording
 		private int onEntry = Animator.StringToHash("OnEntry");
 		private int onExit = Animator.StringToHash("OnExit");
 		private int inZone;
-		private float animLenght = 1;
-		private AnimationState animationStart;
-		public IObjectState ObjectState => animationStart;
+		private float clipLength = 1;
+		private AnimationState animationState;
+		public IObjectState ObjectState => animationState;
 		public float BufferLengthSeconds { get; set; }
 		private void Awake()
 		{
@@ -62,14 +62,14 @@ namespace GameStateRecording
 				craneAnim.Play(startState, -1, 0);
 			}
 			// Removing up to time 0 clears recorded triggers from the start of the run.
-			animationStart.list.RemoveToTime(0);
+			animationState.list.RemoveToTime(0);
 			inZone = 0;
 			
 		}
 
 		public void InitObject(float bufferLengthSeconds)
 		{
-			animationStart = new AnimationState();
+			animationState = new AnimationState();
 			craneAnim = new Animator();
 			inZone = 0;
 			
@@ -78,8 +78,7 @@ namespace GameStateRecording
 				craneAnim = this.GetComponent<Animator>();
 			}
 			
-			RuntimeAnimatorController ac = craneAnim.runtimeAnimatorController;    
-			animLenght = ac.animationClips[0].length;
+			clipLength = craneAnim.runtimeAnimatorController.animationClips[0].length;
 			
 			
 		}
@@ -94,7 +93,7 @@ namespace GameStateRecording
 			// Waits two frames before trimming history after rewind stops.
 			yield return 1;
 			yield return 1;
-			animationStart.list.RemoveToTime(time);
+			animationState.list.RemoveToTime(time);
 		}
 
 		public void StopRewind(float time)
@@ -137,15 +136,15 @@ namespace GameStateRecording
 
 		private void MyRecordFrame(bool isStart)
 		{
-			if (animationStart == null)
+			if (animationState == null)
 			{
 				return;
 			}
-			AnimState _actualState = new AnimState();
+			AnimState state = new AnimState();
 
-			_actualState.animStat = isStart;
-			_actualState.time = ParkingGame.Gameplay.GameManager.Instance.ElapsedTime;
-			animationStart.list.AddChange(ParkingGame.Gameplay.GameManager.Instance.ElapsedTime, _actualState);
+			state.animStat = isStart;
+			state.time = ParkingGame.Gameplay.GameManager.Instance.ElapsedTime;
+			animationState.list.AddChange(ParkingGame.Gameplay.GameManager.Instance.ElapsedTime, state);
 		}
 
 		public void RecordFrame(float time)
@@ -154,29 +153,29 @@ namespace GameStateRecording
 
 		public void SetFrame(float time)
 		{
-			AnimState animationTime = new AnimState();
+			AnimState chainStart = new AnimState();
 
-			AnimState animStart = new AnimState();
+			AnimState latestTrigger = new AnimState();
 
-			animationTime = animationStart.list.GetValue(time);
-			animStart = animationStart.list.GetValue(time);
-			animationTime = CalculateDifferences(animationTime);
-			bool kopia = animationTime.animStat;
+			chainStart = animationState.list.GetValue(time);
+			latestTrigger = animationState.list.GetValue(time);
+			chainStart = CalculateDifferences(chainStart);
+			bool isOpening = chainStart.animStat;
 			// Steps forward one clip length per alternating open/close while earlier transitions
 			// were still playing back to back, flipping direction each step.
 			for (;
-				animationTime.time + animLenght < time && animationTime.time < animStart.time + animLenght &&
-				animationTime.time != 0 && !(animationTime.time >= animStart.time && kopia == animStart.animStat);
-				kopia = !kopia)
+				chainStart.time + clipLength < time && chainStart.time < latestTrigger.time + clipLength &&
+				chainStart.time != 0 && !(chainStart.time >= latestTrigger.time && isOpening == latestTrigger.animStat);
+				isOpening = !isOpening)
 			{
-				animationTime.time += animLenght;
+				chainStart.time += clipLength;
 			}
 
 			// Once more than a clip length has passed, the clip is shown at its end. A time of 0
 			// means no trigger has been recorded and shows the gate closed.
-			if ((time - animationTime.time) / animLenght > 1 || animationTime.time == 0)
+			if ((time - chainStart.time) / clipLength > 1 || chainStart.time == 0)
 			{
-				if (kopia == true && animationTime.time != 0)
+				if (isOpening == true && chainStart.time != 0)
 				{
 					craneAnim.Play(open, -1, 1);
 				}
@@ -187,20 +186,20 @@ namespace GameStateRecording
 			}
 			else
 			{
-				if (kopia == true)
+				if (isOpening == true)
 				{
-					if (animationTime.time <= time)
+					if (chainStart.time <= time)
 					{
 						// Normalised progress into the clip. For example, 0.5 s after a trigger
 						// with a 1 s clip plays it at 0.5.
-						craneAnim.Play(open, -1, (time - animationTime.time) / animLenght);
+						craneAnim.Play(open, -1, (time - chainStart.time) / clipLength);
 					}
 				}
 				else
 				{
-					if (animationTime.time <= time)
+					if (chainStart.time <= time)
 					{
-						craneAnim.Play(close, -1, (time - animationTime.time) / animLenght);
+						craneAnim.Play(close, -1, (time - chainStart.time) / clipLength);
 					}
 				}
 			}
@@ -210,27 +209,27 @@ namespace GameStateRecording
 		/// Walks back through triggers that came less than a clip length apart, to find the start
 		/// of a chain of overlapping animations.
 		/// </summary>
-		private AnimState CalculateDifferences(AnimState a)
+		private AnimState CalculateDifferences(AnimState trigger)
 		{
-			if (a.time == 0)
+			if (trigger.time == 0)
 			{
 				return new AnimState();
 			}
 			else
 			{
-				AnimState b = new AnimState();
+				AnimState previousTrigger = new AnimState();
 
 				// Looks up just before this trigger to get the previous one.
-				b = animationStart.list.GetValue(a.time - 0.0001f);
+				previousTrigger = animationState.list.GetValue(trigger.time - 0.0001f);
 
-				if (a.time - b.time > animLenght)
+				if (trigger.time - previousTrigger.time > clipLength)
 				{
-					return a;
+					return trigger;
 				}
 				else
 				{
-					a = CalculateDifferences(b);
-					return a;
+					trigger = CalculateDifferences(previousTrigger);
+					return trigger;
 				}
 			}
 		}
