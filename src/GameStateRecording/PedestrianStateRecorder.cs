@@ -86,7 +86,7 @@ namespace GameStateRecording
 
         public override void SetFrame(float time)
         {
-            SetVehicleParamsState(time);
+            SetPedestrianParamsState(time);
 
             base.SetFrame(time);
         }
@@ -219,25 +219,25 @@ namespace GameStateRecording
         {
             if (_object.activeSelf && _pedestrianBehaviour.Initialized)
             {
-                var tempRotation = new Quaternion(record.rotationX, record.rotationY, record.rotationZ, record.rotationW);
-                var tempPosition = new Vector3(record.positionX, record.positionY, record.positionZ);
+                var rotation = new Quaternion(record.rotationX, record.rotationY, record.rotationZ, record.rotationW);
+                var position = new Vector3(record.positionX, record.positionY, record.positionZ);
 
                 if (recordNext != null)
                 {
-                    var tempRotationNext = new Quaternion(recordNext.rotationX, recordNext.rotationY, recordNext.rotationZ, recordNext.rotationW);
-                    var tempPositionNext = new Vector3(recordNext.positionX, recordNext.positionY, recordNext.positionZ);
-                    tempPosition = Vector3.Lerp(tempPosition, tempPositionNext, interpolationProgress);
+                    var nextRotation = new Quaternion(recordNext.rotationX, recordNext.rotationY, recordNext.rotationZ, recordNext.rotationW);
+                    var nextPosition = new Vector3(recordNext.positionX, recordNext.positionY, recordNext.positionZ);
+                    position = Vector3.Lerp(position, nextPosition, interpolationProgress);
                     // Quaternion.Lerp normalises the result, giving a valid rotation between the
                     // two samples.
-                    tempRotation = Quaternion.Lerp(tempRotation, tempRotationNext, interpolationProgress);
+                    rotation = Quaternion.Lerp(rotation, nextRotation, interpolationProgress);
                 }
 
-                _pedestrianBehaviour.PedestrianTransform.position = tempPosition;
-                _pedestrianBehaviour.PedestrianTransform.rotation = tempRotation;
+                _pedestrianBehaviour.PedestrianTransform.position = position;
+                _pedestrianBehaviour.PedestrianTransform.rotation = rotation;
             }
         }
 
-        private void SetVehicleParamsState(float time)
+        private void SetPedestrianParamsState(float time)
         {
             // Activation is set first so the body exists in the right state before its fields are
             // written.
