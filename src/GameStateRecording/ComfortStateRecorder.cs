@@ -68,7 +68,7 @@ namespace GameStateRecording
 
         public override void SetFrame(float time)
         {
-            SetVehicleParamsState(time);
+            ApplyComfortState(time);
 
             base.SetFrame(time);
         }
@@ -139,7 +139,7 @@ namespace GameStateRecording
         }
 
         /// <summary>
-        /// Nothing to apply per interval record; restoring happens in SetVehicleParamsState from
+        /// Nothing to apply per interval record; restoring happens in ApplyComfortState from
         /// the trackers.
         /// </summary>
         protected override void SetObjectState(EmptyStateRecord record, EmptyStateRecord recordNext, float interpolationProgress)
@@ -151,7 +151,7 @@ namespace GameStateRecording
         /// Writes recorded values back into the live ComfortPoints and the cached copies, so
         /// RecordFrameContinuous sees no difference afterwards.
         /// </summary>
-        private void SetVehicleParamsState(float time)
+        private void ApplyComfortState(float time)
         {
             _currentPoints = _comfortState.currentPoints.GetValue(time);
             _seatbeltBonusGranted = _comfortState.seatbeltBonusGranted.GetValue(time);
