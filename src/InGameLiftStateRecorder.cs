@@ -8,7 +8,7 @@ using ParkingGame;
 public class InGameLiftStateRecorder : IntervalFrameRecorder<InGameLiftRecord>
 {
     private InGameLiftState inGameLiftState;
-    private InGameLift recordedAnimation;
+    private InGameLift lift;
 
     public override IObjectState ObjectState { get { return inGameLiftState; } }
     public override InGameLiftRecord[] Records { get { return inGameLiftState.records; } }
@@ -24,14 +24,14 @@ public class InGameLiftStateRecorder : IntervalFrameRecorder<InGameLiftRecord>
         {
             yield return new WaitForEndOfFrame();
         }
-        GameManager_Instance_LevelLoaded();
+        InitRecording();
     }
 
-    private void GameManager_Instance_LevelLoaded()
+    private void InitRecording()
     {
         if (GameStateRecorder.Instance != null && GameStateRecorder.Instance.RecordingEnabled)
         {
-            recordedAnimation = GetComponent<InGameLift>();
+            lift = GetComponent<InGameLift>();
             base.Awake();
         }
     }
@@ -45,7 +45,7 @@ public class InGameLiftStateRecorder : IntervalFrameRecorder<InGameLiftRecord>
     public override void RecordFrame(float time)
     {
         // The lift's transform is known only once the lift has started.
-        if (recordedAnimation != null && recordedAnimation.myTransform != null)
+        if (lift != null && lift.myTransform != null)
         {
             base.RecordFrame(time);
         }
@@ -54,13 +54,13 @@ public class InGameLiftStateRecorder : IntervalFrameRecorder<InGameLiftRecord>
     public override void StartRewind(float time)
     {
         base.StartRewind(time);
-        recordedAnimation.PrepareForRewind();
+        lift.PrepareForRewind();
     }
 
     public override void StopRewind(float time)
     {
         base.StopRewind(time);
-        recordedAnimation.PlayAnimationAfterRewind();
+        lift.PlayAnimationAfterRewind();
     }
 
     protected override void SetObjectState(InGameLiftRecord record, InGameLiftRecord recordNext, float interpolationProgress)
@@ -73,11 +73,11 @@ public class InGameLiftStateRecorder : IntervalFrameRecorder<InGameLiftRecord>
             currentY = Mathf.Lerp(record.currentY, recordNext.currentY, interpolationProgress);
         }
 
-        recordedAnimation.SetValues(currentY, record.currentFloor, record.currentSequenceNumber, record.currentTriggered);
+        lift.SetValues(currentY, record.currentFloor, record.currentSequenceNumber, record.currentTriggered);
     }
 
     protected override void SetRecordValue(float time, ref InGameLiftRecord record)
     {
-        record.SetRecordValue(time, recordedAnimation);
+        record.SetRecordValue(time, lift);
     }
 }
