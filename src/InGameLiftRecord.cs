@@ -21,18 +21,18 @@ public class InGameLiftRecord : IFrameRecord
         FrameTime = -1;
     }
 
-    public InGameLiftRecord(float frameTime, InGameLift recordedAnimation) : this()
+    public InGameLiftRecord(float frameTime, InGameLift lift) : this()
     {
-        SetRecordValue(frameTime, recordedAnimation);
+        SetRecordValue(frameTime, lift);
     }
 
-    public void SetRecordValue(float frameTime, InGameLift recordedAnimation)
+    public void SetRecordValue(float frameTime, InGameLift lift)
     {
         FrameTime = frameTime;
         //record needed values
-        currentY = recordedAnimation.myTransform.localPosition.y;
-        currentFloor = recordedAnimation.currentFloor;
-        currentSequenceNumber = recordedAnimation.currentSequenceNumber;
-        currentTriggered = recordedAnimation.triggered;
+        currentY = lift.myTransform.localPosition.y;
+        currentFloor = lift.currentFloor;
+        currentSequenceNumber = lift.currentSequenceNumber;
+        currentTriggered = lift.triggered;
     }
 }
