@@ -108,13 +108,13 @@ public class LiftAnimation {
         }
         // Progress per second is animationStep*3/distance. A step of 1 over a distance of 1.5
         // gives 2 per second, so the move takes 0.5 s.
-        float distributionValue = animationStep * (1 / distance) * 3;
+        float progressPerSecond = animationStep * (1 / distance) * 3;
         // Starts from the fraction already covered, so a resumed move keeps the same speed.
         progress = Mathf.Abs(currentValue - startingPosition) / distance;
         isAnimating = true;
         while (progress < 1) {
             yield return new WaitForFixedUpdate();
-            progress += Time.fixedDeltaTime * distributionValue;
+            progress += Time.fixedDeltaTime * progressPerSecond;
             // Snaps to 1 so the last step lands exactly on endingPosition and the loop ends.
             if (0.99 < progress)
                 progress = 1;
