@@ -14,7 +14,7 @@ public class LiftAnimationTrigger : MonoBehaviour
 
     [HideInInspector]
     public LiftAnimationTriggerVisualizer myVisualizer;
-    float actualCheckInterval = 1.0f;
+    float currentCheckInterval = 1.0f;
     float timer;
 
     bool isActive;
@@ -60,14 +60,14 @@ public class LiftAnimationTrigger : MonoBehaviour
         {
             checkIntervalIdle += 1.0f;
         }
-        actualCheckInterval = checkIntervalIdle;
+        currentCheckInterval = checkIntervalIdle;
     }
 
     public void DisableTrigger()
     {
         isActive = false;
         timer = 0.0f;
-        actualCheckInterval = checkIntervalIdle;
+        currentCheckInterval = checkIntervalIdle;
         StopCoroutine(checkCarsCoroutine);
         // waitBeforeEnabling is non-null only while the 2-second delay is still pending.
         if(waitBeforeEnabling != null)
@@ -109,7 +109,7 @@ public class LiftAnimationTrigger : MonoBehaviour
             numberOfCollidersInTrigger = Physics.OverlapBoxNonAlloc(boxCenter, boxSize / 2, results, transform.rotation, layerMask);
             TriggerRightAnimation();
 
-            yield return new WaitForSeconds(actualCheckInterval);
+            yield return new WaitForSeconds(currentCheckInterval);
         }
     }
 
@@ -124,7 +124,7 @@ public class LiftAnimationTrigger : MonoBehaviour
                 {
                     // The timer grows by one interval per stopped check, so 0.25 s polling with a
                     // 1.0 s requirement needs four consecutive stopped checks.
-                    timer += actualCheckInterval;
+                    timer += currentCheckInterval;
                     if (timer >= timeInLiftBeforeAnimation)
                     {
                         OnCarStayedInCollider();
@@ -152,7 +152,7 @@ public class LiftAnimationTrigger : MonoBehaviour
     void OnCarInCollider ()
     {
         checkingIfCarStayed = true;
-        actualCheckInterval = checkIntervalCarInCollider;
+        currentCheckInterval = checkIntervalCarInCollider;
         timer = 0.0f;
         if (CarInCollider != null)
         {
@@ -165,7 +165,7 @@ public class LiftAnimationTrigger : MonoBehaviour
         // Back to idle; if the car is still inside at the next check, CarInCollider fires again.
         checkingIfCarStayed = false;
         timer = 0.0f;
-        actualCheckInterval = checkIntervalIdle;
+        currentCheckInterval = checkIntervalIdle;
         if (CarStayedInCollider != null)
         {
             CarStayedInCollider();
@@ -176,7 +176,7 @@ public class LiftAnimationTrigger : MonoBehaviour
     {
         checkingIfCarStayed = false;
         timer = 0.0f;
-        actualCheckInterval = checkIntervalIdle;
+        currentCheckInterval = checkIntervalIdle;
         if (CarLeftCollider != null)
         {
             CarLeftCollider();
