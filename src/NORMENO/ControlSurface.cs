@@ -20,7 +20,7 @@ namespace NORMENO
 		private float curveValue;
 
 		private float input;
-		private float inputTemp;
+		private float targetInput;
 
 		private float horizontal;
 		private float vertical;
@@ -49,26 +49,26 @@ namespace NORMENO
 					case ModelPivotType.PivotLAileron:
 						// The left aileron takes inverted roll input, so the two ailerons deflect
 						// in opposite directions.
-						inputTemp = horizontal * -1;
+						targetInput = horizontal * -1;
 						break;
 
 					case ModelPivotType.PivotRAileron:
-						inputTemp = horizontal;
+						targetInput = horizontal;
 						break;
 
 					case ModelPivotType.PivotRudder:
-						inputTemp = horizontal;
+						targetInput = horizontal;
 						break;
 
 					case ModelPivotType.PivotStabilator:
-						inputTemp = vertical;
+						targetInput = vertical;
 						break;
 
 				}
 					
 				// Input eases toward the target. At sensitivity 4 and 60 fps it closes about 7% of
 				// the gap per frame.
-				input = Mathf.Lerp(input, inputTemp, Time.deltaTime * sensitivity);
+				input = Mathf.Lerp(input, targetInput, Time.deltaTime * sensitivity);
 			}
 			else {
 				// With no joystick in use, the surface eases back to neutral.
