@@ -6,20 +6,20 @@ namespace NORMENO
 
 		public Vector2 deltaOffset = new Vector2(0.0005f, -0.0005f) ;
 
-		private Material m1;
-		private Vector2 offsetTmp;
+		private Material waterMaterial;
+		private Vector2 textureOffset;
 		private Vector2 targetDeltaOffset;
 
 		void Awake () {
 			// Uses sharedMaterial, so the offset moves on every renderer that uses this material.
-			m1 = GetComponent<Renderer> ().sharedMaterial;
-			offsetTmp = Vector2.zero;
+			waterMaterial = GetComponent<Renderer> ().sharedMaterial;
+			textureOffset = Vector2.zero;
 			targetDeltaOffset = deltaOffset;
 		}
 
 		void FixedUpdate () {
-			m1.mainTextureOffset = offsetTmp ;
-			offsetTmp += deltaOffset;
+			waterMaterial.mainTextureOffset = textureOffset ;
+			textureOffset += deltaOffset;
 			deltaOffset = Vector2.Lerp (deltaOffset, targetDeltaOffset, Time.deltaTime);
 
 			// Once the step reaches its target, the x direction flips, so the horizontal drift
