@@ -58,23 +58,23 @@ namespace Garage
 
         public static int GetMaxUpgradeLevelForVehicle(VehicleType vehicleType)
         {
-            var f = Resources.LoadAll(GetResourcesDirectoryPath(vehicleType));
-            var fl = f.Select(x => x.name).OrderBy(x => x).Select(x => x).ToArray();
+            var resources = Resources.LoadAll(GetResourcesDirectoryPath(vehicleType));
+            var sortedNames = resources.Select(x => x.name).OrderBy(x => x).ToArray();
             // Counts the files starting with "upgradeLevel" and skips the trailer files. Level n
             // loads file n, so this count is the top level only if the files run from 01 with no
             // gaps.
-            var files = fl.Where(x => !x.EndsWith(SettingsLoader.trailerAppendix) && x.StartsWith(filename)).Select(x => x).ToArray();
+            var files = sortedNames.Where(x => !x.EndsWith(SettingsLoader.trailerAppendix) && x.StartsWith(filename)).ToArray();
             return files.Length;
         }
 
         public static bool UpgradeVehicle(VehicleType vehicleType)
         {
-            var sp = GarageConfigDataManager.Instance.Config.GetSerializableParameters(vehicleType);
+            var parameters = GarageConfigDataManager.Instance.Config.GetSerializableParameters(vehicleType);
             // The limit comes from the stored maxUpgradeLevel, not from the files. At the limit it
             // returns false and nothing is saved.
-            if (sp.upgradeLevel >= sp.maxUpgradeLevel) return false;
+            if (parameters.upgradeLevel >= parameters.maxUpgradeLevel) return false;
 
-            sp.upgradeLevel++;
+            parameters.upgradeLevel++;
             
             GarageConfigDataManager.Instance.SaveGarageConfig();
             return true;
@@ -82,10 +82,10 @@ namespace Garage
 
         public static bool DowngradeVehicle(VehicleType vehicleType)
         {
-            var sp = GarageConfigDataManager.Instance.Config.GetSerializableParameters(vehicleType);
-            if (sp.upgradeLevel <= 0) return false;
+            var parameters = GarageConfigDataManager.Instance.Config.GetSerializableParameters(vehicleType);
+            if (parameters.upgradeLevel <= 0) return false;
 
-            sp.upgradeLevel--;
+            parameters.upgradeLevel--;
             
             GarageConfigDataManager.Instance.SaveGarageConfig();
             return true;
