@@ -89,12 +89,12 @@ public class LeaderboardManager
 
     private string CreateLeaderboardID(GameDifficulty gameDifficulty, VehicleType carType)
     {
-        LeaderboardName tmp;
+        LeaderboardName leaderboardName;
         // A difficulty missing from the map falls back to the Normal table, so the result is never
         // null. Enum ToString gives the member name, for example "leaderboard_Kids".
-        if (difficultyLeaderboards.TryGetValue(gameDifficulty, out tmp))
+        if (difficultyLeaderboards.TryGetValue(gameDifficulty, out leaderboardName))
         {
-            return tmp.ToString();
+            return leaderboardName.ToString();
         }
         else
         {
@@ -107,11 +107,10 @@ public class LeaderboardManager
     /// </summary>
     public LeaderboardManager()
     {
-        Dictionary<GameDifficulty, LeaderboardName> diffLeaderboards = new Dictionary<GameDifficulty, LeaderboardName>();
-        diffLeaderboards.Add(GameDifficulty.Normal, LeaderboardName.leaderboard_Normal);
-        diffLeaderboards.Add(GameDifficulty.Kids, LeaderboardName.leaderboard_Kids);
-        diffLeaderboards.Add(GameDifficulty.Fun, LeaderboardName.leaderboard_Fun);
-        diffLeaderboards.Add(GameDifficulty.Baby, LeaderboardName.leaderboard_Baby);
-        difficultyLeaderboards = diffLeaderboards;
+        difficultyLeaderboards = new Dictionary<GameDifficulty, LeaderboardName>();
+        difficultyLeaderboards.Add(GameDifficulty.Normal, LeaderboardName.leaderboard_Normal);
+        difficultyLeaderboards.Add(GameDifficulty.Kids, LeaderboardName.leaderboard_Kids);
+        difficultyLeaderboards.Add(GameDifficulty.Fun, LeaderboardName.leaderboard_Fun);
+        difficultyLeaderboards.Add(GameDifficulty.Baby, LeaderboardName.leaderboard_Baby);
     }
 }
