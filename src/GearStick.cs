@@ -23,9 +23,9 @@ public class GearStick : StateControll
     public bool lockWhileCarMoving;
 
     /// <summary>
-    /// The inclination
+    /// The stick's travel along the axis
     /// </summary>
-    private float inclination;
+    private float stickTravel;
 
     /// <summary>
     /// Speed at or above which shifting is refused while lockWhileCarMoving is set.
@@ -44,7 +44,7 @@ public class GearStick : StateControll
     /// <summary>
     /// Stick model background reduction factor
     /// </summary>
-    private float rendererSizeNultiplier = 0.925f;
+    private float rendererSizeMultiplier = 0.925f;
 
     /// <summary>
     /// the true if start will be executed
@@ -66,12 +66,12 @@ public class GearStick : StateControll
             // Stick travel along the axis is the background length shrunk by 0.925, minus the
             // stick length. For example, a background of 2.0 and a stick of 0.5 gives
             // 2.0*0.925-0.5 = 1.35.
-            inclination = backgroundModel.GetComponent<Renderer>().bounds.size[(int)axis] * rendererSizeNultiplier - stickModel.GetComponent<Renderer>().bounds.size[(int)axis];
+            stickTravel = backgroundModel.GetComponent<Renderer>().bounds.size[(int)axis] * rendererSizeMultiplier - stickModel.GetComponent<Renderer>().bounds.size[(int)axis];
 
             // This is the lowest stick position: the background centre minus (scaled half-extent
             // minus stick half-extent). For example, centre 0, extent 1.0 and stick extent 0.25
             // gives -0.675, so the top is -0.675+1.35 = 0.675.
-            basePosition = backgroundModel.GetComponent<Renderer>().bounds.center[(int)axis] - (backgroundModel.GetComponent<Renderer>().bounds.extents[(int)axis] * rendererSizeNultiplier - stickModel.GetComponent<Renderer>().bounds.extents[(int)axis]);
+            basePosition = backgroundModel.GetComponent<Renderer>().bounds.center[(int)axis] - (backgroundModel.GetComponent<Renderer>().bounds.extents[(int)axis] * rendererSizeMultiplier - stickModel.GetComponent<Renderer>().bounds.extents[(int)axis]);
         }
         PutStickInPosition();
         isStarted = true;
@@ -173,8 +173,8 @@ public class GearStick : StateControll
 
             position[(int)axis] = position[(int)axis] + touch.deltaWorldPosition[(int)axis];
 
-            // Dragging keeps the stick between basePosition and basePosition + inclination.
-            position[(int)axis] = Mathf.Clamp(position[(int)axis], basePosition, basePosition + inclination);
+            // Dragging keeps the stick between basePosition and basePosition + stickTravel.
+            position[(int)axis] = Mathf.Clamp(position[(int)axis], basePosition, basePosition + stickTravel);
 
             stickModel.transform.position = position;
         }
@@ -229,11 +229,11 @@ public class GearStick : StateControll
         {
             // Maps State to the range 0..1. For example, with minState 0, maxState 2 and State 1,
             // the result is 0.5, which puts the stick at the middle of its travel.
-            float snapPosition = (float)(State - minState) / (float)(maxState - minState);
+            float snapPosition = (float)(State - minState) / (maxState - minState);
 
             Vector3 position = stickModel.transform.position;
 
-            position[(int)axis] = basePosition + inclination * snapPosition;
+            position[(int)axis] = basePosition + stickTravel * snapPosition;
 
             stickModel.transform.position = position;
             Debug.Log(">>>>>>>>>" + stickModel.transform.position);
