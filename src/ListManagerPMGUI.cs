@@ -54,7 +54,7 @@ public class ListManagerPMGUI : MonoBehaviour
 	
 	protected virtual Vector2 MatchListSizeToScreen(Vector2 listSize)
 	{
-		float ratio = ((float)Screen.width)/((float)Screen.height);
+		float ratio = ((float)Screen.width)/Screen.height;
 		// Only width changes. With an orthographic size of 5 at 16:9 and a margin of 1, the result
 		// is 10 * 1.78 - 2 = 15.78 world units.
 		listSize.x = ((2*DragObserverPMGUI.Instance.Cam.orthographicSize)*ratio)-(widthMargin*2);
