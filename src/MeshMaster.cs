@@ -41,15 +41,15 @@ public class MeshMaster : MonoBehaviour {
 	{
 		// Scale per axis is texture pixels over the reference size, times the camera's full height
 		// in world units.
-		float basePPU = this.GetComponent<Renderer>().sharedMaterial.mainTexture.width / SizeForPixelPerfect.x;
-		float ppu = this.GetComponent<Renderer>().sharedMaterial.mainTexture.height / SizeForPixelPerfect.y;
+		float textureWidthRatio = this.GetComponent<Renderer>().sharedMaterial.mainTexture.width / SizeForPixelPerfect.x;
+		float textureHeightRatio = this.GetComponent<Renderer>().sharedMaterial.mainTexture.height / SizeForPixelPerfect.y;
 		Vector3 scale = new Vector3();
 		scale.z = 1;
 		float sizeratio = SizeForPixelPerfect.x / SizeForPixelPerfect.y;
 		// Example: orthographicSize 5, size 1024x768, texture 1024 wide gives x scale 5*2*1.333*1
 		// = 13.33.
-		scale.x = mainCamera.orthographicSize * 2 * sizeratio * basePPU;
-		scale.y = mainCamera.orthographicSize * 2 * ppu;
+		scale.x = mainCamera.orthographicSize * 2 * sizeratio * textureWidthRatio;
+		scale.y = mainCamera.orthographicSize * 2 * textureHeightRatio;
 		this.transform.localScale = scale;
 	}
 
