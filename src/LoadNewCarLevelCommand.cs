@@ -49,13 +49,13 @@ public class LoadNewCarLevelCommand : LoadLevelCommand
 	protected override void HandlePressed(Button button)
 	{
 		Debug.LogError("CurrencyMenus.vehicleType " + CurrencyMenus.vehicleType);
-		int value = 0;
+		int levelNumber;
 		// Example: vehicle type 2 maps to 5, giving level 26; an unmapped type falls back to level
 		// 1.
-		value = ((!enumToActualOrder.TryGetValue((int)CurrencyMenus.vehicleType, out value)) ? 1 : ((value * 5) + 1));
+		levelNumber = ((!enumToActualOrder.TryGetValue((int)CurrencyMenus.vehicleType, out levelNumber)) ? 1 : ((levelNumber * 5) + 1));
 		string text = "level";
 		// Pads single digits, so 1 becomes "level01" and 26 becomes "level26".
-		text = ((value >= 10) ? (text + value) : (text + "0" + value.ToString()));
+		text = ((levelNumber >= 10) ? (text + levelNumber) : (text + "0" + levelNumber.ToString()));
 		Debug.LogError("trying to load " + text);
 		GameSettings.Instance.levelSettings.LevelName = text;
 		base.HandlePressed(button);
