@@ -594,57 +594,57 @@ public class GameObjectAnimation : MonoBehaviour
 
     private AnimationContainers.AnimationContainer InitScaling()
 	{
-		AnimationData container = GetDataOfType(AnimationData.AnimationType.Scale);
-		if (container == null) return null;
+		AnimationData scaleData = GetDataOfType(AnimationData.AnimationType.Scale);
+		if (scaleData == null) return null;
 		
 		Vector3 endScaling;
 		Vector3 startScaling;
 		
 		// Same ordering rule as movement: a relative start scale is derived from the end scale.
-		if (container.scaleFromType == AnimationData.ScaleType.RelativeScale)
+		if (scaleData.scaleFromType == AnimationData.ScaleType.RelativeScale)
 		{
-			endScaling = DetermineScale(container.scaleToType, container.scaleTo, Vector3.one);
-			startScaling = DetermineScale(container.scaleFromType, container.scaleFrom, endScaling);
+			endScaling = DetermineScale(scaleData.scaleToType, scaleData.scaleTo, Vector3.one);
+			startScaling = DetermineScale(scaleData.scaleFromType, scaleData.scaleFrom, endScaling);
 		}
 		else
 		{
-			startScaling = DetermineScale(container.scaleFromType, container.scaleFrom, Vector3.one);
-			endScaling = DetermineScale(container.scaleToType, container.scaleTo, startScaling);
+			startScaling = DetermineScale(scaleData.scaleFromType, scaleData.scaleFrom, Vector3.one);
+			endScaling = DetermineScale(scaleData.scaleToType, scaleData.scaleTo, startScaling);
 		}
 		
 		if (isReversed)
 		{
-			return new AnimationContainers.ScaleAnimation(this.transform, endScaling, startScaling, animationTime, container.ease);
+			return new AnimationContainers.ScaleAnimation(this.transform, endScaling, startScaling, animationTime, scaleData.ease);
 		}
 		
-		return new AnimationContainers.ScaleAnimation(this.transform, startScaling, endScaling, animationTime, container.ease);
+		return new AnimationContainers.ScaleAnimation(this.transform, startScaling, endScaling, animationTime, scaleData.ease);
     }
 
     private AnimationContainers.AnimationContainer InitRotation()
     {
-		AnimationData container = GetDataOfType(AnimationData.AnimationType.Rotate);
-		if (container == null) return null;
+		AnimationData rotationData = GetDataOfType(AnimationData.AnimationType.Rotate);
+		if (rotationData == null) return null;
 		
 		// Rotations are Euler angles taken from the initial local rotation or from the data.
-		Vector3 startRotation = DetermineRotation(container.rotationFromType, container.rotationFrom);
-		Vector3 endRotation = DetermineRotation(container.rotationToType, container.rotationTo);
+		Vector3 startRotation = DetermineRotation(rotationData.rotationFromType, rotationData.rotationFrom);
+		Vector3 endRotation = DetermineRotation(rotationData.rotationToType, rotationData.rotationTo);
 		
 		if (isReversed)
 		{
-			return new AnimationContainers.RotationAnimation(this.transform, endRotation, startRotation, animationTime, container.ease);
+			return new AnimationContainers.RotationAnimation(this.transform, endRotation, startRotation, animationTime, rotationData.ease);
 		}
 		
-		return new AnimationContainers.RotationAnimation(this.transform, startRotation, endRotation, animationTime, container.ease);
+		return new AnimationContainers.RotationAnimation(this.transform, startRotation, endRotation, animationTime, rotationData.ease);
     }
 
     private AnimationContainers.AnimationContainer[] InitColor()
     {
-		AnimationData container = GetDataOfType(AnimationData.AnimationType.exSpriteColor);
-		if (container == null) return null;
+		AnimationData colorData = GetDataOfType(AnimationData.AnimationType.exSpriteColor);
+		if (colorData == null) return null;
 		
 		// Arrays are sized to sprites.Length, so they index in step with sprites and startColor.
-		Color[] startColors = DetermineColors(container.colorFromType, container.colorFrom);
-		Color[] endColors = DetermineColors(container.colorToType, container.colorTo);
+		Color[] startColors = DetermineColors(colorData.colorFromType, colorData.colorFrom);
+		Color[] endColors = DetermineColors(colorData.colorToType, colorData.colorTo);
 		
 		// create animations for all sprites
 		AnimationContainers.AnimationContainer[] result = new AnimationContainers.AnimationContainer[sprites.Length];
@@ -660,7 +660,7 @@ public class GameObjectAnimation : MonoBehaviour
 						endColors[i], 
 						startColors[i], 
 						animationTime, 
-						container.ease);
+						colorData.ease);
 			}
 			else
 			{
@@ -670,7 +670,7 @@ public class GameObjectAnimation : MonoBehaviour
 						startColors[i], 
 						endColors[i], 
 						animationTime, 
-						container.ease);
+						colorData.ease);
 			}
 		}
 		return result;
@@ -678,13 +678,13 @@ public class GameObjectAnimation : MonoBehaviour
 	
 	private AnimationContainers.AnimationContainer[] InitAlpha()
     {
-		AnimationData container = GetDataOfType(AnimationData.AnimationType.exSpriteAlpha);
-		if (container == null) return null;
+		AnimationData alphaData = GetDataOfType(AnimationData.AnimationType.exSpriteAlpha);
+		if (alphaData == null) return null;
 		
 		// Alpha tweens reuse the colour container, with full colours whose RGB comes from the
 		// initial colours.
-		Color[] startColors = DetermineAlpha(container.alphaFromType, container.alphaFrom);
-		Color[] endColors = DetermineAlpha(container.alphaToType, container.alphaTo);
+		Color[] startColors = DetermineAlpha(alphaData.alphaFromType, alphaData.alphaFrom);
+		Color[] endColors = DetermineAlpha(alphaData.alphaToType, alphaData.alphaTo);
 		
 		// create animations for all sprites
 		AnimationContainers.AnimationContainer[] result = new AnimationContainers.AnimationContainer[sprites.Length];
@@ -698,7 +698,7 @@ public class GameObjectAnimation : MonoBehaviour
 						endColors[i], 
 						startColors[i], 
 						animationTime, 
-						container.ease);
+						alphaData.ease);
 			}
 			else
 			{
@@ -708,7 +708,7 @@ public class GameObjectAnimation : MonoBehaviour
 						startColors[i], 
 						endColors[i], 
 						animationTime, 
-						container.ease);
+						alphaData.ease);
 			}
 		}
 		return result;
@@ -716,8 +716,8 @@ public class GameObjectAnimation : MonoBehaviour
 		
     private AnimationContainers.AnimationContainer[] InitFontColor()
     {
-		AnimationData container = GetDataOfType(AnimationData.AnimationType.exSpriteFontColor);
-		if (container == null) return null;
+		AnimationData fontColorData = GetDataOfType(AnimationData.AnimationType.exSpriteFontColor);
+		if (fontColorData == null) return null;
 		
 		
 		Color[] startColorsTop = null;
@@ -726,14 +726,14 @@ public class GameObjectAnimation : MonoBehaviour
         Color[] endColorsBot = null;
 
 		// Top and bottom gradient colours are resolved separately but share one colour mode.
-		DetermineFontColors(container.colorFromType, container.fontColorFromTop, container.fontColorFromBot, out startColorsTop, out startColorsBot);
-        DetermineFontColors(container.colorToType, container.fontColorToTop, container.fontColorToBot, out endColorsTop, out endColorsBot);
+		DetermineFontColors(fontColorData.colorFromType, fontColorData.fontColorFromTop, fontColorData.fontColorFromBot, out startColorsTop, out startColorsBot);
+        DetermineFontColors(fontColorData.colorToType, fontColorData.fontColorToTop, fontColorData.fontColorToBot, out endColorsTop, out endColorsBot);
       
 		// create animations for all sprites
 		AnimationContainers.AnimationContainer[] result = new AnimationContainers.AnimationContainer[spriteFonts.Length];
 		for(int i = 0; i < result.Length; i++)
 		{
-            Debug.Log(i + ":" + container + ":" + spriteFonts + ":" + startColorsTop + ":" + startColorsBot + ":" + endColorsTop + ":" + endColorsBot);
+            Debug.Log(i + ":" + fontColorData + ":" + spriteFonts + ":" + startColorsTop + ":" + startColorsBot + ":" + endColorsTop + ":" + endColorsBot);
 			if(isReversed)
 			{
 				result[i] = 
@@ -744,7 +744,7 @@ public class GameObjectAnimation : MonoBehaviour
 						startColorsTop[i], 
 						startColorsBot[i], 
 						animationTime, 
-						container.ease);
+						fontColorData.ease);
 			}
 			else
 			{
@@ -756,15 +756,15 @@ public class GameObjectAnimation : MonoBehaviour
 						endColorsTop[i],
 						endColorsBot[i],
 						animationTime,
-						container.ease);
+						fontColorData.ease);
 			}
 		}
 		return result;
 	}
     private AnimationContainers.AnimationContainer[] InitFontAlpha()
     {
-        AnimationData container = GetDataOfType(AnimationData.AnimationType.exSpriteFontAlpha);
-        if (container == null) return null;
+        AnimationData fontAlphaData = GetDataOfType(AnimationData.AnimationType.exSpriteFontAlpha);
+        if (fontAlphaData == null) return null;
 
 
         Color[] startColorsTop = null;
@@ -772,8 +772,8 @@ public class GameObjectAnimation : MonoBehaviour
         Color[] endColorsTop = null;
         Color[] endColorsBot = null;
 
-        DetermineFontAlpha(container.alphaFromType, container.fontAlphaFromTop, container.fontAlphaFromBot, out startColorsTop, out startColorsBot);
-        DetermineFontAlpha(container.alphaToType, container.fontAlphaToTop, container.fontAlphaToBot, out endColorsTop, out endColorsBot);
+        DetermineFontAlpha(fontAlphaData.alphaFromType, fontAlphaData.fontAlphaFromTop, fontAlphaData.fontAlphaFromBot, out startColorsTop, out startColorsBot);
+        DetermineFontAlpha(fontAlphaData.alphaToType, fontAlphaData.fontAlphaToTop, fontAlphaData.fontAlphaToBot, out endColorsTop, out endColorsBot);
 
         // create animations for all sprites
         AnimationContainers.AnimationContainer[] result = new AnimationContainers.AnimationContainer[spriteFonts.Length];
@@ -789,7 +789,7 @@ public class GameObjectAnimation : MonoBehaviour
                         startColorsTop[i],
                         startColorsBot[i],
                         animationTime,
-                        container.ease);
+                        fontAlphaData.ease);
             }
             else
             {
@@ -801,7 +801,7 @@ public class GameObjectAnimation : MonoBehaviour
                         endColorsTop[i],
                         endColorsBot[i],
                         animationTime,
-                        container.ease);
+                        fontAlphaData.ease);
             }
         }
         return result;
