@@ -354,32 +354,32 @@ public class GameObjectAnimationPMGUI : MonoBehaviour
 
     AnimationContainersPMGUI.AnimationContainer InitMovement()
     {
-        AnimationDataPMGUI animationData = GetDataOfType(AnimationDataPMGUI.AnimationType.Move);
-        if (animationData != null)
+        AnimationDataPMGUI moveData = GetDataOfType(AnimationDataPMGUI.AnimationType.Move);
+        if (moveData != null)
         {
             Vector3 positionFrom;
             Vector3 positionTo;
 
             // A RelativeVector start is an offset from the end, so the end position must be worked
             // out first.
-            if (animationData.positionFromType == AnimationDataPMGUI.PositionType.RelativeVector)
+            if (moveData.positionFromType == AnimationDataPMGUI.PositionType.RelativeVector)
             {
-                positionTo = InitPositionTo(animationData, Vector3.zero);
-                positionFrom = InitPositionFrom(animationData, positionTo);
+                positionTo = InitPositionTo(moveData, Vector3.zero);
+                positionFrom = InitPositionFrom(moveData, positionTo);
             }
             else
             {
-                positionFrom = InitPositionFrom(animationData, Vector3.zero);
-                positionTo = InitPositionTo(animationData, positionFrom);
+                positionFrom = InitPositionFrom(moveData, Vector3.zero);
+                positionTo = InitPositionTo(moveData, positionFrom);
             }
 
             if (isReversed)
             {
-                return new AnimationContainersPMGUI.MoveAnimation(transform, positionTo, positionFrom, animationTime, animationData.ease);
+                return new AnimationContainersPMGUI.MoveAnimation(transform, positionTo, positionFrom, animationTime, moveData.ease);
             }
             else
             {
-                return new AnimationContainersPMGUI.MoveAnimation(transform, positionFrom, positionTo, animationTime, animationData.ease);
+                return new AnimationContainersPMGUI.MoveAnimation(transform, positionFrom, positionTo, animationTime, moveData.ease);
             }
         }
 
@@ -406,32 +406,32 @@ public class GameObjectAnimationPMGUI : MonoBehaviour
 
     AnimationContainersPMGUI.AnimationContainer InitScaling()
     {
-        AnimationDataPMGUI animationData = GetDataOfType(AnimationDataPMGUI.AnimationType.Scale);
-        if (animationData != null)
+        AnimationDataPMGUI scaleData = GetDataOfType(AnimationDataPMGUI.AnimationType.Scale);
+        if (scaleData != null)
         {
             Vector3 scaleFrom;
             Vector3 scaleTo;
 
             // A RelativeScale start is the end scale multiplied by scaleFrom, so the end scale is
             // worked out first.
-            if (animationData.scaleFromType == AnimationDataPMGUI.ScaleType.RelativeScale)
+            if (scaleData.scaleFromType == AnimationDataPMGUI.ScaleType.RelativeScale)
             {
-                scaleTo = DetermineScale(animationData.scaleToType, animationData.scaleTo, Vector3.one);
-                scaleFrom = DetermineScale(animationData.scaleFromType, animationData.scaleFrom, scaleTo);
+                scaleTo = DetermineScale(scaleData.scaleToType, scaleData.scaleTo, Vector3.one);
+                scaleFrom = DetermineScale(scaleData.scaleFromType, scaleData.scaleFrom, scaleTo);
             }
             else
             {
-                scaleFrom = DetermineScale(animationData.scaleFromType, animationData.scaleFrom, Vector3.one);
-                scaleTo = DetermineScale(animationData.scaleToType, animationData.scaleTo, scaleFrom);
+                scaleFrom = DetermineScale(scaleData.scaleFromType, scaleData.scaleFrom, Vector3.one);
+                scaleTo = DetermineScale(scaleData.scaleToType, scaleData.scaleTo, scaleFrom);
             }
 
             if (isReversed)
             {
-                return new AnimationContainersPMGUI.ScaleAnimation(transform, scaleTo, scaleFrom, animationTime, animationData.ease);
+                return new AnimationContainersPMGUI.ScaleAnimation(transform, scaleTo, scaleFrom, animationTime, scaleData.ease);
             }
             else
             {
-                return new AnimationContainersPMGUI.ScaleAnimation(transform, scaleFrom, scaleTo, animationTime, animationData.ease);
+                return new AnimationContainersPMGUI.ScaleAnimation(transform, scaleFrom, scaleTo, animationTime, scaleData.ease);
             }
         }
 
@@ -440,19 +440,19 @@ public class GameObjectAnimationPMGUI : MonoBehaviour
 
     AnimationContainersPMGUI.AnimationContainer InitRotation()
     {
-        AnimationDataPMGUI animationData = GetDataOfType(AnimationDataPMGUI.AnimationType.Rotate);
-        if (animationData != null)
+        AnimationDataPMGUI rotationData = GetDataOfType(AnimationDataPMGUI.AnimationType.Rotate);
+        if (rotationData != null)
         {
-            var rotationFrom = DetermineRotation(animationData.rotationFromType, animationData.rotationFrom);
-            var rotationTo = DetermineRotation(animationData.rotationToType, animationData.rotationTo);
+            var rotationFrom = DetermineRotation(rotationData.rotationFromType, rotationData.rotationFrom);
+            var rotationTo = DetermineRotation(rotationData.rotationToType, rotationData.rotationTo);
 
             if (isReversed)
             {
-                return new AnimationContainersPMGUI.RotationAnimation(transform, rotationTo, rotationFrom, animationTime, animationData.ease);
+                return new AnimationContainersPMGUI.RotationAnimation(transform, rotationTo, rotationFrom, animationTime, rotationData.ease);
             }
             else
             {
-                return new AnimationContainersPMGUI.RotationAnimation(transform, rotationFrom, rotationTo, animationTime, animationData.ease);
+                return new AnimationContainersPMGUI.RotationAnimation(transform, rotationFrom, rotationTo, animationTime, rotationData.ease);
             }
         }
 
@@ -555,8 +555,8 @@ public class GameObjectAnimationPMGUI : MonoBehaviour
 
     public Vector3 GetScaleTo()
     {
-        AnimationDataPMGUI animationData = GetDataOfType(AnimationDataPMGUI.AnimationType.Scale);
-        return animationData.scaleTo;
+        AnimationDataPMGUI scaleData = GetDataOfType(AnimationDataPMGUI.AnimationType.Scale);
+        return scaleData.scaleTo;
     }
 
     /// <summary>
