@@ -41,15 +41,15 @@ public class JoystickController : MonoBehaviour {
     }
 
     private bool firstTouch;
-    private Vector3 vec;
+    private Vector3 touchWorldPosition;
     private Vector3 vecClamp;
-    private Vector3 joyDefPos;
+    private Vector3 joystickCentre;
 
     private Touch touchJoy;
 
     private int currentTouchFingerId = -1;
 
-    private ObserverCollider oc;
+    private ObserverCollider observerCollider;
 
     private void Awake () {
         if (PlacementManager.Instance.Cam != null)
@@ -69,11 +69,11 @@ public class JoystickController : MonoBehaviour {
         }
 
 
-        oc = GetComponent<ObserverCollider>();
+        observerCollider = GetComponent<ObserverCollider>();
 
-        oc.TouchDown += HandleTouchDown;
-        oc.TouchUp += HandleTouchUp;
-        oc.TouchCancel += HandleTouchUp;
+        observerCollider.TouchDown += HandleTouchDown;
+        observerCollider.TouchUp += HandleTouchUp;
+        observerCollider.TouchCancel += HandleTouchUp;
 
         GameManager.Instance.VehicleLoaded += HandleVehicleLoaded;
         GameManager.Instance.GameFinished += HandleGameFinished;
@@ -105,11 +105,11 @@ public class JoystickController : MonoBehaviour {
             GameManager.Instance.GameFinished -= HandleGameFinished;
         }
 
-        if (oc != null)
+        if (observerCollider != null)
         {
-            oc.TouchDown -= HandleTouchDown;
-            oc.TouchUp -= HandleTouchUp;
-            oc.TouchCancel -= HandleTouchUp;
+            observerCollider.TouchDown -= HandleTouchDown;
+            observerCollider.TouchUp -= HandleTouchUp;
+            observerCollider.TouchCancel -= HandleTouchUp;
         }
 
         // Unsubscribing is harmless even if HandleCameraLoaded already removed itself.
@@ -180,11 +180,11 @@ public class JoystickController : MonoBehaviour {
             // earlier frame.
             for(int i = 0; i < touches.Length; i++)
             {
-                Touch tch = touches[i];
+                Touch touch = touches[i];
 
-                if(tch.fingerId == currentTouchFingerId)
+                if(touch.fingerId == currentTouchFingerId)
                 {
-                    touchJoy = tch;
+                    touchJoy = touch;
                 }
             }
 
@@ -193,17 +193,17 @@ public class JoystickController : MonoBehaviour {
 
                 if (Application.isEditor)
                 {
-                    vec = GuiCamera.ScreenToWorldPoint(new Vector3(Input.mousePosition.x, Input.mousePosition.y, 0));
+                    touchWorldPosition = GuiCamera.ScreenToWorldPoint(new Vector3(Input.mousePosition.x, Input.mousePosition.y, 0));
                 }
                 else
                 {
-                    vec = GuiCamera.ScreenToWorldPoint(new Vector3(touchJoy.position.x, touchJoy.position.y, 0));
+                    touchWorldPosition = GuiCamera.ScreenToWorldPoint(new Vector3(touchJoy.position.x, touchJoy.position.y, 0));
                 }
 
             }
             else
             { 
-                vec = GuiCamera.ScreenToWorldPoint(new Vector3(touchJoy.position.x, touchJoy.position.y, 0));
+                touchWorldPosition = GuiCamera.ScreenToWorldPoint(new Vector3(touchJoy.position.x, touchJoy.position.y, 0));
             }
 
 
@@ -212,23 +212,23 @@ public class JoystickController : MonoBehaviour {
             if(!firstTouch)
             {
                 firstTouch = true;
-                vec.z = transform.position.z;
+                touchWorldPosition.z = transform.position.z;
 
-                joyDefPos = vec;
+                joystickCentre = touchWorldPosition;
 
-                joystickTotal.transform.position = vec;
+                joystickTotal.transform.position = touchWorldPosition;
 
             } else {
 
                 // Keeps the pad inside a square of half-width joystickRange around the centre, so
                 // each axis stays within one range.
-                vec.x = Mathf.Clamp (vec.x, joyDefPos.x - joystickRange, joyDefPos.x + joystickRange);
-                vec.y = Mathf.Clamp (vec.y, joyDefPos.y - joystickRange, joyDefPos.y + joystickRange);
-                vec.z = joyDefPos.z;
+                touchWorldPosition.x = Mathf.Clamp (touchWorldPosition.x, joystickCentre.x - joystickRange, joystickCentre.x + joystickRange);
+                touchWorldPosition.y = Mathf.Clamp (touchWorldPosition.y, joystickCentre.y - joystickRange, joystickCentre.y + joystickRange);
+                touchWorldPosition.z = joystickCentre.z;
 
                 // Eases the pad toward the target at 15 per second instead of snapping, so the
                 // output ramps up.
-                joystickPad.transform.position = Vector3.Lerp(joystickPad.transform.position, vec, Time.deltaTime * 15);
+                joystickPad.transform.position = Vector3.Lerp(joystickPad.transform.position, touchWorldPosition, Time.deltaTime * 15);
 
                 //Calculating our final value
                 value.x = joystickPad.transform.localPosition.x / joystickRange;
