@@ -5,7 +5,7 @@ public class MRCameraFollowAfterTarget : MonoBehaviour
 {
     private bool canFollow = false;
     private Transform thisTransform;
-    private Vector3 tmpPosition = Vector3.zero;
+    private Vector3 followPosition = Vector3.zero;
 
     public Transform target;
 
@@ -41,9 +41,9 @@ public class MRCameraFollowAfterTarget : MonoBehaviour
         // Only x and z follow the target; the camera keeps its own height.
         if (canFollow && target != null)
         {
-            tmpPosition.x = target.position.x;
-            tmpPosition.z = target.position.z;
-            thisTransform.position = tmpPosition;
+            followPosition.x = target.position.x;
+            followPosition.z = target.position.z;
+            thisTransform.position = followPosition;
         }
     }
 
@@ -68,10 +68,10 @@ public class MRCameraFollowAfterTarget : MonoBehaviour
         if(target != null)
         {
             // Keeps the camera's current y so LateUpdate only moves it across the ground plane.
-            tmpPosition = new Vector3(target.position.x, thisTransform.position.y, target.position.z);
+            followPosition = new Vector3(target.position.x, thisTransform.position.y, target.position.z);
         }
 
-        thisTransform.position = tmpPosition;
+        thisTransform.position = followPosition;
 
         canFollow = true;
     }
