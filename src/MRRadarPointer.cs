@@ -29,13 +29,13 @@ public class MRRadarPointer : MonoBehaviour {
 		thisTransform = transform;
 	}
 
-	private Vector3 tmpPosition = Vector3.zero;
+	private Vector3 targetPosition = Vector3.zero;
 
 	void LateUpdate(){
 		if(updatePosition && _objectPointed!=null){
 			// Copies only the target's x and z, keeping the pointer's own height.
-			tmpPosition.Set(_objectPointed.transform.position.x, thisTransform.position.y, _objectPointed.transform.position.z);
-			thisTransform.position = tmpPosition;
+			targetPosition.Set(_objectPointed.transform.position.x, thisTransform.position.y, _objectPointed.transform.position.z);
+			thisTransform.position = targetPosition;
 		}
 	}
 
