@@ -18,7 +18,7 @@ public class MoveCameraTargetCommand : MonoBehaviour
 	public bool running;
 	private float lastTime;
 	
-	private Vector3 tmpPosition;
+	private Vector3 targetPosition;
 	private Vector3 tmp;
 	
 	void Awake ()
@@ -84,41 +84,41 @@ public class MoveCameraTargetCommand : MonoBehaviour
 		switch (axis)
 		{
 			case CameraDirectionAxis.Plus_X_Axis:
-				tmpPosition = CameraSettingsManager.Instance.CarCamera.target.localPosition;
-				tmpPosition = new Vector3(tmpPosition.x + 0.05f, tmpPosition.y, tmpPosition.z);
+				targetPosition = CameraSettingsManager.Instance.CarCamera.target.localPosition;
+				targetPosition = new Vector3(targetPosition.x + 0.05f, targetPosition.y, targetPosition.z);
 
-				CameraSettingsManager.Instance.CarCamera.target.localPosition = tmpPosition;
+				CameraSettingsManager.Instance.CarCamera.target.localPosition = targetPosition;
 				break;
 
 			case CameraDirectionAxis.Plus_Y_Axis:
-				tmpPosition = CameraSettingsManager.Instance.CarCamera.target.localPosition;
-				tmpPosition = new Vector3(tmpPosition.x, tmpPosition.y + 0.05f, tmpPosition.z);
+				targetPosition = CameraSettingsManager.Instance.CarCamera.target.localPosition;
+				targetPosition = new Vector3(targetPosition.x, targetPosition.y + 0.05f, targetPosition.z);
 
-				CameraSettingsManager.Instance.CarCamera.target.localPosition = tmpPosition;
+				CameraSettingsManager.Instance.CarCamera.target.localPosition = targetPosition;
 				break;
 			case CameraDirectionAxis.Plus_Z_Axis:
-				tmpPosition = CameraSettingsManager.Instance.CarCamera.target.localPosition;
-				tmpPosition = new Vector3(tmpPosition.x, tmpPosition.y, tmpPosition.z + 0.05f);
+				targetPosition = CameraSettingsManager.Instance.CarCamera.target.localPosition;
+				targetPosition = new Vector3(targetPosition.x, targetPosition.y, targetPosition.z + 0.05f);
 
-				CameraSettingsManager.Instance.CarCamera.target.localPosition = tmpPosition;
+				CameraSettingsManager.Instance.CarCamera.target.localPosition = targetPosition;
 				break;
 			case CameraDirectionAxis.Minus_X_Axis:
-				tmpPosition = CameraSettingsManager.Instance.CarCamera.target.localPosition;
-				tmpPosition = new Vector3(tmpPosition.x - 0.05f, tmpPosition.y, tmpPosition.z);
+				targetPosition = CameraSettingsManager.Instance.CarCamera.target.localPosition;
+				targetPosition = new Vector3(targetPosition.x - 0.05f, targetPosition.y, targetPosition.z);
 
-				CameraSettingsManager.Instance.CarCamera.target.localPosition = tmpPosition;
+				CameraSettingsManager.Instance.CarCamera.target.localPosition = targetPosition;
 				break;
 			case CameraDirectionAxis.Minus_Y_Axis:
-				tmpPosition = CameraSettingsManager.Instance.CarCamera.target.localPosition;
-				tmpPosition = new Vector3(tmpPosition.x, tmpPosition.y - 0.05f, tmpPosition.z);
+				targetPosition = CameraSettingsManager.Instance.CarCamera.target.localPosition;
+				targetPosition = new Vector3(targetPosition.x, targetPosition.y - 0.05f, targetPosition.z);
 
-				CameraSettingsManager.Instance.CarCamera.target.localPosition = tmpPosition;
+				CameraSettingsManager.Instance.CarCamera.target.localPosition = targetPosition;
 				break;
 			case CameraDirectionAxis.Minus_Z_Axis:
-				tmpPosition = CameraSettingsManager.Instance.CarCamera.target.localPosition;
-				tmpPosition = new Vector3(tmpPosition.x, tmpPosition.y, tmpPosition.z - 0.05f);
+				targetPosition = CameraSettingsManager.Instance.CarCamera.target.localPosition;
+				targetPosition = new Vector3(targetPosition.x, targetPosition.y, targetPosition.z - 0.05f);
 
-				CameraSettingsManager.Instance.CarCamera.target.localPosition = tmpPosition;
+				CameraSettingsManager.Instance.CarCamera.target.localPosition = targetPosition;
 				break;
 			// none does not offset. It snaps the target to the vehicle's world position.
 			case CameraDirectionAxis.none:
