@@ -164,11 +164,11 @@ public class MRRadar : MonoBehaviour {
       objectsToDetect.Add (obj);
 
       if (objectsToDetect [objectsToDetect.Count - 1].objectType == Radar3DObjectType.ENEMY) {
-        radarDots.Add (Instantiate (enemyRadarObject) as MRRadarPointer);
+        radarDots.Add (Instantiate (enemyRadarObject));
       }
 
       if(objectsToDetect [objectsToDetect.Count - 1].objectType == Radar3DObjectType.TARGET) {
-        radarDots.Add (Instantiate (targetRadarObject) as MRRadarPointer);
+        radarDots.Add (Instantiate (targetRadarObject));
       }
       
       
