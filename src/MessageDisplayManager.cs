@@ -97,7 +97,7 @@ public class MessageDisplayManager : MonoBehaviour {
     void InitializeLabelInstances() {
         labels = new MessageLabel[messageElementPool];
         for (int i = 0; i < messageElementPool; i++) {
-            labels[i] = Instantiate( label ) as MessageLabel;
+            labels[i] = Instantiate( label );
             labels[i].transform.parent = this.transform;
             labels[i].AnimationFinished += HandleAnimationFinished;
         }
@@ -193,11 +193,11 @@ public class MessageDisplayManager : MonoBehaviour {
         label.ApplyStyle(style);
         label.StartAnimation(duration, textAnimationTime, shortTextMessage);
 
-        int returnValue = labelIndex;
+        int messageId = labelIndex;
         // The returned slot can be passed to StopMessageDisplay until the ring comes back round to
         // it.
         labelIndex = (labelIndex +1) % messageElementPool;
-        return returnValue;
+        return messageId;
     }
 
     public void StopMessageDisplay(int messageId)
