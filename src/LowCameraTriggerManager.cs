@@ -82,9 +82,9 @@ public class LowCameraTriggerManager : MonoBehaviour
     /// Called by the trigger objects, which pass their own low pitch; the latest call overwrites it
     /// even when the animation is already running.
     /// </summary>
-    public void OnTriggerEnterr(Collider collider, int lowPitchAnglee)
+    public void OnTriggerEnterr(Collider collider, int pitchAngle)
     {
-        lowPitchAngle = lowPitchAnglee;
+        lowPitchAngle = pitchAngle;
 
         if (!animRun)
         {
