@@ -19,7 +19,7 @@ namespace GameStateRecording
         private bool _lastOnCrossroad;
         private bool _isCarActive;
         private bool _initialized;
-        private bool _breaking;
+        private bool _braking;
         private bool _sign;
         private bool _checkForSign;
         private float _signTime;
@@ -169,7 +169,7 @@ namespace GameStateRecording
                 _lastPathGroup = _carBehaviour.RouteWrapper.currentGroupOnPath;
                 _lastCrossroadDecisionIndex = _carBehaviour.LastDecisionIndex;
                 _lastNextCrosroadDirection = _carBehaviour.RouteWrapper.nextCrossroadDirection;
-                _breaking = _carBehaviour.Braking;
+                _braking = _carBehaviour.Braking;
                 _currentDirection = _carBehaviour.CarTurnDirection;
                 _lastCrossing = _carBehaviour.RouteWrapper.lastCrossing;
                 _sign = _carBehaviour.Sign;
@@ -246,7 +246,7 @@ namespace GameStateRecording
                 _lastCrossing = null;
                 _isCarActive = _carObject.activeSelf;
                 _initialized = _carBehaviour.Initialized;
-                _breaking = _carBehaviour.Braking;
+                _braking = _carBehaviour.Braking;
                 _currentDirection = Direction.None;
                 _sign = _carBehaviour.Sign;
                 _checkForSign = _carBehaviour.CheckForSign;
@@ -271,7 +271,7 @@ namespace GameStateRecording
                 _trafficCarState.startRoute.AddChange(0.0f, _startRoute);
                 _trafficCarState.currentGroup.AddChange(0.0f, _currentGroup);
                 _trafficCarState.turnDirection.AddChange(0.0f, _currentDirection);
-                _trafficCarState.breaking.AddChange(0.0f, _breaking);
+                _trafficCarState.breaking.AddChange(0.0f, _braking);
                 _trafficCarState.sign.AddChange(0.0f, _sign);
                 _trafficCarState.checkForSign.AddChange(0.0f, _checkForSign);
                 _trafficCarState.signTime.AddChange(0.0f, _signTime);
@@ -432,10 +432,10 @@ namespace GameStateRecording
                 _lastCrashed = _carBehaviour.Crashed;
                 _trafficCarState.crashedChanges.AddChange(time, _lastCrashed);
             }
-            if (_breaking != _carBehaviour.Braking)
+            if (_braking != _carBehaviour.Braking)
             {
-                _breaking = _carBehaviour.Braking;
-                _trafficCarState.breaking.AddChange(time, _breaking);
+                _braking = _carBehaviour.Braking;
+                _trafficCarState.breaking.AddChange(time, _braking);
             }
             if (_lastTriggered != _carBehaviour.Triggered)
             {
@@ -494,10 +494,10 @@ namespace GameStateRecording
                 _trafficCarState.turnDirection.AddChange(time, _currentDirection);
             }
 
-            if (_breaking != _carBehaviour.Braking)
+            if (_braking != _carBehaviour.Braking)
             {
-                _breaking = _carBehaviour.Braking;
-                _trafficCarState.breaking.AddChange(time, _breaking);
+                _braking = _carBehaviour.Braking;
+                _trafficCarState.breaking.AddChange(time, _braking);
             }
             
             if (_sign != _carBehaviour.Sign)
