@@ -10,11 +10,11 @@ namespace MelveTia
         /// Comparison is by exact, case-sensitive name; the first match wins and later duplicates
         /// are ignored.
         /// </summary>
-        public static bool HasAttribute(this XmlNode node, string atr)
+        public static bool HasAttribute(this XmlNode node, string attributeName)
         {
             for (int i = 0; i != node.Attributes.Count; ++i)
             {
-                if (node.Attributes[i].Name == atr)
+                if (node.Attributes[i].Name == attributeName)
                 {
                     return true;
                 }
@@ -26,11 +26,11 @@ namespace MelveTia
         /// Returns null when the attribute is absent, so callers can tell a missing attribute from
         /// an empty value.
         /// </summary>
-        public static string GetAttribute(this XmlNode node, string atr)
+        public static string GetAttribute(this XmlNode node, string attributeName)
         {
             for (int i = 0; i != node.Attributes.Count; ++i)
             {
-                if (node.Attributes[i].Name == atr)
+                if (node.Attributes[i].Name == attributeName)
                 {
                     return node.Attributes[i].Value;
                 }
