@@ -163,7 +163,8 @@ public class Grid : MonoBehaviour
             gridMaxBounds.center.z + depthElementOffset);
 
 		// When the grid is narrower or shorter than one cell, a dimension is zero and the
-		// extra-space division above becomes 0/0, giving NaN cell sizes.
+		// extra-space division above becomes size/0, giving infinite cell sizes (NaN only when
+		// the size is 0).
 		gridSlots = new Vector3[numberOfElements[0], numberOfElements[1]];
 
         for (int row = 0; row < gridSlots.GetLength(1); ++row)
@@ -212,9 +213,9 @@ public class Grid : MonoBehaviour
     private int[] GetGridCoordinates(int elementId)
     {
         //The row is how many rows of of cells can fit into the index.
-        int row = (int)(elementId / gridSlots.GetLength(0));
+        int row = elementId / gridSlots.GetLength(0);
         //We remove any full rows from the index to get to the column
-        int col = (int)(elementId - (row * gridSlots.GetLength(0)));
+        int col = elementId - (row * gridSlots.GetLength(0));
         // Column first, matching the [col,row] order of gridSlots. Example: 4 columns, index 6
         // gives column 2, row 1.
         return new int[] { col, row };
