@@ -30,7 +30,7 @@ public class ObserverMultiTouchPMGUI
 	{
 		Running = false;
 		// Sized to the observer's maximum touch count.
-		Touches = new ObserverTouchPMGUI[(int)DragObserverPMGUI.MaxTouchCount];
+		Touches = new ObserverTouchPMGUI[DragObserverPMGUI.MaxTouchCount];
 		MultiTouchId = multiId;
 		Observer = DragObserverPMGUI.Instance;
 	}
