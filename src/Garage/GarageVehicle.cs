@@ -212,18 +212,18 @@ namespace Garage
             CameraPosition = GameObject.Find("Camera");
             GameObjectAnimation cameraAnim = CameraPosition.GetComponent<GameObjectAnimation>();
             cameraAnim.Stop();
-            cameraAnim.animationData[0].positionFrom = CameraPosition.transform.localPosition;
-            cameraAnim.animationData[0].positionTo = CameraPosition.transform.localPosition;
+            cameraAnim.animationData[(int)AnimationData.AnimationType.Move].positionFrom = CameraPosition.transform.localPosition;
+            cameraAnim.animationData[(int)AnimationData.AnimationType.Move].positionTo = CameraPosition.transform.localPosition;
 
             if (cameraAnchor == null)
             {
-                cameraAnim.animationData[0].positionTo.x = startPosition.x;
-                cameraAnim.animationData[0].positionTo.y = startPosition.y + 5;
+                cameraAnim.animationData[(int)AnimationData.AnimationType.Move].positionTo.x = startPosition.x;
+                cameraAnim.animationData[(int)AnimationData.AnimationType.Move].positionTo.y = startPosition.y + 5;
             }
             else
             {
-                cameraAnim.animationData[0].positionTo.x = cameraAnchor.localPosition.x;
-                cameraAnim.animationData[0].positionTo.y = cameraAnchor.localPosition.y + 5;
+                cameraAnim.animationData[(int)AnimationData.AnimationType.Move].positionTo.x = cameraAnchor.localPosition.x;
+                cameraAnim.animationData[(int)AnimationData.AnimationType.Move].positionTo.y = cameraAnchor.localPosition.y + 5;
             }
             cameraAnim.Play();
         }
@@ -235,8 +235,7 @@ namespace Garage
         void CalculateMaxWidth()
         {
             float max = 0;
-            MeshFilter[] MFs = GetComponentsInChildren<MeshFilter>();
-            foreach (MeshFilter mf in MFs)
+            foreach (MeshFilter mf in GetComponentsInChildren<MeshFilter>())
             {
                 // Takes the largest half-extent of any child mesh in local mesh space; scale is
                 // not applied.
