@@ -117,11 +117,11 @@ namespace Garage
         private void MoveCurrentColorIndicator(int id)
         {
             currentColorIndicatorAnimation.Stop();
-            currentColorIndicatorAnimation.animationData[0].positionFrom = currentColorIndicatorAnimation.transform.localPosition;
+            currentColorIndicatorAnimation.animationData[(int)AnimationData.AnimationType.Move].positionFrom = currentColorIndicatorAnimation.transform.localPosition;
             Vector3 finalPosition = garageColors[id].transform.localPosition;
             // Keeps the indicator's depth so it stays drawn in its own layer.
             finalPosition.z = currentColorIndicatorAnimation.transform.localPosition.z;
-            currentColorIndicatorAnimation.animationData[0].positionTo = finalPosition;
+            currentColorIndicatorAnimation.animationData[(int)AnimationData.AnimationType.Move].positionTo = finalPosition;
             currentColorIndicatorAnimation.Play();
 
         }
