@@ -13,8 +13,7 @@ namespace ParkingGame
 		protected virtual void CalculateBounds()
 		{
 			rendererBounds = new Bounds();
-			var renderers = GetComponentsInChildren<Renderer>();
-			foreach(var renderer in renderers)
+			foreach(var renderer in GetComponentsInChildren<Renderer>())
 	        {
 				if (rendererBounds == default(Bounds))
 	            {
