@@ -16,15 +16,15 @@ public class ListClippingPMGUI : MonoBehaviour
 	{
 		try
 		{
-			Vector4 v = CalculateRect();
+			Vector4 clipRect = CalculateRect();
 			// Pushes the clip rectangle to materials only when it changes, avoiding per-frame
 			// writes.
-			if (v != lastVector)
+			if (clipRect != lastVector)
 			{
-				lastVector = v;
+				lastVector = clipRect;
 				for (int i = 0; i < elementMaterials.Length; i++)
 				{
-					elementMaterials[i].SetVector (shaderPropertyName, v);
+					elementMaterials[i].SetVector (shaderPropertyName, clipRect);
 				}
 			}
 		}
@@ -35,10 +35,8 @@ public class ListClippingPMGUI : MonoBehaviour
 	
 	Vector4 CalculateRect()
 	{
-		Vector2 v = list.transform.position;
-		float x = v.x;
-		float y = v.y;
+		Vector2 listPosition = list.transform.position;
 		// Packs list position in x,y and visible area size in z,w.
-		return new Vector4(x, y, list.VisibleArea.x, list.VisibleArea.y);
+		return new Vector4(listPosition.x, listPosition.y, list.VisibleArea.x, list.VisibleArea.y);
 	}
 }
