@@ -72,7 +72,7 @@ public class InfoPanel : MonoBehaviour
 
 	private void ApplyInfo(VehicleInfo info)
 	{
-		// Numbers are written straight after their unit label with no space between them.
+		// Each unit label follows its number with no space between them.
 		inputFields.speed.text = info.speed + units.speed;
 		inputFields.steering.text = info.steering;
 		inputFields.axles.text = info.axles.ToString();
