@@ -53,8 +53,7 @@ public class MenuWindowPMGUI : MenuElementPMGUI
 			bCollider.size = PlacementManagerPMGUI.Instance.ScreenWorldSize;
 		}
 
-		// A window left open across a scene load is opened again so its placement and manager
-		// registration are restored.
+		// A window left open across a scene load is opened again so its placement is restored.
 		SceneManager.sceneLoaded += SceneWasLoaded;
 	}
 
