@@ -144,16 +144,16 @@ namespace ParkingGame.Traffic_v2
 						currentPathGroup = sideLineGoal;
 						goal = sideLineGoal;
 
-						bool isFirstVer2 = true;
+						bool startAtSideLineGoal = true;
 
-						while (currentPathGroup != null && (isFirstVer2 || currentPathGroup != goal))
+						while (currentPathGroup != null && (startAtSideLineGoal || currentPathGroup != goal))
 						{
 							currentPathGroup.FinalAStarParent = currentPathGroup.AStarParent;
 							currentPathGroup.AStarParent = null;
 
 							currentPathGroup = currentPathGroup.FinalAStarParent;
 
-							isFirstVer2 = false;
+							startAtSideLineGoal = false;
 						}
 
 						_startGroup = value.SideLines[i];
@@ -416,23 +416,23 @@ namespace ParkingGame.Traffic_v2
 
 			FindClosestTrafficPoints(GameManager.Instance.Vehicle.transform.position, true);
 
-			if (_tmpClosestPoint != null && _tmpClosestNextPoint != null &&
+			if (_candidateClosestPoint != null && _candidateClosestNextPoint != null &&
 				(!isPlayerOnCrossroad || path == null || path.Count == 0 ||
-				 (path.Count > 0 && _tmpClosestPoint.groupId == path[0].GroupId && (_tmpClosestNextPoint.groupId == path[0].GroupId || (path.Count > 1 && _tmpClosestNextPoint.groupId == path[1].GroupId))) ||
-				 (path.Count > 1 && _tmpClosestPoint.groupId == path[1].GroupId && _tmpClosestNextPoint.groupId == path[1].GroupId)))
+				 (path.Count > 0 && _candidateClosestPoint.groupId == path[0].GroupId && (_candidateClosestNextPoint.groupId == path[0].GroupId || (path.Count > 1 && _candidateClosestNextPoint.groupId == path[1].GroupId))) ||
+				 (path.Count > 1 && _candidateClosestPoint.groupId == path[1].GroupId && _candidateClosestNextPoint.groupId == path[1].GroupId)))
 			{
 				//in crossroad and player came to incoming line from road
 				//to prevent wrong clickest point detect
-				if (ClosestPoint != null && _closestNextPoint != null && ClosestPoint.groupId != _closestNextPoint.groupId && _tmpClosestPoint.groupId != _tmpClosestNextPoint.groupId)
+				if (ClosestPoint != null && _closestNextPoint != null && ClosestPoint.groupId != _closestNextPoint.groupId && _candidateClosestPoint.groupId != _candidateClosestNextPoint.groupId)
 				{
 					return;
 				}
 
-				if (ClosestPoint == null || _tmpClosestPoint != ClosestPoint)
+				if (ClosestPoint == null || _candidateClosestPoint != ClosestPoint)
 				{
 					// The car counts as driving upstream when it faces more than slightly against
 					// the section direction. In that case the path is not updated.
-					bool drivingUpstream = Vector3.Dot((_tmpClosestNextPoint.cachedGlobalPosition - _tmpClosestPoint.cachedGlobalPosition).normalized,
+					bool drivingUpstream = Vector3.Dot((_candidateClosestNextPoint.cachedGlobalPosition - _candidateClosestPoint.cachedGlobalPosition).normalized,
 						GameManager.Instance.Vehicle.transform.forward) < -0.1f;
 
 					isPlayerDrivingUpstream = drivingUpstream;
@@ -455,8 +455,8 @@ namespace ParkingGame.Traffic_v2
 		{
 			yield return null;
 
-			ClosestPoint = _tmpClosestPoint;
-			_closestNextPoint = _tmpClosestNextPoint;
+			ClosestPoint = _candidateClosestPoint;
+			_closestNextPoint = _candidateClosestNextPoint;
 
 			StartGroup = ClosestPoint == null ? null : TrafficManager.Instance.trafficGroups[ClosestPoint.groupId];
 
@@ -478,13 +478,13 @@ namespace ParkingGame.Traffic_v2
 			}
 		}
 
-		private TrafficPointData _tmpClosestPoint;
-		private TrafficPointData _tmpClosestNextPoint;
+		private TrafficPointData _candidateClosestPoint;
+		private TrafficPointData _candidateClosestNextPoint;
 
 		public TrafficPointData FindClosestTrafficPoints(Vector3 position, bool checkForLineWidth)
 		{
-			_tmpClosestPoint = null;
-			_tmpClosestNextPoint = null;
+			_candidateClosestPoint = null;
+			_candidateClosestNextPoint = null;
 
 			if (trafficQuadTree == null)
 			{
@@ -537,7 +537,7 @@ namespace ParkingGame.Traffic_v2
 				}
 			}
 
-			return _tmpClosestPoint;
+			return _candidateClosestPoint;
 		}
 
 		private float CheckSection(TrafficLineGroup group, TrafficPointData p1, TrafficPointData p2,
@@ -553,25 +553,25 @@ namespace ParkingGame.Traffic_v2
 			// Points beyond either end are ignored rather than clamped to an endpoint.
 			if (Vector3.Dot(dir1, dir2.normalized) >= 0 && Vector3.Dot(dir3, dir4) >= 0)
 			{
-				float d = float.PositiveInfinity;
+				float sqrOffset = float.PositiveInfinity;
 
 				// Perpendicular offset from the segment line: the vector from p1 to target minus
 				// its projection onto the segment direction. Only its squared length is used, so
 				// it is compared against squared thresholds.
-				Vector3 point = (-1 * dir2) - (Vector3.Dot(-1 * dir2, dir1)) * dir1;
+				Vector3 offsetFromLine = (-1 * dir2) - (Vector3.Dot(-1 * dir2, dir1)) * dir1;
 
-				d = point.sqrMagnitude;
+				sqrOffset = offsetFromLine.sqrMagnitude;
 
-				if (d < min)
+				if (sqrOffset < min)
 				{
 					// Threshold is squared, so with lineWidth = 4 the limit is 16 + 4 = 20, about
 					// 4.47 units from the lane centre.
-					if (!checkForLineWidth || d <= group.lineWidth * group.lineWidth + group.lineWidth)
+					if (!checkForLineWidth || sqrOffset <= group.lineWidth * group.lineWidth + group.lineWidth)
 					{
-						min = d;
-						_tmpClosestPoint = p1;
+						min = sqrOffset;
+						_candidateClosestPoint = p1;
 
-						_tmpClosestNextPoint = p2;
+						_candidateClosestNextPoint = p2;
 					}
 				}
 			}
@@ -840,7 +840,7 @@ namespace ParkingGame.Traffic_v2
 			return goalResult;
 		}
 
-		private bool AddGroupToCheap(TrafficLineGroup current, TrafficLineGroup newGroup, float dis)
+		private bool AddGroupToCheap(TrafficLineGroup current, TrafficLineGroup newGroup, float cost)
 		{
 			if (_closedSet.Contains(newGroup))
 			{
@@ -853,11 +853,11 @@ namespace ParkingGame.Traffic_v2
 			// group that is already queued.
 			if (!_openSet.heap.Contains(newGroup) && newGroup.points.Count > 0)
 			{
-				newGroup.AStarCost = dis;
+				newGroup.AStarCost = cost;
 				_openSet.Insert(newGroup);
 				isChanged = true;
 			}
-			else if (dis < newGroup.AStarCost)
+			else if (cost < newGroup.AStarCost)
 			{
 				isChanged = true;
 			}
@@ -867,7 +867,7 @@ namespace ParkingGame.Traffic_v2
 				return false;
 			}
 
-			newGroup.AStarCost = dis;
+			newGroup.AStarCost = cost;
 			newGroup.AStarParent = current;
 			// The whole heap is rebuilt after any cost change, because decreasing a key in place
 			// would break the heap order.
@@ -876,9 +876,9 @@ namespace ParkingGame.Traffic_v2
 			return true;
 		}
 
-		private void ReconstructPath(TrafficLineGroup startGroup)
+		private void ReconstructPath(TrafficLineGroup goalGroup)
 		{
-			TrafficLineGroup currentPathGroup = startGroup;
+			TrafficLineGroup currentPathGroup = goalGroup;
 
 			bool needToStepBack = false;
 
@@ -949,7 +949,7 @@ namespace ParkingGame.Traffic_v2
 					}
 				}
 
-				TrafficLineGroup tmpParent = currentPathGroup.FinalAStarParent;
+				TrafficLineGroup parentGroup = currentPathGroup.FinalAStarParent;
 
 				// FinalAStarParent is cleared as it is walked, so a later reconstruction does not
 				// follow a stale chain.
@@ -960,16 +960,16 @@ namespace ParkingGame.Traffic_v2
 				// is pushed half the crossing's connection range ahead. needToStepBack then
 				// inserts a matching point two points later, in the parent group, giving a wider
 				// U-turn.
-				if (tmpParent != null && tmpParent.incomingSide == currentPathGroup.outgoingSide && tmpParent.crossing != null)
+				if (parentGroup != null && parentGroup.incomingSide == currentPathGroup.outgoingSide && parentGroup.crossing != null)
 				{
 					Vector3 offset = (PathPoints[0].position - PathPoints[1].position).normalized;
 
 					// Left and right sides use connectionRange.x and the other sides use .y. For
 					// example, with x = 12 the offset is 6 units.
-					offset = tmpParent.incomingSide == CrossroadSide.Left
-						 || tmpParent.incomingSide == CrossroadSide.Right
-						? offset * (tmpParent.crossing.connectionRange.x * 0.5f)
-						: offset * (tmpParent.crossing.connectionRange.y * 0.5f);
+					offset = parentGroup.incomingSide == CrossroadSide.Left
+						 || parentGroup.incomingSide == CrossroadSide.Right
+						? offset * (parentGroup.crossing.connectionRange.x * 0.5f)
+						: offset * (parentGroup.crossing.connectionRange.y * 0.5f);
 
 					PathPoints.Insert(0, PathPoints[0].Copy());
 
@@ -982,7 +982,7 @@ namespace ParkingGame.Traffic_v2
 				}
 
 				smoothChildGroup = currentPathGroup;
-				currentPathGroup = tmpParent;
+				currentPathGroup = parentGroup;
 			}
 
 			GetPathDirectionsAndLength();
@@ -1009,7 +1009,7 @@ namespace ParkingGame.Traffic_v2
 			// The final entry uses direction code 2 with a length equal to the target group's
 			// points up to the target point. For example, transition lengths 5, 5 and 5 with
 			// TargetPoint.pointId = 2 give 10.
-			pathDirections.Add(2);
+			pathDirections.Add((int)Direction.Straight);
 			pathLenghts.Add(0);
 
 			// Index 0 is skipped because the first point's transitionLength belongs to the
@@ -1228,14 +1228,14 @@ namespace ParkingGame.Traffic_v2
 
 				if (PathPoints[pathIndex].groupId != PathPoints[pathIndex + 1].groupId)
 				{
-					TrafficLineGroup gr = TrafficManager.Instance.trafficGroups[PathPoints[pathIndex].groupId];
+					TrafficLineGroup group = TrafficManager.Instance.trafficGroups[PathPoints[pathIndex].groupId];
 					Direction dir = Direction.Straight;
 
-					for (int j = 0; j < gr.NextGroups.Count; j++)
+					for (int j = 0; j < group.NextGroups.Count; j++)
 					{
-						if (gr.NextGroups[j].group.GroupId == PathPoints[pathIndex + 1].groupId)
+						if (group.NextGroups[j].group.GroupId == PathPoints[pathIndex + 1].groupId)
 						{
-							dir = gr.NextGroups[j].direction;
+							dir = group.NextGroups[j].direction;
 							break;
 						}
 					}
