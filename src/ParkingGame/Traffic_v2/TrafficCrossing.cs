@@ -100,9 +100,9 @@ namespace ParkingGame.Traffic_v2
 			CacheLights(topLights);
 			CacheLights(leftLights);
 
-			var bc = GetComponent<BoxCollider>();
+			var boxCollider = GetComponent<BoxCollider>();
 			// The collider is shrunk to 65% of its size. This happens once per Awake.
-			bc.size *= 0.65f;
+			boxCollider.size *= 0.65f;
 
 			if (allwaysGreen)
 			{
@@ -270,27 +270,27 @@ namespace ParkingGame.Traffic_v2
 			{
 				// Only cars whose last crossing is this one, and whose route is not empty, are
 				// restored here.
-				if (cars[i].Route.Count == 0 || (TrafficCrossing)cars[i].RouteWrapper.lastCrossing != this)
+				if (cars[i].Route.Count == 0 || cars[i].RouteWrapper.lastCrossing != this)
 				{
 					continue;
 				}
 				
-				var g = TrafficManager.Instance.trafficGroups[cars[i].Route[0].groupId];
+				var group = TrafficManager.Instance.trafficGroups[cars[i].Route[0].groupId];
 
-				var index = IncommingGroups(g.incomingSide).IndexOf(g);
+				var index = IncommingGroups(group.incomingSide).IndexOf(group);
 
-				if (index != -1 && g != null)
+				if (index != -1 && group != null)
 				{
 					// A car already on the crossing is restored there, and the rest of the loop
 					// skips it. Otherwise it is queued only if it was waiting.
 					if (cars[i].OnCrossroad)
 					{
-						carsOnCrossroad[(int)g.incomingSide][index].Add(cars[i]);
+						carsOnCrossroad[(int)group.incomingSide][index].Add(cars[i]);
 						cars[i].WaitingOnCrossroad = false;
 					}
 					else if (cars[i].WaitingOnCrossroad)
 					{
-						carQueue[(int)g.incomingSide][index].Add(cars[i]);
+						carQueue[(int)group.incomingSide][index].Add(cars[i]);
 					}
 				}
 			}
@@ -335,7 +335,7 @@ namespace ParkingGame.Traffic_v2
 			}
 		}
 
-		private bool _whichLine = true;
+		private bool _evenSidesActive = true;
 		private bool _notify;
 		private void UpdateCrossing() {
 
@@ -345,53 +345,53 @@ namespace ParkingGame.Traffic_v2
 
 			// This is the position inside one light cycle. The offset of 0 to 4 from Awake shifts
 			// each crossing so they do not all switch together.
-			var deltaTime = (GameManager.Instance.ElapsedTime + _timeOffset) %
+			var cycleTime = (GameManager.Instance.ElapsedTime + _timeOffset) %
 			                TrafficManager.Instance.TotalLightsTimeCycle;
 
 
 			// Phases within one cycle run in this order: green until greenLightTime, yellow until
 			// greenLightTime + yellowLightTime, then red-and-yellow for the rest of the cycle.
-			if (deltaTime > TrafficManager.Instance.greenLightTime + TrafficManager.Instance.yellowLightTime) {
+			if (cycleTime > TrafficManager.Instance.greenLightTime + TrafficManager.Instance.yellowLightTime) {
 				if (_currentMode != 0)
 				{
 					_currentMode = 0;
 					// The cycle index decides which pair of sides is active. An even index gives
 					// sides 0 and 2; an odd index gives sides 1 and 3.
-					_whichLine = ((int)((GameManager.Instance.ElapsedTime + _timeOffset) /
-					                    TrafficManager.Instance.TotalLightsTimeCycle)) % 2 == 0;
+					_evenSidesActive = ((int)((GameManager.Instance.ElapsedTime + _timeOffset) /
+					                          TrafficManager.Instance.TotalLightsTimeCycle)) % 2 == 0;
 					_notify = true;
 
 					// Red-and-yellow is shown on the pair that is not the current one. That pair
 					// becomes the green pair at the start of the next cycle, because the cycle
 					// index changes parity.
-					SetLightStates(!_whichLine, LightState.YellowAndRed);
+					SetLightStates(!_evenSidesActive, LightState.YellowAndRed);
 				}
-			} else if (deltaTime > TrafficManager.Instance.greenLightTime) {
+			} else if (cycleTime > TrafficManager.Instance.greenLightTime) {
 				if (_currentMode != 1)
 				{
 					_currentMode = 1;
-					_whichLine = ((int)((GameManager.Instance.ElapsedTime + _timeOffset) /
-					                    TrafficManager.Instance.TotalLightsTimeCycle)) % 2 == 0;
+					_evenSidesActive = ((int)((GameManager.Instance.ElapsedTime + _timeOffset) /
+					                          TrafficManager.Instance.TotalLightsTimeCycle)) % 2 == 0;
 					_notify = true;
 
-					SetLightStates(_whichLine, LightState.Yellow);
+					SetLightStates(_evenSidesActive, LightState.Yellow);
 				}
 			} else {
 				if (_currentMode != 2)
 				{
 					_currentMode = 2;
-					_whichLine = ((int)((GameManager.Instance.ElapsedTime + _timeOffset) / TrafficManager.Instance.TotalLightsTimeCycle)) % 2 == 0;
+					_evenSidesActive = ((int)((GameManager.Instance.ElapsedTime + _timeOffset) / TrafficManager.Instance.TotalLightsTimeCycle)) % 2 == 0;
 
-					SetLightStates(_whichLine, LightState.Green);
+					SetLightStates(_evenSidesActive, LightState.Green);
 
 					// Queued cars are released only when a yellow phase has come first (_notify is
 					// set). This means the first green after a reset does not release them.
 					// Releasing is also skipped while the recorder is rewinding.
 					if (_notify && GameStateRecorder.Instance.State != GameStateRecorder.RecorderState.Rewinding)
 					{
-						int side = _whichLine ? 0 : 1;
-						NotifyWaitingCars((CrossroadSide)side);
-						NotifyWaitingCars((CrossroadSide)(_whichLine ? 2 : 3));
+						CrossroadSide side = _evenSidesActive ? CrossroadSide.Bottom : CrossroadSide.Right;
+						NotifyWaitingCars(side);
+						NotifyWaitingCars(_evenSidesActive ? CrossroadSide.Top : CrossroadSide.Left);
 					}
 					
 					_notify = false;
@@ -407,18 +407,18 @@ namespace ParkingGame.Traffic_v2
 				if (TrafficManager.Instance.allowsGoRightOnRed && _framesCount % _framesDelay == 0)
 				{
 					// These are the sides whose lights are red in the current cycle.
-					NotifyWaitingCarsGoRight((CrossroadSide)(_whichLine ? 1 : 0));
-					NotifyWaitingCarsGoRight((CrossroadSide)(_whichLine ? 3 : 2));
+					NotifyWaitingCarsGoRight(_evenSidesActive ? CrossroadSide.Right : CrossroadSide.Bottom);
+					NotifyWaitingCarsGoRight(_evenSidesActive ? CrossroadSide.Left : CrossroadSide.Top);
 				}
 			}
 		}
 
-		private void SetLightStates(bool line, LightState color) {
-			lightsStates[0] = line ? (int)color : (int)LightState.Red;
-			lightsStates[2] = line ? (int)color : (int)LightState.Red;
+		private void SetLightStates(bool evenSidesActive, LightState color) {
+			lightsStates[(int)CrossroadSide.Bottom] = evenSidesActive ? (int)color : (int)LightState.Red;
+			lightsStates[(int)CrossroadSide.Top] = evenSidesActive ? (int)color : (int)LightState.Red;
 
-			lightsStates[1] = !line ? (int)color : (int)LightState.Red;
-			lightsStates[3] = !line ? (int)color : (int)LightState.Red;
+			lightsStates[(int)CrossroadSide.Right] = !evenSidesActive ? (int)color : (int)LightState.Red;
+			lightsStates[(int)CrossroadSide.Left] = !evenSidesActive ? (int)color : (int)LightState.Red;
 
 			UpdateLightObjects();
 		}
@@ -459,8 +459,7 @@ namespace ParkingGame.Traffic_v2
 			{
 				int line = IncommingGroups(group.incomingSide).IndexOf(group);
 
-				// The value 1 is LightState.Green.
-				bool isGreenLine = AllwaysGreen || lightsStates[(int)group.incomingSide] == 1;
+				bool isGreenLine = AllwaysGreen || lightsStates[(int)group.incomingSide] == (int)LightState.Green;
 
 				bool canDo = isGreenLine && !carQueue[(int)group.incomingSide][line].Contains(car) &&
 				             carQueue[(int)group.incomingSide][line].IndexOf(car) < 1 &&
@@ -576,11 +575,11 @@ namespace ParkingGame.Traffic_v2
 
 			for (int i = 0; i < 4; i++)
 			{
-				var arr = carsOnCrossroad[i];
+				var sideLines = carsOnCrossroad[i];
 
-				for (int j = 0; j < arr.Length; j++)
+				for (int j = 0; j < sideLines.Length; j++)
 				{
-					if (arr[j].Remove(car))
+					if (sideLines[j].Remove(car))
 					{
 						car.OnCrossroad = false;
 
@@ -656,10 +655,10 @@ namespace ParkingGame.Traffic_v2
 		/// is used.
 		/// </summary>
 		private bool CheckIfOutgointGroupIsFree(TrafficCarBehaviour car, int line, CrossroadSide side, bool register) {
-			TrafficLineGroup lineGroupi = null;
+			TrafficLineGroup targetGroup = null;
 
 			// Get target group
-			lineGroupi = register ?((RouteWrapperTraffic_v2)car.RouteWrapper).GetNextGroup() : ((RouteWrapperTraffic_v2)car.RouteWrapper).GetCurrentGroup();
+			targetGroup = register ?((RouteWrapperTraffic_v2)car.RouteWrapper).GetNextGroup() : ((RouteWrapperTraffic_v2)car.RouteWrapper).GetCurrentGroup();
 
 			for (int i = 0; i < 4 /* sides */; i++) {
 				List<TrafficCarBehaviour>[] sideLine = carsOnCrossroad[i];
@@ -681,8 +680,8 @@ namespace ParkingGame.Traffic_v2
 					List<TrafficCarBehaviour> listOnLine = sideLine[j];
 
 					for (int k = 0; k < listOnLine.Count; k++) {
-						TrafficLineGroup gi = ((RouteWrapperTraffic_v2)listOnLine[k].RouteWrapper).GetCurrentGroup();
-						if (gi != null && gi == lineGroupi) {
+						TrafficLineGroup otherCarGroup = ((RouteWrapperTraffic_v2)listOnLine[k].RouteWrapper).GetCurrentGroup();
+						if (otherCarGroup != null && otherCarGroup == targetGroup) {
 							return false;
 						}
 					}
