@@ -38,10 +38,10 @@ namespace ParkingGame.Traffic_v2
         public float outgoingPavementOffset;
         public float incomingPavementOffset;
 
-        private float _calculationSteep = 0.002f;
+        private float _calculationStep = 0.002f;
 
 
-        private int[] nV;
+        private int[] knots;
 
         List<Vector3> positions = new List<Vector3>();
         List<Quaternion> rotations = new List<Quaternion>();
@@ -53,30 +53,30 @@ namespace ParkingGame.Traffic_v2
         {
             // Clamped knot vector with curveDegree+1 repeated zeros and end values. For example,
             // degree 2 with 5 points gives 0,0,0,1,2,3,3,3.
-            nV = new int[_curveDegree + controlPoints.childCount + 1];
-            int a = 0;
+            knots = new int[_curveDegree + controlPoints.childCount + 1];
+            int knotValue = 0;
             for (int i = 0; i < _curveDegree + controlPoints.childCount + 1; i++)
             {
                 if (i > _curveDegree)
                 {
                     if (i <= controlPoints.childCount)
                     {
-                        a = nV[i] = a + 1;
+                        knotValue = knots[i] = knotValue + 1;
                     }
                     else
                     {
-                        nV[i] = a;
+                        knots[i] = knotValue;
                     }
                 }
                 else
                 {
-                    nV[i] = a;
+                    knots[i] = knotValue;
                 }
             }
         }
 
         /// <summary>
-        /// Walks the curve in steps of _calculationSteep, adds a point each time the arc length
+        /// Walks the curve in steps of _calculationStep, adds a point each time the arc length
         /// passes the spacing, and returns the total length.
         /// </summary>
         private float CalculateCurveLength()
@@ -96,11 +96,11 @@ namespace ParkingGame.Traffic_v2
 
             float totalDistance = 0f;
             float currentDistance = 0f;
-            float tmpDistance = 0f;
+            float stepDistance = 0f;
 
-            // Calculation steep must be above zero, otherwise we will stuck in infinity loop
-            if (_calculationSteep <= 0f)
-                _calculationSteep = 0.1f;
+            // Calculation step must be above zero, otherwise we will stuck in infinity loop
+            if (_calculationStep <= 0f)
+                _calculationStep = 0.1f;
 
             if (pointsDistance <= 0f)
                 pointsDistance = 1f;
@@ -108,33 +108,33 @@ namespace ParkingGame.Traffic_v2
             float currentPointsDistance = pointsDistance;
             positions.Add(drawFrom);
             // Direction of the first point comes from the first step along the curve.
-            Vector3 tmpPos = DeBoor(_curveDegree, (int) _calculationSteep, (_calculationSteep));
+            Vector3 tmpPos = DeBoor(_curveDegree, (int) _calculationStep, (_calculationStep));
             rotations.Add(Quaternion.LookRotation(tmpPos - drawFrom, Vector3.up));
 
-            float i2 = 0f;
-            for (i2 = 0f; i2 < nV[_curveDegree + controlPoints.childCount]; i2 += _calculationSteep)
+            float curveParameter = 0f;
+            for (curveParameter = 0f; curveParameter < knots[_curveDegree + controlPoints.childCount]; curveParameter += _calculationStep)
             {
-                drawTo = DeBoor(_curveDegree, (int) i2, i2);
+                drawTo = DeBoor(_curveDegree, (int) curveParameter, curveParameter);
                 TrafficUtils.DrawGLLine(drawFrom, drawTo, Color.white);
 
-                tmpDistance = Vector3.Distance(drawFrom, drawTo);
+                stepDistance = Vector3.Distance(drawFrom, drawTo);
 
-                totalDistance += tmpDistance;
-                currentDistance += tmpDistance;
+                totalDistance += stepDistance;
+                currentDistance += stepDistance;
 
                 currentPointsDistance = pointsDistance;
-                int currentIndex = (int) i2;
+                int currentIndex = (int) curveParameter;
                 // Near knot 0 the first control point's override applies. Further on, the next
                 // control point's override applies, and at the last span the last point's.
-                if (currentIndex == 0 && (i2 - currentIndex <= 0.5f) && _controlPointScripts[currentIndex] != null &&
+                if (currentIndex == 0 && (curveParameter - currentIndex <= 0.5f) && _controlPointScripts[currentIndex] != null &&
                     _controlPointScripts[currentIndex].overrideDistance)
                 {
                     currentPointsDistance = _controlPointScripts[currentIndex].pointsDistance;
                 }
-                else if (currentIndex > 0 || i2 - currentIndex > 0.5f)
+                else if (currentIndex > 0 || curveParameter - currentIndex > 0.5f)
                 {
                     currentIndex = Mathf.Clamp(currentIndex + 1, 0, _controlPointScripts.Count);
-                    if (currentIndex == _controlPointScripts.Count - 2 && (i2 - (int) i2 > 0.5f))
+                    if (currentIndex == _controlPointScripts.Count - 2 && (curveParameter - (int) curveParameter > 0.5f))
                         currentIndex = Mathf.Clamp(currentIndex + 1, 0, _controlPointScripts.Count);
 
                     if (_controlPointScripts[currentIndex] != null && _controlPointScripts[currentIndex].overrideDistance)
@@ -149,7 +149,7 @@ namespace ParkingGame.Traffic_v2
                     currentDistance -= currentPointsDistance;
                     positions.Add(drawTo);
 
-                    float index = i2 - _calculationSteep;
+                    float index = curveParameter - _calculationStep;
                     tmpPos = DeBoor(_curveDegree, (int) index, index);
                     rotations.Add(Quaternion.LookRotation(drawTo - tmpPos, Vector3.up));
                 }
@@ -167,9 +167,10 @@ namespace ParkingGame.Traffic_v2
 
             positions[positions.Count - 1] = drawTo;
 
-            // Looking back two steps gives a valid direction even though i2 has passed the end.
-            var idx = i2 - _calculationSteep * 2f;
-            tmpPos = DeBoor(_curveDegree, (int) idx, idx);
+            // Looking back two steps gives a valid direction even though curveParameter has passed
+            // the end.
+            var lookBackParameter = curveParameter - _calculationStep * 2f;
+            tmpPos = DeBoor(_curveDegree, (int) lookBackParameter, lookBackParameter);
             rotations[rotations.Count - 1] = Quaternion.LookRotation(drawTo - tmpPos, Vector3.up);
 
             return totalDistance;
@@ -186,7 +187,7 @@ namespace ParkingGame.Traffic_v2
             }
             else
             {
-                float alpha = (u - nV[i + r]) / (nV[i + _curveDegree + 1] - nV[i + r]);
+                float alpha = (u - knots[i + r]) / (knots[i + _curveDegree + 1] - knots[i + r]);
                 return DeBoor(r - 1, i, u) * (1f - alpha) + DeBoor(r - 1, i + 1, u) * alpha;
             }
         }
