@@ -19,8 +19,8 @@ namespace ParkingGame.Traffic_v2
         private TrafficCarBehaviour _car;
         private TrafficCarBody _body;
 
-        private Vector3 _tmpPos;
-        private Quaternion _tmpRot;
+        private Vector3 _wheelPosition;
+        private Quaternion _wheelRotation;
         private bool _blinkEnabled = true;
         private float _currentBlinkTime = 0f;
         private bool _crashBlinkEnabled;
@@ -52,9 +52,9 @@ namespace ParkingGame.Traffic_v2
             // order.
             for (int i = 0; i < _car.wheelColliders.Count; i++)
             {
-                _car.wheelColliders[i].GetWorldPose(out _tmpPos, out _tmpRot);
-                wheelTransforms[i].position = _tmpPos;
-                wheelTransforms[i].rotation = _tmpRot;
+                _car.wheelColliders[i].GetWorldPose(out _wheelPosition, out _wheelRotation);
+                wheelTransforms[i].position = _wheelPosition;
+                wheelTransforms[i].rotation = _wheelRotation;
             }
         }
 
@@ -77,14 +77,14 @@ namespace ParkingGame.Traffic_v2
 
             if (stopLights != null)
             {
-                var breakingEnabled = (_car.CurrentVelocity > 0.5f && _car.Braking) ||
+                var brakingEnabled = (_car.CurrentVelocity > 0.5f && _car.Braking) ||
                                       _car.wheelBraking && _car.CurrentVelocity > 0.5f;
                 // The stop lights change state at most once every 0.5 s of game time, which stops
                 // flicker.
-                if (_lastStopTime + 0.5f < GameManager.Instance.ElapsedTime && _stopEnabled != breakingEnabled)
+                if (_lastStopTime + 0.5f < GameManager.Instance.ElapsedTime && _stopEnabled != brakingEnabled)
                 {
-                    _stopEnabled = breakingEnabled;
-                    stopLights.SetActive(breakingEnabled);
+                    _stopEnabled = brakingEnabled;
+                    stopLights.SetActive(brakingEnabled);
                     _lastStopTime = GameManager.Instance.ElapsedTime;
                 }
             }
