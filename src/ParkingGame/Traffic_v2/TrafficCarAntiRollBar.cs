@@ -34,7 +34,7 @@ namespace ParkingGame.Traffic_v2
             UpdateAxis(backLeft, backRight);
         }
         
-        private void UpdateAxis(WheelCollider left, WheelCollider rigth)
+        private void UpdateAxis(WheelCollider left, WheelCollider right)
         {
             // An ungrounded wheel counts as fully extended (1).
             _travelL = 1.0f;
@@ -49,12 +49,12 @@ namespace ParkingGame.Traffic_v2
                 _travelL = (-localPoint.y - left.radius) / left.suspensionDistance;
             }
 
-            bool groundedR = rigth.GetGroundHit(out _wheelHit);
+            bool groundedR = right.GetGroundHit(out _wheelHit);
 
             if (groundedR)
             {
-                Vector3 localPoint = rigth.transform.InverseTransformPoint(_wheelHit.point);
-                _travelR = (-localPoint.y - rigth.radius) / rigth.suspensionDistance;
+                Vector3 localPoint = right.transform.InverseTransformPoint(_wheelHit.point);
+                _travelR = (-localPoint.y - right.radius) / right.suspensionDistance;
             }
 
             // The more extended side is pushed down and the other side is pushed up. Force is
@@ -66,7 +66,7 @@ namespace ParkingGame.Traffic_v2
             }
             if (groundedR)
             {
-                _rigidbody.AddForceAtPosition(rigth.transform.up * antiRollForce, rigth.transform.position);
+                _rigidbody.AddForceAtPosition(right.transform.up * antiRollForce, right.transform.position);
             }
         }
     }
