@@ -17,7 +17,7 @@ namespace ParkingGame.Traffic_v2
 			= 6;
 
 		private List<int> _decisionsOnCrossRoad = new List<int>();
-		private float _calculationSteep = 0.1f;
+		private float _calculationStep = 0.1f;
 
 		[Header("Velocity params")]
 		[Tooltip("Maximum velocity range")]
@@ -248,7 +248,8 @@ namespace ParkingGame.Traffic_v2
 
 		private float _startMoveDistance = 3;
 
-		//HACK, so we move wheels in editorOnly when braking
+		//Set while braking: all wheels get brake torque and no motor torque, and
+		//TrafficCarVisualUpdate reads it for the stop lights
 		public bool wheelBraking;
 
 		protected override void Awake()
@@ -453,7 +454,7 @@ namespace ParkingGame.Traffic_v2
 
 			// Car is placed on the first route point and put to sleep so no leftover velocity
 			// carries over.
-			var pos = CarPosition = CarTransform.position = RouteWrapper.GetCurrentPoint().cachedGlobalPosition;
+			CarPosition = CarTransform.position = RouteWrapper.GetCurrentPoint().cachedGlobalPosition;
 			CarTransform.eulerAngles = RouteWrapper.GetCurrentPoint().cachedGlobalRotation;
 			CarRigidbody.drag = 0.1f;
 			CarRigidbody.Sleep();
@@ -557,10 +558,10 @@ namespace ParkingGame.Traffic_v2
 						startDelta = i;
 					}
 
-					// Samples the curve in _calculationSteep steps from the last known delta.
+					// Samples the curve in _calculationStep steps from the last known delta.
 					// Starting from the old delta means the car never snaps back to an earlier
 					// part of the curve.
-					for (var deltaPosition = startDelta; deltaPosition <= i + 1; deltaPosition += _calculationSteep)
+					for (var deltaPosition = startDelta; deltaPosition <= i + 1; deltaPosition += _calculationStep)
 					{
 						var bezierPosition = Vector3.zero;
 						switch (Route[i + 1].transitionType)
@@ -594,9 +595,9 @@ namespace ParkingGame.Traffic_v2
 			}
 
 			// Advancing drops Route[0] and resets the delta. At least three points are needed so
-			// the look-ahead still has a segment after removal. With _calculationSteep 0.1 the
+			// the look-ahead still has a segment after removal. With _calculationStep 0.1 the
 			// switch happens once the delta reaches 0.9.
-			if (_pathPositionDelta >= 1f - _calculationSteep && Route.Count >= 3)
+			if (_pathPositionDelta >= 1f - _calculationStep && Route.Count >= 3)
 			{
 				// Leaving a point that starts a new group frees the crossing it belonged to, so
 				// other cars are no longer held there.
@@ -607,7 +608,7 @@ namespace ParkingGame.Traffic_v2
 				_pathPositionDelta = 0;
 			}
 
-			//For sound
+			//Notices the end of the road so the car can be released
 			if (TargetVelocity < 0.1f && (Braking == true) && !RouteWrapper.HasNextPoint() && !RouteWrapper.HasNextGroup())
 			{
 				if (_timeToNoticeEnd <= 0 && (CarBody == null || !CarBody.visible))
@@ -749,9 +750,9 @@ namespace ParkingGame.Traffic_v2
 						else
 						{
 							//Calculate distance between object lookAhead position and bezier point
-							var distance = 1f - (_currentLookAheadDistance + curveDistance - LookAheadDistance) / curveDistance;
-							LookAheadPosition = Vector3.Lerp(prevPoint, Route[i + 1].cachedGlobalPosition, distance);
-							_currentLookAheadDistance += distance * curveDistance;
+							var segmentFraction = 1f - (_currentLookAheadDistance + curveDistance - LookAheadDistance) / curveDistance;
+							LookAheadPosition = Vector3.Lerp(prevPoint, Route[i + 1].cachedGlobalPosition, segmentFraction);
+							_currentLookAheadDistance += segmentFraction * curveDistance;
 							computeNextPoint = false;
 						}
 					}
@@ -774,7 +775,7 @@ namespace ParkingGame.Traffic_v2
 
 						//Split bezier formula in small parts
 						//Sum small parts distance
-						for (var deltaPosition = (i != 0 ? 0 : _pathPositionDelta); deltaPosition < 1; deltaPosition += _calculationSteep)
+						for (var deltaPosition = (i != 0 ? 0 : _pathPositionDelta); deltaPosition < 1; deltaPosition += _calculationStep)
 						{
 							Vector3 p3;
 							if (Route[i + 1].transitionType == TransitionType.CurveBezier2)
@@ -782,7 +783,7 @@ namespace ParkingGame.Traffic_v2
 								p3 = TrafficUtils.Bezier2(Route[i].cachedGlobalPosition,
 									Route[i + 1].cachedGlobalPosition,
 									Route[i + 1].curvePoint1,
-									deltaPosition + _calculationSteep);
+									deltaPosition + _calculationStep);
 							}
 							else
 							{
@@ -790,7 +791,7 @@ namespace ParkingGame.Traffic_v2
 									Route[i + 1].cachedGlobalPosition,
 									Route[i].cachedGlobalPosition + Route[i + 1].curvePoint2,
 									Route[i + 1].cachedGlobalPosition + Route[i + 1].curvePoint1,
-									deltaPosition + _calculationSteep);
+									deltaPosition + _calculationStep);
 							}
 
 							curveDistance = Vector3.Distance(p2, p3);
@@ -885,7 +886,7 @@ namespace ParkingGame.Traffic_v2
 
 					//Split bezier formula in small parts
 					//Sum small parts distance
-					for (var deltaPosition = (i != 0 ? 0 : _pathPositionDelta); deltaPosition < 1; deltaPosition += _calculationSteep)
+					for (var deltaPosition = (i != 0 ? 0 : _pathPositionDelta); deltaPosition < 1; deltaPosition += _calculationStep)
 					{
 						Vector3 p3;
 						if (Route[i + 1].transitionType == TransitionType.CurveBezier2)
@@ -893,7 +894,7 @@ namespace ParkingGame.Traffic_v2
 							p3 = TrafficUtils.Bezier2(Route[i].cachedGlobalPosition,
 								Route[i + 1].cachedGlobalPosition,
 								Route[i + 1].curvePoint1,
-								deltaPosition + _calculationSteep);
+								deltaPosition + _calculationStep);
 						}
 						else
 						{
@@ -901,7 +902,7 @@ namespace ParkingGame.Traffic_v2
 								Route[i + 1].cachedGlobalPosition,
 								Route[i].cachedGlobalPosition + Route[i + 1].curvePoint2,
 								Route[i + 1].cachedGlobalPosition + Route[i + 1].curvePoint1,
-								deltaPosition + _calculationSteep);
+								deltaPosition + _calculationStep);
 						}
 
 						distanceToLastPoint = Vector3.Distance(p2, p3);
@@ -922,9 +923,9 @@ namespace ParkingGame.Traffic_v2
 			}
 
 			//Calculate distance between object lookAhead position and bezier point
-			var distance = 1f - (currentDistance + distanceToLastPoint - maxDistance) / (distanceToLastPoint);
-			_steeringPathPosition = Vector3.Lerp(prevPoint, Route[i + 1].cachedGlobalPosition, distance);
-			currentDistance += distance * distanceToLastPoint;
+			var segmentFraction = 1f - (currentDistance + distanceToLastPoint - maxDistance) / (distanceToLastPoint);
+			_steeringPathPosition = Vector3.Lerp(prevPoint, Route[i + 1].cachedGlobalPosition, segmentFraction);
+			currentDistance += segmentFraction * distanceToLastPoint;
 		}
 
 		private void CalculateVelocity()
@@ -1006,8 +1007,8 @@ namespace ParkingGame.Traffic_v2
 			    Vector3.Dot(CarTransform.forward, GameManager.Instance.Vehicle.transform.forward) < 0.7f &&
 			    _lastHornTime + timeBetweenHorn < GameManager.Instance.ElapsedTime)
 			{
-				var rndHoonChance = Random.Range(0, 100);
-				if (rndHoonChance > 50 && !HornAudioSource.isPlaying)
+				var hornRoll = Random.Range(0, 100);
+				if (hornRoll > 50 && !HornAudioSource.isPlaying)
 				{
 					HornAudioSource.Play();
 					_lastHornTime = GameManager.Instance.ElapsedTime;
