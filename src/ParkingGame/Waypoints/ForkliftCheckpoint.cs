@@ -57,8 +57,8 @@ namespace ParkingGame.Waypoints
         private float[] angles;
         private float alignment;
         /// <summary>
-        /// Summed cab and average trailer angle, in degrees, at which the angle score bottoms out
-        /// near 0.05.
+        /// Summed cab and average trailer angle, in degrees, at which the angle score falls to
+        /// 0.05; the score reaches 0 at 1.05 times this angle.
         /// </summary>
         public float maxApproachAngle = 20;
         private float angleMultiplier;
@@ -178,10 +178,10 @@ namespace ParkingGame.Waypoints
                 this.timerObjectInstance = Instantiate(timerObj);
                 // Fallback text distance when no visual exists; otherwise the visual's depth is
                 // used.
-                float textScale = 5;
+                float visualDepth = 5;
                 if (waypointVisualInstance != null)
                 {
-                    textScale = waypointVisualInstance.Size.z;
+                    visualDepth = waypointVisualInstance.Size.z;
                 }
 
                 this.timer = this.timerObjectInstance.transform.GetChild(0).GetComponent<exSpriteFont>();
@@ -197,7 +197,7 @@ namespace ParkingGame.Waypoints
 
                 // In cab view the label sits ahead of the checkpoint by 1.2 times its depth, e.g.
                 // depth 5 gives 6 units forward plus 3 up.
-                translation.targetOffsetCabCam = translation.worldTarget.forward * textScale * 1.2f + translation.worldTarget.up * 3 + textOffset;
+                translation.targetOffsetCabCam = translation.worldTarget.forward * visualDepth * 1.2f + translation.worldTarget.up * 3 + textOffset;
                 translation.targetOffsetOutsideCam = translation.worldTarget.up * 4 + textOffset;
                 translation.scaleWithDistance = true;
                 translation.guiCamDepthOffset = 32.0f;
@@ -598,28 +598,28 @@ namespace ParkingGame.Waypoints
 
         private float[] CalculateAngles(GameObject truckPlacement, GameObject[] trailerPlacement)
         {
-            float outerAngle = 0f;
-            float innerAngle = 0f;
+            float cabAngle = 0f;
+            float trailerAngle = 0f;
 
             if (Gameplay.GameManager.Instance.Vehicle != null)
             {
-                outerAngle = Vector3.Angle(Gameplay.GameManager.Instance.Vehicle.transform.forward, truckPlacement.transform.forward);
+                cabAngle = Vector3.Angle(Gameplay.GameManager.Instance.Vehicle.transform.forward, truckPlacement.transform.forward);
             }
 
             if (Gameplay.GameManager.Instance.Trailers != null)
             {
-                float trailerAngle = 0f;
+                float trailerAngleSum = 0f;
                 // Assumes trailerOutlines has at least as many entries as Trailers. An empty
                 // trailer array yields 0/0.
                 for (int i = 0; i < Gameplay.GameManager.Instance.Trailers.Length; i++)
                 {
-                    trailerAngle += Vector3.Angle(Gameplay.GameManager.Instance.Trailers[i].transform.forward, trailerPlacement[i].transform.forward);
+                    trailerAngleSum += Vector3.Angle(Gameplay.GameManager.Instance.Trailers[i].transform.forward, trailerPlacement[i].transform.forward);
                 }
 
-                innerAngle = trailerAngle / Gameplay.GameManager.Instance.Trailers.Length;
+                trailerAngle = trailerAngleSum / Gameplay.GameManager.Instance.Trailers.Length;
             }
 
-            return new float[] { outerAngle, innerAngle };
+            return new float[] { cabAngle, trailerAngle };
         }
 
 
@@ -652,8 +652,8 @@ namespace ParkingGame.Waypoints
 
         private float[] CalculateDistances(GameObject truckPlacement, GameObject[] trailerPlacement)
         {
-            float outerDistance = 0f;
-            float innerDistance = 0f;
+            float cabDistance = 0f;
+            float trailerDistance = 0f;
 
             // Height is zeroed so only the ground-plane distance counts.
             Vector3 cabPosition = Gameplay.GameManager.Instance.Vehicle.transform.position;
@@ -663,27 +663,27 @@ namespace ParkingGame.Waypoints
 
             if (Gameplay.GameManager.Instance.Vehicle != null)
             {
-                outerDistance = Vector3.Distance(cabPosition, placeholderPosition);
+                cabDistance = Vector3.Distance(cabPosition, placeholderPosition);
             }
 
             if (Gameplay.GameManager.Instance.Trailers != null)
             {
-                float trailerDistance = 0f;
+                float trailerDistanceSum = 0f;
                 for (int i = 0; i < Gameplay.GameManager.Instance.Trailers.Length; i++)
                 {
                     Vector3 trailerPosition = Gameplay.GameManager.Instance.Trailers[i].transform.position;
                     Vector3 trailerPlaceholderPosition = trailerPlacement[i].transform.position;
                     trailerPosition.y = 0;
                     trailerPlaceholderPosition.y = 0;
-                    trailerDistance += Vector3.Distance(trailerPosition, trailerPlaceholderPosition);
+                    trailerDistanceSum += Vector3.Distance(trailerPosition, trailerPlaceholderPosition);
                 }
 
                 // Trailer distance is averaged, so it weighs the same as the cab whatever the
                 // trailer count.
-                innerDistance = trailerDistance / Gameplay.GameManager.Instance.Trailers.Length;
+                trailerDistance = trailerDistanceSum / Gameplay.GameManager.Instance.Trailers.Length;
             }
 
-            return new float[] { outerDistance, innerDistance };
+            return new float[] { cabDistance, trailerDistance };
         }
 
         #region EVENT_INVOKERS
