@@ -44,7 +44,7 @@ namespace ParkingGame.Waypoints {
 			base.Start();
 			
 			checkpointTimeLeft = checkpointTime;
-			tmpCheckpoint = checkpointTime;
+			initialCheckpointTime = checkpointTime;
 
 			if(GameManager.Instance.Vehicle != null) {
 				GetTruckPlacement();
@@ -135,9 +135,9 @@ namespace ParkingGame.Waypoints {
 
 					if(CheckPointCounter.instance != null && timer != null) {
 
-						// tmpCheckpoint holds the checkpointTime captured in Start, so the thirds
-						// stay fixed even if checkpointTime is later reloaded.
-						var text = SetTextBasedOnTime(tmpCheckpoint);
+						// initialCheckpointTime holds the checkpointTime captured in Start, so the
+						// thirds stay fixed even if checkpointTime is later reloaded.
+						var text = SetTextBasedOnTime(initialCheckpointTime);
 						timer.text = string.Empty;
 
 						// Only push text and colour when the digit changes, not every frame.
@@ -202,21 +202,21 @@ namespace ParkingGame.Waypoints {
 			}
 		}
 
-	    float tmpCheckpoint;
+	    float initialCheckpointTime;
 
 		/// <summary>
-		/// Splits x into thirds: with x = 9, time left 6..9 gives "3", 3..6 gives "2", below 3
-		/// gives "1", and 0 or less gives "GO!".
+		/// Splits totalTime into thirds: with totalTime = 9, time left 6..9 gives "3", 3..6 gives
+		/// "2", below 3 gives "1", and 0 or less gives "GO!".
 		/// </summary>
-		public string SetTextBasedOnTime(float x) {
+		public string SetTextBasedOnTime(float totalTime) {
 			if(checkpointTimeLeft > 0) {
-				if(checkpointTimeLeft >= (2 * x / 3)) {
+				if(checkpointTimeLeft >= (2 * totalTime / 3)) {
 					return "3";
 				}
-				else if(checkpointTimeLeft < (2 * x / 3) && checkpointTimeLeft >= (x / 3)) {
+				else if(checkpointTimeLeft < (2 * totalTime / 3) && checkpointTimeLeft >= (totalTime / 3)) {
 					return "2";
 				}
-				else if(checkpointTimeLeft < x / 3) {
+				else if(checkpointTimeLeft < totalTime / 3) {
 					return "1";
 				}
 				else if(checkpointTimeLeft <= 0) {
@@ -317,15 +317,15 @@ namespace ParkingGame.Waypoints {
 				checkpointTime = (float)elementParameters["checkpointTime"];
 				requiredPrecision = (float)elementParameters["requiredPrecision"];
 
-				object XYZ;
+				object savedOffset;
 
-				if (elementParameters.TryGetValue("textOffset", out XYZ)){
+				if (elementParameters.TryGetValue("textOffset", out savedOffset)){
 					// textOffset is stored as three floats x, y, z, matching
 					// ElementParametersSaving.
-					var v = (float[]) XYZ;
-					textOffset.x = v[0];
-					textOffset.y = v[1];
-					textOffset.z = v[2];
+					var offset = (float[]) savedOffset;
+					textOffset.x = offset[0];
+					textOffset.y = offset[1];
+					textOffset.z = offset[2];
 				}
 			}
 		}
@@ -502,15 +502,15 @@ namespace ParkingGame.Waypoints {
 
 			if(GameManager.Instance.Trailers != null) {
 
-				var trailers = 0.0f;
+				var trailerAngleSum = 0.0f;
 
 				// Trailer i is paired with outline i, so trailerOutlines needs at least as many
 				// entries as there are trailers.
 				for(int i = 0; i < GameManager.Instance.Trailers.Length; i++) {
-						trailers += Vector3.Angle(GameManager.Instance.Trailers[i].transform.forward, trailerPlacement[i].transform.forward);
+						trailerAngleSum += Vector3.Angle(GameManager.Instance.Trailers[i].transform.forward, trailerPlacement[i].transform.forward);
 				}
 				// Average over trailers; an empty trailer array divides by zero and gives NaN.
-				trailerAngle = trailers / GameManager.Instance.Trailers.Length;
+				trailerAngle = trailerAngleSum / GameManager.Instance.Trailers.Length;
 			}
 			
 			return new float[]{truckAngle, trailerAngle};
@@ -558,7 +558,7 @@ namespace ParkingGame.Waypoints {
 
 			if (GameManager.Instance.Trailers != null){
 
-				var falTrailerDistance = 0.0f;
+				var trailerDistanceSum = 0.0f;
 
                 for(int i = 0; i < GameManager.Instance.Trailers.Length; i++) {
 
@@ -566,10 +566,10 @@ namespace ParkingGame.Waypoints {
                     var trailerTargetPos = trailerPlacement[i].transform.position;
                     trailerPos.y = 0;
                     trailerTargetPos.y = 0;
-                    falTrailerDistance += Vector3.Distance(trailerPos, trailerTargetPos);
+                    trailerDistanceSum += Vector3.Distance(trailerPos, trailerTargetPos);
                 }
 
-				trailerDistance = falTrailerDistance / GameManager.Instance.Trailers.Length;
+				trailerDistance = trailerDistanceSum / GameManager.Instance.Trailers.Length;
 			}
 			return new float[]{truckDistance, trailerDistance};
 		}
