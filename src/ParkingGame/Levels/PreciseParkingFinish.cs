@@ -100,7 +100,7 @@ namespace ParkingGame.Levels
             RequiredPrecision = 0.7f;
             if (GameManager.Instance.LevelIndex < 10)
             {
-                RequiredPrecision -= (1 - ((float)GameManager.Instance.LevelIndex / 10.0f)) * 0.1f;
+                RequiredPrecision -= (1 - (GameManager.Instance.LevelIndex / 10.0f)) * 0.1f;
             }
         }
 
@@ -182,10 +182,10 @@ namespace ParkingGame.Levels
 
         private float[] CalculateAngles(GameObject truckPlacement, GameObject[] trailerPlacement)
         {
-            float vehicle = 0, trailer = 0;
+            float vehicleAngle = 0, trailerAngle = 0;
             if (GameManager.Instance.Vehicle != null)
             {
-                vehicle = Vector3.Angle(GameManager.Instance.Vehicle.transform.forward, truckPlacement.transform.forward);
+                vehicleAngle = Vector3.Angle(GameManager.Instance.Vehicle.transform.forward, truckPlacement.transform.forward);
             }
             if (GameManager.Instance.Trailers != null)
             {
@@ -195,9 +195,9 @@ namespace ParkingGame.Levels
                     angle += Vector3.Angle(GameManager.Instance.Trailers[i].transform.forward, trailerPlacement[i].transform.forward);
                 }
                 // Trailer angles are averaged, so adding trailers does not widen the total angle.
-                trailer = angle / GameManager.Instance.Trailers.Length;
+                trailerAngle = angle / GameManager.Instance.Trailers.Length;
             }
-            return new float[] { vehicle, trailer };
+            return new float[] { vehicleAngle, trailerAngle };
         }
 
         public float[] CalculateDistances()
@@ -228,7 +228,7 @@ namespace ParkingGame.Levels
 
         private float[] CalculateDistances(GameObject truckPlacement, GameObject[] trailerPlacement)
         {
-            float vehicle = 0, trailer = 0;
+            float vehicleDistance = 0, trailerDistance = 0;
             Vector3 truckPos = GameManager.Instance.Vehicle.transform.position;
             // Heights are zeroed so only the horizontal offset counts.
             truckPos.y = 0;
@@ -236,23 +236,23 @@ namespace ParkingGame.Levels
             truckPlacementPos.y = 0;
             if (GameManager.Instance.Vehicle != null)
             {
-                vehicle = Vector3.Distance(truckPos, truckPlacementPos);
+                vehicleDistance = Vector3.Distance(truckPos, truckPlacementPos);
             }
             if (GameManager.Instance.Trailers != null)
             {
-                float dist = 0;
+                float trailerDistanceSum = 0;
                 for (int i = 0; i < GameManager.Instance.Trailers.Length; i++)
                 {
                     Vector3 trailerPos = GameManager.Instance.Trailers[i].transform.position;
                     Vector3 trailerPlacementPos = trailerPlacement[i].transform.position;
                     trailerPos.y = 0;
                     trailerPlacementPos.y = 0;
-                    dist += Vector3.Distance(trailerPos, trailerPlacementPos);
+                    trailerDistanceSum += Vector3.Distance(trailerPos, trailerPlacementPos);
                 }
-                trailer = dist / GameManager.Instance.Trailers.Length;
+                trailerDistance = trailerDistanceSum / GameManager.Instance.Trailers.Length;
             }
 
-            return new float[] { vehicle, trailer };
+            return new float[] { vehicleDistance, trailerDistance };
         }
 
         private void InitCarSettings()
