@@ -33,7 +33,7 @@ public class LevelDataManager:BinaryResourcesDataManager
     public static readonly string carFolder = "Vehicles/";
     public static readonly string levelsResourceFolder = "Levels";
 
-    private Dictionary<string, LevelElement> elementInstances = new Dictionary<string, LevelElement>();
+    private Dictionary<string, LevelElement> elementPrefabs = new Dictionary<string, LevelElement>();
     private List<LevelElement> currentLevelElements = new List<LevelElement>();
     private Dictionary<GameMode, string[]> levelListCache = new Dictionary<GameMode, string[]>();
 
@@ -99,10 +99,10 @@ public class LevelDataManager:BinaryResourcesDataManager
         {
             LevelElement instance;
             // Other prefabs are cached by path for the life of this manager.
-            if (!elementInstances.TryGetValue(elementPath, out instance))
+            if (!elementPrefabs.TryGetValue(elementPath, out instance))
             {
                 LevelElement newElement = CreateElementInstance(elementPath);
-                elementInstances[elementPath] = newElement;
+                elementPrefabs[elementPath] = newElement;
                 return newElement;
             }
             else
@@ -127,13 +127,13 @@ public class LevelDataManager:BinaryResourcesDataManager
     }
 
 
-    private LevelElement LoadLevelElement(LevelElementSerializable element, LevelElement currentElementInstace, string elementPath)
+    private LevelElement LoadLevelElement(LevelElementSerializable element, LevelElement elementPrefab, string elementPath)
     {
-        if (currentElementInstace != null)
+        if (elementPrefab != null)
         {
-            LevelElement instantiatedObject = UnityEngine.Object.Instantiate(currentElementInstace);
+            LevelElement instantiatedObject = UnityEngine.Object.Instantiate(elementPrefab);
             // Copying the name drops the "(Clone)" suffix Unity adds to instances.
-            instantiatedObject.name = currentElementInstace.name;
+            instantiatedObject.name = elementPrefab.name;
             instantiatedObject.ElementSerializable = element;
             instantiatedObject.elementPath = elementPath;
 
@@ -152,11 +152,11 @@ public class LevelDataManager:BinaryResourcesDataManager
     /// Spawns one element with a default transform; the difficulty and vehicle type arguments are
     /// not read.
     /// </summary>
-    public LevelElement LoadLevelElement(string type, GameDifficulty gameMode, VehicleType vehicleType)
+    public LevelElement LoadLevelElement(string elementPath, GameDifficulty gameDifficulty, VehicleType vehicleType)
     {
-        LevelElementSerializable le = new LevelElementSerializable();
-        le.TransformValue = new TransformValue();
-        return LoadLevelElement(le, type);
+        LevelElementSerializable serializable = new LevelElementSerializable();
+        serializable.TransformValue = new TransformValue();
+        return LoadLevelElement(serializable, elementPath);
     }
 
     private LevelElement CreateElementInstance(string elementPath)
@@ -175,14 +175,14 @@ public class LevelDataManager:BinaryResourcesDataManager
 
     public LevelElement ReloadVehicle()
     {
-        foreach (string s in LastLoadedLevelData.Elements.Keys)
+        foreach (string elementPath in LastLoadedLevelData.Elements.Keys)
         {
-            if (IsCarPath(s))
+            if (IsCarPath(elementPath))
             {
                 var carPath = CreateVehiclePath(GameSettings.Instance.levelSettings.VehicleType, GameSettings.Instance.levelSettings.GameDifficulty);
                 // The first stored entry under the car key supplies the vehicle's saved transform;
                 // the prefab follows the current settings.
-                return LoadLevelElement(LastLoadedLevelData.Elements[s][0], CreateElementInstance(carPath), carPath);
+                return LoadLevelElement(LastLoadedLevelData.Elements[elementPath][0], CreateElementInstance(carPath), carPath);
             }
 		}
         return null;
@@ -210,9 +210,9 @@ public class LevelDataManager:BinaryResourcesDataManager
         return carFolder + vehicleType.ToString() + "/" + gameDifficulty.ToString() + "/Car";
     }
 
-    public bool IsCarPath(string elementID)
+    public bool IsCarPath(string elementPath)
     {
-        return elementID.EndsWith(vehiclePlacementID);
+        return elementPath.EndsWith(vehiclePlacementID);
     }
 
     public void DestroyLevelElement(LevelElement element)
