@@ -34,7 +34,7 @@ namespace ParkingGame.Levels
         /// Prefab cache keyed by element path. It lives only for one LoadScenery call, so every
         /// load reads Resources again.
         /// </summary>
-        private Dictionary<string, NestedLevelElement> elementInstances = new Dictionary<string, NestedLevelElement>();
+        private Dictionary<string, NestedLevelElement> elementPrefabs = new Dictionary<string, NestedLevelElement>();
         private List<NestedLevelElement> currentLevelElements = new List<NestedLevelElement>();
         #endregion //END PRIVATE
 
@@ -67,12 +67,12 @@ namespace ParkingGame.Levels
             foreach (var pair in sceneryData.Elements)
             {
                 NestedLevelElement currentElementInstance;
-				if(!elementInstances.TryGetValue(pair.Key, out currentElementInstance))
+				if(!elementPrefabs.TryGetValue(pair.Key, out currentElementInstance))
                 {
                     var newInstance = CreateElementInstance(pair.Key);
                     // A missing prefab is cached as null too, and its entries are skipped with a
                     // warning.
-                    elementInstances[pair.Key] = newInstance;
+                    elementPrefabs[pair.Key] = newInstance;
                     currentElementInstance = newInstance;
                 }
                 if (currentElementInstance != null)
@@ -88,21 +88,21 @@ namespace ParkingGame.Levels
                     Debug.LogWarning("Element type from scenery data does not exist: " + pair.Key);
                 }
             }
-            elementInstances.Clear();
+            elementPrefabs.Clear();
 
             OnSceneryLoadingFinished();
 
             return sceneryData.Settings;
         }
 
-        public NestedLevelElement LoadSceneryElement(LevelElementSerializable element, NestedLevelElement currentElementInstace, string elementPath)
+        public NestedLevelElement LoadSceneryElement(LevelElementSerializable element, NestedLevelElement elementPrefab, string elementPath)
         {
             // Cloned from the prefab component. The name is reset below so it drops Unity's
             // "(Clone)" suffix.
-            NestedLevelElement nestedLevelClone = UnityEngine.Object.Instantiate(currentElementInstace);
+            NestedLevelElement nestedLevelClone = UnityEngine.Object.Instantiate(elementPrefab);
 
             nestedLevelClone.ElementSerializable = element;
-            nestedLevelClone.name = currentElementInstace.name;
+            nestedLevelClone.name = elementPrefab.name;
             nestedLevelClone.elementPath = elementPath;
 
             currentLevelElements.Add(nestedLevelClone);
@@ -139,10 +139,10 @@ namespace ParkingGame.Levels
         private NestedLevelElement CreateElementInstance(string elementPath)
         {
             string path = elementsResourcePath + elementPath;
-            var res = Resources.Load(path);
-            if (res != null)
+            var prefab = Resources.Load(path);
+            if (prefab != null)
             {
-                return (res as GameObject).GetComponent<NestedLevelElement>();
+                return (prefab as GameObject).GetComponent<NestedLevelElement>();
             }
             Debug.LogWarning("Scenery element not found");
             return null;
