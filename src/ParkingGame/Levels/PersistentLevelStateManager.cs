@@ -31,7 +31,7 @@ public class PersistentLevelStateManager
     /// Files live under IOUtils.DataPath as "LevelState/&lt;levelName&gt;_&lt;gameMode&gt;.txt",
     /// one per level and mode pair.
     /// </summary>
-    private readonly string scorePath = "LevelState/";
+    private readonly string levelStatePath = "LevelState/";
     private readonly string fileExtension = ".txt";
 
     /// <summary>
@@ -53,9 +53,9 @@ public class PersistentLevelStateManager
     /// <summary>
     /// State is written out when the pause menu opens in the game scene, and on restart and finish.
     /// </summary>
-    private void HandleMenuOpened(MenuWindow menuName)
+    private void HandleMenuOpened(MenuWindow menu)
     {
-        if (menuName.name == "PauseMenu" &&  UnitySceneManager.CurrentSceneEquals(UnitySceneManager.GameSceneName))
+        if (menu.name == "PauseMenu" &&  UnitySceneManager.CurrentSceneEquals(UnitySceneManager.GameSceneName))
         {
             SaveCurrentLevelPickupState();
         }
@@ -94,21 +94,21 @@ public class PersistentLevelStateManager
             ObjectsLevelState = LoadCurrentLevelPickupState();
         }
 
-        var levelState = ObjectsLevelState.ObjectsState.Where(x => x.ObjectGUID == persistentObject.ElementGUID).FirstOrDefault();
+        var objectState = ObjectsLevelState.ObjectsState.Where(x => x.ObjectGUID == persistentObject.ElementGUID).FirstOrDefault();
 
         // An unseen object gets an entry with null state, so HandleStateChange always finds an
         // entry and null tells the object there is nothing saved.
-        if (levelState == null)
+        if (objectState == null)
         {
-            levelState = new PersistentObjectState()
+            objectState = new PersistentObjectState()
             {
                 ObjectGUID = persistentObject.ElementGUID,
                 ObjectState = null,
             };
-            ObjectsLevelState.ObjectsState.Add(levelState);
+            ObjectsLevelState.ObjectsState.Add(objectState);
         }
 
-        persistentObject.SetObjectState(levelState.ObjectState);
+        persistentObject.SetObjectState(objectState.ObjectState);
         persistentObject.StateChanged += HandleStateChange;
     }
 
@@ -123,8 +123,8 @@ public class PersistentLevelStateManager
 
     private void HandleStateChange(IPersistentLevelObject persistentObject, object state)
     {
-        var levelState = ObjectsLevelState.ObjectsState.Where(x => x.ObjectGUID == persistentObject.ElementGUID).FirstOrDefault();
-        levelState.ObjectState = state;
+        var objectState = ObjectsLevelState.ObjectsState.Where(x => x.ObjectGUID == persistentObject.ElementGUID).FirstOrDefault();
+        objectState.ObjectState = state;
     }
 
     private PersistentLevelState LoadCurrentLevelPickupState()
@@ -141,7 +141,7 @@ public class PersistentLevelStateManager
     {
         // The directory is created here only, so a save relies on a load having run first.
         CreatePathIfNotExists();
-        string path = CreateScoreFilePath(levelName, gameMode);
+        string path = CreateLevelStateFilePath(levelName, gameMode);
 
         PersistentLevelState state = null;
 
@@ -165,17 +165,17 @@ public class PersistentLevelStateManager
     private void SaveLevelState(PersistentLevelState state, string levelName, GameMode gameMode)
     {
         byte[] bytes = Serializer.Serialize(state);
-        File.WriteAllBytes(CreateScoreFilePath(levelName, gameMode), bytes);
+        File.WriteAllBytes(CreateLevelStateFilePath(levelName, gameMode), bytes);
     }
 
     private void CreatePathIfNotExists()
     {
-        IOUtils.CreateDirectoryInDataPath(scorePath);
+        IOUtils.CreateDirectoryInDataPath(levelStatePath);
     }
 
-    private string CreateScoreFilePath(string levelName, GameMode gameMode)
+    private string CreateLevelStateFilePath(string levelName, GameMode gameMode)
     {
-        return IOUtils.DataPath + scorePath + levelName + "_" + gameMode + fileExtension;
+        return IOUtils.DataPath + levelStatePath + levelName + "_" + gameMode + fileExtension;
     }
 }
 }
