@@ -41,10 +41,10 @@ namespace ParkingGame.VehicleDamage
             MenuManager.Instance.MenuOpened += HandleMenuOpened;
         }
 
-        private void HandleMenuOpened(MenuWindow menuName)
+        private void HandleMenuOpened(MenuWindow menu)
         {
             // Saves only when the pause menu opens inside the game scene.
-            if (menuName.name == "PauseMenu" && UnitySceneManager.CurrentSceneEquals(UnitySceneManager.GameSceneName))
+            if (menu.name == "PauseMenu" && UnitySceneManager.CurrentSceneEquals(UnitySceneManager.GameSceneName))
             {
                 SaveCurrentVehicleDamage();
             }
