@@ -454,9 +454,9 @@ namespace ParkingGame.Gameplay
             }
         }
 
-        private void HandleMenuClosed(MenuWindow obj)
+        private void HandleMenuClosed(MenuWindow menu)
         {
-            if (obj.name == "Help")
+            if (menu.name == "Help")
             {
                 MenuManager.Instance.MenuClosed -= HandleMenuClosed;
                 PauseLevel(false);
@@ -802,15 +802,15 @@ namespace ParkingGame.Gameplay
 
             if (CurrentLevelSettings != null)
             {
-                float timeMultilier = PluginManagerUtil.GetRemoteParameterFloat(RemoteParamName.GAME_CONFIG_TIME_LIMIT_MULTIPLAYER, GameConfigDataManager.Instance.Config.TimeSettings.TimeLimitMultiplier);
+                float timeLimitMultiplier = PluginManagerUtil.GetRemoteParameterFloat(RemoteParamName.GAME_CONFIG_TIME_LIMIT_MULTIPLAYER, GameConfigDataManager.Instance.Config.TimeSettings.TimeLimitMultiplier);
 
                 IsInfiniteTime = CurrentLevelSettings.TargetTime < 0;
                 BestTime = Mathf.Abs(CurrentLevelSettings.TargetTime);
-                TimeLimit = Mathf.Ceil(BestTime * timeMultilier);
+                TimeLimit = Mathf.Ceil(BestTime * timeLimitMultiplier);
 
                 if (CurrentLevelSettings.LevelParameters.ContainsKey(LevelSettingsParameters.DefaultTimeLimit))
                 {
-                    TimeLimitDefault = ((float)CurrentLevelSettings.LevelParameters[LevelSettingsParameters.DefaultTimeLimit]) * timeMultilier;
+                    TimeLimitDefault = ((float)CurrentLevelSettings.LevelParameters[LevelSettingsParameters.DefaultTimeLimit]) * timeLimitMultiplier;
                     BestTimeDefault = (float)CurrentLevelSettings.LevelParameters[LevelSettingsParameters.DefaultTimeLimit];
                 }
                 else
@@ -942,9 +942,7 @@ namespace ParkingGame.Gameplay
 
         public GameMode GetNextMode(GameMode mode)
         {
-            GameMode currentMode = mode;
-
-            int modeIndex = Array.FindIndex(GameConfigDataManager.Instance.Config.GameModeOrder, x => x == currentMode);
+            int modeIndex = Array.FindIndex(GameConfigDataManager.Instance.Config.GameModeOrder, x => x == mode);
 
             if ((modeIndex + 1) < GameConfigDataManager.Instance.Config.GameModeOrder.Length)
             {
@@ -987,8 +985,8 @@ namespace ParkingGame.Gameplay
 
             Transform levelElementRoot = GetLevelElementRoot(Vehicle.transform);
 
-            Quaternion leRot = levelElementRoot.rotation;
-            Vector3 lePos = levelElementRoot.position;
+            Quaternion rootRotation = levelElementRoot.rotation;
+            Vector3 rootPosition = levelElementRoot.position;
 
             levelElementRoot.transform.position = Vector3.zero;
             levelElementRoot.transform.rotation = Quaternion.identity;
@@ -1008,8 +1006,8 @@ namespace ParkingGame.Gameplay
                 }
             }
 
-            levelElementRoot.transform.position = lePos;
-            levelElementRoot.transform.rotation = leRot;
+            levelElementRoot.transform.position = rootPosition;
+            levelElementRoot.transform.rotation = rootRotation;
         }
 
         private Transform GetLevelElementRoot(Transform child)
@@ -1202,7 +1200,7 @@ namespace ParkingGame.Gameplay
             }
         }
 
-        private void HandleLevelUnlocked(GameMode arg1, GameDifficulty arg2, VehicleType arg3, int arg4)
+        private void HandleLevelUnlocked(GameMode gameMode, GameDifficulty gameDifficulty, VehicleType vehicleType, int levelIndex)
         {
             ReloadCurrentLevelsData();
         }
