@@ -27,7 +27,7 @@ namespace ParkingGame.IntroCameraAnimation
         private bool _backToDefaultAnimationRunning = false;
         private bool _restorePositionDampeningCor = false;
         private float dt;
-        private float camPosDampeningDef = 15;
+        private float defaultPositionDampening = 15;
         private static IntroCameraAnimations instance = null;
         private string lastLoadedLevel;
         private CarCameras cam;
@@ -146,7 +146,7 @@ namespace ParkingGame.IntroCameraAnimation
             cam = CameraSettingsManager.Instance.CarCamera;
             // The camera's dampening at startup becomes the default restored after every
             // animation. The intro lowers it to 0.5 meanwhile.
-            camPosDampeningDef = cam.targetPositionDampening;
+            defaultPositionDampening = cam.targetPositionDampening;
 
             CrashHandling.Instance.ShouldGameEnd += CrashHandling_Instance_ShouldGameEnd;
             GameManager.Instance.VehicleLoaded += GameManager_Instance_VehicleLoaded;
@@ -157,9 +157,9 @@ namespace ParkingGame.IntroCameraAnimation
             CameraFreeMove.Instance.CameraMoved += CameraFreeMove_Instance_CameraMoved;
         }
 
-        private void CrashHandling_Instance_ShouldGameEnd(CrashHandling.CrashHandlingResult obj)
+        private void CrashHandling_Instance_ShouldGameEnd(CrashHandling.CrashHandlingResult result)
         {
-            if(obj == CrashHandling.CrashHandlingResult.EndGame)
+            if(result == CrashHandling.CrashHandlingResult.EndGame)
             {
                 StopAllAnimations();
             }
@@ -251,7 +251,7 @@ namespace ParkingGame.IntroCameraAnimation
                 EnableObstaclesCheck = true;
                 if (cam != null)
                 {
-                    cam.targetPositionDampening = camPosDampeningDef;
+                    cam.targetPositionDampening = defaultPositionDampening;
                 }
             }
         }
@@ -261,7 +261,7 @@ namespace ParkingGame.IntroCameraAnimation
             StopAllAnimations();
         }
 
-        private void CameraSettingsManager_Instance_CameraPositionChanged(RelativeCameraPosition arg1, ParkingGame.Cameras.CameraType arg2)
+        private void CameraSettingsManager_Instance_CameraPositionChanged(RelativeCameraPosition position, ParkingGame.Cameras.CameraType cameraType)
         {
             // Camera switches made before the level counts as loaded leave a running animation
             // alone.
@@ -279,7 +279,7 @@ namespace ParkingGame.IntroCameraAnimation
         {
             if (cam != null)
             {
-                cam.targetPositionDampening = camPosDampeningDef;
+                cam.targetPositionDampening = defaultPositionDampening;
                 cam.targetOffset_2 = Vector3.zero;
             }
             FinishIntroCameraAnimation();
@@ -303,14 +303,14 @@ namespace ParkingGame.IntroCameraAnimation
             _restorePositionDampeningCor = true;
             while (_restorePositionDampeningCor)
             {
-                cam.targetPositionDampening = Mathf.SmoothStep(cam.targetPositionDampening, camPosDampeningDef + 1, Time.deltaTime * restorePositionDampeningSpeed);
+                cam.targetPositionDampening = Mathf.SmoothStep(cam.targetPositionDampening, defaultPositionDampening + 1, Time.deltaTime * restorePositionDampeningSpeed);
                 yield return new WaitForEndOfFrame();
                 // Also stops once above 10, so a default higher than 10 is snapped to as soon as
                 // 10 is passed.
-                if (cam.targetPositionDampening > 10 || cam.targetPositionDampening >= camPosDampeningDef)
+                if (cam.targetPositionDampening > 10 || cam.targetPositionDampening >= defaultPositionDampening)
                 {
                     _restorePositionDampeningCor = false;
-                    cam.targetPositionDampening = camPosDampeningDef;
+                    cam.targetPositionDampening = defaultPositionDampening;
                 }
             }
             _restorePositionDampeningCor = false;
@@ -329,13 +329,13 @@ namespace ParkingGame.IntroCameraAnimation
             var animTime_Distance = (float)0;
             var animTime_Offset2 = (float)0;
 
-            var _yawAngle = cam.yawAngle;
-            var _pitch = cam.pitchAngle;
-            var _distance = cam.distance;
+            var startYaw = cam.yawAngle;
+            var startPitch = cam.pitchAngle;
+            var startDistance = cam.distance;
 
 
-            var _tempOffsetVec = cam.targetOffset_2;
-            var _tempOffsetVecStart = cam.targetOffset_2;
+            var offset = cam.targetOffset_2;
+            var startOffset = cam.targetOffset_2;
 
             while (_backToDefaultAnimationRunning)
             {
@@ -343,19 +343,19 @@ namespace ParkingGame.IntroCameraAnimation
                 if (animTime_Yaw <= 1)
                 {
                     animTime_Yaw += dt * goBackYaw;
-                    cam.yawAngle = Mathf.SmoothStep(_yawAngle, setting.YawAngle, animTime_Yaw);
+                    cam.yawAngle = Mathf.SmoothStep(startYaw, setting.YawAngle, animTime_Yaw);
                 }
 
                 if (animTime_Pitch <= 1)
                 {
                     animTime_Pitch += dt * goBackPitch;
-                    cam.pitchAngle = Mathf.SmoothStep(_pitch, setting.PitchAngle, animTime_Pitch);
+                    cam.pitchAngle = Mathf.SmoothStep(startPitch, setting.PitchAngle, animTime_Pitch);
                 }
 
                 if (animTime_Distance <= 1)
                 {
                     animTime_Distance += dt * goBackDistance;
-                    cam.distance = Mathf.SmoothStep(_distance, setting.Distance, animTime_Distance);
+                    cam.distance = Mathf.SmoothStep(startDistance, setting.Distance, animTime_Distance);
                 }
 
                 if (cam.targetOffset_2 != Vector3.zero)
@@ -364,11 +364,11 @@ namespace ParkingGame.IntroCameraAnimation
                     // combined. It only advances while an offset remains.
                     animTime_Offset2 += dt * goBackOffset;
                     animTime_Offset2 += dt * introAnim.targetOffsetSpeed;
-                    _tempOffsetVec.x = Mathf.SmoothStep(_tempOffsetVecStart.x, 0, animTime_Offset2);
-                    _tempOffsetVec.y = Mathf.SmoothStep(_tempOffsetVecStart.y, 0, animTime_Offset2);
-                    _tempOffsetVec.z = Mathf.SmoothStep(_tempOffsetVecStart.z, 0, animTime_Offset2);
+                    offset.x = Mathf.SmoothStep(startOffset.x, 0, animTime_Offset2);
+                    offset.y = Mathf.SmoothStep(startOffset.y, 0, animTime_Offset2);
+                    offset.z = Mathf.SmoothStep(startOffset.z, 0, animTime_Offset2);
 
-                    cam.targetOffset_2 = _tempOffsetVec;
+                    cam.targetOffset_2 = offset;
                 }
 
                 if ((animTime_Offset2 >= 1 || cam.targetOffset_2 == Vector3.zero) && animTime_Distance >= 1 && animTime_Yaw >= 1 && animTime_Pitch >= 1)
@@ -384,7 +384,7 @@ namespace ParkingGame.IntroCameraAnimation
                 EnableObstaclesCheck = true;
                 if (cam != null)
                 {
-                    cam.targetPositionDampening = camPosDampeningDef;
+                    cam.targetPositionDampening = defaultPositionDampening;
                 }
             }
         }
@@ -409,8 +409,8 @@ namespace ParkingGame.IntroCameraAnimation
             cam.targetPositionDampening = 0.5f;
             cam.distanceMax = 200;
             cam.distanceMin = 0;
-            var _tempOffsetVec = introAnim.targetOffsetStart.Position;
-            var _tempOffsetVecStart = introAnim.targetOffsetStart.Position;
+            var offset = introAnim.targetOffsetStart.Position;
+            var startOffset = introAnim.targetOffsetStart.Position;
             while (_introCameraAnimationRunning)
             {
                 // While paused or at time scale 0, it polls every 0.2 real seconds and no progress
@@ -459,14 +459,14 @@ namespace ParkingGame.IntroCameraAnimation
                     if (introAnim.targetOffsetAnimEnable)
                     {
                         animTime_Offset += dt * introAnim.targetOffsetSpeed;
-                        _tempOffsetVec.x = Mathf.SmoothStep(_tempOffsetVecStart.x, 0, animTime_Offset);
-                        _tempOffsetVec.y = Mathf.SmoothStep(_tempOffsetVecStart.y, 0, animTime_Offset);
-                        _tempOffsetVec.z = Mathf.SmoothStep(_tempOffsetVecStart.z, 0, animTime_Offset);
+                        offset.x = Mathf.SmoothStep(startOffset.x, 0, animTime_Offset);
+                        offset.y = Mathf.SmoothStep(startOffset.y, 0, animTime_Offset);
+                        offset.z = Mathf.SmoothStep(startOffset.z, 0, animTime_Offset);
 
-                        cam.targetOffset_2 = _tempOffsetVec;
+                        cam.targetOffset_2 = offset;
                         // Dampening eases back up alongside the offset, with a small t of dt ×
                         // 0.2.
-                        cam.targetPositionDampening = Mathf.SmoothStep(cam.targetPositionDampening, camPosDampeningDef, (dt * 0.2f));
+                        cam.targetPositionDampening = Mathf.SmoothStep(cam.targetPositionDampening, defaultPositionDampening, (dt * 0.2f));
                     }
                     else
                     {
@@ -525,7 +525,7 @@ namespace ParkingGame.IntroCameraAnimation
                 EnableObstaclesCheck = true;
                 if (cam != null)
                 {
-                    cam.targetPositionDampening = camPosDampeningDef;
+                    cam.targetPositionDampening = defaultPositionDampening;
                 }
                 cam.distanceMax = VehicleSettingsManager.Instance.CurrentVehicleSettings.CameraSettings.OutsideMaxDistance;
             }
@@ -563,11 +563,11 @@ namespace ParkingGame.IntroCameraAnimation
             CameraSettingsManager.Instance.CarCamera.target = CameraSettingsManager.Instance.SelectCameraTarget(VehicleSettings.CameraTarget.SensorCenter);
             introAnim = null;
             var data = IntroCameraAnimDataManager.Instance;
-            var datas = data.GetAnimList();
+            var animNames = data.GetAnimList();
             var found = false;
-            foreach (var i in datas)
+            foreach (var animName in animNames)
             {
-                if (i == anim)
+                if (animName == anim)
                 {
                     found = true;
                 }
