@@ -83,7 +83,7 @@ public class PlacementManager
         // Squaring fitDirection turns each component into a 0 or 1 mask, so the
         // pivot-to-bounds-center offset is only kept on fitted axes. Vector2.Scale drops z, so
         // this offset has z 0.
-        Vector3 reverserPosition = Vector2.Scale(
+        Vector3 pivotOffset = Vector2.Scale(
             transform.position - bounds.center, Vector2.Scale(fitDirection,
                 fitDirection));
         
@@ -103,7 +103,7 @@ public class PlacementManager
             1, 
             fitDirection, localPosition, insideScreen);
         
-        return newPosition + reverserPosition;
+        return newPosition + pivotOffset;
     }
     #endregion
 
@@ -132,7 +132,7 @@ public class PlacementManager
         return newPosition;
     }
 
-    float SetupAxisPlacement(Vector3 originPosition, Vector2 margin, Vector2 size, float screenWorldSize, int axis, Vector2 direction, bool localPosition, bool insideScreen)
+    float SetupAxisPlacement(Vector3 originPosition, Vector2 margin, Vector2 size, float halfScreenExtent, int axis, Vector2 direction, bool localPosition, bool insideScreen)
     {
         float axisPosition = originPosition[axis];
         var axisMargin = margin[axis];
@@ -142,7 +142,7 @@ public class PlacementManager
             // Inside, the element's near edge sits margin units in from the screen edge; outside,
             // it sits beyond it. Example: half width 8.89, size.x 2, margin 0.5 gives 7.39 inside
             // and 10.39 outside.
-            float worldSize = insideScreen ? screenWorldSize - (size[axis] / 2 + axisMargin) : screenWorldSize + (size[axis] / 2 + axisMargin);
+            float worldSize = insideScreen ? halfScreenExtent - (size[axis] / 2 + axisMargin) : halfScreenExtent + (size[axis] / 2 + axisMargin);
             axisPosition = CalculateBasePosition(localPosition)[axis] + direction[axis] * worldSize;
         }
 
@@ -166,8 +166,7 @@ public class PlacementManager
 
     public Vector3 TransformPoint(Vector3 localPosition)
     {
-        var camPos = Cam.transform.TransformPoint(localPosition);
-        return camPos;
+        return Cam.transform.TransformPoint(localPosition);
     }
 
     public Vector2 GetRelativeDirection(ScreenEdgePosition screenEdgePosition)
