@@ -119,24 +119,24 @@ namespace ParkingGame
                 }                 
             }
 
-            VehicleSize VS = GameManager.Instance.VehicleSize;
+            VehicleSize vehicleSize = GameManager.Instance.VehicleSize;
 
             placementCabin.transform.localPosition = GameManager.Instance.Vehicle.transform.localPosition;
             
             // move arrow to match position of main singular trigger
 
-            pointerArrow = CreatePointer(VS.totalBounds.center, placementMain.transform);
+            pointerArrow = CreatePointer(vehicleSize.totalBounds.center, placementMain.transform);
 
 
             //<--------------------   Cabin
             //front
 
-            CreateOutlineTile(VS.cabBounds.center + Vector3.forward * (VS.cabBounds.extents[axisForward] + defaultOutlineWidth / 2), VS.cabBounds.size[axisSideways] + defaultOutlineWidth * 2, defaultOutlineWidth, placementCabin.transform, "CabinFront");
+            CreateOutlineTile(vehicleSize.cabBounds.center + Vector3.forward * (vehicleSize.cabBounds.extents[axisForward] + defaultOutlineWidth / 2), vehicleSize.cabBounds.size[axisSideways] + defaultOutlineWidth * 2, defaultOutlineWidth, placementCabin.transform, "CabinFront");
 
             // left
-            CreateOutlineTile(VS.cabBounds.center + Vector3.left * (VS.totalBounds.extents[axisSideways] + defaultOutlineWidth / 2), defaultOutlineWidth, VS.cabBounds.size[axisForward], placementCabin.transform, "CabinLeft");
+            CreateOutlineTile(vehicleSize.cabBounds.center + Vector3.left * (vehicleSize.totalBounds.extents[axisSideways] + defaultOutlineWidth / 2), defaultOutlineWidth, vehicleSize.cabBounds.size[axisForward], placementCabin.transform, "CabinLeft");
             // right
-            CreateOutlineTile(VS.cabBounds.center + Vector3.right * (VS.totalBounds.extents[axisSideways] + defaultOutlineWidth / 2), defaultOutlineWidth, VS.cabBounds.size[axisForward], placementCabin.transform, "CabinRight");
+            CreateOutlineTile(vehicleSize.cabBounds.center + Vector3.right * (vehicleSize.totalBounds.extents[axisSideways] + defaultOutlineWidth / 2), defaultOutlineWidth, vehicleSize.cabBounds.size[axisForward], placementCabin.transform, "CabinRight");
 
             //<-------------------  Area
 
@@ -147,10 +147,10 @@ namespace ParkingGame
                 
                 // Covers the whole vehicle plus one outline width per side. A 2 x 1.5 x 6 vehicle
                 // gives an area of 3 x 2.5 x 7.
-                stretchableAreaInstance.Size = VS.totalBounds.size + Vector3.one * defaultOutlineWidth * 2;
+                stretchableAreaInstance.Size = vehicleSize.totalBounds.size + Vector3.one * defaultOutlineWidth * 2;
                 // The vehicle centre is kept in x and z, but y is flattened to placementMain's
                 // ground plane.
-                Vector3 areaPosition = placementMain.transform.InverseTransformPoint(VS.totalBounds.center);
+                Vector3 areaPosition = placementMain.transform.InverseTransformPoint(vehicleSize.totalBounds.center);
                 areaPosition.y = 0;
                 areaPosition = placementMain.transform.TransformPoint(areaPosition);
                 stretchableAreaInstance.Position = areaPosition;
@@ -163,24 +163,24 @@ namespace ParkingGame
             {
                 //<-------------------- Mutiple Trailers
                 
-                float trailerSpacingLength = VS.totalBounds.size[axisForward] - VS.cabBounds.size[axisForward] - trailerCabSpacing / 2;
+                float trailerSpacingLength = vehicleSize.totalBounds.size[axisForward] - vehicleSize.cabBounds.size[axisForward] - trailerCabSpacing / 2;
                 // For a total length of 10, a cab of 3 and a spacing of 0.5, the side tiles are
                 // 6.75 long. Their centre sits 2.125 behind the vehicle centre.
-                Vector3 trailerSpacingPos = VS.totalBounds.center + Vector3.back * (VS.totalBounds.extents[axisForward] - trailerSpacingLength / 2 + trailerCabSpacing);
+                Vector3 trailerSpacingPos = vehicleSize.totalBounds.center + Vector3.back * (vehicleSize.totalBounds.extents[axisForward] - trailerSpacingLength / 2 + trailerCabSpacing);
 
                 // left
-                CreateOutlineTile(trailerSpacingPos + Vector3.left * (VS.totalBounds.extents[axisSideways] + defaultOutlineWidth / 2), defaultOutlineWidth, trailerSpacingLength, placementTrailerArray[0].transform, "TrailerLeft");
+                CreateOutlineTile(trailerSpacingPos + Vector3.left * (vehicleSize.totalBounds.extents[axisSideways] + defaultOutlineWidth / 2), defaultOutlineWidth, trailerSpacingLength, placementTrailerArray[0].transform, "TrailerLeft");
                 // right
-                CreateOutlineTile(trailerSpacingPos + Vector3.right * (VS.totalBounds.extents[axisSideways] + defaultOutlineWidth / 2), defaultOutlineWidth, trailerSpacingLength, placementTrailerArray[0].transform, "TrailerRight");
+                CreateOutlineTile(trailerSpacingPos + Vector3.right * (vehicleSize.totalBounds.extents[axisSideways] + defaultOutlineWidth / 2), defaultOutlineWidth, trailerSpacingLength, placementTrailerArray[0].transform, "TrailerRight");
                 //back
-                CreateOutlineTile(VS.totalBounds.center + Vector3.back * (VS.totalBounds.extents[axisForward] + defaultOutlineWidth / 2), VS.totalBounds.size[axisSideways] + defaultOutlineWidth * 2, defaultOutlineWidth, placementTrailerArray[0].transform, "TrailerBack");
+                CreateOutlineTile(vehicleSize.totalBounds.center + Vector3.back * (vehicleSize.totalBounds.extents[axisForward] + defaultOutlineWidth / 2), vehicleSize.totalBounds.size[axisSideways] + defaultOutlineWidth * 2, defaultOutlineWidth, placementTrailerArray[0].transform, "TrailerBack");
             }
             else
             {
                 //<--------------------- Singular Vehicle
 
                 // bottom cab tile
-                CreateOutlineTile(VS.cabBounds.center + Vector3.back * (VS.cabBounds.extents[axisForward] + defaultOutlineWidth / 2), VS.totalBounds.size[axisSideways] + defaultOutlineWidth * 2, defaultOutlineWidth, placementCabin.transform, "CabinBack");
+                CreateOutlineTile(vehicleSize.cabBounds.center + Vector3.back * (vehicleSize.cabBounds.extents[axisForward] + defaultOutlineWidth / 2), vehicleSize.totalBounds.size[axisSideways] + defaultOutlineWidth * 2, defaultOutlineWidth, placementCabin.transform, "CabinBack");
             }
 
 
@@ -196,7 +196,7 @@ namespace ParkingGame
             placementCabin.transform.localPosition = pos;
             // Triggers must be created after flattening, because CreatePlacementTrigger subtracts
             // the object's world position at call time.
-            CreatePlacementTrigger(placementCabin, VS.cabBounds, "TruckPlacement");
+            CreatePlacementTrigger(placementCabin, vehicleSize.cabBounds, "TruckPlacement");
 
             if (placementTrailerArray != null)
             {
@@ -214,10 +214,10 @@ namespace ParkingGame
             if (placementTrailerArray != null)
             {
                 // Runs on Trailers.Length. placementTrailerArray has that length, and
-                // VS.trailersBounds must have at least as many entries.
+                // vehicleSize.trailersBounds must have at least as many entries.
                 for (int i = 0; i < GameManager.Instance.Trailers.Length; i++)
                 {
-                    CreatePlacementTrigger(placementTrailerArray[i], VS.trailersBounds[i], "TrailerPlacement");
+                    CreatePlacementTrigger(placementTrailerArray[i], vehicleSize.trailersBounds[i], "TrailerPlacement");
                 }
             }
             
@@ -233,8 +233,8 @@ namespace ParkingGame
             float startingPosZ = pointerArrow.transform.localPosition.z;
             // The arrow starts 80% of the half-length behind the centre. SetupPlacement then moves
             // it over 80% of the full length, so a 10-long vehicle runs from -4 to +4.
-            Vector3 startingPos = new Vector3(startingPosX, 0, startingPosZ - VS.totalBounds.extents.z * 0.8f);
-            MoveArrow(startingPos, VS.totalBounds.size.z);
+            Vector3 startingPos = new Vector3(startingPosX, 0, startingPosZ - vehicleSize.totalBounds.extents.z * 0.8f);
+            MoveArrow(startingPos, vehicleSize.totalBounds.size.z);
         }
 
         /// <summary>
@@ -269,19 +269,19 @@ namespace ParkingGame
 
         }
 
-        //method made to complete new interface about outlines and placements.
-        private void CreateOutlineTile(Vector3 position, float width, float heigth, Transform outlineParent, string name)
+        //Places one outline tile, flat on its parent's plane.
+        private void CreateOutlineTile(Vector3 position, float width, float length, Transform outlineParent, string name)
         {
             GameObject instance = Instantiate(outlineTile);
             instance.name = name;
             instance.transform.parent = outlineParent;
             Vector3 newScale = Vector3.one;
-            // The prefab's x and z footprint is rescaled to width by heigth. Its measured bounds
+            // The prefab's x and z footprint is rescaled to width by length. Its measured bounds
             // size must be non-zero on both axes.
             Bounds currentBounds = Util.CalculateObjectBounds(instance);
             newScale = new Vector3(width / currentBounds.size.x,
                 1,
-                heigth / currentBounds.size.z);
+                length / currentBounds.size.z);
             instance.transform.position = position;
             instance.transform.localScale = newScale;
 
