@@ -15,26 +15,26 @@ namespace ParkingGame.Levels
 
         private void Start()
         {
-            GameManager.Instance.VehicleLoaded += OnLevelLoaded;
+            GameManager.Instance.VehicleLoaded += HandleVehicleLoaded;
         }
 
         private void OnDestroy()
         {
             if (GameManager.Instance)
             {
-                GameManager.Instance.VehicleLoaded -= OnLevelLoaded;
+                GameManager.Instance.VehicleLoaded -= HandleVehicleLoaded;
             }
         }
 
         /// <summary>
-        /// Called when level is loaded
+        /// Called when a vehicle is loaded
         /// </summary>
-        private void OnLevelLoaded()
+        private void HandleVehicleLoaded()
         {
             // Level names are 1-based and indices 0-based, so "level3" becomes 2. A name not made
             // of "level" plus digits makes int.Parse throw.
-            int currentLVl = int.Parse(Settings.GameSettings.Instance.levelSettings.LevelName.Replace("level", string.Empty)) - 1;
-            CheckAndDisable(Settings.GameSettings.Instance.levelSettings.GameMode, currentLVl);
+            int levelIndex = int.Parse(Settings.GameSettings.Instance.levelSettings.LevelName.Replace("level", string.Empty)) - 1;
+            CheckAndDisable(Settings.GameSettings.Instance.levelSettings.GameMode, levelIndex);
         }
 
         /// <summary>
