@@ -41,11 +41,11 @@ namespace ParkingGame.Levels
         {
             LoadingIndicator.ShowActivityView();
 
-            // We set the LightMaps and Lightprobes to 0 for better performance use.
+            // Clears the lightmaps.
             // If the user jumps between several levels, the memory could run full at one point without this.
             LightmapSettings.lightmaps = new LightmapData[0];
 
-            // Now we clear all loaded assets
+            // Unloads assets no longer used.
             Resources.UnloadUnusedAssets();
 
             // The current scenery is cleared before the new one arrives, so elements from the two
