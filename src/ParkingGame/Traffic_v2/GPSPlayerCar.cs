@@ -39,13 +39,13 @@ namespace ParkingGame.Traffic_v2 {
             _axles = GetComponent<Axles>();
             _doubleLineLayerIndex = UnityEngine.LayerMask.NameToLayer("LinesPassingNotAllowed");
             _car = GetComponent<Car>();
-            GameStateRecorder.Instance.StateChanged += OnStopRewind;
+            GameStateRecorder.Instance.StateChanged += HandleRecorderStateChanged;
 
         }
 
         private void OnDestroy() {
             if (GameStateRecorder.Instance != null) {
-                GameStateRecorder.Instance.StateChanged -= OnStopRewind;
+                GameStateRecorder.Instance.StateChanged -= HandleRecorderStateChanged;
             }
         }
 
@@ -53,7 +53,7 @@ namespace ParkingGame.Traffic_v2 {
         /// A rewind restores an earlier state, so any red-light entry recorded before it must not
         /// be scored at the next exit.
         /// </summary>
-        private void OnStopRewind(GameStateRecorder.RecorderState state) {
+        private void HandleRecorderStateChanged(GameStateRecorder.RecorderState state) {
             _enteredOnRed = -1;
         }
 
@@ -71,16 +71,16 @@ namespace ParkingGame.Traffic_v2 {
                 if(TrafficGPS.Instance.ClosestPoint == null)
                     return;
 
-                var cGroup = TrafficManager.Instance.trafficGroups[TrafficGPS.Instance.ClosestPoint.groupId];
+                var closestGroup = TrafficManager.Instance.trafficGroups[TrafficGPS.Instance.ClosestPoint.groupId];
 
-                if (cGroup != null && cGroup.crossing != null) {
-                    enterSide = cGroup.incomingSide;
-                    if (!cGroup.crossing.allwaysGreen)
+                if (closestGroup != null && closestGroup.crossing != null) {
+                    enterSide = closestGroup.incomingSide;
+                    if (!closestGroup.crossing.allwaysGreen)
                     {
                         // The light is read for the side the car's group comes from, not for its
                         // exit side.
-                        if (cGroup.crossing.lightsStates[(int) enterSide] == (int) TrafficCrossing.LightState.Red ||
-                            cGroup.crossing.lightsStates[(int) enterSide] == (int) TrafficCrossing.LightState.YellowAndRed) {
+                        if (closestGroup.crossing.lightsStates[(int) enterSide] == (int) TrafficCrossing.LightState.Red ||
+                            closestGroup.crossing.lightsStates[(int) enterSide] == (int) TrafficCrossing.LightState.YellowAndRed) {
                             _enteredOnRed = 1;
                         }
                         else {
@@ -92,14 +92,14 @@ namespace ParkingGame.Traffic_v2 {
         }
 
         /// <summary>
-        /// Picks the crossing axis closest to dir. On a tie the order Right, Top, Left, Bottom
-        /// decides.
+        /// Picks the crossing axis closest to direction. On a tie the order Right, Top, Left,
+        /// Bottom decides.
         /// </summary>
-        private CrossroadSide GetSide(TrafficCrossing c, Vector3 dir) {
-            float dotLeft = Vector3.Dot(dir, -1 * c.transform.right);
-            float dotRight = Vector3.Dot(dir, c.transform.right);
-            float dotForward = Vector3.Dot(dir, c.transform.forward);
-            float dotBackward = Vector3.Dot(dir, -1 * c.transform.forward);
+        private CrossroadSide GetSide(TrafficCrossing crossing, Vector3 direction) {
+            float dotLeft = Vector3.Dot(direction, -1 * crossing.transform.right);
+            float dotRight = Vector3.Dot(direction, crossing.transform.right);
+            float dotForward = Vector3.Dot(direction, crossing.transform.forward);
+            float dotBackward = Vector3.Dot(direction, -1 * crossing.transform.forward);
 
             float maxDot = Mathf.Max(dotLeft, dotRight, dotForward, dotBackward);
             if (maxDot == dotRight) {
