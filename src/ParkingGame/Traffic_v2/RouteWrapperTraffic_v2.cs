@@ -82,8 +82,8 @@ namespace ParkingGame.Traffic_v2
 				
 				// The connection is read before currentGroup changes, because its transition type
 				// and curve point belong to the old group.
-				var group = currentGroup.NextGroups[nextCrossroadDirection];
-				Vector3 localPos = currentGroup.transform.position;
+				var connection = currentGroup.NextGroups[nextCrossroadDirection];
+				Vector3 previousGroupPosition = currentGroup.transform.position;
 				var crossingReference = currentGroup.crossing;
 				// Clamped at zero so the count stays non-negative even if it is already 0.
 				currentGroup.ObjectsOnGroup = Mathf.Max(0, currentGroup.ObjectsOnGroup - 1);
@@ -105,7 +105,7 @@ namespace ParkingGame.Traffic_v2
 				nextPoint.newGroup = true;
 				nextPoint.crossing = crossingReference;
 
-				if (group.transitionType == TransitionType.Line)
+				if (connection.transitionType == TransitionType.Line)
 				{
 					return nextPoint;
 				}
@@ -113,12 +113,12 @@ namespace ParkingGame.Traffic_v2
 				{
 					// For non-line transitions a fresh point is built with the curve point offset
 					// by the old group's position, so the shared point data keeps its own values.
-					TrafficPointData newPoint = new TrafficPointData(nextPoint.position, nextPoint.rotation, group.curvePoint + localPos);
+					TrafficPointData newPoint = new TrafficPointData(nextPoint.position, nextPoint.rotation, connection.curvePoint + previousGroupPosition);
 					newPoint.cachedGlobalPosition = nextPoint.cachedGlobalPosition;
 					newPoint.cachedGlobalRotation = nextPoint.cachedGlobalRotation;
 					newPoint.pointId = nextPoint.pointId;
 					newPoint.groupId = nextPoint.groupId;
-					newPoint.transitionLength = group.transitionLength;
+					newPoint.transitionLength = connection.transitionLength;
 					newPoint.newGroup = true;
 					newPoint.crossing = crossingReference;
 					return  newPoint;
