@@ -103,23 +103,23 @@ namespace ParkingGame.Levels
             {
                 if (WaypointManager.Instance.Waypoints[i] is Checkpoint)
                 {
-                    Checkpoint cp = WaypointManager.Instance.Waypoints[i] as Checkpoint;
-                    checkpoints.Add(cp);
-                    cp.ParkingStarted += HandleParkingStarted;
-                    cp.WaypointVisited += HandleWaypointVisited;
+                    Checkpoint checkpoint = WaypointManager.Instance.Waypoints[i] as Checkpoint;
+                    checkpoints.Add(checkpoint);
+                    checkpoint.ParkingStarted += HandleParkingStarted;
+                    checkpoint.WaypointVisited += HandleWaypointVisited;
                 }
             }
         }
 
-        void HandleParkingStarted(Checkpoint obj)
+        void HandleParkingStarted(Checkpoint checkpoint)
         {
-            currentParkingPoint = obj;
+            currentParkingPoint = checkpoint;
             SetRequiredPrecisionIndicator();
         }
 
-        void HandleWaypointVisited(Waypoint obj)
+        void HandleWaypointVisited(Waypoint waypoint)
         {
-            if (obj == currentParkingPoint)
+            if (waypoint == currentParkingPoint)
             {
                 // When the active checkpoint is done, the indicator falls back to the level
                 // finish. That is null if the level has no precise finish.
