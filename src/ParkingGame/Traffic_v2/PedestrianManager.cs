@@ -192,14 +192,14 @@ namespace ParkingGame.Traffic_v2
             }
         }
 
-        private void CreatePedestrianInstnace(PedestrianPoolData poolData, string prefix)
+        private void CreatePedestrianInstnace(PedestrianPoolData poolData, string nameSuffix)
         {
             GameObject go = Instantiate(poolData.pedestrianPrefab);
             go.transform.parent = transform;
             PedestrianBehaviour pedestrian = go.GetComponentInChildren<PedestrianBehaviour>();
             _pedestrianInstances.Add(pedestrian);
             pedestrian.gameObject.SetActive(false);
-            pedestrian.gameObject.name += prefix;
+            pedestrian.gameObject.name += nameSuffix;
         }
 
         private PedestrianBehaviour SpawnPedestrian(TrafficPointData point, PedestrianBehaviour pedestrian = null)
@@ -211,19 +211,19 @@ namespace ParkingGame.Traffic_v2
                 return null;
             }
 
-            PedestrianBehaviour temp = pedestrian;
+            PedestrianBehaviour spawned = pedestrian;
             
-            if (temp == null)
+            if (spawned == null)
             {
-                temp = _pedestrianInstances[0];
+                spawned = _pedestrianInstances[0];
             }
             
             // Moves the pedestrian from the pool to the active list before Init and activation.
-            _pedestrianInstances.Remove(temp);
-            ActivePedestrians.Add(temp);
-            temp.Init(point);
-            temp.gameObject.SetActive(true);
-            return temp;
+            _pedestrianInstances.Remove(spawned);
+            ActivePedestrians.Add(spawned);
+            spawned.Init(point);
+            spawned.gameObject.SetActive(true);
+            return spawned;
         }
 
         /// <summary>
@@ -287,10 +287,10 @@ namespace ParkingGame.Traffic_v2
                 
                 for (int j = 0; GameManager.Instance.Trailers != null && j < GameManager.Instance.Trailers.Length; j++)
                 {
-                    float distance = Vector3.SqrMagnitude(rangedPoints[i].cachedGlobalPosition - GameManager.Instance.Trailers[j].transform.position);
+                    float sqrDistance = Vector3.SqrMagnitude(rangedPoints[i].cachedGlobalPosition - GameManager.Instance.Trailers[j].transform.position);
                     // Rejects points that lie in a trailer's ring band. A point closer to the
                     // trailer than spawnFromDinstance is still allowed.
-                    if (distance >= spawnFromDinstance * spawnFromDinstance && distance <= Mathf.Pow(spawnFromDinstance + spawnRange, 2f))
+                    if (sqrDistance >= spawnFromDinstance * spawnFromDinstance && sqrDistance <= Mathf.Pow(spawnFromDinstance + spawnRange, 2f))
                     {
                         spawn = false;
                         break;
@@ -352,14 +352,14 @@ namespace ParkingGame.Traffic_v2
                     continue;
                 }
 
-                float distance = Vector3.SqrMagnitude(spawns[i].cachedGlobalPosition - GameManager.Instance.Vehicle.transform.position);
-                if (distance >= spawnFromDinstance * spawnFromDinstance && distance <= Mathf.Pow(spawnFromDinstance + spawnRange, 2f))
+                float sqrDistance = Vector3.SqrMagnitude(spawns[i].cachedGlobalPosition - GameManager.Instance.Vehicle.transform.position);
+                if (sqrDistance >= spawnFromDinstance * spawnFromDinstance && sqrDistance <= Mathf.Pow(spawnFromDinstance + spawnRange, 2f))
                 {
                     bool spawn = TrafficGroups[spawns[i].groupId].ObjectsOnGroup < maxPedestriansOnGroup; 
                     for (int j = 0; GameManager.Instance.Trailers != null && j < GameManager.Instance.Trailers.Length && spawn; j++)
                     {
-                        distance = Vector3.SqrMagnitude(spawns[i].cachedGlobalPosition - GameManager.Instance.Trailers[j].transform.position);
-                        if (distance >= spawnFromDinstance * spawnFromDinstance && distance <= Mathf.Pow(spawnFromDinstance + spawnRange, 2f))
+                        sqrDistance = Vector3.SqrMagnitude(spawns[i].cachedGlobalPosition - GameManager.Instance.Trailers[j].transform.position);
+                        if (sqrDistance >= spawnFromDinstance * spawnFromDinstance && sqrDistance <= Mathf.Pow(spawnFromDinstance + spawnRange, 2f))
                         {
                             spawn = false;
                             break;
