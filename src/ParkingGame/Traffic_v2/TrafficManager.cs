@@ -42,9 +42,9 @@ namespace ParkingGame.Traffic_v2
         public List<SpawnPoint> spawnPoints;
 
         /// <summary>
-        /// Dictionary to access all instances of vehicles by type
+        /// Idle pooled vehicles by type
         /// </summary>
-        private Dictionary<int, List<TrafficCarBehaviour>> _vehiclesInstances = new Dictionary<int, List<TrafficCarBehaviour>>();
+        private Dictionary<int, List<TrafficCarBehaviour>> _pooledVehicles = new Dictionary<int, List<TrafficCarBehaviour>>();
 
         /// <summary>
         /// Active cars - vehicles currently on the scene
@@ -256,11 +256,11 @@ namespace ParkingGame.Traffic_v2
             }
 
             _localTrafficParams.classParams = new DisabledClassParam[parametersPerClass.Count];
-            int indx = 0;
+            int classIndex = 0;
             foreach (KeyValuePair<DevicePerformanceClass, Dictionary<string, string>> kvp in parametersPerClass)
             {
-                _localTrafficParams.classParams[indx] = new DisabledClassParam(kvp.Key, kvp.Value);
-                indx++;
+                _localTrafficParams.classParams[classIndex] = new DisabledClassParam(kvp.Key, kvp.Value);
+                classIndex++;
             }
         }
 
@@ -334,30 +334,30 @@ namespace ParkingGame.Traffic_v2
         {
             if (vehicleData.vehiclePool.Count > 0)
             {
-                int maxPoolIndx = -1;
+                int chosenPoolIndex = -1;
                 // Among the entries that ClassSlowerEqual accepts, the one with the lowest
                 // devicePerformance value wins. If none is accepted, 0 is returned.
                 for (int i = 0; i < vehicleData.vehiclePool.Count; i++)
                 {
                     if (DevicePerformance.Instance.ClassSlowerEqual(vehicleData.vehiclePool[i].devicePerformance))
                     {
-                        if (maxPoolIndx == -1)
+                        if (chosenPoolIndex == -1)
                         {
-                            maxPoolIndx = i;
+                            chosenPoolIndex = i;
                         }
                         else
                         {
-                            if (vehicleData.vehiclePool[maxPoolIndx].devicePerformance > vehicleData.vehiclePool[i].devicePerformance)
+                            if (vehicleData.vehiclePool[chosenPoolIndex].devicePerformance > vehicleData.vehiclePool[i].devicePerformance)
                             {
-                                maxPoolIndx = i;
+                                chosenPoolIndex = i;
                             }
                         }
                     }
                 }
 
-                if (maxPoolIndx != -1)
+                if (chosenPoolIndex != -1)
                 {
-                    return vehicleData.vehiclePool[maxPoolIndx].vehiclePoolSize;
+                    return vehicleData.vehiclePool[chosenPoolIndex].vehiclePoolSize;
                 }
             }
 
@@ -387,24 +387,24 @@ namespace ParkingGame.Traffic_v2
         /// <summary>
         /// Creates new instance of vehicle
         /// </summary>
-        private void CreateVehicleInstnace(TrafficVehiclePoolData trafficVehicleData, string prefix)
+        private void CreateVehicleInstnace(TrafficVehiclePoolData trafficVehicleData, string nameSuffix)
         {
             GameObject vehicle = Instantiate(trafficVehicleData.vehiclePrefab);
             vehicle.transform.parent = transform;
 
             // if dictionary does not contain reference to vehicle type, new is created
             List<TrafficCarBehaviour> instances;
-            if (!_vehiclesInstances.TryGetValue((int)trafficVehicleData.vehicleType, out instances))
+            if (!_pooledVehicles.TryGetValue((int)trafficVehicleData.vehicleType, out instances))
             {
                 instances = new List<TrafficCarBehaviour>();
-                _vehiclesInstances[(int)trafficVehicleData.vehicleType] = instances;
+                _pooledVehicles[(int)trafficVehicleData.vehicleType] = instances;
             }
 
             // setup components, hide object
             var trafficCarBehaviour = vehicle.GetComponentInChildren<TrafficCarBehaviour>();
             instances.Add(trafficCarBehaviour);
             trafficCarBehaviour.gameObject.SetActive(false);
-            trafficCarBehaviour.gameObject.name += prefix;
+            trafficCarBehaviour.gameObject.name += nameSuffix;
 
             RouteWrapperTraffic_v2 routeWrapperTraffic = trafficCarBehaviour.GetComponent<RouteWrapperTraffic_v2>();
             // Subscribed once per instance at creation. The pool is never rebuilt, so the handler
@@ -423,8 +423,8 @@ namespace ParkingGame.Traffic_v2
             // Returns null when the active cap is reached, the type has no pool or no free
             // instance, the point is null, or the route has no usable first group.
             if (activeTrafficCars.Count >= maxActiveCars || 
-                !_vehiclesInstances.ContainsKey((int)type) ||
-                (vehicle == null && _vehiclesInstances[(int)type].Count == 0) ||
+                !_pooledVehicles.ContainsKey((int)type) ||
+                (vehicle == null && _pooledVehicles[(int)type].Count == 0) ||
                 point == null ||
 				trafficRoute.routes[point.RouteId] == null ||
                 trafficRoute.routes[point.RouteId].groups.Count == 0 ||
@@ -446,12 +446,12 @@ namespace ParkingGame.Traffic_v2
             {
                 // When no vehicle is passed in, the first pooled instance of the type is used. The
                 // Loop path passes in the car that just finished so that the same car is reused.
-                trafficVehicle = _vehiclesInstances[(int)type][0];
+                trafficVehicle = _pooledVehicles[(int)type][0];
             }
             
             // The car leaves the pool before it joins the active list, so the same instance cannot
             // be handed out twice.
-            _vehiclesInstances[(int)type].Remove(trafficVehicle);
+            _pooledVehicles[(int)type].Remove(trafficVehicle);
 
             if (!activeTrafficCars.Contains(trafficVehicle))
             {
@@ -475,10 +475,10 @@ namespace ParkingGame.Traffic_v2
         public void DisableVehicle(TrafficCarBehaviour car, bool withRemoveFromActive)
         {
             List<TrafficCarBehaviour> instances;
-            if (!_vehiclesInstances.TryGetValue((int)car.vehicleType, out instances))
+            if (!_pooledVehicles.TryGetValue((int)car.vehicleType, out instances))
             {
                 instances = new List<TrafficCarBehaviour>();
-                _vehiclesInstances[(int)car.vehicleType] = instances;
+                _pooledVehicles[(int)car.vehicleType] = instances;
             }
 
             car.DisableCar();
@@ -641,7 +641,7 @@ namespace ParkingGame.Traffic_v2
             TrafficVehicleType maxCarType = TrafficVehicleType.Car0;
             int maxCars = 0;
 
-            foreach (var carList in _vehiclesInstances)
+            foreach (var carList in _pooledVehicles)
             {
                 // Picks the type with the most pooled, inactive instances. Ties are decided by a
                 // coin flip. If every pool is empty, Car0 is returned and SpawnVehicle will then
@@ -713,13 +713,13 @@ namespace ParkingGame.Traffic_v2
                     continue;
                 }
 
-                float distance = (spawns[i].data.cachedGlobalPosition - GameManager.Instance.Vehicle.transform.position).sqrMagnitude;
+                float sqrDistance = (spawns[i].data.cachedGlobalPosition - GameManager.Instance.Vehicle.transform.position).sqrMagnitude;
                 
                 // This accepts only a ring around the player. With 100 and 50, the squared
                 // distance must lie between 10000 and 22500, so cars appear from 100 to 150 units
                 // away.
-                if (distance >= spawnOptionalCarsFromDinstance * spawnOptionalCarsFromDinstance &&
-                    distance <= Mathf.Pow(spawnOptionalCarsFromDinstance + spawnOptionalCarsRange, 2))
+                if (sqrDistance >= spawnOptionalCarsFromDinstance * spawnOptionalCarsFromDinstance &&
+                    sqrDistance <= Mathf.Pow(spawnOptionalCarsFromDinstance + spawnOptionalCarsRange, 2))
                 {
                     if (!(trafficRoute.routes.Count > spawns[i].RouteId))
                     {
@@ -741,8 +741,8 @@ namespace ParkingGame.Traffic_v2
                     // check distance to trailers also
                     for (int x = 0; GameManager.Instance.Trailers != null && x < GameManager.Instance.Trailers.Length && spawn; x++)
                     {
-                        distance = (spawns[i].data.cachedGlobalPosition - GameManager.Instance.Trailers[x].transform.position).sqrMagnitude;
-                        if (distance >= spawnOptionalCarsFromDinstance * spawnOptionalCarsFromDinstance && distance <=
+                        sqrDistance = (spawns[i].data.cachedGlobalPosition - GameManager.Instance.Trailers[x].transform.position).sqrMagnitude;
+                        if (sqrDistance >= spawnOptionalCarsFromDinstance * spawnOptionalCarsFromDinstance && sqrDistance <=
                             Mathf.Pow(spawnOptionalCarsFromDinstance + spawnOptionalCarsRange, 2))
                         {
                             spawn = false;
@@ -875,13 +875,13 @@ namespace ParkingGame.Traffic_v2
                     activeTrafficCars.Add(car);
                 }
 
-                _vehiclesInstances[(int) car.vehicleType].Remove(car);
+                _pooledVehicles[(int) car.vehicleType].Remove(car);
             }
             else
             {
-                if (!_vehiclesInstances[(int) car.vehicleType].Contains(car))
+                if (!_pooledVehicles[(int) car.vehicleType].Contains(car))
                 {
-                    _vehiclesInstances[(int) car.vehicleType].Add(car);
+                    _pooledVehicles[(int) car.vehicleType].Add(car);
                 }
 
                 activeTrafficCars.Remove(car);
