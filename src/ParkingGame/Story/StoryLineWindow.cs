@@ -93,20 +93,20 @@ namespace ParkingGame.Story
         /// Needs at least one line. Returns total seconds: box-open time plus all line times. Line
         /// times 2 and 3 with a 0.5 s box give 5.5.
         /// </summary>
-        public float PlayMessage(StoryLevelElement.LineData line)
+        public float PlayMessage(StoryLevelElement.LineData lineData)
         {
             linesBoxAnimation.Stop();
             linesBoxAnimation.Rewind();
             linesBoxAnimation.Play();
-            linesFont.SetText(TextUtils.ApplyDisplayMode(line.lines[0], textDisplayMode), true);
-            var retValue = (float)0;
-            var lineTimes = CalculateLineTimes(line);
+            linesFont.SetText(TextUtils.ApplyDisplayMode(lineData.lines[0], textDisplayMode), true);
+            var totalTime = (float)0;
+            var lineTimes = CalculateLineTimes(lineData);
             for (var i = 0; i < lineTimes.Length; i++)
             {
-                retValue += lineTimes[i];
+                totalTime += lineTimes[i];
             }
-            StartCoroutine(DisplayAllLines(linesBoxAnimation.animationTime, line, lineTimes));
-            return retValue + linesBoxAnimation.animationTime;
+            StartCoroutine(DisplayAllLines(linesBoxAnimation.animationTime, lineData, lineTimes));
+            return totalTime + linesBoxAnimation.animationTime;
         }
         
         /// <summary>
@@ -124,7 +124,7 @@ namespace ParkingGame.Story
         /// <summary>
         /// Uses real time so pauses and time scale don't stretch the waits.
         /// </summary>
-        private IEnumerator DisplayAllLines(float animationDelay, StoryLevelElement.LineData line, float[] lineTimes)
+        private IEnumerator DisplayAllLines(float animationDelay, StoryLevelElement.LineData lineData, float[] lineTimes)
         {
             waitTime = animationDelay;
             var waitStart = Time.realtimeSinceStartup;
@@ -140,9 +140,9 @@ namespace ParkingGame.Story
                 linesBoxAnimation.SetLastFrame();
             }
             
-            for (var i = 0; i < line.lines.Length; i++)
+            for (var i = 0; i < lineData.lines.Length; i++)
             {
-                linesFont.SetText(TextUtils.ApplyDisplayMode(line.lines[i], textDisplayMode), true);
+                linesFont.SetText(TextUtils.ApplyDisplayMode(lineData.lines[i], textDisplayMode), true);
 
                 waitTime = lineTimes[i];
                 waitStart = Time.realtimeSinceStartup;
@@ -160,26 +160,26 @@ namespace ParkingGame.Story
         /// gives 1 s, never below minimumLineTime. Leading or trailing whitespace adds one to the
         /// count.
         /// </summary>
-        private float[] CalculateLineTimes(StoryLevelElement.LineData line)
+        private float[] CalculateLineTimes(StoryLevelElement.LineData lineData)
         {
-            var lineTimes = new float[line.lines.Length];
-            for (var i = 0; i < line.lines.Length; i++)
+            var lineTimes = new float[lineData.lines.Length];
+            for (var i = 0; i < lineData.lines.Length; i++)
             {
-                var counter = 0;
-                for (var j = 0; j < line.lines[i].Length; j++)
+                var wordCount = 0;
+                for (var j = 0; j < lineData.lines[i].Length; j++)
                 {
-                    if (char.IsWhiteSpace(line.lines[i][j]))
+                    if (char.IsWhiteSpace(lineData.lines[i][j]))
                     {
-                        counter++;
+                        wordCount++;
                         //multiple spaces are treated as one
-                        while (j < line.lines[i].Length - 1 && char.IsWhiteSpace(line.lines[i][j + 1]))
+                        while (j < lineData.lines[i].Length - 1 && char.IsWhiteSpace(lineData.lines[i][j + 1]))
                         {
                             j++;
                         }
                     }
                 }
-                counter++;
-                lineTimes[i] = Mathf.Max(StoryManager.Instance.minimumLineTime, counter / StoryManager.Instance.worldsPerSecond);
+                wordCount++;
+                lineTimes[i] = Mathf.Max(StoryManager.Instance.minimumLineTime, wordCount / StoryManager.Instance.worldsPerSecond);
             }
             return lineTimes;
         }
