@@ -44,10 +44,10 @@ namespace ParkingGame
         /// </summary>
         public static int TimeStamp()
 		{
-			DateTime date1 = new DateTime(1970, 1, 1, 0, 0, 0, 0);
+			DateTime unixEpoch = new DateTime(1970, 1, 1, 0, 0, 0, 0);
 			// Milliseconds since the epoch exceed int range, so the cast keeps only the low 32
 			// bits and the result can be negative.
-			return (int)(long)(DateTime.Now - date1.ToLocalTime()).TotalMilliseconds;
+			return (int)(long)(DateTime.Now - unixEpoch.ToLocalTime()).TotalMilliseconds;
 		}
 		public static bool Contains (Rect rect, Vector2 position)
 		{
@@ -306,42 +306,42 @@ namespace ParkingGame
 		/// </summary>
 		public static Mesh PrepareMesh (float meshWidth, float meshHeight)
 		{
-			Vector3 a = new Vector3((0 - meshWidth) / 20, (0 - meshHeight) / 20, 0);
-			int quadsHorizontal = 2;
-			int quadsVertical = 2;
-			int size = quadsHorizontal * quadsVertical;
+			Vector3 bottomLeft = new Vector3((0 - meshWidth) / 20, (0 - meshHeight) / 20, 0);
+			int columns = 2;
+			int rows = 2;
+			int size = columns * rows;
 			Vector3[] vertices = new Vector3[size];
 			Vector2[] uvs = new Vector2[size]; 
 			Vector2[] uvs2 = new Vector2[size]; 
 			Vector2[] uvs3 = new Vector2[size];   
 
-			for (int x = 0; x < quadsHorizontal; x++) 
-			for (int y = 0; y < quadsVertical; y++) 
+			for (int x = 0; x < columns; x++) 
+			for (int y = 0; y < rows; y++) 
 			{
 				// Vertices are row-major: n = y * 2 + x.
-				int n = y * quadsHorizontal + x;
+				int n = y * columns + x;
 				
-				float u = x / (quadsHorizontal - 1f);
-				float v = y / (quadsVertical - 1f);
-				vertices[n] = new Vector3(x * meshWidth / (quadsHorizontal - 1) * 0.1f, y * meshHeight / (quadsVertical - 1) * 0.1f, 0);
-				vertices[n] += a;
+				float u = x / (columns - 1f);
+				float v = y / (rows - 1f);
+				vertices[n] = new Vector3(x * meshWidth / (columns - 1) * 0.1f, y * meshHeight / (rows - 1) * 0.1f, 0);
+				vertices[n] += bottomLeft;
 				uvs[n] = new Vector3(u, v, 0);
 			}
 
 			const int indexCountPerQuad = 6;
-			int[] triangles = new int[(quadsVertical - 1) * (quadsHorizontal - 1) * indexCountPerQuad];
+			int[] triangles = new int[(rows - 1) * (columns - 1) * indexCountPerQuad];
 			int index = 0;
-			for (int x = 0; x < (quadsVertical - 1); x++)
-			for (int y = 0; y < (quadsHorizontal - 1); y++)
+			for (int x = 0; x < (rows - 1); x++)
+			for (int y = 0; y < (columns - 1); y++)
 			{
 				// Two triangles per cell. The loop variable named x walks rows and y walks
 				// columns; this is only consistent because both counts are 2.
-				triangles[index++] = x * quadsHorizontal + y;
-				triangles[index++] = (x + 1) * quadsHorizontal + y;
-				triangles[index++] = x * quadsHorizontal + y + 1;
-				triangles[index++] = (x + 1) * quadsHorizontal + y;
-				triangles[index++] = (x + 1) * quadsHorizontal + y + 1;
-				triangles[index++] = x * quadsHorizontal + y + 1;
+				triangles[index++] = x * columns + y;
+				triangles[index++] = (x + 1) * columns + y;
+				triangles[index++] = x * columns + y + 1;
+				triangles[index++] = (x + 1) * columns + y;
+				triangles[index++] = (x + 1) * columns + y + 1;
+				triangles[index++] = x * columns + y + 1;
 			}
 			uvs2 = (Vector2[]) uvs.Clone ();
 			uvs3 = (Vector2[]) uvs.Clone ();
@@ -404,11 +404,11 @@ namespace ParkingGame
 			if (MODE == 1) {
 				Color c1, c2, c3, c4;
 				float px, py, percentX, percentY, i1, i2;
-				int lx, ly, left, right, top, bottom;
+				int lx, ly, nextX, nextY, top, bottom;
 				// sx and sy are source pixels per destination pixel; halving a 256-wide texture
 				// gives sx = 2.
-				float sx = ((float)tex.width) / ((float)width);
-				float sy = ((float)tex.height) / ((float)height);
+				float sx = (float)tex.width / width;
+				float sy = (float)tex.height / height;
 				for (int x = 0; x < width; x++)
 				for(int y = 0; y < height; y++)
 				{
@@ -416,24 +416,24 @@ namespace ParkingGame
 					py = Mathf.Floor(y * sy);
 					lx = (int)px;
 					ly = (int)py;
-					// Named left and right, these hold the next column and the next row, clamped
-					// at the last pixel.
-					left = lx + 1;
-					if (!(left < tex.width))
-						left = lx;
-					right = ly + 1;
-					if (!(right < tex.height))
-						right = ly;
-					percentX = (float)x * sx - (float)lx;
-					percentY = (float)y * sy - (float)ly;
+					// nextX and nextY hold the next column and the next row, clamped at the last
+					// pixel.
+					nextX = lx + 1;
+					if (!(nextX < tex.width))
+						nextX = lx;
+					nextY = ly + 1;
+					if (!(nextY < tex.height))
+						nextY = ly;
+					percentX = x * sx - lx;
+					percentY = y * sy - ly;
 					// After the flip, percentX is the weight of the nearer sample (c1/c3), and 1 -
 					// percentX is the weight of the next one.
 					percentX = 1f - percentX;
 					percentY = 1f - percentY;
 					c1 = tex.GetPixel(lx, ly);
-					c2 = tex.GetPixel(left, ly);
-					c3 = tex.GetPixel(lx, right);
-					c4 = tex.GetPixel(left, right);
+					c2 = tex.GetPixel(nextX, ly);
+					c3 = tex.GetPixel(lx, nextY);
+					c4 = tex.GetPixel(nextX, nextY);
 					i1 = percentX * c1.b + (1f - percentX) * c2.b;
 					i2 = percentX * c3.b + (1f - percentX) * c4.b;
 					float b = percentY * i1 + (1f - percentY) * i2;
@@ -636,9 +636,9 @@ namespace ParkingGame
 			float version = -1;
 			// Takes the major version from a string like "iPhone OS 9.3"; when parsing fails,
 			// TryParse leaves 0, not -1.
-			string hh = SystemInfo.operatingSystem.Replace("iPhone OS ", string.Empty);
-			int dot = hh.IndexOf('.');
-			float.TryParse(dot > 0 ? hh.Substring(0, dot) : hh, out version);
+			string versionText = SystemInfo.operatingSystem.Replace("iPhone OS ", string.Empty);
+			int dot = versionText.IndexOf('.');
+			float.TryParse(dot > 0 ? versionText.Substring(0, dot) : versionText, out version);
 			return version;
 		}
 	}
