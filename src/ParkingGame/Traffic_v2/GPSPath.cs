@@ -49,18 +49,18 @@ namespace ParkingGame.Traffic_v2
             _mesh.vertices = _vericles;
 
             // Six indices per quad between consecutive vertex pairs, giving chunkCount - 1 quads.
-            int[] tri = new int[(chunkCount - 1) * 6];
+            int[] triangles = new int[(chunkCount - 1) * 6];
             for (int i = 0, j = 0, k = 0; i < chunkCount - 1; i++, j++)
             {
                 for (int m = 0; m < 1; m++, j++)
                 {
                     // With j advancing by 2 per quad, quad n uses vertices 2n..2n+3, e.g. n = 1
                     // gives triangles (2,3,4) and (3,4,5).
-                    tri[k] = j;
+                    triangles[k] = j;
 
-                    tri[k + 3] = tri[k + 2] = j + 1;
-                    tri[k + 4] = tri[k + 1] = j + 2;
-                    tri[k + 5] = j + 2 + 1;
+                    triangles[k + 3] = triangles[k + 2] = j + 1;
+                    triangles[k + 4] = triangles[k + 1] = j + 2;
+                    triangles[k + 5] = j + 2 + 1;
 
                     k += 6;
                 }
@@ -79,7 +79,7 @@ namespace ParkingGame.Traffic_v2
 
             _mesh.uv = UVs;
 
-            _mesh.triangles = tri;
+            _mesh.triangles = triangles;
             _mesh.RecalculateNormals();
         }
 
@@ -98,11 +98,11 @@ namespace ParkingGame.Traffic_v2
             }
             else
             {
-                Vector3 forw = Vector3.zero;
-                float mod = 0;
+                Vector3 cornerDirection = Vector3.zero;
+                float cornerOffset = 0;
                 // Half the ribbon width in world units; on the map it is scaled by modifier like
                 // every other position.
-                float height = 3f;
+                float halfWidth = 3f;
 
                 int vIndex = 0;
 
@@ -110,12 +110,12 @@ namespace ParkingGame.Traffic_v2
                          TrafficGPS.Instance.pathPointsPositions[1]).normalized;
                 var perp = Vector3.Cross(v, Vector3.up);
                 _vericles[vIndex] = (isMap)
-                    ? (TransformPosition(TrafficGPS.Instance.pathPointsPositions[0] - perp * height))
-                    : TrafficGPS.Instance.pathPointsPositions[0] - perp * height;
+                    ? (TransformPosition(TrafficGPS.Instance.pathPointsPositions[0] - perp * halfWidth))
+                    : TrafficGPS.Instance.pathPointsPositions[0] - perp * halfWidth;
 
                 _vericles[vIndex + 1] = (isMap)
-                    ? (TransformPosition(TrafficGPS.Instance.pathPointsPositions[0] + perp * height))
-                    : TrafficGPS.Instance.pathPointsPositions[0] + perp * height;
+                    ? (TransformPosition(TrafficGPS.Instance.pathPointsPositions[0] + perp * halfWidth))
+                    : TrafficGPS.Instance.pathPointsPositions[0] + perp * halfWidth;
 
                 for (int i = 0; i < TrafficGPS.Instance.pathPointsPositions.Count - 1; i++)
                 {
@@ -131,7 +131,7 @@ namespace ParkingGame.Traffic_v2
                     {
                         v2 = (TrafficGPS.Instance.pathPointsPositions[i + 1] -
                               TrafficGPS.Instance.pathPointsPositions[i]).normalized;
-                        forw = v2 * -1;
+                        cornerDirection = v2 * -1;
                     }
                     else
                     {
@@ -139,25 +139,25 @@ namespace ParkingGame.Traffic_v2
                               TrafficGPS.Instance.pathPointsPositions[i + 1]).normalized;
                         // The sum of the incoming and reversed outgoing directions bisects the
                         // corner, so both edges meet in a mitre there.
-                        forw = v + v2 * -1;
-                        forw.Normalize();
+                        cornerDirection = v + v2 * -1;
+                        cornerDirection.Normalize();
                     }
 
-                    perp = Vector3.Cross(forw, Vector3.up);
-                    // Widens the offset at corners so the edges stay height away from each
+                    perp = Vector3.Cross(cornerDirection, Vector3.up);
+                    // Widens the offset at corners so the edges stay halfWidth away from each
                     // segment: the angle between v and v2 is 180 degrees on a straight line,
                     // giving sin(90) = 1; at 90 degrees it gives 3 / sin(45), about 4.24. A full
                     // reversal gives sin(0) = 0 and an infinite offset.
-                    mod = height / Mathf.Sin(Vector3.Angle(v, v2) / 2 * Mathf.Deg2Rad);
+                    cornerOffset = halfWidth / Mathf.Sin(Vector3.Angle(v, v2) / 2 * Mathf.Deg2Rad);
                     vIndex += 2;
                     if (vIndex + 1 < _vericles.Length)
                     {
                         _vericles[vIndex] = (isMap)
-                            ? TransformPosition(TrafficGPS.Instance.pathPointsPositions[i + 1] - perp * mod)
-                            : TrafficGPS.Instance.pathPointsPositions[i + 1] - perp * mod;
+                            ? TransformPosition(TrafficGPS.Instance.pathPointsPositions[i + 1] - perp * cornerOffset)
+                            : TrafficGPS.Instance.pathPointsPositions[i + 1] - perp * cornerOffset;
                         _vericles[vIndex + 1] = (isMap)
-                            ? TransformPosition(TrafficGPS.Instance.pathPointsPositions[i + 1] + perp * mod)
-                            : TrafficGPS.Instance.pathPointsPositions[i + 1] + perp * mod;
+                            ? TransformPosition(TrafficGPS.Instance.pathPointsPositions[i + 1] + perp * cornerOffset)
+                            : TrafficGPS.Instance.pathPointsPositions[i + 1] + perp * cornerOffset;
                     }
                 }
 
