@@ -32,11 +32,11 @@ namespace ParkingGame
 
 		public void Snap()
 		{
-			var d = transform.localPosition;
+			var localPosition = transform.localPosition;
 			// Replaces the local y with a value computed from world positions, so the result is
 			// only correct when the parent has no vertical offset or scale.
-			var h = d.y = CalculateGroundOffset();
-			transform.localPosition = d;
+			localPosition.y = CalculateGroundOffset();
+			transform.localPosition = localPosition;
 		}
 
 		private float Round(float input, float step)
