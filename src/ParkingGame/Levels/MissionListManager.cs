@@ -113,12 +113,12 @@ namespace ParkingGame.Levels
                     for (var i = 0; i < elements.Count; i++)
                         if (images[i] != null)
                         {
-                            var bo = images[i].GetComponent<BoundsObject>();
+                            var imageBounds = images[i].GetComponent<BoundsObject>();
                             images[i].transform.parent = elements[i].transform;
                             var position = elements[i].transform.position;
                             position.x -= list.BoxCol.center.x;
                             position.x -= list.BoxCol.size.x / 2;
-                            position.x -= bo.Bounds.extents.x;
+                            position.x -= imageBounds.Bounds.extents.x;
                             images[i].transform.position = position;
                         }
         }
