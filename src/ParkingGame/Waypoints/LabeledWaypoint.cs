@@ -44,13 +44,13 @@ namespace ParkingGame.Waypoints
             base.SetActive(visibility);
 
             // Both gradient colours take the visibility as alpha.
-            Color temp = font.topColor;
-            temp.a = visibility;
-            font.topColor = temp;
+            Color color = font.topColor;
+            color.a = visibility;
+            font.topColor = color;
 
-            temp = font.botColor;
-            temp.a = visibility;
-            font.botColor = temp;
+            color = font.botColor;
+            color.a = visibility;
+            font.botColor = color;
 
             if (visibility == 0.0f)
             {
