@@ -142,17 +142,17 @@ namespace ParkingGame.Scoring
                 modeScores.Add(new Dictionary<VehicleType, LevelScoreData>());
             }
 
-            // The first unlockCnt levels start unlocked for every vehicle type. The config can
-            // override the count, and zero or negative values fall back to 1.
-            int unlockCnt = 1;
+            // The first unlockedLevelCount levels start unlocked for every vehicle type. The config
+            // can override the count, and zero or negative values fall back to 1.
+            int unlockedLevelCount = 1;
 
             object param;
             if (GameConfigDataManager.Instance.Config.TryGetCustomParameter(gameMode, SimpleConfigurationParameters.LevelUnlockInterval, out param))
             {
-                unlockCnt = (int)param;
-                if (unlockCnt <= 0)
+                unlockedLevelCount = (int)param;
+                if (unlockedLevelCount <= 0)
                 {
-                    unlockCnt = 1;
+                    unlockedLevelCount = 1;
                 }
             }
 
@@ -160,7 +160,7 @@ namespace ParkingGame.Scoring
             if (modeScores.Count != 0)
                 foreach (VehicleType type in Enum.GetValues(typeof(VehicleType)))
                 {
-                    for (int i = 0; i < unlockCnt && i < modeScores.Count; i++)
+                    for (int i = 0; i < unlockedLevelCount && i < modeScores.Count; i++)
                     {
                         LevelScoreData levelScoreData = new LevelScoreData();
                         levelScoreData.LevelState = LevelState.Unlocked;
@@ -303,10 +303,9 @@ namespace ParkingGame.Scoring
                             var sortedLevels = new List<KeyValuePair<string, ModeLevelConfig>>(modeConfig.LevelsConfig);
                             sortedLevels.Sort((x, y) => x.Key.CompareTo(y.Key));
 
-                            var unlockableLevels = sortedLevels.ToArray();
-                            for (int i = 0; i < unlockableLevels.Length; i++)
+                            for (int i = 0; i < sortedLevels.Count; i++)
                             {
-                                if (unlockableLevels[i].Value.VehicleType == vehicleType)
+                                if (sortedLevels[i].Value.VehicleType == vehicleType)
                                 {
                                     LevelScoreData levelScoreData;
                                     // When the level already has entries, the first key's entry is
