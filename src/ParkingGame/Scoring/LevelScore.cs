@@ -49,7 +49,7 @@ namespace ParkingGame.Scoring
         public float CalculateStarsLimit()
         {
             int currentScore = CalculateTimeScore();
-            float maxScore = (float)LevelScoreValues.TimeScoreMax;
+            float maxScore = LevelScoreValues.TimeScoreMax;
             float middleScore = LevelScoreValues.TimeScoreMax * 0.5f;
             if (currentScore >= maxScore)
                 return (currentScore - maxScore) / maxScore;
@@ -66,7 +66,7 @@ namespace ParkingGame.Scoring
         public int CalculateStarsCount()
         {
             int currentScore = CalculateTimeScore();
-            float maxScore = (float)LevelScoreValues.TimeScoreMax;
+            float maxScore = LevelScoreValues.TimeScoreMax;
             float middleScore = LevelScoreValues.TimeScoreMax * 0.5f;
             if (currentScore >= maxScore)
                 return 3;
@@ -85,7 +85,7 @@ namespace ParkingGame.Scoring
             float bestTime = GameManager.Instance.BestTime;
             float currentTime = GameManager.Instance.ElapsedTime + GameManager.Instance.PenaltyTime;
 
-            float score = (float)LevelScoreValues.TimeScoreMax;
+            float score = LevelScoreValues.TimeScoreMax;
             // Times at or below 0.05 s are replaced by 0.1 s, so the score never divides by zero.
             if (currentTime > 0.05f)
                 score = score * (bestTime / currentTime);
