@@ -92,7 +92,7 @@ namespace ParkingGame.Traffic_v2
     /// </summary>
     public TrafficLineGroup RemoveRoot()
     {
-      TrafficLineGroup tmp = heap[0];
+      TrafficLineGroup root = heap[0];
       heap.RemoveAt(0);
       if (heap.Count > 1)
       {
@@ -102,7 +102,7 @@ namespace ParkingGame.Traffic_v2
         heap.RemoveAt(heap.Count - 1);
         this.Heapify(1);
       }
-      return tmp;
+      return root;
     }
 
     public void PrintHeap()
