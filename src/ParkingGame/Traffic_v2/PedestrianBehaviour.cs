@@ -58,7 +58,7 @@ namespace ParkingGame.Traffic_v2
         private Renderer _renderer;
         private int _framesCount;
         private int _framesPerRaycast = 3;
-        private Vector3 _smoothForvard;
+        private Vector3 _forwardSmoothVelocity;
         private float _smoothVelocity;
         private Vector3 _targetForward;
 
@@ -205,7 +205,7 @@ namespace ParkingGame.Traffic_v2
             }
 
             // Turns smoothly over about 0.2 seconds instead of snapping at each point.
-            Forward = Vector3.SmoothDamp(Forward, _targetForward, ref _smoothForvard, 0.2f);
+            Forward = Vector3.SmoothDamp(Forward, _targetForward, ref _forwardSmoothVelocity, 0.2f);
 
             // Assigning a zero vector to forward is invalid, so the facing is kept until a
             // direction exists.
