@@ -86,12 +86,12 @@ namespace ParkingGame.Traffic_v2
 
         public static void DrawGLCube(Vector3 position, float size, Color color)
         {
-            Vector3 h = Vector3.one * (size * 0.5f);
-            Vector3[] c = new Vector3[8];
+            Vector3 halfSize = Vector3.one * (size * 0.5f);
+            Vector3[] corners = new Vector3[8];
 
             for (int i = 0; i < 8; i++)
             {
-                c[i] = position + new Vector3((i & 1) == 0 ? -h.x : h.x, (i & 2) == 0 ? -h.y : h.y, (i & 4) == 0 ? -h.z : h.z);
+                corners[i] = position + new Vector3((i & 1) == 0 ? -halfSize.x : halfSize.x, (i & 2) == 0 ? -halfSize.y : halfSize.y, (i & 4) == 0 ? -halfSize.z : halfSize.z);
             }
 
             for (int i = 0; i < 8; i++)
@@ -100,7 +100,7 @@ namespace ParkingGame.Traffic_v2
                 {
                     if ((i & bit) == 0)
                     {
-                        Debug.DrawLine(c[i], c[i | bit], color);
+                        Debug.DrawLine(corners[i], corners[i | bit], color);
                     }
                 }
             }
