@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using ParkingGame.TrafficCommon;
-using PerformanceData = Performance.DevicePerformanceClass;
+using Performance;
 
 namespace ParkingGame.Traffic_v2.Pool
 {
@@ -11,14 +11,14 @@ namespace ParkingGame.Traffic_v2.Pool
   [System.Serializable]
   public class VehiclePool
   {
-    public PerformanceData devicePerformance;
+    public DevicePerformanceClass devicePerformance;
     public int vehiclePoolSize = 10;
   }
 
   [System.Serializable]
   public class PedestrianPool
   {
-    public PerformanceData devicePerformance;
+    public DevicePerformanceClass devicePerformance;
     public int pedestrianPoolSize = 10;
   }
 
