@@ -23,7 +23,7 @@ namespace ParkingGame.Traffic_v2 {
         public virtual void OnStartLineEnter() {
             // The car counts as in the zone only when it faces roughly the same way as the sign,
             // with a dot product above 0.7.
-            if (Vector3.Dot(((Component) GameManager.Instance.Vehicle).transform.forward, transform.forward) > 0.7f) {
+            if (Vector3.Dot(GameManager.Instance.Vehicle.transform.forward, transform.forward) > 0.7f) {
                 state = SignState.PlayerInZone;
             }
         }
