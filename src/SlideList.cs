@@ -406,7 +406,7 @@ public class SlideList : StoringMonoBehaviour {
 		Vector3 movementDistance = currentPosition - lastPosition;
 		int lastVisibleIndex = -1;
 		int firstVisibleIndex = -1;
-		float defaultElementScaleFactor = 0.3f;
+		float minElementScaleFactor = 0.3f;
 		float halfBoxSize = BoxCol.size[intAlignment]/2;
 		
 		float elementEdgeOffset = 0;
@@ -422,7 +422,7 @@ public class SlideList : StoringMonoBehaviour {
 				if(Mathf.Abs(elementLocalPosition) > 0f) {
 					elementScaleFactor = 1f - (Mathf.Abs(elementLocalPosition))/BoxCol.size[intAlignment];
 				}
-				elementScaleFactor = Mathf.Clamp(elementScaleFactor, defaultElementScaleFactor, 1f);
+				elementScaleFactor = Mathf.Clamp(elementScaleFactor, minElementScaleFactor, 1f);
 				
 				elements[i].transform.localScale = Vector3.Scale(new Vector3(elementScaleFactor,elementScaleFactor,1f), elementData[i].initialScale);
 					
@@ -468,66 +468,66 @@ public class SlideList : StoringMonoBehaviour {
 		bool refreshList = false;
 		
 		if(elementShift > 2) {
-			ListElement tempElement = null;
-			ElementData tempElementData2 = null;
-			ElementData tempElementData = null;
+			ListElement movedElement = null;
+			ElementData movedElementData = null;
+			ElementData neighbourData = null;
 			
 			// Each pass moves the first element to the end and places it one margin after the
 			// element that is now second to last.
 			for(int i = 0; i <= elementShift/2; i++) {
-				tempElement = elements[0];
+				movedElement = elements[0];
 				
 				elements.RemoveAt(0);
-				elements.Add(tempElement);
+				elements.Add(movedElement);
 				
-				tempElementData2 = elementData[0];
+				movedElementData = elementData[0];
 				
-				Vector3 pos = tempElement.transform.localPosition;
-				pos[intAlignment] = halfBoxSize + tempElementData2.initialSize[intAlignment]/2;
-				tempElement.transform.localPosition = pos;
+				Vector3 pos = movedElement.transform.localPosition;
+				pos[intAlignment] = halfBoxSize + movedElementData.initialSize[intAlignment]/2;
+				movedElement.transform.localPosition = pos;
 				
 				elementData.RemoveAt(0);
-				elementData.Add(tempElementData2);
+				elementData.Add(movedElementData);
 				
-				tempElementData = elementData[elementData.Count-2];
+				neighbourData = elementData[elementData.Count-2];
 				
-				tempElementData2.currentLocalPosition[intAlignment] = tempElementData.currentLocalPosition[intAlignment] + 
-																	 tempElementData.initialSize[intAlignment]/2 +
-																	 tempElementData2.initialSize[intAlignment]/2 +
+				movedElementData.currentLocalPosition[intAlignment] = neighbourData.currentLocalPosition[intAlignment] + 
+																	 neighbourData.initialSize[intAlignment]/2 +
+																	 movedElementData.initialSize[intAlignment]/2 +
 																	 elementMargin;
 			}
 			
 			refreshList = true;
 		} else if(elementShift < -2) {
-			ListElement tempElement = null;
-			ElementData tempElementData2 = null;
-			ElementData tempElementData = null;
-			int firstElementIndex = 0;
+			ListElement movedElement = null;
+			ElementData movedElementData = null;
+			ElementData neighbourData = null;
+			int lastElementIndex = 0;
 			
 			// The mirror case: the last element moves to the front and is placed one margin before
 			// the element that now follows it.
 			for(int i = 0; i <= -elementShift/2; i++) {
-				firstElementIndex = elements.Count-1;
+				lastElementIndex = elements.Count-1;
 				
-				tempElement = elements[firstElementIndex];
+				movedElement = elements[lastElementIndex];
 				
-				elements.RemoveAt(firstElementIndex);
-				elements.Insert(0, tempElement);
+				elements.RemoveAt(lastElementIndex);
+				elements.Insert(0, movedElement);
 				
-				tempElementData2 = elementData[firstElementIndex];
+				movedElementData = elementData[lastElementIndex];
 				
-				Vector3 pos = tempElement.transform.localPosition;
-				pos[intAlignment] = -halfBoxSize - tempElementData2.initialSize[intAlignment]/2;
-				tempElement.transform.localPosition = pos;
+				Vector3 pos = movedElement.transform.localPosition;
+				pos[intAlignment] = -halfBoxSize - movedElementData.initialSize[intAlignment]/2;
+				movedElement.transform.localPosition = pos;
 				
-				elementData.RemoveAt(firstElementIndex);
-				elementData.Insert(0, tempElementData2);
+				elementData.RemoveAt(lastElementIndex);
+				elementData.Insert(0, movedElementData);
 				
-				tempElementData = elementData[1];
+				neighbourData = elementData[1];
 				
-				tempElementData2.currentLocalPosition[intAlignment] = tempElementData.currentLocalPosition[intAlignment] - 
-																	 tempElementData.initialSize[intAlignment]/2 -
-																	 tempElementData2.initialSize[intAlignment]/2 -
+				movedElementData.currentLocalPosition[intAlignment] = neighbourData.currentLocalPosition[intAlignment] - 
+																	 neighbourData.initialSize[intAlignment]/2 -
+																	 movedElementData.initialSize[intAlignment]/2 -
 																	 elementMargin;
 			}
 			
@@ -701,9 +701,7 @@ public class SlideList : StoringMonoBehaviour {
 			
 			// In ListBounds mode a page is one visible-area length. The result is signed, for
 			// example a position of -350 with a 175 page gives -2, so callers take Mathf.Abs.
-			int hullu = Mathf.RoundToInt(desiredPosition[intAlignment] / visibleArea[intAlignment]);
-			
-			return hullu;
+			return Mathf.RoundToInt(desiredPosition[intAlignment] / visibleArea[intAlignment]);
 		} else {
 			int closestElement = 0;
 			
@@ -763,8 +761,8 @@ public class SlideList : StoringMonoBehaviour {
 			if(elements.Count == 0) {
 				localPosition[intAlignment] = 0;
 			} else {
-				ElementData elementData = this.elementData[this.elementData.Count - 1];
-				localPosition[intAlignment] =  elementData.currentLocalPosition[intAlignment] + (elementData.initialSize[intAlignment]/2 + elementMargin + element.Size[intAlignment]/2) * intDirection;
+				ElementData lastElementData = elementData[elementData.Count - 1];
+				localPosition[intAlignment] =  lastElementData.currentLocalPosition[intAlignment] + (lastElementData.initialSize[intAlignment]/2 + elementMargin + element.Size[intAlignment]/2) * intDirection;
 			}
 		} else {
 			// ListBounds places one element per page, so element n sits at n * visibleArea along
@@ -852,9 +850,9 @@ public class SlideList : StoringMonoBehaviour {
 		
 		int elementIndex = elements.IndexOf(element);
 		
-		int curEle = CalculateCurrentElement();
+		int currentElement = CalculateCurrentElement();
 		
-		if(elementIndex >= 0 && elementIndex != curEle) {
+		if(elementIndex >= 0 && elementIndex != currentElement) {
 			SetCurrentElement(elementIndex, animate);
 		}
 	}
@@ -943,15 +941,15 @@ public class SlideList : StoringMonoBehaviour {
 			float window2 = (gameWindowHeight + localBoxCenter - BoxCol.size[intAlignment]/BoxCol.transform.localScale[intAlignment]/2);
 			
 			// The cross axis: 1 when sliding along x, otherwise 0.
-			int xAxis = ((intAlignment + 1)%2 == 1) ? 1 : 0;
+			int crossAxis = ((intAlignment + 1)%2 == 1) ? 1 : 0;
 			
 			Vector3 size = new Vector3();
 			size[intAlignment] = window1;
-			size[xAxis] = BoxCol.size[xAxis]/BoxCol.transform.localScale[xAxis];
+			size[crossAxis] = BoxCol.size[crossAxis]/BoxCol.transform.localScale[crossAxis];
 			
 			Vector3 size2 = new Vector3();
 			size2[intAlignment] = window2;
-			size2[xAxis] = BoxCol.size[xAxis]/BoxCol.transform.localScale[xAxis];
+			size2[crossAxis] = BoxCol.size[crossAxis]/BoxCol.transform.localScale[crossAxis];
 			
 			blockingColliders[0].size = size;
 			
@@ -965,14 +963,14 @@ public class SlideList : StoringMonoBehaviour {
 				blockingColliders[0].size[intAlignment]/2 +
 				BoxCol.center[intAlignment]/BoxCol.transform.localScale[intAlignment];
 			
-			offset[xAxis] = BoxCol.center[xAxis]/BoxCol.transform.localScale[xAxis];
+			offset[crossAxis] = BoxCol.center[crossAxis]/BoxCol.transform.localScale[crossAxis];
 				
 			blockingColliders[0].transform.localPosition = offset;
 			
 			offset[intAlignment] = -(BoxCol.size[intAlignment]/BoxCol.transform.localScale[intAlignment]/2 + blockingColliders[1].size[intAlignment]/2) +
 							BoxCol.center[intAlignment]/BoxCol.transform.localScale[intAlignment];
 			
-			offset[xAxis] = BoxCol.center[xAxis]/BoxCol.transform.localScale[xAxis];
+			offset[crossAxis] = BoxCol.center[crossAxis]/BoxCol.transform.localScale[crossAxis];
 				
 			blockingColliders[1].transform.localPosition = offset;
 		}
