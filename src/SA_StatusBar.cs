@@ -12,19 +12,19 @@ public class SA_StatusBar : MonoBehaviour
 		{
 			// The scene is searched on every access. With no bar present, reads return empty and
 			// writes are dropped.
-			SA_StatusBar sA_StatusBar = Object.FindObjectOfType<SA_StatusBar>();
-			if (sA_StatusBar == null)
+			SA_StatusBar statusBar = Object.FindObjectOfType<SA_StatusBar>();
+			if (statusBar == null)
 			{
 				return string.Empty;
 			}
-			return sA_StatusBar.title.text;
+			return statusBar.title.text;
 		}
 		set
 		{
-			SA_StatusBar sA_StatusBar = Object.FindObjectOfType<SA_StatusBar>();
-			if (!(sA_StatusBar == null))
+			SA_StatusBar statusBar = Object.FindObjectOfType<SA_StatusBar>();
+			if (!(statusBar == null))
 			{
-				sA_StatusBar.SetText(value);
+				statusBar.SetText(value);
 			}
 		}
 	}
