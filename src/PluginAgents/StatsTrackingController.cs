@@ -280,7 +280,7 @@ namespace PluginAgents
         /// The arguments are unused; level details come from levelData, which stays null until
         /// HandleGameManagerInstanceInit has run.
         /// </summary>
-        private void HandleLevelUnlocked(GameMode arg1, GameDifficulty arg2, VehicleType arg3, int arg4)
+        private void HandleLevelUnlocked(GameMode gameMode, GameDifficulty gameDifficulty, VehicleType vehicleType, int levelIndex)
         {
             MenuWindow currentMenu = MenuManager.Instance.CurrentMenu;
             if (currentMenu != null)
