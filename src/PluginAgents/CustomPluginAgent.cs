@@ -100,18 +100,18 @@ namespace PluginAgents
             yield return new WaitForEndOfFrame();
         }
 
-        private void HandleLoadSceneFinished(string obj)
+        private void HandleLoadSceneFinished(string sceneName)
         {
             // Resetting on each scene load lets the end-screen content trigger again for the same
             // level index in a new session.
             lastLevelIndex = -1;
         }
 
-        private void HandleMenuOpened(MenuWindow obj)
+        private void HandleMenuOpened(MenuWindow menu)
         {
             // WindowsInCycle must be 0, so the content appears only when no other window
             // transition is in progress.
-            if (obj.name == "EndGameMenu" && MenuManager.Instance.WindowsInCycle == 0)
+            if (menu.name == "EndGameMenu" && MenuManager.Instance.WindowsInCycle == 0)
             {
                 CoroutineHost.HostCoroutine(WaitAndTryShowingEndScreenContent());
             }
