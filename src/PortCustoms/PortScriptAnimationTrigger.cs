@@ -66,9 +66,9 @@ namespace PortCustoms
       }
     }
 
-    void GameManager_Instance_GameStateChanged(GameState obj)
+    void GameManager_Instance_GameStateChanged(GameState state)
     {
-      if(obj == GameState.CheckingContinue)
+      if(state == GameState.CheckingContinue)
       {
         numberOfCollidersInTrigger = 0;
         triggered = false;
