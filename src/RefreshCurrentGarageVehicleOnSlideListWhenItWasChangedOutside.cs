@@ -21,7 +21,7 @@ public class RefreshCurrentGarageVehicleOnSlideListWhenItWasChangedOutside : Mon
         }
     }
 
-    void HandleCurrentGarageVehicleTypeChanged(VehicleType obj)
+    void HandleCurrentGarageVehicleTypeChanged(VehicleType vehicleType)
     {
         if(slideList != null) { 
             ChangeElementOnSlideListToAcctual();
