@@ -51,16 +51,16 @@ public class SetGarageVehicleName : MonoBehaviour {
             HandleCurrentGarageVehicleTypeChanged(Settings.GameSettings.Instance.levelSettings.VehicleType);
         }
 	}
-    void HandleCurrentGarageVehicleTypeChanged(VehicleType obj)
+    void HandleCurrentGarageVehicleTypeChanged(VehicleType vehicleType)
     {
         string alias;
-        if (aliases.TryGetValue(obj, out alias))
+        if (aliases.TryGetValue(vehicleType, out alias))
         {
             label.Text = alias;
         }
         else
         {
-            label.Text = obj.ToString();
+            label.Text = vehicleType.ToString();
         }
     }
 
