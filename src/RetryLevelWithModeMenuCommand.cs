@@ -28,17 +28,17 @@ public class RetryLevelWithModeMenuCommand : ButtonCommand
 		MenuManager.Instance.MenuClosed -= HandleMenuManagerInstanceMenuClosed;
 	}
 
-	void HandleMenuManagerInstanceMenuOpened(MenuWindow obj)
+	void HandleMenuManagerInstanceMenuOpened(MenuWindow menu)
 	{
-		if (obj.name == menuName)
+		if (menu.name == menuName)
 		{
 			wasOpened = true;
 		}
 	}
 
-	void HandleMenuManagerInstanceMenuClosed(MenuWindow obj)
+	void HandleMenuManagerInstanceMenuClosed(MenuWindow menu)
 	{
-		if (obj.name == menuName && wasOpened)
+		if (menu.name == menuName && wasOpened)
 		{
 			// Closing the popup restores the loaded level settings and takes back one counted
 			// retry.
