@@ -23,7 +23,7 @@ public class ShowElementOnScene : MonoBehaviour
 		UnitySceneManager.LoadSceneFinished -= HandleLoadSceneFinished;
 	}
 
-	private void HandleLoadSceneFinished(string obj)
+	private void HandleLoadSceneFinished(string loadedSceneName)
 	{
 		SetState();
 	}
