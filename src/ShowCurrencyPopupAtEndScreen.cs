@@ -123,17 +123,17 @@ public class ShowCurrencyPopupAtEndScreen : MonoBehaviour
         alreadyShownBuyNextCarProposition = false;
     }
 
-    private void HandleCongratulationsCurrencyPurchaseContinueButtonUp(Button obj)
+    private void HandleCongratulationsCurrencyPurchaseContinueButtonUp(Button button)
     {
         IAP.StoreManager.Instance.CurrencyCountChanged += HandleCurrencyCountChangedWithCurrencyMenuClosed;
 
         Garage.GarageConfigDataManager.Instance.Config.CurrentVehicleType = GameSettings.Instance.loadedLevelSettings.VehicleType;
     }
 
-    private void HandleMenuOpen(MenuWindow obj)
+    private void HandleMenuOpen(MenuWindow menu)
     {
 
-        if (obj.name == "EndGameMenu")
+        if (menu.name == "EndGameMenu")
         {
             CurrencyMenus.SpecificGarageVehicleBought += HandleSpecificGarageVehicleBought;
             CurrencyMenus.NothingBought += HandleNothingBought;
@@ -147,9 +147,9 @@ public class ShowCurrencyPopupAtEndScreen : MonoBehaviour
         }
     }
 
-    private void HandleMenuClose(MenuWindow obj)
+    private void HandleMenuClose(MenuWindow menu)
     {
-        if (obj.name == "EndGameMenu")
+        if (menu.name == "EndGameMenu")
         {
             CurrencyMenus.SpecificGarageVehicleBought -= HandleSpecificGarageVehicleBought;
             IAP.StoreManager.Instance.CurrencyCountChanged -= HandleCurrencyCountChangedWithCurrencyMenuClosed;
@@ -158,7 +158,7 @@ public class ShowCurrencyPopupAtEndScreen : MonoBehaviour
         }
     }
 
-    private void HandleCurrencyCountChangedWithCurrencyMenuClosed(int obj)
+    private void HandleCurrencyCountChangedWithCurrencyMenuClosed(int currencyCount)
     {
         ShouldShowEndScreenCurrencyMenus();
     }
