@@ -67,7 +67,7 @@ public class RoundProgress : MonoBehaviour
         gameObjectAnimation.UnPause();
     }
 
-    private void HandleAnimationFinished(GameObjectAnimation obj)
+    private void HandleAnimationFinished(GameObjectAnimation finishedAnimation)
     {
         OnTimePassed();
     }
