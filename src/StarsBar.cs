@@ -158,9 +158,9 @@ public class StarsBar: MonoBehaviour {
         animation.SetAnimationTime(animHalfTime);
     }
 
-    private void HandleAnimationCycleFinished(GameObjectAnimation obj) {
-        obj.AnimationCycleFinished -= HandleAnimationCycleFinished;
-        obj.Stop();
+    private void HandleAnimationCycleFinished(GameObjectAnimation finishedAnimation) {
+        finishedAnimation.AnimationCycleFinished -= HandleAnimationCycleFinished;
+        finishedAnimation.Stop();
     }
 
     private void LevelLoaded() {
