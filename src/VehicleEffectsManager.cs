@@ -44,12 +44,12 @@ public class VehicleEffectsManager : MonoBehaviour {
         }
     }
 
-    private void HandleVehicleCollision(Collision obj)
+    private void HandleVehicleCollision(Collision collision)
     {
-        if (IsCollisionValid(obj))
+        if (IsCollisionValid(collision))
         {
             // Playback waits one frame before placing the effect at the contact.
-            StartCoroutine(WaitAndPlay(obj));
+            StartCoroutine(WaitAndPlay(collision));
         }
     }
 
@@ -64,13 +64,13 @@ public class VehicleEffectsManager : MonoBehaviour {
         }
     }
 
-    private IEnumerator WaitAndPlay(Collision obj)
+    private IEnumerator WaitAndPlay(Collision collision)
     {
         yield return null;
-        PlayCollision(obj);
+        PlayCollision(collision);
     }
 
-    private void PlayCollision(Collision obj)
+    private void PlayCollision(Collision collision)
     {
         if (collisionEffect.Length > 0)
         {
@@ -78,10 +78,10 @@ public class VehicleEffectsManager : MonoBehaviour {
             ParticleSystem current = collisionEffect[currentFree];
             currentFree = (currentFree + 1) % collisionEffect.Length;
             // The effect sits one unit above the contact point, while the log keeps the raw point.
-            current.transform.position = obj.contacts[0].point + Vector3.up;
+            current.transform.position = collision.contacts[0].point + Vector3.up;
             current.Play();
 
-            collisions.Add(new CollisionLog() { time = Time.time, position = obj.contacts[0].point });
+            collisions.Add(new CollisionLog() { time = Time.time, position = collision.contacts[0].point });
         }
     }
 
