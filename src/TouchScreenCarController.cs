@@ -76,11 +76,11 @@ public class TouchScreenCarController : CarController
 		}
 	}
 
-	private void HandlePlayerInputInstanceActionInputRegistered(PlayerInput.InputActions obj, object[] param)
+	private void HandlePlayerInputInstanceActionInputRegistered(PlayerInput.InputActions action, object[] param)
 	{
 		if (canDrive)
 		{
-			switch (obj)
+			switch (action)
 			{
 			case PlayerInput.InputActions.GearUp:
 				if (inputTargetGear != targetForwardValue)
