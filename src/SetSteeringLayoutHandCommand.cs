@@ -21,22 +21,22 @@ public class SetSteeringLayoutHandCommand : SwitchButtonCommand
         }
     }
 
-    private void HandleSteeringButtonsControllInstanceSteeringHandSet(SteeringHand obj)
+    private void HandleSteeringButtonsControllInstanceSteeringHandSet(SteeringHand hand)
     {
         // One-shot: it unsubscribes itself, turns this button on only if its hand matches, and
         // then follows later changes.
         SteeringButtonsControll.Instance.SteeringHandSet -= HandleSteeringButtonsControllInstanceSteeringHandSet;
-        button.defaultState = obj == handValue;
+        button.defaultState = hand == handValue;
         button.SetStateWithoutEvent(button.defaultState);
         button.OnInit();
         SteeringButtonsControll.Instance.SteeringHandChanged += HandleSteeringHandChanged;
     }
 
-    private void HandleSteeringHandChanged(SteeringHand obj)
+    private void HandleSteeringHandChanged(SteeringHand hand)
     {
         // Syncs without raising events, so the change is not echoed back into SetSteeringHand.
-        if(button.State && obj != handValue) button.SetStateWithoutEvent(false);
-        else if (!button.State && obj == handValue) button.SetStateWithoutEvent(true);
+        if(button.State && hand != handValue) button.SetStateWithoutEvent(false);
+        else if (!button.State && hand == handValue) button.SetStateWithoutEvent(true);
     }
 
     protected override void HandleButtonStateChange(bool obj, SwitchButton button)
