@@ -18,26 +18,26 @@ public class SetSteeringLayoutTypeCommand : SwitchButtonCommand
 		}
 	}
 
-	void HandleSteeringTypeChanged (int obj)
+	void HandleSteeringTypeChanged (int steeringType)
 	{
 		// Sets state without raising events, so syncing never re-triggers SetSteeringType.
-		if(button.State && obj!=typeValue)
+		if(button.State && steeringType!=typeValue)
 		{
 			button.SetStateWithoutEvent(false);
 		}
-		else if(!button.State && obj==typeValue)
+		else if(!button.State && steeringType==typeValue)
 		{
 			button.SetStateWithoutEvent(true);
 		}
 	}
 
-	void HandleSteeringButtonsControllInstanceSteeringTypeSet (int obj)
+	void HandleSteeringButtonsControllInstanceSteeringTypeSet (int steeringType)
 	{
 		// One-shot: it unsubscribes itself, so later SteeringTypeSet events are ignored by this
 		// button.
 		SteeringButtonsControll.Instance.SteeringTypeSet -= HandleSteeringButtonsControllInstanceSteeringTypeSet;
 		
-		button.defaultState = typeValue==obj;
+		button.defaultState = typeValue==steeringType;
 		button.SetStateWithoutEvent(button.defaultState);
 		button.OnInit();
 		// Change tracking starts only after the initial type is known, so buttons stay unsynced
