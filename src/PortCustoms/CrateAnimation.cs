@@ -155,13 +155,13 @@ namespace PortCustoms
     }
 
     /// <summary>
-    /// iP is not used.
+    /// interpolationProgress is not used.
     /// </summary>
-    public void SetValues(float cV, bool iV, bool iA, float iP)
+    public void SetValues(float currentAlpha, bool visible, bool animating, float interpolationProgress)
     {
-      currentValue.a = cV;
-      isVisible = iV;
-      isAnimating = iA;
+      currentValue.a = currentAlpha;
+      isVisible = visible;
+      isAnimating = animating;
 
       EnableComponents();
       myCrateMaterial.color = currentValue;
