@@ -211,10 +211,10 @@ namespace PortCustoms
       }
     }
 
-    public void SetValues(bool iL, bool iA)
+    public void SetValues(bool lifted, bool animating)
     {
-      isLifted = iL;
-      isAnimating = iA;
+      isLifted = lifted;
+      isAnimating = animating;
     }
   } // ForkliftController
 } // PortCustoms
