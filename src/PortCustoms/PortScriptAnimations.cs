@@ -116,8 +116,8 @@ namespace PortCustoms
       myTransform.localEulerAngles = originalRotation;
       if (invertDirection)
       {
-        // Flips the sign again before CalculateDesiredValues flips it once more, so the sign can
-        // change on every restart.
+        // Undoes the flip from the last CalculateDesiredValues, so after each restart the sign is
+        // the same as after Awake.
         distanceToCover *= -1f;
       }
       TriggerStopGateAnimation();
@@ -266,24 +266,27 @@ namespace PortCustoms
       }
     }
 
-    public void SetValues(float sV, float cV, float dV, bool iA, bool iC, float interpolationProgress)
+    public void SetValues(float savedStartValue, float savedCurrentValue, float savedDesiredValue,
+        bool animating, bool playingClose, float interpolationProgress)
     {
-      startingValue = sV;
-      // Blends from cV toward the value already held, by interpolationProgress.
-      currentValue = Mathf.Lerp(cV, currentValue, interpolationProgress);
-      desiredValue = dV;
-      isAnimating = iA;
-      isPlayingCloseAnimation = iC;
+      startingValue = savedStartValue;
+      // Blends from savedCurrentValue toward the value already held, by interpolationProgress.
+      currentValue = Mathf.Lerp(savedCurrentValue, currentValue, interpolationProgress);
+      desiredValue = savedDesiredValue;
+      isAnimating = animating;
+      isPlayingCloseAnimation = playingClose;
       SetValues();
     }
 
-    public void SetValues(float sV, float cV, float dV, float nSV, float nCV, float nDV, bool iA, bool iC, float interpolationProgress)
+    public void SetValues(float savedStartValue, float savedCurrentValue, float savedDesiredValue,
+        float nextStartValue, float nextCurrentValue, float nextDesiredValue, bool animating,
+        bool playingClose, float interpolationProgress)
     {
-      startingValue = sV;
-      currentValue = Mathf.Lerp(cV, nCV, interpolationProgress);
-      desiredValue = dV;
-      isAnimating = iA;
-      isPlayingCloseAnimation = iC;
+      startingValue = savedStartValue;
+      currentValue = Mathf.Lerp(savedCurrentValue, nextCurrentValue, interpolationProgress);
+      desiredValue = savedDesiredValue;
+      isAnimating = animating;
+      isPlayingCloseAnimation = playingClose;
       SetValues();
     }
 
