@@ -7,13 +7,13 @@ using System.Collections;
 public class Poping : MonoBehaviour {
 
     public bool CanPoping;
-    bool ScaleWay;
-    float Scaler;
+    bool isGrowing;
+    float currentScale;
 
-    public void SetBool(bool setter)
+    public void SetBool(bool canPop)
     {
-        CanPoping = setter;
-        if (!setter)
+        CanPoping = canPop;
+        if (!canPop)
         {
             StopCoroutine("PopingEnumerator");
             // Stopping by name works only because the coroutine was started by the same name
@@ -23,7 +23,7 @@ public class Poping : MonoBehaviour {
         else
         {
             transform.localScale = new Vector3(15, 15, 15);
-            Scaler = transform.localScale.x;
+            currentScale = transform.localScale.x;
             StartCoroutine("PopingEnumerator");
         }
 
@@ -31,8 +31,8 @@ public class Poping : MonoBehaviour {
 	void Start () {
         if (CanPoping)
         {
-            // Scaler starts from the current scale so the pulse continues smoothly from it.
-            Scaler = gameObject.transform.localScale.x;
+            // currentScale starts from the current scale so the pulse continues smoothly from it.
+            currentScale = gameObject.transform.localScale.x;
             StartCoroutine("PopingEnumerator");
         }
         else
@@ -51,18 +51,18 @@ public class Poping : MonoBehaviour {
         
         while (CanPoping)
         {
-            if (!ScaleWay)
+            if (!isGrowing)
             {
                 if (gameObject.transform.localScale.x > 12.0f)
                 {
 
-                    Scaler -= 0.20000002f;
+                    currentScale -= 0.20000002f;
                     // The z axis is set to 1 while pulsing, unlike the resting scale of 15.
-                    gameObject.transform.localScale = new Vector3(Scaler, Scaler, 1);
+                    gameObject.transform.localScale = new Vector3(currentScale, currentScale, 1);
                 }
                 else
                 {
-                    ScaleWay = true;
+                    isGrowing = true;
                 } 
             }
             else
@@ -70,12 +70,12 @@ public class Poping : MonoBehaviour {
                 if (gameObject.transform.localScale.x < 18.0f)
                 {
 
-                    Scaler += 0.20000002f;
-                    gameObject.transform.localScale = new Vector3(Scaler, Scaler, 1);
+                    currentScale += 0.20000002f;
+                    gameObject.transform.localScale = new Vector3(currentScale, currentScale, 1);
                 }
                 else
                 {
-                    ScaleWay = false;
+                    isGrowing = false;
                 }
             }
 
