@@ -185,18 +185,18 @@ public class PointsManager : MonoBehaviour
         car = (Car)FindObjectOfType(typeof(Car));
 
         //:find all powered wheels
-        ArrayList pwh = new ArrayList();
+        ArrayList poweredWheelList = new ArrayList();
         UnityEngine.Object[] wheels = FindObjectsOfType(typeof(Wheel));
         for (int i = 0; i < wheels.Length; i++)
         {
             Wheel wheel = (Wheel)wheels[i];
-            if (wheel.isPowered) pwh.Add(wheel);
+            if (wheel.isPowered) poweredWheelList.Add(wheel);
         }
 
-        poweredWheels = new Wheel[pwh.Count];
-        for (int i = 0; i < pwh.Count; i++)
+        poweredWheels = new Wheel[poweredWheelList.Count];
+        for (int i = 0; i < poweredWheelList.Count; i++)
         {
-            poweredWheels[i] = pwh[i] as Wheel;
+            poweredWheels[i] = poweredWheelList[i] as Wheel;
         }
 
 
