@@ -7,7 +7,7 @@ public class WignAnim : MonoBehaviour {
 
 
 	private float animSpeed;
-	private float thro;
+	private float throttle;
 
 	private Animation anim;
 	// Use this for initialization
@@ -30,13 +30,13 @@ public class WignAnim : MonoBehaviour {
 	// Update is called once per frame
 	void Update () {
 
-		thro = PlayerInput.Instance.Throttle;
+		throttle = PlayerInput.Instance.Throttle;
 
-		if(thro > 0.1f)
+		if(throttle > 0.1f)
 		{
 			// Speed eases toward twice the throttle; at or below 0.1 throttle it drops straight to
 			// the minimum.
-			animSpeed = Mathf.Lerp(animSpeed, thro*2f, Time.deltaTime*0.5f);
+			animSpeed = Mathf.Lerp(animSpeed, throttle*2f, Time.deltaTime*0.5f);
 
 
 		}else
