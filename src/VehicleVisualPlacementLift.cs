@@ -101,8 +101,8 @@ public class VehicleVisualPlacementLift : MonoBehaviour
 
         trailerOutlines = null;
         
-        Vector3 tempVec3;
-        Bounds tempBounds;
+        Vector3 outlinePosition;
+        Bounds triggerBounds;
         
         if(GameManager.Instance.Trailers != null)
         {
@@ -154,29 +154,29 @@ public class VehicleVisualPlacementLift : MonoBehaviour
             stretchableAreaInstance.Enabled = false;
         }
 
-        tempVec3 = cabOutline.transform.localPosition;
+        outlinePosition = cabOutline.transform.localPosition;
         // Outlines are dropped to y = 0 so the triggers sit on the ground plane regardless of the
         // vehicle's height.
-        tempVec3.y = 0;
-        cabOutline.transform.localPosition = tempVec3;
+        outlinePosition.y = 0;
+        cabOutline.transform.localPosition = outlinePosition;
 
-        tempBounds = vehicleSize.cabBounds;
+        triggerBounds = vehicleSize.cabBounds;
         // placementColliderScale scales each axis of the trigger size; Vector3.one keeps the
         // vehicle's own size.
-        tempBounds.size = Vector3.Scale(vehicleSize.cabBounds.size, placementColliderScale);
-        CreatePlacementTrigger(cabOutline, tempBounds, cabinTag);
+        triggerBounds.size = Vector3.Scale(vehicleSize.cabBounds.size, placementColliderScale);
+        CreatePlacementTrigger(cabOutline, triggerBounds, cabinTag);
 
         if (trailerOutlines != null)
         {
             for (int i = 0; i < trailerOutlines.Length; i++)
             {
-                tempVec3 = trailerOutlines[i].transform.localPosition;
-                tempVec3.y = 0;
-                trailerOutlines[i].transform.localPosition = tempVec3;
+                outlinePosition = trailerOutlines[i].transform.localPosition;
+                outlinePosition.y = 0;
+                trailerOutlines[i].transform.localPosition = outlinePosition;
 
-                tempBounds = vehicleSize.trailersBounds[i];
-                tempBounds.size = Vector3.Scale(vehicleSize.trailersBounds[i].size, placementColliderScale);
-                CreatePlacementTrigger(trailerOutlines[i], tempBounds, trailerTag);
+                triggerBounds = vehicleSize.trailersBounds[i];
+                triggerBounds.size = Vector3.Scale(vehicleSize.trailersBounds[i].size, placementColliderScale);
+                CreatePlacementTrigger(trailerOutlines[i], triggerBounds, trailerTag);
             }
         }
 
@@ -190,7 +190,6 @@ public class VehicleVisualPlacementLift : MonoBehaviour
         {
             Vector3 localPos = pointerArrow.transform.localPosition;
             float X = localPos.x;
-            localPos = pointerArrow.transform.localPosition;
             // The arrow starts 80% of the half-length behind the centre, e.g. z 0 with a 10 long
             // vehicle starts at z -4.
             float Z = localPos.z - vehicleSize.totalBounds.extents.z * 0.8f;
@@ -211,7 +210,7 @@ public class VehicleVisualPlacementLift : MonoBehaviour
     {
         if (frame != null)
         {
-            FrameVisual outlineFrame = UnityEngine.Object.Instantiate(frame) as FrameVisual;
+            FrameVisual outlineFrame = UnityEngine.Object.Instantiate(frame);
             outlineFrame.transform.localRotation = Quaternion.identity;
             // The frame is drawn 10% larger than the bounds on every axis so it shows around the
             // vehicle.
@@ -248,7 +247,7 @@ public class VehicleVisualPlacementLift : MonoBehaviour
     {
         if (pointer != null)
         {
-            GameObject arrowInst = UnityEngine.Object.Instantiate(pointer) as GameObject;
+            GameObject arrowInst = UnityEngine.Object.Instantiate(pointer);
             arrowInst.transform.parent = outlineParent;
             // The pointer is placed at ground height below the bounds centre.
             position.y = 0;
