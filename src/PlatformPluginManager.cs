@@ -608,128 +608,128 @@ public abstract class PlatformPluginManager : MonoBehaviour, IPlatformPluginMana
 		return @"US";
 	}
 
-	private string ConvertCountryToISOCode(string countryName){
-		if (countryName == @"Afrikaans"){
+	private string ConvertCountryToISOCode(string languageName){
+		if (languageName == @"Afrikaans"){
 			return @"af";
 		}
-		if (countryName == @"Arabic"){
+		if (languageName == @"Arabic"){
 			return @"ar";
 		}
-		if (countryName == @"Basque"){
+		if (languageName == @"Basque"){
 			return @"eu";
 		}
-		if (countryName == @"Belarusian"){
+		if (languageName == @"Belarusian"){
 			return @"en";
 		}
-		if (countryName == @"Bulgarian"){
+		if (languageName == @"Bulgarian"){
 			return @"bg";
 		}
-		if (countryName == @"Catalan"){
+		if (languageName == @"Catalan"){
 			return @"ca";
 		}
-		if (countryName == @"Chinese"){
+		if (languageName == @"Chinese"){
 			return @"zh";
 		}
-		if (countryName == @"Czech"){
+		if (languageName == @"Czech"){
 			return @"cs";
 		}
-		if (countryName == @"Danish"){
+		if (languageName == @"Danish"){
 			return @"da";
 		}
-		if (countryName == @"Dutch"){
+		if (languageName == @"Dutch"){
 			return @"nl";
 		}
-		if (countryName == @"English"){
+		if (languageName == @"English"){
 			return @"en";
 		}
-		if (countryName == @"Estonian"){
+		if (languageName == @"Estonian"){
 			return @"et";
 		}
-		if (countryName == @"Faroese"){
+		if (languageName == @"Faroese"){
 			return @"fo";
 		}
-		if (countryName == @"Finnish"){
+		if (languageName == @"Finnish"){
 			return @"fi";
 		}
-		if (countryName == @"French"){
+		if (languageName == @"French"){
 			return @"fr";
 		}
-		if (countryName == @"German"){
+		if (languageName == @"German"){
 			return @"de";
 		}
-		if (countryName == @"Greek"){
+		if (languageName == @"Greek"){
 			return @"el";
 		}
-		if (countryName == @"Hebrew"){
+		if (languageName == @"Hebrew"){
 			return @"he";
 		}
-		if (countryName == @"Icelandic"){
+		if (languageName == @"Icelandic"){
 			return @"is";
 		}
-		if (countryName == @"Indonesian"){
+		if (languageName == @"Indonesian"){
 			return @"id";
 		}
-		if (countryName == @"Italian"){
+		if (languageName == @"Italian"){
 			return @"it";
 		}
-		if (countryName == @"Japanese"){
+		if (languageName == @"Japanese"){
 			return @"ja";
 		}
-		if (countryName == @"Korean"){
+		if (languageName == @"Korean"){
 			return @"ko";
 		}
-		if (countryName == @"Latvian"){
+		if (languageName == @"Latvian"){
 			return @"lv";
 		}
-		if (countryName == @"Lithuanian"){
+		if (languageName == @"Lithuanian"){
 			return @"lt";
 		}
-		if (countryName == @"Norwegian"){
+		if (languageName == @"Norwegian"){
 			return @"no";
 		}
-		if (countryName == @"Polish"){
+		if (languageName == @"Polish"){
 			return @"pl";
 		}
-		if (countryName == @"Portuguese"){
+		if (languageName == @"Portuguese"){
 			return @"pt";
 		}
-		if (countryName == @"Romanian"){
+		if (languageName == @"Romanian"){
 			return @"ro";
 		}
-		if (countryName == @"Russian"){
+		if (languageName == @"Russian"){
 			return @"ru";
 		}
-		if (countryName == @"SerboCroatian"){
+		if (languageName == @"SerboCroatian"){
 			return @"sh";
 		}
-		if (countryName == @"Slovak"){
+		if (languageName == @"Slovak"){
 			return @"sk";
 		}
-		if (countryName == @"Slovenian"){
+		if (languageName == @"Slovenian"){
 			return @"sl";
 		}
-		if (countryName == @"Spanish"){
+		if (languageName == @"Spanish"){
 			return @"es";
 		}
-		if (countryName == @"Swedish"){
+		if (languageName == @"Swedish"){
 			return @"sv";
 		}
-		if (countryName == @"Thai"){
+		if (languageName == @"Thai"){
 			return @"th";
 		}
-		if (countryName == @"Turkish"){
+		if (languageName == @"Turkish"){
 			return @"tr";
 		}
-		if (countryName == @"Ukrainian"){
+		if (languageName == @"Ukrainian"){
 			return @"uk";
 		}
-		if (countryName == @"Vietnamese"){
+		if (languageName == @"Vietnamese"){
 			return @"vi";
 		}
-		if (countryName == @"Unknown"){
+		if (languageName == @"Unknown"){
 			return @"en";
 		}
-        if (countryName == @"Hungarian") {
+        if (languageName == @"Hungarian") {
             return @"hu";
         }
         return @"en";
@@ -930,12 +930,12 @@ public abstract class PlatformPluginManager : MonoBehaviour, IPlatformPluginMana
 	}
 
 	public virtual void ClearReceivedLocalNotifications(){
-		AndroidJavaClass cls_Context = new AndroidJavaClass( "android.content.Context" );
-		string NOTIFICATION_SERVICE = cls_Context.GetStatic<string>("NOTIFICATION_SERVICE");
-		AndroidJavaClass pluginClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-		AndroidJavaObject currentActivity = pluginClass.GetStatic<AndroidJavaObject>("currentActivity");
-		AndroidJavaObject context_o = currentActivity.Call<AndroidJavaObject>("getSystemService",NOTIFICATION_SERVICE);
-		context_o.Call("cancelAll");
+		AndroidJavaClass contextClass = new AndroidJavaClass( "android.content.Context" );
+		string notificationService = contextClass.GetStatic<string>("NOTIFICATION_SERVICE");
+		AndroidJavaClass unityPlayerClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+		AndroidJavaObject currentActivity = unityPlayerClass.GetStatic<AndroidJavaObject>("currentActivity");
+		AndroidJavaObject notificationManager = currentActivity.Call<AndroidJavaObject>("getSystemService",notificationService);
+		notificationManager.Call("cancelAll");
 	}
 
 	public virtual string GetDeviceLocalization()
@@ -1315,21 +1315,21 @@ public abstract class PlatformPluginManager : MonoBehaviour, IPlatformPluginMana
 		}
 
 		int systemMemory = SystemInfo.systemMemorySize;
-		int[] ads_memories = {512, 1024, 2048, 4096};
-		string conf = string.Empty;
+		int[] memoryThresholdsMb = {512, 1024, 2048, 4096};
+		string memoryCampaign = string.Empty;
 
-		for (int i=0; i != ads_memories.Length; i++) {
-			string tmp;
-			if (systemMemory <= ads_memories [i] && TryGetString (config, @"ADS_CAMP_MEMORY_" + ads_memories [i], out tmp)) {
-				conf = tmp;
+		for (int i=0; i != memoryThresholdsMb.Length; i++) {
+			string campaign;
+			if (systemMemory <= memoryThresholdsMb [i] && TryGetString (config, @"ADS_CAMP_MEMORY_" + memoryThresholdsMb [i], out campaign)) {
+				memoryCampaign = campaign;
 				break;
 			}
 		}
 		
 		if (TryGetCampaignByTierAndDeviceClass(config, out tempValue)){
 			LoadXmlWithName(tempValue);
-		} else if (conf != string.Empty){
-			LoadXmlWithName(conf);
+		} else if (memoryCampaign != string.Empty){
+			LoadXmlWithName(memoryCampaign);
 		} else if (TryGetString(config, @"ADS_CAMPAIGN", out tempValue)){
 			tempValue = ChangeCampaignForLocation(tempValue, config);
 			LoadXmlWithName(tempValue);
@@ -1585,7 +1585,7 @@ public abstract class PlatformPluginManager : MonoBehaviour, IPlatformPluginMana
 		else if (PluginManager.GetRemoteParameter(@"PM_DEBUG_ON").ToUpper() == "FALSE") {
 		}
 
-		string logLevel = PluginManager.GetParameter(@"PM_LOG_LEVEL");
+		PluginManager.GetParameter(@"PM_LOG_LEVEL");
 		
 		if (TryGetString(remoteParameters, "UPDATE_DESCRIPTION", out value)){
 			updateString = value;
@@ -1679,28 +1679,28 @@ public abstract class PlatformPluginManager : MonoBehaviour, IPlatformPluginMana
 
 	private void PrepareTesterGUI(){
 		
-		GameObject GUIPM = GameObject.Find ("PMTesterGUI");
+		GameObject testerGui = GameObject.Find ("PMTesterGUI");
 		
-		if (GUIPM == null) {
-			GUIPM = Instantiate(Resources.Load("PluginManager/PMTesterGUI")) as GameObject;
-			GUIPM.name = "PMTesterGUI";
+		if (testerGui == null) {
+			testerGui = Instantiate(Resources.Load("PluginManager/PMTesterGUI")) as GameObject;
+			testerGui.name = "PMTesterGUI";
 		}
 		
-		GUIPM.transform.parent = transform;
+		testerGui.transform.parent = transform;
 	}
 
 	protected int[] ParseVersion(string version)
 	{
 		string[] versionParts = version.Split(new char[] { '.', ',' });
-		int[] actualVersionParts = new int[versionParts.Length];
+		int[] parts = new int[versionParts.Length];
 		for (int i = 0; i < versionParts.Length; i++)
 		{
-			if (!int.TryParse(versionParts[i], out actualVersionParts[i]))
+			if (!int.TryParse(versionParts[i], out parts[i]))
 			{
-				actualVersionParts[i] = 0;
+				parts[i] = 0;
 			}
 		}
-		return actualVersionParts;
+		return parts;
 	}
 
 	protected int CompareVersion(int[] x, int[] y)
