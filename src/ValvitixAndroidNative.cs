@@ -36,9 +36,9 @@ public class ValvitixAndroidNative : MonoBehaviour
         // _plugin is assigned only on Android. The share and clipboard methods call it directly.
         if (Application.platform == RuntimePlatform.Android)
         {
-            using (AndroidJavaClass jc = new AndroidJavaClass("com.tes.aidemandroidnative.MainActivity"))
+            using (AndroidJavaClass mainActivityClass = new AndroidJavaClass("com.tes.aidemandroidnative.MainActivity"))
             {
-                _plugin = jc.CallStatic<AndroidJavaObject>("Instance");
+                _plugin = mainActivityClass.CallStatic<AndroidJavaObject>("Instance");
             }
         }
     }
@@ -48,10 +48,10 @@ public class ValvitixAndroidNative : MonoBehaviour
     /// </summary>
     public void LoadURL(string url)
     {
-        AndroidJavaClass jc1 = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-        AndroidJavaObject javaobj = jc1.GetStatic<AndroidJavaObject>("currentActivity");
-        AndroidJavaClass jc = new AndroidJavaClass("com.valvitix.webview.WebViewUnityPlugin");
-        jc.CallStatic("Call", new object[]{javaobj, url});
+        AndroidJavaClass unityPlayerClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+        AndroidJavaObject currentActivity = unityPlayerClass.GetStatic<AndroidJavaObject>("currentActivity");
+        AndroidJavaClass webViewPluginClass = new AndroidJavaClass("com.valvitix.webview.WebViewUnityPlugin");
+        webViewPluginClass.CallStatic("Call", new object[]{currentActivity, url});
     }
 
     void Awake()
