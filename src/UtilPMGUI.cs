@@ -13,16 +13,16 @@ public static class UtilPMGUI
     /// same character.
     /// </summary>
     public static char separator = (char)30;
-	static bool? isEditor = null;
+	static bool? isDesktopPlatform = null;
 	
 	
 	public static bool IsInEditor()
 	{
 		// Cached after the first call. It is true for both desktop editors and for the macOS and
 		// Windows players, not only the editor.
-		if (isEditor == null)
-			isEditor = !((Application.platform != RuntimePlatform.OSXEditor) && (Application.platform != RuntimePlatform.WindowsEditor) && (Application.platform != RuntimePlatform.OSXPlayer)) || (Application.platform == RuntimePlatform.WindowsPlayer);
-		return (bool)isEditor;
+		if (isDesktopPlatform == null)
+			isDesktopPlatform = !((Application.platform != RuntimePlatform.OSXEditor) && (Application.platform != RuntimePlatform.WindowsEditor) && (Application.platform != RuntimePlatform.OSXPlayer)) || (Application.platform == RuntimePlatform.WindowsPlayer);
+		return (bool)isDesktopPlatform;
 	}
 	
 	public static int CreateUniqueId()
@@ -218,10 +218,10 @@ public static class UtilPMGUI
 
 	public static T GetOrAddComponent <T>(GameObject gameObject) where T : Component
 	{
-		T c = gameObject.GetComponent<T>() as T;
+		T c = gameObject.GetComponent<T>();
 		if (c == null)
 		{
-			c = gameObject.AddComponent<T>() as T;
+			c = gameObject.AddComponent<T>();
 		}
 		return c;
 	}
@@ -332,7 +332,7 @@ public static class UtilPMGUI
 	/// </summary>
 	static string Wrap(string text, int textWidth)
 	{
-		// split if we're close
+		// Short text is returned unsplit.
 		if (text.Length <= textWidth)
 			return text;
 
@@ -376,12 +376,12 @@ public static class UtilPMGUI
 		// The source must be readable for GetPixel. Alpha is dropped and comes back as 1.
 		if(FilterMode==1)
 		{
-			Color color=new Color();
+			Color colorD=new Color();
 			Color colorA=new Color();
 			Color colorB=new Color();
 			Color colorC=new Color();
-			float divX=((float)src.width/(float)width);
-			float divY=((float)src.height/(float)height);
+			float divX=((float)src.width/width);
+			float divY=((float)src.height/height);
 			
 			for(int y=0;y<height;++y)
 			{
@@ -410,18 +410,18 @@ public static class UtilPMGUI
 					colorA=src.GetPixel(x1,y1);
 					colorB=src.GetPixel(x2,y1);
 					colorC=src.GetPixel(x1,y2);
-					color=src.GetPixel(x2,y2);
+					colorD=src.GetPixel(x2,y2);
 					
 					var c1=xInvWeight*colorA.b+xWeight*colorB.b;
-					var c2=xInvWeight*colorC.b+xWeight*color.b;
+					var c2=xInvWeight*colorC.b+xWeight*colorD.b;
 					var fBlue=yInvWeight*c1+yWeight*c2;
 					
 					c1=xInvWeight*colorA.g+xWeight*colorB.g;
-					c2=xInvWeight*colorC.g+xWeight*color.g;
+					c2=xInvWeight*colorC.g+xWeight*colorD.g;
 					var fGreen=yInvWeight*c1+yWeight*c2;
 					
 					c1=xInvWeight*colorA.r+xWeight*colorB.r;
-					c2=xInvWeight*colorC.r+xWeight*color.r;
+					c2=xInvWeight*colorC.r+xWeight*colorD.r;
 					var fRed=yInvWeight*c1+yWeight*c2;
 					resizedTexture.SetPixel(x,y,new Color(fRed,fGreen,fBlue));
 				}
@@ -477,11 +477,11 @@ public static class UtilPMGUI
 		}
 		if (camera.orthographic)
 		{
-			float height = camera.orthographicSize;
+			float halfHeight = camera.orthographicSize;
 			// Width is 2 * orthographicSize * aspect. Example: size 5 at 1920x1080 gives about
 			// 17.78.
-			float width = Screen.width * 1f / Screen.height * 1f;
-			return (float)(height * 2 * width);
+			float aspect = Screen.width * 1f / Screen.height * 1f;
+			return halfHeight * 2 * aspect;
 		}
 	
 		return -1f;
@@ -583,10 +583,10 @@ public static class UtilPMGUI
 	{
 		float version = -1.0f;
 		
-		string currentDevice = UnityEngine.SystemInfo.operatingSystem.Replace("iPhone OS ", string.Empty);
+		string osVersionText = UnityEngine.SystemInfo.operatingSystem.Replace("iPhone OS ", string.Empty);
 		// Only the first character is parsed, e.g. "iPhone OS 9.3" gives 9. A failed parse
 		// overwrites the -1 with 0.
-		float.TryParse(currentDevice.Substring(0, 1), out version);
+		float.TryParse(osVersionText.Substring(0, 1), out version);
 
 		return version;
 	}	
