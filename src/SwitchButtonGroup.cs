@@ -43,9 +43,9 @@ public class SwitchButtonGroup : MonoBehaviour
         // A button that initializes as on wins. The others are cleared without raising events.
         if (button.State)
         {
-            foreach (SwitchButton value in buttons)
+            foreach (SwitchButton otherButton in buttons)
             {
-                value.SetStateWithoutEvent(false);
+                otherButton.SetStateWithoutEvent(false);
             }
 
             currentButton = button;
