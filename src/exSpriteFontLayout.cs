@@ -60,7 +60,7 @@ public class exSpriteFontLayout : MonoBehaviour
 		int charIdx = 0;
 		string result = string.Empty;
 		string[] words = aText.Split(new char[] { ' ' });
-		List<string> message = new List<string>();
+		List<string> rowList = new List<string>();
 
 		for(int i = 0; i < words.Length; i++) 
 		{
@@ -83,7 +83,7 @@ public class exSpriteFontLayout : MonoBehaviour
 			// gets a row of its own.
 			if (curWidth + wordWidth > MaxWidth) 
 			{
-				message.Add (result);
+				rowList.Add (result);
 				result = string.Empty;
 				curWidth = 0;
 			}
@@ -91,14 +91,14 @@ public class exSpriteFontLayout : MonoBehaviour
 			curWidth += wordWidth;
 
 			if (i == words.Length - 1)
-				message.Add(result);
+				rowList.Add(result);
 		}
 
-		rows = message.Count;
+		rows = rowList.Count;
 		var concatMessage = string.Empty;
-		for (int i = 0; i < message.Count; i++)
+		for (int i = 0; i < rowList.Count; i++)
 		{
-			var row = i != message.Count - 1 ? message[i] + "\n" : message[i];
+			var row = i != rowList.Count - 1 ? rowList[i] + "\n" : rowList[i];
 			concatMessage += row;
 		}
 
