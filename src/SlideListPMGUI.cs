@@ -209,7 +209,7 @@ public class SlideListPMGUI : MonoBehaviour
 
     private void CalculateMovementSpeed ()
     {
-        float value = PositionOutOfBoundsDistance (desiredPosition);
+        PositionOutOfBoundsDistance (desiredPosition);
         // The out-of-bounds distance is computed, but the speed stays at the base value.
         slideSpeed = slideSpeedBase;
     }
@@ -238,27 +238,22 @@ public class SlideListPMGUI : MonoBehaviour
 
     private void ClampPositionToPage ()
     {
-		string debugString = string.Empty;
-
         // Snapping to a page only happens when the drag ended inside the bounds; an overshoot
         // snaps back to the nearest bound instead.
         if (!ClampPositionToBounds ()) {
-            int pageChange = CalculateCurrentElement ();
-			debugString += fingerVelocity.ToString() + "_____";
+            int targetPage = CalculateCurrentElement ();
             if (Mathf.Abs (fingerVelocity) > changeFingerVelocity) {
-				debugString += startingFocusedElement.ToString() + ":" + ((int)Mathf.Sign(fingerVelocity)).ToString() + "___";
                 // A fast flick moves exactly one page from where the drag began, whatever distance
                 // was covered.
-                pageChange = startingFocusedElement + (int)Mathf.Sign (fingerVelocity);
+                targetPage = startingFocusedElement + (int)Mathf.Sign (fingerVelocity);
                 int correctionCoef = (int)Mathf.Sign (-intDirection);
                 // The sign flip lets the clamp to 0..Count-1 work on negative offsets too; with
                 // Count 4 and direction +1, page -5 becomes 5, clamps to 3, and returns as -3.
-                pageChange = Mathf.Clamp (pageChange * correctionCoef, 0, elements.Count - 1) * correctionCoef;
+                targetPage = Mathf.Clamp (targetPage * correctionCoef, 0, elements.Count - 1) * correctionCoef;
             }
             // Pages sit one visible-area length apart, so the snap target is the page index times
             // that length.
-            desiredPosition [intAlignment] = pageChange * visibleArea [intAlignment];
-			debugString += startingFocusedElement + "--->" + pageChange;
+            desiredPosition [intAlignment] = targetPage * visibleArea [intAlignment];
         }
     }
 
@@ -397,8 +392,8 @@ public class SlideListPMGUI : MonoBehaviour
 
     public void SetCurrentElement(int element, bool animate)
     {
-        // Indices outside 0..Count-1 are clamped; an empty list clamps to -1, which gives page 1
-        // times -direction.
+        // Indices outside 0..Count-1 are clamped; an empty list clamps to -1, which gives page -1
+        // times -direction, that is page +direction.
         element = Mathf.Clamp(element, 0, elements.Count - 1) * -intDirection;
         desiredPosition[intAlignment] = element * visibleArea[intAlignment];
         OnBeginMove();
@@ -483,7 +478,7 @@ public class SlideListPMGUI : MonoBehaviour
         // screen edge.
         float blockersSize = cam.orthographicSize;
         if (alignment == AlignmentPMGUI.Horizontal) {
-            blockersSize *= (float)Screen.width / (float)Screen.height;
+            blockersSize *= (float)Screen.width / Screen.height;
         }
         // The list's own local offset makes one side's blocker longer and the other's shorter.
         float dimension1Size = blockersSize + transform.localPosition [intAlignment] - VisibleArea [intAlignment] / 2;
@@ -585,10 +580,10 @@ public class SlideListPMGUI : MonoBehaviour
         }
     }
 
-    void OnElementAdded (ListElementPMGUI ListElementPMGUI)
+    void OnElementAdded (ListElementPMGUI element)
     {
         if (ElementAdded != null) {
-            ElementAdded (ListElementPMGUI);
+            ElementAdded (element);
         }
     }
 
