@@ -54,39 +54,39 @@ public static class ScreenPlacementExtension
 		// The distance passed to ScreenToWorldPoint is measured from the camera, so this offset
 		// converts the target's world z into that distance. Example: camera at z -10 and target at
 		// z 2 gives 12.
-		var zDistanceToCamera = 0 - cameraPos.z;
-		var zDistanceToWorldOrigin = zDistanceToCamera + target.position.z;
+		var originDistanceFromCamera = 0 - cameraPos.z;
+		var targetDistanceFromCamera = originDistanceFromCamera + target.position.z;
 		
 		switch(position)
 		{
             case ScreenPosition.UpperLeft:
 			    // Screen y grows upward, so top anchors subtract the offset from Screen.height.
-			    newPosition = renderingCamera.ScreenToWorldPoint(new Vector3(pixelsFromEdge.x, Screen.height - pixelsFromEdge.y, zDistanceToWorldOrigin));
+			    newPosition = renderingCamera.ScreenToWorldPoint(new Vector3(pixelsFromEdge.x, Screen.height - pixelsFromEdge.y, targetDistanceFromCamera));
 			    break;
             case ScreenPosition.UpperMiddle:
 			    // Screen.width/2 is integer division; on a 1025-wide screen the centre is 512.
-			    newPosition = renderingCamera.ScreenToWorldPoint(new Vector3(Screen.width/2 + pixelsFromEdge.x, Screen.height - pixelsFromEdge.y, zDistanceToWorldOrigin));
+			    newPosition = renderingCamera.ScreenToWorldPoint(new Vector3(Screen.width/2 + pixelsFromEdge.x, Screen.height - pixelsFromEdge.y, targetDistanceFromCamera));
 			    break;
             case ScreenPosition.UpperRight:
-			    newPosition = renderingCamera.ScreenToWorldPoint(new Vector3(Screen.width - pixelsFromEdge.x, Screen.height - pixelsFromEdge.y, zDistanceToWorldOrigin));
+			    newPosition = renderingCamera.ScreenToWorldPoint(new Vector3(Screen.width - pixelsFromEdge.x, Screen.height - pixelsFromEdge.y, targetDistanceFromCamera));
 			    break;
 			case ScreenPosition.Left:
-			    newPosition = renderingCamera.ScreenToWorldPoint(new Vector3(pixelsFromEdge.x, Screen.height/2 - pixelsFromEdge.y, zDistanceToWorldOrigin));
+			    newPosition = renderingCamera.ScreenToWorldPoint(new Vector3(pixelsFromEdge.x, Screen.height/2 - pixelsFromEdge.y, targetDistanceFromCamera));
 			    break;
             case ScreenPosition.Middle:	
-			    newPosition = renderingCamera.ScreenToWorldPoint(new Vector3(Screen.width/2 + pixelsFromEdge.x, Screen.height/2 - pixelsFromEdge.y, zDistanceToWorldOrigin));
+			    newPosition = renderingCamera.ScreenToWorldPoint(new Vector3(Screen.width/2 + pixelsFromEdge.x, Screen.height/2 - pixelsFromEdge.y, targetDistanceFromCamera));
 			    break;
 			case ScreenPosition.Right:
-			    newPosition = renderingCamera.ScreenToWorldPoint(new Vector3(Screen.width - pixelsFromEdge.x, Screen.height/2 - pixelsFromEdge.y, zDistanceToWorldOrigin));
+			    newPosition = renderingCamera.ScreenToWorldPoint(new Vector3(Screen.width - pixelsFromEdge.x, Screen.height/2 - pixelsFromEdge.y, targetDistanceFromCamera));
 			    break;
             case ScreenPosition.LowerLeft:
-			    newPosition = renderingCamera.ScreenToWorldPoint(new Vector3(pixelsFromEdge.x, pixelsFromEdge.y, zDistanceToWorldOrigin));
+			    newPosition = renderingCamera.ScreenToWorldPoint(new Vector3(pixelsFromEdge.x, pixelsFromEdge.y, targetDistanceFromCamera));
 			    break;
             case ScreenPosition.LowerMiddle:
-			    newPosition = renderingCamera.ScreenToWorldPoint(new Vector3(Screen.width/2 + pixelsFromEdge.x, pixelsFromEdge.y, zDistanceToWorldOrigin));
+			    newPosition = renderingCamera.ScreenToWorldPoint(new Vector3(Screen.width/2 + pixelsFromEdge.x, pixelsFromEdge.y, targetDistanceFromCamera));
 			    break;
             case ScreenPosition.LowerRight:
-			    newPosition = renderingCamera.ScreenToWorldPoint(new Vector3(Screen.width - pixelsFromEdge.x, pixelsFromEdge.y, zDistanceToWorldOrigin));
+			    newPosition = renderingCamera.ScreenToWorldPoint(new Vector3(Screen.width - pixelsFromEdge.x, pixelsFromEdge.y, targetDistanceFromCamera));
 			    break;
 		}
 		
