@@ -37,7 +37,7 @@ public class PlacementManagerPMGUI
 		get {
 			// A zero size means "not computed yet". It is computed once, so later screen or zoom
 			// changes are not picked up. For example, size 5 at 1920x1080 gives 10 by 17.78.
-			if (screenWorldSize == (Vector2) Vector3.zero) {
+			if (screenWorldSize == Vector2.zero) {
 				screenWorldSize.y = Cam.orthographicSize * 2.0f;
 				screenWorldSize.x = screenWorldSize.y * Screen.width / Screen.height;
 			}
@@ -54,12 +54,12 @@ public class PlacementManagerPMGUI
 		Vector3 position = originPosition;
 		
 		// These are half extents: half the view height and half its width.
-		float height = Cam.orthographicSize;
-		float width = height * ((float) Screen.width / (float) Screen.height);
+		float halfHeight = Cam.orthographicSize;
+		float halfWidth = halfHeight * ((float) Screen.width / Screen.height);
 
 		// Only x and y are set; z stays at the origin's z.
-		position[0] = SetupAxisPlacement(originPosition, margin, bounds.size, width, 0, direction, localPosition, insideScreen);
-		position[1] = SetupAxisPlacement(originPosition, margin, bounds.size, height, 1, direction, localPosition, insideScreen);
+		position[0] = SetupAxisPlacement(originPosition, margin, bounds.size, halfWidth, 0, direction, localPosition, insideScreen);
+		position[1] = SetupAxisPlacement(originPosition, margin, bounds.size, halfHeight, 1, direction, localPosition, insideScreen);
 		
 		return position + edgeOffset;
 	}
@@ -84,7 +84,7 @@ public class PlacementManagerPMGUI
 		return origin;
 	}
 	
-	private float SetupAxisPlacement(Vector3 originPosition, Vector2 margin, Vector2 size, float screenWorldSize, int axis, Vector2 direction, bool localPosition, bool insideScreen) {
+	private float SetupAxisPlacement(Vector3 originPosition, Vector2 margin, Vector2 size, float halfExtent, int axis, Vector2 direction, bool localPosition, bool insideScreen) {
 		float result = originPosition[axis];
         // An axis with zero direction keeps its origin coordinate.
         if (direction[axis] != 0)
@@ -92,10 +92,10 @@ public class PlacementManagerPMGUI
             // Inside, the object's far side sits margin units in from the edge; outside, it sits
             // just beyond the edge. For example, half width 8.89, size 2 and margin 0.5 give 7.39
             // inside or 10.39 outside.
-            float posMod = screenWorldSize - (size[axis] / 2 + margin[axis]);
+            float posMod = halfExtent - (size[axis] / 2 + margin[axis]);
             if (!insideScreen)
             {
-                posMod = screenWorldSize + (size[axis] / 2 + margin[axis]);
+                posMod = halfExtent + (size[axis] / 2 + margin[axis]);
             }
 
             result = CalculateBasePosition(localPosition)[axis] + direction[axis] * posMod;
