@@ -20,10 +20,10 @@ public class ShowElementWithGameplayType : MonoBehaviour {
 		SetObjectActive(gameplayType);
 	}
 
-	private void SetObjectActive(GameplayType gameMode)
+	private void SetObjectActive(GameplayType gameplayType)
 	{
 		// The object is active only while the level's gameplay type equals gameplayTypeEnabled.
-		if(gameMode == gameplayTypeEnabled)
+		if(gameplayType == gameplayTypeEnabled)
 		{
 			// SetActive is called only when activeInHierarchy differs from the wanted state.
 			if(!gameObject.activeInHierarchy)
