@@ -4,13 +4,13 @@ public class ResetTransformAtStart : MonoBehaviour
 {
 	void Start()
 	{
-		Transform transformCopy = transform.parent;
+		Transform originalParent = transform.parent;
 		// Detach first so position zero means world origin. Unity keeps world placement when the
 		// parent is restored.
 		transform.parent = null;
 		transform.position = Vector3.zero;
 		transform.localRotation = Quaternion.identity;
 		transform.localScale = Vector3.one;
-		transform.parent = transformCopy;
+		transform.parent = originalParent;
 	}
 }
