@@ -6,7 +6,7 @@ public class SteeringWheel : MonoBehaviour
 	public bool rotateAroundY;
 
 	private Transform myTransform;
-	private float z;
+	private float restAngle;
 
     [HideInInspector]
     public CarController carController;
@@ -23,11 +23,11 @@ public class SteeringWheel : MonoBehaviour
 		}
 		if(rotateAroundY)
 		{
-			z = myTransform.localEulerAngles.y;
+			restAngle = myTransform.localEulerAngles.y;
 		}
 		else
 		{
-			z = myTransform.localEulerAngles.z;
+			restAngle = myTransform.localEulerAngles.z;
 		}
 	}
     
@@ -40,12 +40,12 @@ public class SteeringWheel : MonoBehaviour
 			if(rotateAroundY)
 			{
 				myTransform.localEulerAngles = new Vector3 (myTransform.localEulerAngles.x, 
-					z + carController.steering * maxSteeringAngle, myTransform.localEulerAngles.z);
+					restAngle + carController.steering * maxSteeringAngle, myTransform.localEulerAngles.z);
 			}
 			else
 			{
 				myTransform.localEulerAngles = new Vector3 (myTransform.localEulerAngles.x, 
-					myTransform.localEulerAngles.y, z + carController.steering * maxSteeringAngle);
+					myTransform.localEulerAngles.y, restAngle + carController.steering * maxSteeringAngle);
 			}
         }
     }
