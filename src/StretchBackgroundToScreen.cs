@@ -3,12 +3,12 @@ using UnityEngine;
 public class StretchBackgroundToScreen : MonoBehaviour 
 {
 	float screenWorldWidth;
-	float screenWorldHeigth;
+	float screenWorldHalfHeight;
 	/// <summary>
 	/// Width-to-half-height ratio above which the background is rescaled; narrower screens keep
 	/// their size.
 	/// </summary>
-	float fraction = 3.55f;
+	float aspectThreshold = 3.55f;
 	Vector3 realSize;
 	Camera cam;
 	
@@ -18,7 +18,7 @@ public class StretchBackgroundToScreen : MonoBehaviour
 		if (cam != null)
 		{
 			screenWorldWidth = ParkingGame.Util.ScreenWorldWidth(cam);
-			screenWorldHeigth = cam.orthographicSize;
+			screenWorldHalfHeight = cam.orthographicSize;
 		}
 		// Captured before any scaling, so the later ratio uses the unscaled width.
 		realSize = gameObject.GetComponent<Renderer>().bounds.size;
@@ -49,8 +49,8 @@ public class StretchBackgroundToScreen : MonoBehaviour
 	{
 		cam = PlacementManager.Instance.Cam;
 		screenWorldWidth = ParkingGame.Util.ScreenWorldWidth(cam);
-		screenWorldHeigth = cam.orthographicSize;
-		if (screenWorldWidth/screenWorldHeigth > fraction)
+		screenWorldHalfHeight = cam.orthographicSize;
+		if (screenWorldWidth/screenWorldHalfHeight > aspectThreshold)
 		{
 			// Uniform scale makes the background exactly as wide as the screen, keeping its
 			// aspect.
