@@ -26,14 +26,14 @@ public class ThrottleController : MonoBehaviour
 
     private float clampLeverValueMin = 0f;
     private float clampLeverValueMax = 0f;
-    private float graduation = 0f;
+    private float leverTravel = 0f;
     private float value = 0f;
     private float defaultValue = 0f;
-    private float touchDownPos = 0f;
+    private float fingerY = 0f;
     private float touchUpPos = 0f;
     private float targetValue = 0f;
     private bool isDeadZone = false;
-    private float diffPos = 0f;
+    private float grabOffset = 0f;
     private Vector3 barGreenTargetScale = Vector3.zero;
 
     void Awake() 
@@ -90,8 +90,8 @@ public class ThrottleController : MonoBehaviour
         ParkingGame.Gameplay.GameManager.Instance.EndGameAnimationStarted += HandleEndGameAnimationStarted;
         ParkingGame.Gameplay.GameManager.Instance.VehicleLoaded += HandleVehicleLoaded;
 
-        if (touchDownPos < 0)
-            touchDownPos = 0;
+        if (fingerY < 0)
+            fingerY = 0;
     }
 
     void HandleVehicleLoaded()
@@ -197,13 +197,13 @@ public class ThrottleController : MonoBehaviour
         clampLeverValueMin = leverTrans.localPosition.y;
         // This is the lever's travel. For example, rest y 0 and max y 2 give 2. It must not be
         // zero, because SetTargetValue divides by it.
-        graduation = clampLeverValueMax - clampLeverValueMin;
+        leverTravel = clampLeverValueMax - clampLeverValueMin;
     }
 
     void SetTargetValue()
     {
         // With rest y 0 and a travel of 2, a target y of 1.5 gives 0.75.
-        targetValue = (leverTargetPos.y - clampLeverValueMin)/graduation;
+        targetValue = (leverTargetPos.y - clampLeverValueMin)/leverTravel;
     }
 
     void OnTouchDown(ObserverTouch touch)
@@ -213,19 +213,19 @@ public class ThrottleController : MonoBehaviour
 
         currentTouchFingerId = touch.fingerId;
 
-        // This finds the finger that started the drag. If that finger is absent, touchDownPos
-        // keeps its last value.
+        // This finds the finger that started the drag. If that finger is absent, fingerY keeps
+        // its last value.
         for(int i = 0; i < Input.touchCount; i++)
         {
             if (Input.touches[i].fingerId == currentTouchFingerId)
             {                
-                 touchDownPos = observerCamera.ScreenToWorldPoint(Input.touches[i].position).y;
+                 fingerY = observerCamera.ScreenToWorldPoint(Input.touches[i].position).y;
             }
         }
 
         // The offset between finger and lever is kept so that grabbing the lever off-centre does
         // not make it jump.
-        diffPos = touchDownPos - leverTargetPos.y;
+        grabOffset = fingerY - leverTargetPos.y;
         touchDown = true;
     }
 
@@ -243,13 +243,13 @@ public class ThrottleController : MonoBehaviour
             {
                 if (Input.touches[i].fingerId == currentTouchFingerId)
                 {
-                    touchDownPos = observerCamera.ScreenToWorldPoint(Input.touches[i].position).y;
+                    fingerY = observerCamera.ScreenToWorldPoint(Input.touches[i].position).y;
                 }
             }     
 
             // The lever eases toward the finger, clamped to the travel range. At 60 fps it closes
             // about 8% of the gap per frame.
-            leverTargetPos.y = Mathf.Lerp(leverTargetPos.y, Mathf.Clamp(touchDownPos - diffPos, clampLeverValueMin, clampLeverValueMax), Time.deltaTime * 5f);
+            leverTargetPos.y = Mathf.Lerp(leverTargetPos.y, Mathf.Clamp(fingerY - grabOffset, clampLeverValueMin, clampLeverValueMax), Time.deltaTime * 5f);
 
             leverTrans.localPosition = leverTargetPos;
             SetTargetValue();            
