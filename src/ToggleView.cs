@@ -35,7 +35,7 @@ public class ToggleView : ButtonCommand
 
 	public List<ViewType> views;
 
-	int counter = 0;
+	int currentViewIndex = 0;
 
 	protected override void Awake() {
 		base.Awake();
@@ -56,13 +56,13 @@ public class ToggleView : ButtonCommand
 	void OnVehicleLoaded()
 	{
 		init = false;
-		counter = 0;
+		currentViewIndex = 0;
 		// Needs at least one view. views[0] is the starting view after every vehicle load.
-		CameraSettingsManager.Instance.ChangeCameraType (views[counter].cameraType);
+		CameraSettingsManager.Instance.ChangeCameraType (views[currentViewIndex].cameraType);
 		// The Outside position is applied only when no intro animation will run: there is no intro
 		// object, no intro is due, or the level disables it.
-		if (views[counter].cameraType == CameraType.Outside && (IntroCameraAnimations.Instance == null || (IntroCameraAnimations.Instance != null && !IntroCameraAnimations.Instance.ShouldShowIntro || GameManager.Instance.CurrentLevelSettings != null && !GameManager.Instance.CurrentLevelSettings.EnableIntroCameraAnim))) {
-			CameraSettingsManager.Instance.SetCameraPosition (views [counter].cameraPosition);
+		if (views[currentViewIndex].cameraType == CameraType.Outside && (IntroCameraAnimations.Instance == null || (IntroCameraAnimations.Instance != null && !IntroCameraAnimations.Instance.ShouldShowIntro || GameManager.Instance.CurrentLevelSettings != null && !GameManager.Instance.CurrentLevelSettings.EnableIntroCameraAnim))) {
+			CameraSettingsManager.Instance.SetCameraPosition (views [currentViewIndex].cameraPosition);
 		}
 	}
 
@@ -72,25 +72,25 @@ public class ToggleView : ButtonCommand
 	}
 
 	public void ChangeCamera (CameraType cameraType, RelativeCameraPosition cameraPosition) {
-		// Picks the first view that matches both type and position. With no match, counter keeps
-		// its previous view.
+		// Picks the first view that matches both type and position. With no match,
+		// currentViewIndex keeps its previous view.
 		for (int i = 0; i < views.Count; i++) {
 			if (views [i].cameraPosition == cameraPosition) {
 				if (views [i].cameraType == cameraType) {
-					counter = i;
+					currentViewIndex = i;
 					break;
 				}
 			}
 		}
 
 		init = false;
-		CameraSettingsManager.Instance.ChangeCameraType(views [counter].cameraType);
+		CameraSettingsManager.Instance.ChangeCameraType(views [currentViewIndex].cameraType);
 		// Only Outside views apply a position; other types only switch the camera type.
-		if (views [counter].cameraType == CameraType.Outside) {
-			CameraSettingsManager.Instance.SetCameraPosition (views [counter].cameraPosition);
+		if (views [currentViewIndex].cameraType == CameraType.Outside) {
+			CameraSettingsManager.Instance.SetCameraPosition (views [currentViewIndex].cameraPosition);
 		}
 		if (OnToggled != null) {
-			OnToggled (views [counter].cameraType);
+			OnToggled (views [currentViewIndex].cameraType);
 		}
 	}
 
@@ -104,19 +104,19 @@ public class ToggleView : ButtonCommand
 
 			//if so, toggle through the double-typed lists
 			if (!(init && CameraSettingsManager.Instance.CurrentCameraPosition == RelativeCameraPosition.Free) || CameraSettingsManager.Instance.CurrentCamType == CameraType.Cabin)
-				counter++;
+				currentViewIndex++;
 			init = true;
-			if (counter >= views.Count) {
-				counter = 0;
+			if (currentViewIndex >= views.Count) {
+				currentViewIndex = 0;
 			}
 
-			CameraSettingsManager.Instance.ChangeCameraType (views [counter].cameraType);
-			if (views [counter].cameraType == CameraType.Outside) {
-				CameraSettingsManager.Instance.SetCameraPosition (views [counter].cameraPosition);
-				Debug.Log (views [counter].cameraPosition);
+			CameraSettingsManager.Instance.ChangeCameraType (views [currentViewIndex].cameraType);
+			if (views [currentViewIndex].cameraType == CameraType.Outside) {
+				CameraSettingsManager.Instance.SetCameraPosition (views [currentViewIndex].cameraPosition);
+				Debug.Log (views [currentViewIndex].cameraPosition);
 			}
 			if (OnToggled != null) {
-				OnToggled (views [counter].cameraType);
+				OnToggled (views [currentViewIndex].cameraType);
 			}
 		}
 	}
@@ -126,22 +126,22 @@ public class ToggleView : ButtonCommand
 		base.HandlePressed(button);
 		
 		if (views.Count != 0) {
-			// After a move or earlier press in the Free position, the counter stays, so the press
-			// restores the current view rather than skipping ahead. Cabin always advances.
+			// After a move or earlier press in the Free position, currentViewIndex stays, so the
+			// press restores the current view rather than skipping ahead. Cabin always advances.
 			if (!(init && CameraSettingsManager.Instance.CurrentCameraPosition == RelativeCameraPosition.Free) || CameraSettingsManager.Instance.CurrentCamType == CameraType.Cabin)
-				counter++;
+				currentViewIndex++;
 			init = true;
 			// Wraps from the last view back to the first.
-			if (counter >= views.Count) {
-				counter = 0;
+			if (currentViewIndex >= views.Count) {
+				currentViewIndex = 0;
 			}
 
-			CameraSettingsManager.Instance.ChangeCameraType (views [counter].cameraType);
-			if (views [counter].cameraType == CameraType.Outside) {
-				CameraSettingsManager.Instance.SetCameraPosition (views [counter].cameraPosition);
+			CameraSettingsManager.Instance.ChangeCameraType (views [currentViewIndex].cameraType);
+			if (views [currentViewIndex].cameraType == CameraType.Outside) {
+				CameraSettingsManager.Instance.SetCameraPosition (views [currentViewIndex].cameraPosition);
 			}
 			if (OnToggled != null) {
-				OnToggled (views [counter].cameraType);
+				OnToggled (views [currentViewIndex].cameraType);
 			}
 		}
 	}
