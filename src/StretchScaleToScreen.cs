@@ -34,8 +34,8 @@ public class StretchScaleToScreen : MonoBehaviour
 		#if UNITY_EDITOR
 		#else
 		Camera cam = PlacementManager.Instance.Cam;
-		float sceenX = cam.ScreenWorldWidth();
-		float screenY = cam.orthographicSize * 2f;
+		float screenWorldWidth = cam.ScreenWorldWidth();
+		float screenWorldHeight = cam.orthographicSize * 2f;
 
 		Vector3 size = this.GetComponent<Renderer>().bounds.size;
 
@@ -49,11 +49,11 @@ public class StretchScaleToScreen : MonoBehaviour
 
 		Vector3 localScale = this.transform.localScale;
 		if (this.axisX) {
-			localScale.x = (sceenX - (this.margin.x * 2f)) / size.x;
+			localScale.x = (screenWorldWidth - (this.margin.x * 2f)) / size.x;
 		}
 
 		if (this.axisY) {
-			localScale.y = (screenY - (this.margin.y * 2f)) / size.y;
+			localScale.y = (screenWorldHeight - (this.margin.y * 2f)) / size.y;
 		}
 		this.transform.localScale = localScale;
 		#endif
