@@ -99,10 +99,9 @@ public class ShowElementOnMenu : MonoBehaviour
 		}
 		else
 		{
-			string[] console = menuNames;
-			foreach ( string t in console )
+			foreach ( string menuName in menuNames )
 			{
-				if( t.Equals( openedMenu.name ) )
+				if( menuName.Equals( openedMenu.name ) )
 				{
 					SetState( true );
 					return;
