@@ -128,8 +128,8 @@ public class XmlLoader : MonoBehaviour
     {
         // For example, "a/c.xml?v=2" gives "a/c.xml". A '?' at index 0 is kept because only
         // positions above 0 are cut.
-        int param_chars = url.IndexOf('?');
-        if(param_chars > 0)
+        int queryStart = url.IndexOf('?');
+        if(queryStart > 0)
         {
             return url.Substring(0, url.IndexOf('?'));
         }
