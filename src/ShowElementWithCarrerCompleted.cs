@@ -73,7 +73,7 @@ public class ShowElementWithCarrerCompleted : MonoBehaviour
 		{
 			gameObject.GetComponent<Renderer>().material = normalMaterial;
 		}
-		else if (((int)Performance.DevicePerformance.Instance.PerformanceClass) > ((int)performanceClass))
+		else if (Performance.DevicePerformance.Instance.PerformanceClass > performanceClass)
 		{
 			gameObject.GetComponent<Renderer>().material = dissabledMaterial;
 		}        
