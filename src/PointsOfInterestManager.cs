@@ -169,9 +169,9 @@ public class PointsOfInterestManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Register an existing point of interest from this instance
+    /// Deregisters a point of interest from this instance
     /// </summary>
-    /// <param name="point">Point of interest to register</param>
+    /// <param name="point">Point of interest to remove</param>
     public void DeregisterPoint(PointOfInterest point)
     {
         if (points.Remove(point))
