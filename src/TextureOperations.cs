@@ -63,8 +63,8 @@ public class TextureOperations : MonoBehaviour {
 
 		if (type == GraphicsComponent.SmallBanner)
 		{
-			// The y tiling matches the height of the SmallBanner quad, 1 - 0.375 = 0.625 of the
-			// unit square is not used here; this value is kept as given.
+			// The y tiling is 0.325, which does not match the 0.625 height of the SmallBanner quad
+			// (y 0.375 to 1); this value is kept as given.
 			tilingVector = new Vector2(1, 0.325F);
 			Debug.Log("TILING VECTOR: "+tilingVector.ToString());
 		}
