@@ -41,10 +41,10 @@ public class FloatPrefSwitchButtonCommand : SwitchButtonCommand
 	{
 	}
 
-	protected override void HandleButtonStateChange (bool obj, SwitchButton button)
+	protected override void HandleButtonStateChange (bool isOn, SwitchButton button)
 	{
-		base.HandleButtonStateChange(obj, button);
-		PluginAgents.RemotePrefsAgent.SetFloat(pref.ToString(), ParkingGame.Util.BoolToInt(obj));
-		SetValue(obj);
+		base.HandleButtonStateChange(isOn, button);
+		PluginAgents.RemotePrefsAgent.SetFloat(pref.ToString(), ParkingGame.Util.BoolToInt(isOn));
+		SetValue(isOn);
 	}
 }

@@ -39,10 +39,10 @@ public class SetSteeringLayoutHandCommand : SwitchButtonCommand
         else if (!button.State && hand == handValue) button.SetStateWithoutEvent(true);
     }
 
-    protected override void HandleButtonStateChange(bool obj, SwitchButton button)
+    protected override void HandleButtonStateChange(bool isOn, SwitchButton button)
     {
-        base.HandleButtonStateChange(obj, button);
+        base.HandleButtonStateChange(isOn, button);
         // Only switching on selects a hand; switching off does nothing here.
-        if(obj) SteeringButtonsControll.Instance.SetSteeringHand(handValue);
+        if(isOn) SteeringButtonsControll.Instance.SetSteeringHand(handValue);
     }
 }

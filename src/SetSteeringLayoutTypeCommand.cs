@@ -45,10 +45,10 @@ public class SetSteeringLayoutTypeCommand : SwitchButtonCommand
 		SteeringButtonsControll.Instance.SteeringTypeChanged += HandleSteeringTypeChanged;
 	}
 
-	protected override void HandleButtonStateChange(bool obj, SwitchButton button)
+	protected override void HandleButtonStateChange(bool isOn, SwitchButton button)
 	{
-		base.HandleButtonStateChange(obj, button);
-		if(obj)
+		base.HandleButtonStateChange(isOn, button);
+		if(isOn)
 		{
 			// Only the button turned on pushes its type; turning one off changes nothing.
 			SteeringButtonsControll.Instance.SetSteeringType(typeValue);

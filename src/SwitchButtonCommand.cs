@@ -22,7 +22,7 @@ public class SwitchButtonCommand : MonoBehaviour
 		button.StateChange += HandleButtonStateChange;
 	}
 
-	protected virtual void HandleButtonStateChange(bool obj, SwitchButton button)
+	protected virtual void HandleButtonStateChange(bool isOn, SwitchButton button)
 	{
 	}
 }

@@ -5,11 +5,11 @@ public class SwitchObjectCommand : SwitchButtonCommand {
     public GameObject stateOn;
     public GameObject stateOff;
 
-    protected override void HandleButtonStateChange(bool obj, SwitchButton button)
+    protected override void HandleButtonStateChange(bool isOn, SwitchButton button)
     {
-        base.HandleButtonStateChange(obj,button);
-        // Exactly one object is active: stateOn when obj is true.
-        stateOn.SetActive(obj);
-        stateOff.SetActive(!obj);
+        base.HandleButtonStateChange(isOn,button);
+        // Exactly one object is active: stateOn when isOn is true.
+        stateOn.SetActive(isOn);
+        stateOff.SetActive(!isOn);
     }
 }

@@ -24,13 +24,13 @@ public class ToggleSirenCommand : SwitchButtonCommand
 		this.button.State = false;
 	}
 
-	protected override void HandleButtonStateChange(bool obj, SwitchButton button)
+	protected override void HandleButtonStateChange(bool isOn, SwitchButton button)
 	{
-		base.HandleButtonStateChange(obj, button);
+		base.HandleButtonStateChange(isOn, button);
 		// With no siren in the scene the switch still toggles, but nothing plays.
 		if (Siren.Instance != null)
 		{
-			if (obj)
+			if (isOn)
 			{
 				Siren.Instance.Play();
 			}
