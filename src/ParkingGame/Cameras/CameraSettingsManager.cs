@@ -579,9 +579,9 @@ namespace ParkingGame.Cameras
             }
         }
 
-        void HandleCameraPositionChanged(RelativeCameraPosition arg1, CameraType arg2)
+        void HandleCameraPositionChanged(RelativeCameraPosition position, CameraType newCameraType)
         {
-            SetState(arg2);
+            SetState(newCameraType);
         }
 
         /// <summary>
