@@ -53,11 +53,11 @@ public class LoadNewCarLevelCommand : LoadLevelCommand
 		// Example: vehicle type 2 maps to 5, giving level 26; an unmapped type falls back to level
 		// 1.
 		levelNumber = ((!enumToActualOrder.TryGetValue((int)CurrencyMenus.vehicleType, out levelNumber)) ? 1 : ((levelNumber * 5) + 1));
-		string text = "level";
+		string newLevelName = "level";
 		// Pads single digits, so 1 becomes "level01" and 26 becomes "level26".
-		text = ((levelNumber >= 10) ? (text + levelNumber) : (text + "0" + levelNumber.ToString()));
-		Debug.LogError("trying to load " + text);
-		GameSettings.Instance.levelSettings.LevelName = text;
+		newLevelName = ((levelNumber >= 10) ? (newLevelName + levelNumber) : (newLevelName + "0" + levelNumber.ToString()));
+		Debug.LogError("trying to load " + newLevelName);
+		GameSettings.Instance.levelSettings.LevelName = newLevelName;
 		base.HandlePressed(button);
 	}
 }
