@@ -334,8 +334,7 @@ namespace ParkingGame
 			for (int x = 0; x < (rows - 1); x++)
 			for (int y = 0; y < (columns - 1); y++)
 			{
-				// Two triangles per cell. The loop variable named x walks rows and y walks
-				// columns; this is only consistent because both counts are 2.
+				// Two triangles per cell. Here x walks the rows and y the columns.
 				triangles[index++] = x * columns + y;
 				triangles[index++] = (x + 1) * columns + y;
 				triangles[index++] = x * columns + y + 1;
