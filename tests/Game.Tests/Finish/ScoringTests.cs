@@ -18,6 +18,14 @@ namespace Game.Tests.Finish
 			Assert.Equal(GameState.EndGameScreen, Game.GameState);
 		}
 
+		/// <summary>Saves a three-star gold run (5000 points in 60 s) for the level at the index, on Normal with Car0.</summary>
+		static void SaveGold(int level)
+		{
+			List<LevelScoreData> before = LevelScoreDataManager.Instance.LoadModeScores(GameMode.Template, GameDifficulty.Normal, VehicleType.Car0);
+			before[level] = new LevelScoreData { LevelState = LevelState.Gold, ScoreBest = 5000, StarCount = 3, TimeBest = 60f };
+			LevelScoreDataManager.Instance.SaveModeScores(before, GameMode.Template, GameDifficulty.Normal, VehicleType.Car0);
+		}
+
 		static List<LevelScoreData> Saved(GameDifficulty difficulty)
 		{
 			LevelScoreDataManager.Instance.ClearScoresCache();
@@ -51,9 +59,7 @@ namespace Game.Tests.Finish
 		public void FinishingAfterTheScoresWereReloadedKeepsTheSavedProgress()
 		{
 			GameConfigDataManager.Instance.Config.TimeSettings.TimeLimitMultiplier = 2f;
-			List<LevelScoreData> before = LevelScoreDataManager.Instance.LoadModeScores(GameMode.Template, GameDifficulty.Normal, VehicleType.Car0);
-			before[0] = new LevelScoreData { LevelState = LevelState.Gold, ScoreBest = 5000, StarCount = 3, TimeBest = 60f };
-			LevelScoreDataManager.Instance.SaveModeScores(before, GameMode.Template, GameDifficulty.Normal, VehicleType.Car0);
+			SaveGold(0);
 			Scene();
 			Play(60f, Vector3.zero);
 			LevelScoreDataManager.Instance.ClearScoresCache();
@@ -72,9 +78,7 @@ namespace Game.Tests.Finish
 		public void AnotherRunIsAHighscoreOnlyWhenItBeatsTheSavedBest(float seconds, int score, int stars, bool highscore, int savedStars)
 		{
 			GameConfigDataManager.Instance.Config.TimeSettings.TimeLimitMultiplier = 2f;
-			List<LevelScoreData> before = LevelScoreDataManager.Instance.LoadModeScores(GameMode.Template, GameDifficulty.Normal, VehicleType.Car0);
-			before[1] = new LevelScoreData { LevelState = LevelState.Gold, ScoreBest = 5000, StarCount = 3, TimeBest = 60f };
-			LevelScoreDataManager.Instance.SaveModeScores(before, GameMode.Template, GameDifficulty.Normal, VehicleType.Car0);
+			SaveGold(1);
 			Scene();
 			Play(60f, Vector3.zero);
 

@@ -94,6 +94,19 @@ namespace Game.Tests.SideModes
 			return Hit(wheel.GetComponent<Collider>(), runway, wheels);
 		}
 
+		/// <summary>A casual plane flying at full throttle over a runway, half a second into its level.</summary>
+		FlightSimulator PlaneOverRunway(out Collider runway)
+		{
+			FlightScene(FlightSimulatorTypes.casual2);
+			Element<Waypoint>("First", new Vector3(0f, 20f, 300f), Vector3.one * 20f, w => w.index = 0);
+			runway = Runway(-0.6f);
+			FlightSimulator plane = Plane(Vector3.zero);
+			Load();
+			PlayerInput.Instance.Throttle = 1f;
+			PlayerLoop.Seconds(0.5f);
+			return plane;
+		}
+
 		float Forward(FlightSimulator plane)
 		{
 			return Vector3.Dot(plane.Rigidbody.velocity, plane.transform.forward);
@@ -192,13 +205,8 @@ namespace Game.Tests.SideModes
 		[InlineData(false, 0.3f, false)]
 		public void WheelsTouchingTheRunwayBelowLandingSpeedLandAndAnyOtherContactCrashes(bool onRunway, float speed, bool lands)
 		{
-			FlightScene(FlightSimulatorTypes.casual2);
-			Element<Waypoint>("First", new Vector3(0f, 20f, 300f), Vector3.one * 20f, w => w.index = 0);
-			Collider runway = Runway(-0.6f);
-			FlightSimulator plane = Plane(Vector3.zero);
-			Load();
-			PlayerInput.Instance.Throttle = 1f;
-			PlayerLoop.Seconds(0.5f);
+			Collider runway;
+			FlightSimulator plane = PlaneOverRunway(out runway);
 			Collider ground = onRunway ? runway : new GameObject("Grass", typeof(BoxCollider)).GetComponent<Collider>();
 
 			plane.speedRelativeToMax = speed;
@@ -214,13 +222,8 @@ namespace Game.Tests.SideModes
 		[Fact]
 		public void TheFuselageHittingTheRunwayAlongWithTheWheelsCrashes()
 		{
-			FlightScene(FlightSimulatorTypes.casual2);
-			Element<Waypoint>("First", new Vector3(0f, 20f, 300f), Vector3.one * 20f, w => w.index = 0);
-			Collider runway = Runway(-0.6f);
-			FlightSimulator plane = Plane(Vector3.zero);
-			Load();
-			PlayerInput.Instance.Throttle = 1f;
-			PlayerLoop.Seconds(0.5f);
+			Collider runway;
+			FlightSimulator plane = PlaneOverRunway(out runway);
 
 			plane.speedRelativeToMax = 0.3f;
 			List<ContactPoint> contacts = new List<ContactPoint> { new ContactPoint(plane.transform.position, Vector3.up, plane.GetComponent<Collider>(), runway) };
