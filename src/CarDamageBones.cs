@@ -178,7 +178,8 @@ public class CarDamageBones : MonoBehaviour
 			}
 		}
 		// Repair restores health at once and eases vertices back each frame. It ends when every
-		// vertex is within bounceBackSleepCap of its rest position.
+		// vertex is within bounceBackSleepCap of its rest position. Parts moved by bones keep no
+		// rest vertices, so only their health is restored.
 		if (!sleep && repair && bounceBackSpeed > 0f)
 		{
 			sleep = true;
@@ -186,6 +187,10 @@ public class CarDamageBones : MonoBehaviour
 			{
 				DeformablePart part = deformableParts[i];
 				part.hitPoints = part.maxHitPoints;
+				if (part.bones.Count > 0)
+				{
+					continue;
+				}
 				Vector3[] newVertices = part.meshFilter.mesh.vertices;
 
 				for (int j = 0; j < newVertices.Length; j++)

@@ -584,9 +584,10 @@ public static class UtilPMGUI
 		float version = -1.0f;
 		
 		string osVersionText = UnityEngine.SystemInfo.operatingSystem.Replace("iPhone OS ", string.Empty);
-		// Only the first character is parsed, e.g. "iPhone OS 9.3" gives 9. A failed parse
+		// The major version is parsed, e.g. "iPhone OS 10.3" gives 10. A failed parse
 		// overwrites the -1 with 0.
-		float.TryParse(osVersionText.Substring(0, 1), out version);
+		int dot = osVersionText.IndexOf('.');
+		float.TryParse(dot > 0 ? osVersionText.Substring(0, dot) : osVersionText, out version);
 
 		return version;
 	}	

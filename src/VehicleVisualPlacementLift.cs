@@ -44,6 +44,7 @@ public class VehicleVisualPlacementLift : MonoBehaviour
             GameManager.Instance.VehicleLoaded += SetupPlacement;
         }
         GameManager.Instance.LevelLoaded += HandleLevelLoaded;
+        WaypointManager.Instance.WaypointVisited += HandleWaypointVisited;
     }
 
     private void OnDestroy()
@@ -56,6 +57,10 @@ public class VehicleVisualPlacementLift : MonoBehaviour
         if (GameManager.Instance != null)
         {
             GameManager.Instance.LevelLoaded -= HandleLevelLoaded;
+        }
+        if (WaypointManager.Instance != null)
+        {
+            WaypointManager.Instance.WaypointVisited -= HandleWaypointVisited;
         }
     }
 

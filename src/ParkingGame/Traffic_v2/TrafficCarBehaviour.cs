@@ -573,7 +573,7 @@ namespace ParkingGame.Traffic_v2
 							case TransitionType.CurveBezier3:
 								bezierPosition = TrafficUtils.Bezier3(Route[i].cachedGlobalPosition,
 									Route[i + 1].cachedGlobalPosition, Route[i].cachedGlobalPosition + Route[i + 1].curvePoint2,
-									Route[i + 1].position + Route[i + 1].curvePoint1, deltaPosition - i);
+									Route[i + 1].cachedGlobalPosition + Route[i + 1].curvePoint1, deltaPosition - i);
 								break;
 						}
 

@@ -463,8 +463,9 @@ namespace ParkingGame.Traffic_v2
 			if (drawPath)
 			{
 				GetPathArrowPositions();
-				IsUpdating = false;
 			}
+
+			IsUpdating = false;
 
 			if (useMap)
 			{
@@ -1164,7 +1165,7 @@ namespace ParkingGame.Traffic_v2
 			{
 				// Arrow placement stops at the end of PathPoints or at the destination. The target
 				// point on the start group only counts when the car has not yet passed it.
-				if ((PathPoints.Count <= pathIndex + 1 || (PathPoints[pathIndex] == TargetPoint && TargetPoint.groupId == StartGroup.GroupId && ClosestPoint.pointId <= TargetPoint.pointId)) || PathPoints[pathIndex] == _currentTarget)
+				if ((PathPoints.Count <= pathIndex + 1 || (PathPoints[pathIndex] == TargetPoint && (TargetPoint.groupId != StartGroup.GroupId || ClosestPoint.pointId <= TargetPoint.pointId))) || PathPoints[pathIndex] == _currentTarget)
 				{
 					if (!allSkipped)
 					{

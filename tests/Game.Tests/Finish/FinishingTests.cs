@@ -101,7 +101,9 @@ namespace Game.Tests.Finish
 			timer.SetActive(false);
 			return Element<Checkpoint>("Checkpoint", new Vector3(0f, 0f, 30f), new Vector3(4f, 2f, 6f), c =>
 			{
-				c.gameObject.AddComponent<VehicleVisualPlacementLift>();
+				VehicleVisualPlacementLift placement = c.gameObject.AddComponent<VehicleVisualPlacementLift>();
+				placement.stretchableArea = new GameObject("Area", typeof(WaypointVisual), typeof(MeshRenderer)).GetComponent<WaypointVisual>();
+				placement.arrowDown = new GameObject("ArrowDown");
 				c.timerObj = timer;
 				c.checkpointTime = 3f;
 				c.index = 0;
@@ -140,6 +142,7 @@ namespace Game.Tests.Finish
 			Assert.Equal(new[] { "3", "2", "1", "GO!" }, shown);
 			Assert.True(checkpoint.IsVisited);
 			Assert.True(WaypointManager.Instance.VisitedAll);
+			Assert.True(checkpoint.GetComponent<VehicleVisualPlacementLift>().arrowDown.activeSelf);
 			Assert.Equal(LayerMask.NameToLayer("GUIInvisible"), indicator.gameObject.layer);
 			PlayerLoop.Seconds(2.1f);
 			Assert.False(counter.GetFontActive());

@@ -43,6 +43,7 @@ namespace Game.Tests.Traffic
 			Assert.All(arrows, a => Assert.True(Mathf.Abs(a.transform.position.x) < 1f || Mathf.Abs(a.transform.position.z - 112f) < 1f));
 			Assert.Equal(new Vector3(0.5f, 10001f, 10f), gps.pathPointsPositions.First());
 			Assert.Equal(new Vector3(95f, 10001f, 113f), gps.pathPointsPositions.Last());
+			Assert.DoesNotContain(gps.pathArrowsPositions, a => a.groupId == east.GroupId && a.pointId >= 4);
 			Vector3[] vertices = ribbon.GetComponent<MeshFilter>().sharedMesh.vertices;
 			Assert.Contains(vertices, v => v.z > 105f && v.x > 80f);
 			Assert.Equal(new Vector3(95f, 0f, 113f), gps.destinationTargetMinimap.transform.position);
@@ -51,6 +52,12 @@ namespace Game.Tests.Traffic
 			player.transform.position = new Vector3(0.5f, 0f, 40f);
 			PlayerLoop.Frame();
 			Assert.Equal(40f, playerMarker.transform.position.z);
+
+			gps.drawPath = false;
+			player.transform.position = new Vector3(0.5f, 0f, 70f);
+			PlayerLoop.Frames(5);
+			Assert.False(gps.IsUpdating);
+			Assert.Equal(70f, gps.ClosestPositionOnRoad.z, 3);
 		}
 
 		[Fact]

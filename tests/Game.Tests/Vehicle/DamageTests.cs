@@ -21,6 +21,7 @@ namespace Game.Tests.VehicleControls
 				bone.parent = go.transform;
 				bone.localPosition = new Vector3(0f, 0f, 2f);
 				GameObject bumper = new GameObject("Bumper", typeof(MeshFilter));
+				bumper.GetComponent<MeshFilter>().sharedMesh = new Mesh { vertices = new[] { Vector3.zero } };
 				bumper.transform.parent = go.transform;
 				mirror = new GameObject("Mirror", typeof(MeshFilter)).transform;
 				mirror.parent = go.transform;
@@ -51,6 +52,11 @@ namespace Game.Tests.VehicleControls
 
 			car.SendMessage("OnCollisionEnter", Hit(wall, new Vector3(0f, 0f, -4f), new Vector3(10.3f, 0f, 2f)));
 			Assert.Equal(100f - 3 * 0.2f, damage.deformableParts[0].hitPoints, 3);
+
+			damage.repair = true;
+			PlayerLoop.Frames(2);
+			Assert.False(damage.repair);
+			Assert.Equal(100f, damage.deformableParts[0].hitPoints);
 			Assert.Empty(PlayerLoop.Exceptions);
 		}
 
